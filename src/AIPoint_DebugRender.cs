@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class AIPoint_DebugRender : MonoBehaviour {
+}

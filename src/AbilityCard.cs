@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AbilityCard : CardTypeBase
+{
+    public AbilityCard() : base()
+	{
+    }
+}

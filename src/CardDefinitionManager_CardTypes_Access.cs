@@ -1,0 +1,7 @@
+public class AccessCardDefinition : CardDefinition
+{
+}
+
+public class AccessCard : CardTypeBase
+{
+}

@@ -1,0 +1,9 @@
+public class GachaCardDefinition : CardDefinition
+{
+	public string gachaDeck = null;
+	public string type = null;
+}
+
+public class GachaCard : CardTypeBase
+{
+}

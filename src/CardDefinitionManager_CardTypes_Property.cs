@@ -1,0 +1,7 @@
+public class PropertyCardDefinition : CardDefinition
+{
+}
+
+public class PropertyCard : CardTypeBase
+{
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+
+public sealed class Console : MonoBehaviour
+{
+
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using OverkillOps;
+
+public class DEPRECATEDCardMessageServerReward 
+{
+	public DEPRECATEDMetaRewardProfile DEPRECATEDrewardProfile;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using OverkillOps;
+
+
+public static class DEPRECATEDMetaUtils
+{	
+	public static string DEPRECATEDAssetKey(this CharacterCard card) { return string.Empty; }
+	
+	public static string DEPRECATEDAllyCharacterAsset( DEPRECATEDMetaFellow ally ) {  return string.Empty; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public sealed class DebugLevelMenu : MonoBehaviour
+{
+	
+}

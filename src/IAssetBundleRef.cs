@@ -1,0 +1,14 @@
+/*
+ * Interface for an asset bundle reference: load state, error, file list, unloading.
+ */
+using UnityEngine;
+
+public interface IAssetBundleRef
+{
+	bool 	Loaded 		{ get; }
+	string 	Error 		{ get; }
+	ZALVATIA.AssetList FileList { get; }
+
+	bool UserUnload();
+	void Log();
+};

@@ -1,0 +1,12 @@
+/// <summary>
+/// Interface exposing local, delta and overall time plus update and inherit modes.
+/// </summary>
+public interface ITimeModifier
+{
+	float LocalTime			{ get; }
+	float DeltaTime			{ get; }
+	float Time				{ get; }
+	
+	TimeModifier.UpdateMethods UpdateMethod { get; set; }
+	TimeModifier.InheritMethods InheritMethod { get; set; }
+}

@@ -1,0 +1,10 @@
+public class MenuSceneRoot : SceneRoot
+{
+	public bool processTransitions;
+
+	public bool processDefaultTransition;
+
+	public bool defaultTransitionFadeTopStrip;
+
+	public int defaultTransitionZIndex = 200;
+}

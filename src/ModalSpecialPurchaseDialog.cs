@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public sealed class ModalSpecialPurchaseDialog : ModalDialogBase
+{
+    public ModalSpecialPurchaseDialog()
+	{
+	}
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public sealed class PrefabSceneAutoSave : MonoBehaviour {}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public sealed class TrackPlayerInfoEx
+{
+    public TrackPlayerInfo tpi;
+    public float runningTime;
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using System;
+
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+public class TriggerEventAttribute : Attribute
+{
+    public TriggerEventAttribute(string eventName, Type parameterType)
+    {
+        this.eventName = eventName;
+        this.parameterType = parameterType;
+    }
+
+    public virtual string EventName
+    {
+        get
+        {
+            return eventName;
+        }
+    }
+    public virtual Type ParameterType
+    {
+        get
+        {
+            return parameterType;
+        }
+    }
+
+    // ------  Data -----------------
+    string eventName;
+    Type parameterType;
+}

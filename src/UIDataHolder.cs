@@ -1,0 +1,8 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class UIDataHolder : MonoBehaviour {
+
+	public List<GameObject> prefabs;
+	
+}
