@@ -90,7 +90,7 @@ public class AIAction {
 	public void ActivateAction()
 	{
 		if( logicController.CurrentMode == (int)AIBrainManager.ActionModes.Inactive && primaryActionMode != AIBrainManager.ActionModes.Inactive 
-			&& primaryActionMode != AIBrainManager.ActionModes.Undefined )
+			&& primaryActionMode != AIBrainManager.ActionModes.None )
 			logicController.SetLogicMode( (int)primaryActionMode );
 	}
 	

@@ -115,7 +115,7 @@ public class AIAction_Fire : AIAction
 	{
 		base.InitialiseAction ();
 		
-		logicController.RegisterLogicMode(AIBrainManager.ActionModes.Fire, new ALM_Fire(this));
+		logicController.RegisterLogicMode((int)AIBrainManager.ActionModes.Fire, new ALM_Fire(this));
 		
 		SetPrimaryLogicMode(AIBrainManager.ActionModes.Fire);
 		
@@ -250,23 +250,23 @@ public class AIAction_Fire : AIAction
 		if (!OKToFireCameraCheck())
 		{
 			trackWeightTarget = trackWeight = 1.0f;
-			return (int)(AIBrainManager.Weights.NONE);
+			return (int)(ActionWeights.NEVER);
 		}
 		
 		if (!OKToFirePathCheck())
-			return (int)(AIBrainManager.Weights.NONE);
+			return (int)(ActionWeights.NEVER);
 		
 		if(fireStandCheck)
 		{
 			if(OKToFireMoveToProximityCheck() == false)
-				return (int)(AIBrainManager.Weights.NONE);
+				return (int)(ActionWeights.NEVER);
 		}
 
 		// reasons to stop fireing
 		if (shotsFired >= shootCount || currentFireTime > fireTime)
 		{
 			ownerBrain.ownerAnim.SetBool(animID_Aim, false);
-			return (int)(AIBrainManager.Weights.NONE);
+			return (int)(ActionWeights.NEVER);
 		}
 		
 		// check whether we should fire
@@ -296,7 +296,7 @@ public class AIAction_Fire : AIAction
 			}
 		}
 		
-		return (int)(AIBrainManager.Weights.NONE);
+		return (int)(ActionWeights.NEVER);
 	}
 	
 	public override void BrainActiveUpdate ()

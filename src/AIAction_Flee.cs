@@ -64,7 +64,7 @@ public class AIAction_Flee : AIAction_MoveTo
 			return base.EvaluateWeight();
 		}
 		else
-			return (int)(AIBrainManager.Weights.NONE);
+			return (int)(ActionWeights.NEVER);
 	}
 	
 	private void ActivateFlee()

@@ -20,6 +20,13 @@ public sealed class AIBrainManager : MonoBehaviour
         Final
     }
 
+    /// <summary>Animation event IDs that actions handle in OnAnimEvent_AIBrainHandler. The number of
+    /// THROW_OBJECT is not known from the code (other actions test 1002, 1004 and 1005).</summary>
+    public enum AnimEvent
+    {
+        THROW_OBJECT,
+    }
+
     private static AIBrainManager instance;
 
     public CharacterColliderSetup ccsFallback;

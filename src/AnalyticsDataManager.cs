@@ -18,7 +18,6 @@ using System.Text;
 
 using System.Linq;
 using System;
-using SmartIAP;
 using SmartIAPLib;
 
 /// <summary>
@@ -848,7 +847,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
     float SessionDurationSecs()
     {
         // Seconds since session start, measured in server time; paused periods are included.
-        return (GetServerTime() - sessionStartTime).TimeSpanAsSecs();
+        return ZALVATIAAnalyticsManager.TimeSpanAsSecs(GetServerTime() - sessionStartTime);
     }
 
     // returns active player time, i.e. session time spent in the game (excludes periods in buy gold etc)
@@ -857,7 +856,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
     {
         // Same as SessionDurationSecs, minus the accumulated pause total. Example: 600 s since
         // start with 120 s paused gives 480.
-        return (GetServerTime() - sessionStartTime - gamePausedDuration).TimeSpanAsSecs();
+        return ZALVATIAAnalyticsManager.TimeSpanAsSecs(GetServerTime() - sessionStartTime - gamePausedDuration);
     }
 
     #endregion
@@ -1365,8 +1364,8 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
         common["cartel_id"] = prof.CartelUID;
         common["character_body_type"] = characterBodyType;
 
-        common["first_game_played_at"] = firstLoginTimeStamp.ToISO8601();
-        common["first_game_played_on"] = firstLoginDateStamp.ToISO8601();
+        common["first_game_played_at"] = ZALVATIAAnalyticsManager.ToISO8601(firstLoginTimeStamp);
+        common["first_game_played_on"] = ZALVATIAAnalyticsManager.ToISO8601(firstLoginDateStamp);
         // Whole days between the two SetTimeZero values. The int cast drops any fraction, so 3.5
         // days reports 3.
         common["days_since_first_game"] = (int)((ZALVATIAAnalyticsManager.SetTimeZero(now) - firstLoginDateStamp).TotalDays);
@@ -1376,12 +1375,12 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
         common["acquisition_adgroup"] = acquisitonAdgroup;
         common["acquisition_creative"] = acquisitonCreative;
 
-        common["event_timestamp"] = now.ToISO8601();
-        common["event_datestamp"] = ZALVATIAAnalyticsManager.SetTimeZero(now).ToISO8601();
+        common["event_timestamp"] = ZALVATIAAnalyticsManager.ToISO8601(now);
+        common["event_datestamp"] = ZALVATIAAnalyticsManager.ToISO8601(ZALVATIAAnalyticsManager.SetTimeZero(now));
         // Device UTC minus server time, in seconds; positive when the device clock is ahead.
         // Before a valid profile has been seen, GetServerTime returns device UTC, so this is near
         // 0.
-        common["local_timedelta"] = (DateTime.UtcNow - now).TimeSpanAsSecs();
+        common["local_timedelta"] = ZALVATIAAnalyticsManager.TimeSpanAsSecs(DateTime.UtcNow - now);
         common["game_language"] = MonoSingletonAuto<LanguageManager>.Instance.GameLanguage;
 
         common["current_exp_key"] = curExpKey;
@@ -1665,9 +1664,9 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
 						{ "cinema_tokens_spent",    sessionTokensSpent },
 						{ "cinema_tokens_earned",   sessionTokensEarnt },
 
-						{ "started_at",             sessionStartTime.ToISO8601() },
-						{ "started_on",             sessionStartTime.SetTimeZero().ToISO8601() },
-						{ "finished_at",            GetServerTime().ToISO8601() },
+						{ "started_at",             ZALVATIAAnalyticsManager.ToISO8601(sessionStartTime) },
+						{ "started_on",             ZALVATIAAnalyticsManager.ToISO8601(ZALVATIAAnalyticsManager.SetTimeZero(sessionStartTime)) },
+						{ "finished_at",            ZALVATIAAnalyticsManager.ToISO8601(GetServerTime()) },
 
 						// extra fields, to measure overall plays of the game
 						//
@@ -1802,7 +1801,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
 
                 { "duration_this_session_sec",      SessionDurationSecs() },
 
-                { "duration_of_store_visit",        (GetServerTime() - purchaseStartTime).TimeSpanAsSecs() },
+                { "duration_of_store_visit",        ZALVATIAAnalyticsManager.TimeSpanAsSecs(GetServerTime() - purchaseStartTime) },
 
                 { "previous_gold_balance",          lastGoldBalance },
                 { "current_gold_balance",           MonoSingletonAuto<ProfileManager>.Instance.Gold() },
@@ -1810,7 +1809,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
 
 				{ "price_tier", 					priceTier },
 				{ "total_price_paid", 				totalPricePaid },
-				{ "currency", 						currencyCode.FixNull().ToLower() },
+				{ "currency", 						ZALVATIAAnalyticsManager.FixNull(currencyCode).ToLower() },
 
                 { "purchase_count",                 goldPurchaseCountLifetime },
                 { "purchase_successful_indicator",  purchaseSuccessful },
@@ -1903,7 +1902,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
 
 				{ "price_tier", 					priceTier },
 				{ "total_price_paid", 				totalPricePaid },
-				{ "currency", 						currencyCode.FixNull().ToLower() },
+				{ "currency", 						ZALVATIAAnalyticsManager.FixNull(currencyCode).ToLower() },
 
                 { "show_offers",                    pm.PurchaseOffers },
 
@@ -2047,9 +2046,9 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
                 { "building_type",                  buildingType },
                 { "building_level",                 buildingLevel },
 
-                { "build_duration",                 buildDuration.TimeSpanAsMins() },
-                { "default_build_duration",         defaultBuildDuration.TimeSpanAsMins() },
-                { "scheduled_completion_time",      (GetServerTime() + buildDuration).ToISO8601() },
+                { "build_duration",                 ZALVATIAAnalyticsManager.TimeSpanAsMins(buildDuration) },
+                { "default_build_duration",         ZALVATIAAnalyticsManager.TimeSpanAsMins(defaultBuildDuration) },
+                { "scheduled_completion_time",      ZALVATIAAnalyticsManager.ToISO8601(GetServerTime() + buildDuration) },
 
                 // investigating whether price is a factor
 

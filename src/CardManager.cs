@@ -43,7 +43,7 @@ public enum MetaChatType
 public enum CardMessageResponseID
 {
 	/// <summary>
-	/// Values run from 0 to 23 in declaration order.
+	/// Values run from 0 to 27 in declaration order.
 	/// </summary>
 	ResponseFinished,
 	ResponseTime,
@@ -69,6 +69,10 @@ public enum CardMessageResponseID
 	ResponseBases,
 	ResponsePvPShield,
 	ResponseBattleLog,
+	Response,
+	ResponseCardRequest,
+	ResponseActionStageRequest,
+	ResponseActionStageUpgrade,
 }
 
 public enum MetaCartelRank
@@ -145,5 +149,7 @@ public enum MetaPvPBaseState
 	/// </summary>
 	Undefined,
 	Destroyed,
-	Active
+	Active,
+	Conquerable,
+	Unassigned
 }

@@ -42,3 +42,10 @@ public class CharacterColliderSets : MonoBehaviour
 	
 	}
 }
+
+/// <summary>
+/// The hit zones (colliderPart) of one character, at one level of detail.
+/// </summary>
+public class CharacterColliderSetup : MonoBehaviour
+{
+}

@@ -227,7 +227,7 @@ public sealed class CharacterPresetManager : MonoSingleton<CharacterPresetManage
 					{
 						for(int i = 0; i < ShaderUtilInterface.GetPropertyCount(material); i++)
 						{
-							if(ShaderUtilInterface.GetPropertyType(material, i) == ShaderUtilInterface.ShaderPropertyType.TexEnv)
+							if(ShaderUtilInterface.GetPropertyType(material, i) == 4)
 							{
 								string propertyName = ShaderUtilInterface.GetPropertyName(material, i);
 								if(!textureProperties.Contains(propertyName))

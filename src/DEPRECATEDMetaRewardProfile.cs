@@ -1,4 +1,3 @@
-using OverkillOps;
 
 public class DEPRECATEDMetaRewardProfile {
 	public int DEPRECATEDtimeMoney;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using OverkillOps;
 
 
 public static class DEPRECATEDMetaUtils

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AnimationOrTween;
 
 public abstract class EnemyBaseSpawn : ArmedCharBaseSpawn
 {

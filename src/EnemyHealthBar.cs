@@ -1,4 +1,3 @@
-using _ScriptsT3;
 using UnityEngine;
 
 public class EnemyHealthBar : MonoBehaviour, IPoolRecycleable

@@ -1,5 +1,4 @@
 using UnityEngine;
-using _ScriptsT3;
 
 public sealed class EnemyHeliSpawn : EnemyBaseSpawn
 {

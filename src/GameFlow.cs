@@ -3,9 +3,8 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Collections.Generic;
-using ZALVATIA.Utils;
+using static ZALVATIA.Utils;
 using Fabric;
-using ServerData.Public;
 using Debug = UnityEngine.Debug;
 
 public class GameFlow

@@ -7,8 +7,6 @@
  */
 using System;
 using UnityEngine;
-using mulova.assetbundles;
-using mulova.unisampleutil;
 
 public class HUD_SkillActive : MonoBehaviour {
 	/// <summary>

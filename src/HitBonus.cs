@@ -9,6 +9,7 @@ using UnityEngine;
 [Flags]
 public enum HitBonus
 {
+	None = 0,
 	QuickKill = (1 << 0),
 	MovingTarget = (1 << 1),
 	LongDistance = (1 << 2),

@@ -28,4 +28,7 @@ public enum Layers
 	/// 31 is Unity's highest layer index.
 	/// </summary>
 	User_UI3D = 31,
+	// Names that the dialogs use: Unity's built-in UI layer, and the 3D layer drawn over the UI.
+	UIDefault = BuiltIn_5,
+	ThreeDCameraOverUI = User_UI3D,
 }

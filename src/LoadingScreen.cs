@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using ZALVATIA;
 
 public sealed class LoadingScreen : MonoSingleton<LoadingScreen>

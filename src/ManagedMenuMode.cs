@@ -11,6 +11,12 @@ public abstract class ManagedMenuMode
 	public virtual string[] GroupsToRemoveOnEntry() { return null; }
 	
 	public virtual MenuMode RegisteredMode() { return null; }
+
+	public bool SceneListContainsScene(string scene)
+	{
+		string[] scenes = EnumerateScenes();
+		return scenes != null && Array.IndexOf(scenes, scene) >= 0;
+	}
 }
 
 public class ManagedMenuMode<T> : ManagedMenuMode where T : MenuMode

@@ -219,7 +219,7 @@ public class ManagedMenuModeController : LogicControllerBase
 			{
 				var sceneGroup = MonoSingleton<MenuControllerScenes>.Instance.AttachedSceneGroup("Common");
 
-				yield return MonoSingleton<MenuController>.Instance.StartCoroutine(sceneGroup.LoadAsync());
+				yield return MonoSingleton<MenuController>.Instance.StartCoroutine(MonoSingleton<MenuControllerScenes>.Instance.Load(id));
 
 				#if FORCE_COMMON_RESOURCES
 				continue;

@@ -15,17 +15,6 @@ using UnityEngine;
 using MenuModes = MenuController.MenuModes;
 
 /// <summary>
-/// Implemented by UI elements that hold atlas references. ReleaseAtlases finds them by casting
-/// every UIElement to this interface and calls ReleaseAtlasReferences before the atlas materials
-/// are unloaded.
-/// </summary>
-public interface IAtlas
-{
-	void LoadAtlasReferences();
-	void ReleaseAtlasReferences();
-}
-
-/// <summary>
 /// Static members reach the instance through MonoSingleton&lt;MenuController&gt;.Instance. Apart
 /// from the few that check ValidInstance first, they assume the instance exists.
 /// </summary>
@@ -82,6 +71,13 @@ public sealed class MenuController : ResourceController<MenuController>
 		weaponExternal,
 		leaderboards,
 		dailyLogin,
+		// Used by MenuLogicMode, MenuMode_Exit, MenuMode_JobCards and ManagedMenuModeController
+		// (LOADING is the mode held while scenes load); no MenuMode is registered for them.
+		intro,
+		panicMode,
+		gameScene,
+		missionRewards,
+		LOADING,
 	}
 
 	/// <summary>

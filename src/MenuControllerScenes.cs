@@ -112,6 +112,31 @@ public class MenuControllerScenes : MonoSingleton<MenuControllerScenes>
 	public Dictionary<string,Camera> RootCameraMap() {
 		return rootCameraMap;
 	}
+
+	// Scene loading by group as ManagedMenuModeController.LoadScenesAndModes calls it.
+	public IEnumerable<string> EnumerateUnloadedScenes(IList<string> groupIDs) {
+		throw new System.NotImplementedException();
+	}
+
+	public IEnumerator LoadMenuModeDataSceneAsync(string scene) {
+		throw new System.NotImplementedException();
+	}
+
+	public IEnumerator LoadProjectileGroup() {
+		throw new System.NotImplementedException();
+	}
+
+	public IEnumerator LoadSceneAsync(string scene) {
+		throw new System.NotImplementedException();
+	}
+
+	public IList<string> SceneHierarchyFromGroupIDs(IList<string> groupIDs) {
+		throw new System.NotImplementedException();
+	}
+
+	public IEnumerator LoadSceneHierarchyAsync(IList<string> groupIDs) {
+		throw new System.NotImplementedException();
+	}
 	
 	private void RefreshRootNodeCache() {
 		sceneGroupToRootNodesMap	= EnumerateGroupRoots();

@@ -16,6 +16,10 @@ public abstract class MenuMode : LogicMode
 
 
 	private static bool musicMissionBriefingInFadeOut = false;
+
+	// Set by ManagedMenuModeController when the scenes of a group load.
+	public MenuController.MenuModes groupOwnership;
+	public string primaryScene;
 	
 	public sealed override void Begin (int prevMode) 
 	{

@@ -165,7 +165,7 @@ public sealed class MenuMode_CardCollection : MenuMode
 		InitMenuScene(menuController);
 		AddButtonHandlers();
 
-		ModalTopStripDialog.ShowBackButton();
+		ModalTopStripDialog.ShowBackButton(null);
 		if (viewingPlayerCards)
 		{
 			uiGridMainRoot.Margin.bottom = 154;

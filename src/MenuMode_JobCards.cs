@@ -168,7 +168,7 @@ public sealed class MenuMode_JobCards : MenuMode
 
 		if (MonoSingletonAuto<PVPManager>.Instance.IsPVPStage(missionData.UID()) && !isPVPMission)
 		{
-			ModalTopStripDialog.ShowBackButton();
+			ModalTopStripDialog.ShowBackButton(null);
 		}
 		else
 		{
@@ -528,7 +528,7 @@ public sealed class MenuMode_JobCards : MenuMode
 
 		MonoSingletonAuto<AnalyticsDataManager>.Instance.PlayerPurchasesItem(errorCode, status,
 			"Card_Shuffle", "", 1, MenuMode_Helpers.cachedPurchaseCost_CashSpent,
-			MenuMode_Helpers.cachedPurchaseCost_GoldSpent);
+			MenuMode_Helpers.cachedPurchaseCost_GoldSpent, 0);
 	}
 
 	void OnPurchaseReshuffleDelegate(bool purchaseCancelled)
@@ -830,7 +830,7 @@ public sealed class MenuMode_JobCards : MenuMode
 	//
 	ZALVATIA.TimelineEventCallbackData.ReturnType CardTimelineEventCallback(ZALVATIA.TimelineEventCallbackData cbData)
 	{
-		if (cbData.EventType ==  ZALVATIA.TimelineEventCallbackData.CallbackType.Timeline)
+		if (cbData.EventType ==  ZALVATIA.TimelineEventCallbackData.Type.Event)
 		{
 			if(cbData.TimelineEvent.name == "Event: OutEnd")
 			{

@@ -659,7 +659,11 @@ public sealed class MenuMode_Leaderboards : MenuMode
 					0,
 					cartelData.Trophies,
 					0,
-					position);
+					position,
+					null,
+					string.Empty,
+					true,
+					true);
 
 				bool top = cartelData.HaloCartel.IsInTheFuture();
 				if(top)
@@ -1301,7 +1305,9 @@ public sealed class MenuMode_Leaderboards : MenuMode
 					0,
 					colonPosition,
 					uiAtlasAvatarItem,
-					strAvatarItem);
+					strAvatarItem,
+					true,
+					true);
 
 				bool top = cartelData.HaloCartel.IsInTheFuture();
 				if(top)
@@ -1801,7 +1807,7 @@ public sealed class MenuMode_Leaderboards : MenuMode
 		// Add button handlers
 		AddButtonHandlers();
 
-		ModalTopStripDialog.ShowBackButton();
+		ModalTopStripDialog.ShowBackButton(null);
 
 		MenuController.EnableSkyboxCamera(true);
 

@@ -639,7 +639,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode {
                     if (stateUIDataPO != null)
                     {
                         StateUIData.ResourceItem resourceItem = stateUIDataPO.resourceItem;
-                        if (resourceItem != null && resourceItem.extortionState != StateUIData.ResourceItem.ExtortionState.Inactive)
+                        if (resourceItem != null && resourceItem.extortionState != StateUIData.ResourceItem.ExtortionState.NotReadyForExtortion)
                         {
                             // Current state was extorting, touch anywhere closes properties.  Touching a new state
                             // requires a second touch to open new property panel.

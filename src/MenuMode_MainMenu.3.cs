@@ -195,7 +195,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 				}
 				else
 				{
-					MenuMode_MainMenu.MapUI.PurchaseStatedAnalytics(AnalyticsDataManager.ItemPurchaseErrorCodes.Cancelled);
+					this.PurchaseStatedAnalytics(AnalyticsDataManager.ItemPurchaseErrorCodes.Cancelled);
 					ModalTopStripDialog.ResumeUpdate();
 				}
 			});
@@ -417,9 +417,9 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 												MenuMode_MainMenu.MapUI.StateUIData.ResourceItem resourceUIItem2 = stateUIData2.resourceItem;
 												float progress;
 												string timeString;
-												if (PlayerMapManager.GetResourceProgress(plotData, out progress, out timeString) && resourceUIItem2.extortionState != MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.None)
+												if (PlayerMapManager.GetResourceProgress(plotData, out progress, out timeString) && resourceUIItem2.extortionState != MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.NotReadyForExtortion)
 												{
-													if ((resourceUIItem2.extortionState & MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.ClickedBeforeExtortion) == MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.None)
+													if ((resourceUIItem2.extortionState & MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.ClickedBeforeExtortion) == MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.NotReadyForExtortion)
 													{
 														resourceUIItem2.extortionState |= MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.ClickedBeforeExtortion;
 														resourceUIItem2.UpdateExtortionUI(null, true);
@@ -432,7 +432,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 														{
 															resourceUIItem2.FlagAsCollecting();
 															ModalTopStripDialog.SuspendUpdate();
-															MenuMode_MainMenu.MapUI.PlayEffectExtortion(resourceUIItem2, "Fist");
+															this.PlayEffectExtortion(resourceUIItem2, "Fist");
 															resourceUIItem2.PlayEffectCollect(1);
 															int cash2 = MonoSingletonAuto<ProfileManager>.Instance.Cash();
 															
@@ -444,7 +444,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 																	plotData = PlayerMapManager.GetPlotData(stateIndex);
 																	if (PlayerMapManager.GetIsBust(plotData))
 																	{
-																		MenuMode_MainMenu.MapUI.PlayEffectExtortion(resourceUIItem2, "FinalFist");
+																		this.PlayEffectExtortion(resourceUIItem2, "FinalFist");
 																		EventManager.Instance.PostEvent("Hud/Build_Bankrupt");
 																		resourceUIItem2.extortionState = MenuMode_MainMenu.MapUI.StateUIData.ResourceItem.ExtortionState.NotReadyForExtortion;
 																		resourceUIItem2.UpdateExtortionUI(plotData, true);
@@ -559,7 +559,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 				return;
 			}
 			EventManager.Instance.PostEvent("Hud/Select");
-			MenuMode_MainMenu.MapUI.StoreArmouredTruckPlayerPrefs(DateTime.Now.Ticks);
+			this.StoreArmouredTruckPlayerPrefs(DateTime.Now.Ticks);
 			MenuMode_MainMenu.StartArmouredCarMission();
 		}
 

@@ -156,7 +156,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 		{
 			if (PlayerPrefsHelper.ContainsKey(prefKeyBattleLogLastViewed))
 			{
-				string text = PlayerPrefsHelper.ReadString(prefKeyBattleLogLastViewed);
+				string text = PlayerPrefsHelper.ReadString(prefKeyBattleLogLastViewed, string.Empty);
 				if (text.Length > 0)
 				{
 					DateTime time = DateTime.FromBinary(Convert.ToInt64(text));
@@ -270,7 +270,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 		else
 		{
 			ModalBottomStripDialog.Disable();
-			if (UITutorialArrowHelpers.tutorialType == UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseState || UITutorialArrowHelpers.tutorialType == UITutorialArrowHelpers.TutorialType.Init || !MonoSingletonAuto<TutorialEventManager>.Instance.debugNewTutorial)
+			if (UITutorialArrowHelpers.tutorialType == UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseState || UITutorialArrowHelpers.tutorialType == UITutorialArrowHelpers.TutorialType.None || !MonoSingletonAuto<TutorialEventManager>.Instance.debugNewTutorial)
 			{
 				mapUI.ShowForPickHomeState();
 			}

@@ -232,7 +232,8 @@ public sealed partial class MenuMode_MainMenu : MenuMode
                                                                                      string.Empty,
                                                                                      1,
                                                                                      MenuMode_Helpers.cachedPurchaseCost_CashSpent,
-                                                                                     MenuMode_Helpers.cachedPurchaseCost_GoldSpent);
+                                                                                     MenuMode_Helpers.cachedPurchaseCost_GoldSpent,
+                                                                                     0);
             }
 
             private void OnClickDoSkipBuildTime(UIControl uiControl)
@@ -401,7 +402,8 @@ public sealed partial class MenuMode_MainMenu : MenuMode
                                                                                      string.Empty,
                                                                                      1,
                                                                                      MenuMode_Helpers.cachedPurchaseCost_CashSpent,
-                                                                                     MenuMode_Helpers.cachedPurchaseCost_GoldSpent);
+                                                                                     MenuMode_Helpers.cachedPurchaseCost_GoldSpent,
+                                                                                     0);
             }
             
             private void OnClickDoFinishBuild(UIControl uiControl)

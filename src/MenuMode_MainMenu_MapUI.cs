@@ -458,7 +458,7 @@ public sealed partial class MenuMode_MainMenu
       return index;
     }
 
-    public void InitializeEffectExtortion(bool state, StateUIData.ResourceItem resourceItem)
+    public void InitializeEffectExtortion(bool state, StateUIData.ResourceItem resourceItem = null)
     {
       goExtortionFist.SetActive(state);
 

@@ -8,8 +8,6 @@
  * mesh, its trees and its mountains always share one material, so a colour change reaches all
  * three at once.
  */
-using ConcurrentMatchState;
-using CustomLog;
 using ZALVATIA;
 using Facebook;
 using Fabric;
@@ -113,7 +111,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 					// AttackedAndDestroyed shows only the destroyed object. Any other state hides
 					// all three.
 					Renderer component2 = gameObject.GetComponent<Renderer>();
-					component2.enabled = (state == MenuMode_MainMenu.BattleLogState.Available || state == MenuMode_MainMenu.BattleLogState.Attacked);
+					component2.enabled = (state == MenuMode_MainMenu.BattleLogState.None || state == MenuMode_MainMenu.BattleLogState.Attacked);
 					gameObject3.SetActive(state == MenuMode_MainMenu.BattleLogState.Attacked);
 					gameObject2.SetActive(state == MenuMode_MainMenu.BattleLogState.AttackedAndDestroyed);
 				}

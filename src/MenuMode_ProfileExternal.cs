@@ -127,7 +127,7 @@ public sealed class MenuMode_ProfileExternal : MenuMode_ProfileBase
 		pweaponCards[(int)CraftWeaponTypes.Pistol] = null;
 		pweaponCards[(int)CraftWeaponTypes.Rifle] = null;
 		pweaponCards[(int)CraftWeaponTypes.Shotgun] = null;
-		pweaponCards[(int)CraftWeaponTypes.HQKiller] = null;
+		pweaponCards[(int)CraftWeaponTypes.Automatic] = null;
 		for (int i = 0; i< profileCardList.Count; i++)
 		{
 			if (profileCardList[i].InternalID == profile.BodyID)
@@ -194,7 +194,7 @@ public sealed class MenuMode_ProfileExternal : MenuMode_ProfileBase
 			pweaponCards[(int)CraftWeaponTypes.Pistol],
 			pweaponCards[(int)CraftWeaponTypes.Rifle],
 			pweaponCards[(int)CraftWeaponTypes.Shotgun],
-			pweaponCards[(int)CraftWeaponTypes.HQKiller],
+			pweaponCards[(int)CraftWeaponTypes.Automatic],
 			profileCardList,
 			vipJigsawPieces,
 			trophyCount,

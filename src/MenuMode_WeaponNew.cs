@@ -450,7 +450,7 @@ public sealed class MenuMode_WeaponNew : MenuMode
 				text = WeaponManager.GetCraftingEditor().editingWeaponType;
 				uiTextBlockItemTitle.Text = TextManager.Msg("WEAP_Name_" + text);
 				CardRarity cardRarity = MonoSingletonAuto<ProfileManager>.Instance.WeaponBaseRarity(WeaponManager.GetCraftingEditor().editingWeaponType);
-				if (cardRarity == CardRarity.Unset)
+				if (cardRarity == CardRarity.Unknown)
 				{
 					cardRarity = CardRarity.Common;
 				}

@@ -37,7 +37,7 @@ public sealed class MenuMode_WeaponUpAnimation : MenuMode
 		AddButtonHandlers();
 		ModalTopStripDialog.Disable();
 		ModalBottomStripDialog.Disable();
-		MenuController.EnableSkyboxCamera(enable: true);
+		MenuController.EnableSkyboxCamera(state: true);
 		MenuController.ForceUIRootUpdate(MenuMode_WeaponUpAnimation.modeScene);
 		MonoSingleton<MenuController>.Instance.PushBackButtonDelegate(OnAndroidBackButton);
 		if (weaponType == "Rifle")

@@ -158,7 +158,7 @@ public sealed class MetaEventManager : MonoSingletonAuto<MetaEventManager>
 
 	public static TimeSpan GetTimeToNextPeriod()
 	{
-		DateTime now = MonoSingletonAuto<ProfileManager>.Instance.DEPRECATEDGetServerTime();
+		DateTime now = MonoSingletonAuto<ProfileManager>.Instance.GetServerTime();
 		
 		switch( GetEventPeriod() )
 		{
@@ -186,7 +186,7 @@ public sealed class MetaEventManager : MonoSingletonAuto<MetaEventManager>
 
     public static DateTime GetNow()
     {
-        return MonoSingletonAuto<ProfileManager>.Instance.DEPRECATEDGetServerTime();
+        return MonoSingletonAuto<ProfileManager>.Instance.GetServerTime();
     }
 
 	public static string DebugToString()

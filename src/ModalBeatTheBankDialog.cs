@@ -140,7 +140,7 @@ public sealed class ModalBeatTheBankDialog : ModalDialogBase
 	private void DismissDialog()
 	{
 		isShowing = false;
-		ShowDialog(show: false);
+		ShowDialog(state: false);
 		ModalTopStripDialog.Enable();
 		ModalTopStripDialog.HideBackButton();
 		MenuController.MainUICamera().cullingMask = 8192;
@@ -199,7 +199,7 @@ public sealed class ModalBeatTheBankDialog : ModalDialogBase
 				ModalTopStripDialog.ShowBackButton(OnClickClose, true);
 				ModalTopStripDialog.Enable();
 				ModalBottomStripDialog.EnterUsingBackButton(true);
-				ShowDialog(show: true);
+				ShowDialog(state: true);
 				uiDialogRoot.ForceUpdate();
 			}
 			PopulateDynamic();

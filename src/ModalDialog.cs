@@ -32,7 +32,7 @@ public sealed class ModalDialog : ModalDialogBase
         buttonActionHard.InstallEventHandlers();
     }
 
-    public void SetActionHandler(System.Action<UIControl> onClick, bool autoDismissDialog)
+    public void SetActionHandler(System.Action<UIControl> onClick, bool autoDismissDialog = true)
     {
         onClickAction = onClick;
         autoDismissOnAction = autoDismissDialog;
@@ -44,7 +44,7 @@ public sealed class ModalDialog : ModalDialogBase
         autoDismissOnAction2 = autoDismissDialog;
     }
 
-    public void SetCloseHandler(System.Action<UIControl> onClick, bool autoDismissDialog)
+    public void SetCloseHandler(System.Action<UIControl> onClick, bool autoDismissDialog = true)
     {
         onClickClose = onClick;
         autoDismissOnClose = autoDismissDialog;

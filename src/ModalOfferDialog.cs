@@ -436,7 +436,7 @@ public class ModalOfferDialog : ModalDialogBase
             case (PurchaseManager.PurchaseErrorCodes.Restricted):
             case (PurchaseManager.PurchaseErrorCodes.Network):
             case (PurchaseManager.PurchaseErrorCodes.PreFailed):
-                ModalShopDialog.ShowErrorDialog(errorCode, errorText);
+                ModalShopDialog.ShowErrorDialog(errorCode, errorText, null);
                 break;
         }
 
@@ -474,7 +474,7 @@ public class ModalOfferDialog : ModalDialogBase
             return;
         }
 
-        List<string> itemsDisplay = OfferManager.Instance.OfferItemsDisplay(offerUID);
+        string[] itemsDisplay = OfferManager.Instance.OfferItemsDisplay(offerUID);
 
         // Create panels
         foreach (string display in itemsDisplay)

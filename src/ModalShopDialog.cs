@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using com.ootii.Messages;
 using UnityEngine;
 
 public sealed class ModalShopDialog : ModalDialogBase
@@ -69,7 +68,7 @@ public sealed class ModalShopDialog : ModalDialogBase
 
     //===============================================================================================================================================
     //===============================================================================================================================================
-    public void SetActionHandler(Action<UIControl> onClick, bool autoDismissDialog)
+    public void SetActionHandler(Action<UIControl> onClick, bool autoDismissDialog = true)
     {
         onClickAction = onClick;
         autoDismissOnAction = autoDismissDialog;
@@ -78,7 +77,7 @@ public sealed class ModalShopDialog : ModalDialogBase
 
     //===============================================================================================================================================
     //===============================================================================================================================================
-    public void SetCloseHandler(Action<UIControl> onClick, bool autoDismissDialog)
+    public void SetCloseHandler(Action<UIControl> onClick, bool autoDismissDialog = true)
     {
         onClickClose = onClick;
         autoDismissOnClose = autoDismissDialog;

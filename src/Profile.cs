@@ -1,4 +1,3 @@
-using OverkillOps;
 using UnityEngine;
 
 public class Profile {

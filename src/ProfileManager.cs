@@ -20,6 +20,7 @@ public partial class ProfileManager : MonoSingletonAuto<ProfileManager>
 		ForceUpdate,
 		UserCancel,
 		ReportFailed,
+		NotStarted,
 	}	
 
 	public ProfileManager()
@@ -2608,6 +2609,11 @@ public partial class ProfileManager : MonoSingletonAuto<ProfileManager>
 
 	public string DEPRECATEDClientData() {
 		return string.Empty;
+	}
+
+	public Profile DEPRECATEDGetProfileDelta()
+	{
+		throw new NotImplementedException();
 	}
 	
 	// Until we migrate the server

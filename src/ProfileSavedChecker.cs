@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-#if UNITY_ANDROID
-using ZALVATIASocialNetworkUnity;
-#endif
 
 /*	The Save Popup.
 	Checks profile status and invokes the popup with a relevant context if time passed since last popup.

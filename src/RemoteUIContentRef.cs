@@ -1,6 +1,5 @@
 using UnityEngine;
 using P31RestKit;
-using UI;
 
 /// This object placed in Unity's hierarchy gives a reference to the actual remote content,
 /// to be reloaded from web as necessary.

@@ -18,6 +18,11 @@ public sealed class SceneHelper
 		}
 	}
 
+	public static bool SceneLoaded(string name)
+	{
+		return GameObject.Find(name) != null;
+	}
+
 	public static bool UnloadScene(string name)
 	{
         GameObject sceneRoot = GameObject.Find(name);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Fabric;
-using UI;
 using UnityEngine;
 using P31RestKit;
 

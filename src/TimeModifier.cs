@@ -410,6 +410,7 @@ public class TimeModifier : MonoBehaviour, IPoolRecycleable, ITimeModifier {
         FromParent,
         Local,
         Managed,
+        FromStart,
     }
 
     public enum UpdateMethods {

@@ -4,7 +4,7 @@ using System;
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public class TriggerEventAttribute : Attribute
 {
-    public TriggerEventAttribute(string eventName, Type parameterType)
+    public TriggerEventAttribute(string eventName, Type parameterType = null)
     {
         this.eventName = eventName;
         this.parameterType = parameterType;

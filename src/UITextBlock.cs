@@ -961,7 +961,7 @@ public class UITextBlock : UIElement
 				char last = this.text[endIndex];
 				char first = this.text[startIndex];
 
-				if (this.fontSpacing == UIFont.FontSpacing.Proportional)
+				if (this.fontSpacing == UIFont.FontSpacing.Native)
 				{
 					UIFont.CharInformation info;
 
@@ -1458,7 +1458,7 @@ public class UITextBlock : UIElement
 						    	{
 									if(previousCharacter != 0)
 									{
-										if(this.fontSpacing == UIFont.FontSpacing.Proportional || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
+										if(this.fontSpacing == UIFont.FontSpacing.Native || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
 										{
 										    int kerning;
 										    UIFont.CharInformation previousCharInfo;
@@ -1604,7 +1604,7 @@ public class UITextBlock : UIElement
 						    	{
 									if(previousCharacter != 0)
 									{
-										if(this.fontSpacing == UIFont.FontSpacing.Proportional || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
+										if(this.fontSpacing == UIFont.FontSpacing.Native || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
 										{
 										    int kerning;
 										    UIFont.CharInformation previousCharInfo;
@@ -1751,7 +1751,7 @@ public class UITextBlock : UIElement
 						    	{
 									if(previousCharacter != 0)
 									{
-										if(this.fontSpacing == UIFont.FontSpacing.Proportional || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
+										if(this.fontSpacing == UIFont.FontSpacing.Native || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
 										{
 										    int kerning;
 										    UIFont.CharInformation previousCharInfo;
@@ -1898,7 +1898,7 @@ public class UITextBlock : UIElement
 						    	{
 									if(previousCharacter != 0)
 									{
-										if(this.fontSpacing == UIFont.FontSpacing.Proportional || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
+										if(this.fontSpacing == UIFont.FontSpacing.Native || (this.fontSpacing == UIFont.FontSpacing.ForcedProportionalNumericOnly && !Char.IsDigit(previousCharacter)))
 										{
 										    int kerning;
 										    UIFont.CharInformation previousCharInfo;

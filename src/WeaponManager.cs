@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using ZALVATIA;
-using ZALVATIA.Utils;
+using static ZALVATIA.Utils;
 using UnityEngine;
 
 // serves up weapons and manages the loading/unloading of weapon assets
@@ -491,6 +491,11 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
                     }
                     return true;
                 }));
+        }
+
+        IEnumerator RefreshCraftWeapon_Async(string weaponType, Func<bool> del)
+        {
+            throw new NotImplementedException();
         }
 
         public void SelectNextWeapon()
@@ -1192,7 +1197,7 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
 
     private string StripTypeAndRarity(string type, string strip)
     {
-        string curr = strip.Replace(CraftWeaponRarityTypes.Common.ToString(), string.Empty);
+        string curr = strip.Replace(WeaponRarity.Common.ToString(), string.Empty);
         string curr2 = curr.Replace(type, string.Empty);
         return curr2;
     }

@@ -154,9 +154,9 @@ public sealed class WeaponThrown : Weapon, IPauseable, IPoolRecycleable
         usesContinuousCollision = objRigidBody.collisionDetectionMode != CollisionDetectionMode.Discrete;
 
         targetType = TargetMarker.TargetType.NONE;
-        targetType |= (willHitPlayer ? TargetMarker.TargetType.PLAYER : 0);
-        targetType |= (willHitEnemies ? TargetMarker.TargetType.ENEMY | TargetMarker.TargetType.BOSS : 0);
-        targetType |= (willHitEnvironment ? TargetMarker.TargetType.ENVIRONMENT : 0);
+        targetType |= (willHitPlayer ? TargetMarker.TargetType.Player : 0);
+        targetType |= (willHitEnemies ? TargetMarker.TargetType.Enemy : 0);
+        targetType |= (willHitEnvironment ? TargetMarker.TargetType.Environment : 0);
     }
 
     public void Hit(HitInfo hitinfo)

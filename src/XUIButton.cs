@@ -195,7 +195,7 @@ public sealed class XUIButton : UnityEngine.Object
 			this.colorBorderGlow = this.uiBorderGlow.Colour;
 			this.colorBorderGlow_Original = this.uiBorderGlow.Colour;
 		}
-		if (this.uiImage != null && this.uiImage.Type == UIImage.TypeType.AtlasSprite)
+		if (this.uiImage != null && this.uiImage.Type == UIImage.ImageType.Atlas)
 		{
 			this.imageDefault.atlas = (this.imagePressed.atlas = this.uiImage.Atlas);
 			this.imageDefault.sprite = (this.imagePressed.sprite = this.uiImage.AtlasSprite);
@@ -304,7 +304,7 @@ public sealed class XUIButton : UnityEngine.Object
 		{
 			this.uiBorderGlow.Colour = this.colorBorderGlow_Original;
 		}
-		if (this.uiImage != null && this.uiImage.Type == UIImage.TypeType.AtlasSprite)
+		if (this.uiImage != null && this.uiImage.Type == UIImage.ImageType.Atlas)
 		{
 			this.uiImage.Atlas = this.image_Original.atlas;
 			this.uiImage.AtlasSprite = this.image_Original.sprite;

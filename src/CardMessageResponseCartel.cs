@@ -1,0 +1,7 @@
+/// <summary>
+/// A server response carrying one cartel's details.
+/// </summary>
+public class CardMessageResponseCartel
+{
+	public MetaCartel CartelData;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A server response carrying the members of a cartel.
+/// </summary>
+public class CardMessageResponseCartelMembers
+{
+	public MetaCartelMember[] Members;
+}

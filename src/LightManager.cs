@@ -1,0 +1,6 @@
+/// <summary>
+/// The lights manager, created with the other managers at start.
+/// </summary>
+public class LightManager : MonoSingletonAuto<LightManager>
+{
+}

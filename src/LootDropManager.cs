@@ -1,0 +1,6 @@
+/// <summary>
+/// Loot drops in a level; ProjectGlobals creates it with the other managers.
+/// </summary>
+public class LootDropManager : MonoSingletonAuto<LootDropManager>
+{
+}

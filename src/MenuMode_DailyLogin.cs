@@ -1,0 +1,9 @@
+/*
+ * Daily login rewards screen (mode dailyLogin). Registered by MenuController; its content is not written.
+ */
+using System;
+using UnityEngine;
+
+public sealed class MenuMode_DailyLogin : MenuMode
+{
+}

@@ -1,0 +1,9 @@
+/*
+ * Gacha screen (mode gacha). Registered by MenuController; its content is not written.
+ */
+using System;
+using UnityEngine;
+
+public sealed class MenuMode_Gacha : MenuMode
+{
+}

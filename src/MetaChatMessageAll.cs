@@ -1,0 +1,6 @@
+/// <summary>
+/// The chat messages that changed since a chat's hash, as the server sends them.
+/// </summary>
+public class MetaChatMessageAll
+{
+}

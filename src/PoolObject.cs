@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Marks a prefab as pooled by ObjectPoolManager; an instance knows whether it is back in its pool.
+/// </summary>
+public class PoolObject : MonoBehaviour
+{
+	public bool IsAvailable
+	{
+		get { throw new NotImplementedException(); }
+	}
+}

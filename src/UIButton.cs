@@ -1,0 +1,6 @@
+/*
+ * Clickable control.
+ */
+public class UIButton : UIControl
+{
+}

@@ -1,0 +1,6 @@
+/*
+ * Panel that places its children at absolute offsets.
+ */
+public class UICanvas : UIPanel
+{
+}

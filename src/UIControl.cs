@@ -1,0 +1,49 @@
+/*
+ * Interactive element: press state, a disabled flag, an integer of user data and the click,
+ * release and leave events.
+ */
+using System;
+using UnityEngine;
+
+public class UIControl : UIElement
+{
+	public enum StateType
+	{
+		Normal,
+		Pressed
+	}
+
+	[SerializeField]
+	protected bool disabled;
+
+	public event Action<UIControl> onClickEvent;
+	public event Action<UIControl> onReleaseEvent;
+	public event Action<UIControl> onLeaveEvent;
+
+	public StateType State { get; protected set; }
+
+	public int UserData { get; set; }
+
+	public bool Disabled
+	{
+		get
+		{
+			return disabled;
+		}
+		set
+		{
+			if (disabled != value)
+			{
+				disabled = value;
+				NotifyPropertyChanged("Disabled");
+			}
+		}
+	}
+
+	public void ResetAllEvents()
+	{
+		onClickEvent = null;
+		onReleaseEvent = null;
+		onLeaveEvent = null;
+	}
+}

@@ -1,0 +1,8 @@
+/*
+ * Holds the fonts of the menus.
+ */
+using UnityEngine;
+
+public class UIFontContainer : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+/*
+ * Holds the shared materials of the menus.
+ */
+using UnityEngine;
+
+public class UIMaterialContainer : MonoBehaviour
+{
+}

@@ -1,0 +1,23 @@
+namespace ZALVATIA
+{
+	/// <summary>
+	/// What a TimelineController hands its EventCallback when the play head passes a TimelineEvent.
+	/// </summary>
+	public class TimelineEventCallbackData
+	{
+		public enum Type
+		{
+			Event
+		}
+
+		public enum ReturnType
+		{
+			Continue,
+			TimeModified
+		}
+
+		public TimelineController TimelineController { get; private set; }
+		public TimelineEvent TimelineEvent { get; private set; }
+		public Type EventType { get; private set; }
+	}
+}

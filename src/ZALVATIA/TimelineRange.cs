@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace ZALVATIA
+{
+	/// <summary>
+	/// A named range of a timeline, and what happens when play reaches its end.
+	/// </summary>
+	public class TimelineRange : MonoBehaviour
+	{
+		public enum EndAction
+		{
+			Loop
+		}
+	}
+}

@@ -1,0 +1,34 @@
+// Stand-in for the NativeDialog plugin (native OS alert boxes): nothing is shown; each box is answered at
+// once by pressing its first button, whose callback gets the dialog id.
+using System;
+
+public static class NativeDialog
+{
+	public enum IconType
+	{
+		Alert
+	}
+
+	public static void MessageBox1(string id, string title, string message, IconType icon, string caption1, Action<string> handler1)
+	{
+		Answer(id, handler1);
+	}
+
+	public static void MessageBox2(string id, string title, string message, IconType icon, string caption1, string caption2, Action<string> handler1, Action<string> handler2)
+	{
+		Answer(id, handler1);
+	}
+
+	public static void MessageBox3(string id, string title, string message, IconType icon, string caption1, string caption2, string caption3, Action<string> handler1, Action<string> handler2, Action<string> handler3)
+	{
+		Answer(id, handler1);
+	}
+
+	private static void Answer(string id, Action<string> firstButtonHandler)
+	{
+		if (firstButtonHandler != null)
+		{
+			firstButtonHandler(id);
+		}
+	}
+}

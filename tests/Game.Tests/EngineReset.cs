@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>Each test class derives from this, so every test starts from an empty engine.</summary>
+public abstract class EngineReset
+{
+	protected EngineReset()
+	{
+		PlayerLoop.Reset();
+	}
+}
