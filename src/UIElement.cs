@@ -551,22 +551,24 @@ public abstract class UIElement : MonoBehaviour
 		}
 	}
 
-	// The Unity hooks below are left empty so that every element can be created; the subclasses
-	// extend them. What the base itself does in them is not written.
 	protected virtual void Awake()
 	{
+		throw new NotImplementedException();
 	}
 
 	protected virtual void Update()
 	{
+		throw new NotImplementedException();
 	}
 
 	protected virtual void OnDisable()
 	{
+		throw new NotImplementedException();
 	}
 
 	protected virtual void OnDestroy()
 	{
+		throw new NotImplementedException();
 	}
 
 	public virtual void AddChild(UIElement childToAdd)
