@@ -150,6 +150,5 @@ public enum MetaPvPBaseState
 	Undefined,
 	Destroyed,
 	Active,
-	Conquerable,
-	Unassigned
+	Conquerable
 }

@@ -726,7 +726,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 
                 // An unassigned base shows only the empty grid, skips all stats, and still opens
                 // the panel.
-                if(pvpEnemyBase.State == MetaPvPBaseState.Unassigned)
+                if(pvpEnemyBase.State == MetaPvPBaseState.Undefined)
                 {
                     uiGridSafehouseOccupied.Visibility = UIElement.VisibilityType.Hidden;
                     uiGridSafehouseEmpty.Visibility = UIElement.VisibilityType.Visible;
