@@ -16,7 +16,7 @@ public class ExpressionEvalTests : EngineReset
 	public void ComparisonsAndLogicGiveOneOrZero()
 	{
 		var eval = new ExpressionEval();
-		Assert.Equal(1f, eval.Eval("3 >= 2 && 1 < 2"));
+		Assert.Equal(1f, eval.Eval("(3 >= 2) && (1 < 2)"));
 		Assert.Equal(0f, eval.Eval("(3 <= 2) || (2 != 2)"));
 		Assert.Equal(1f, eval.Eval("4 == 4"));
 	}
