@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -27,7 +26,7 @@ public class Curve
 
 	public int NumSegments
 	{
-		get { throw new NotImplementedException(); }
+		get { return Mathf.Max(controlPoints.Count - 1, 0); }
 	}
 
 	public Vector3 ControlPoint(int index)
@@ -46,13 +45,29 @@ public class Curve
 		controlPoints.AddRange(points);
 	}
 
+	// Catmull-Rom segment from control point 'segment' to the next; points beyond the ends repeat the end points.
 	public Vector3 Position(float t, int segment)
 	{
-		throw new NotImplementedException();
+		Vector3 p0 = ClampedControlPoint(segment - 1);
+		Vector3 p1 = ClampedControlPoint(segment);
+		Vector3 p2 = ClampedControlPoint(segment + 1);
+		Vector3 p3 = ClampedControlPoint(segment + 2);
+		float t2 = t * t;
+		float t3 = t2 * t;
+		return 0.5f * (2.0f * p1 + (p2 - p0) * t + (2.0f * p0 - 5.0f * p1 + 4.0f * p2 - p3) * t2 + (3.0f * p1 - p0 - 3.0f * p2 + p3) * t3);
 	}
 
+	// u runs from 0 to 1 over all segments.
 	public Vector3 Position(float u, out int segment)
 	{
-		throw new NotImplementedException();
+		int numSegments = NumSegments;
+		float scaled = Mathf.Clamp01(u) * numSegments;
+		segment = Mathf.Min((int)scaled, Mathf.Max(numSegments - 1, 0));
+		return Position(scaled - segment, segment);
+	}
+
+	private Vector3 ClampedControlPoint(int index)
+	{
+		return controlPoints[Mathf.Clamp(index, 0, controlPoints.Count - 1)];
 	}
 }

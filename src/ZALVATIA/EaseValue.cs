@@ -1,5 +1,3 @@
-using System;
-
 namespace ZALVATIA
 {
 	/// <summary>
@@ -34,7 +32,7 @@ namespace ZALVATIA
 				t = t / d - 1;
 				return c * (t * t * t + 1) + b;
 			default:
-				throw new NotImplementedException();
+				return c * t / d + b;
 			}
 		}
 	}

@@ -7,5 +7,6 @@ namespace ZALVATIA
 	/// </summary>
 	public class TimelineEvent : MonoBehaviour
 	{
+		public float time;
 	}
 }

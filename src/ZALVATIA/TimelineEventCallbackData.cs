@@ -19,5 +19,12 @@ namespace ZALVATIA
 		public TimelineController TimelineController { get; private set; }
 		public TimelineEvent TimelineEvent { get; private set; }
 		public Type EventType { get; private set; }
+
+		public TimelineEventCallbackData(TimelineController timelineController, TimelineEvent timelineEvent, Type eventType)
+		{
+			TimelineController = timelineController;
+			TimelineEvent = timelineEvent;
+			EventType = eventType;
+		}
 	}
 }

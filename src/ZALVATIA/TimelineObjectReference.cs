@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace ZALVATIA
@@ -9,19 +8,36 @@ namespace ZALVATIA
 	/// </summary>
 	public class TimelineObjectReference : MonoBehaviour
 	{
+		public GameObject objectReference;
+
 		public GameObject ObjectInstance
 		{
-			get { throw new NotImplementedException(); }
+			get { return objectReference; }
+		}
+
+		private void Awake()
+		{
+			TimelineThread thread = GetComponent<TimelineThread>();
+			if (thread != null)
+			{
+				thread.timelineObjectReference = this;
+			}
 		}
 
 		public void OnEnableReference()
 		{
-			throw new NotImplementedException();
+			if (objectReference != null)
+			{
+				objectReference.SetActive(true);
+			}
 		}
 
 		public void OnDisableReference()
 		{
-			throw new NotImplementedException();
+			if (objectReference != null)
+			{
+				objectReference.SetActive(false);
+			}
 		}
 	}
 }

@@ -9,7 +9,12 @@ namespace ZALVATIA
 	{
 		public enum EndAction
 		{
+			Hold,
 			Loop
 		}
+
+		public float startTime;
+		public float endTime;
+		public EndAction endAction;
 	}
 }
