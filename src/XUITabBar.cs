@@ -3,40 +3,63 @@
  * clicked tab to one handler.
  */
 using System;
+using System.Collections.Generic;
+using UnityEngine;
 
 public class XUITabBar
 {
+	private static readonly Color highlightImage = Color.white;
+	private static readonly Color highlightText = Color.white;
+
+	private Action<int> onClickTab;
+	private Dictionary<int, XUIButton> tabButtons = new Dictionary<int, XUIButton>();
+
 	public XUITabBar()
 	{
 	}
 
 	public void SetEventHandler(Action<int> onClickTab)
 	{
-		throw new NotImplementedException();
+		this.onClickTab = onClickTab;
 	}
 
 	public void AddTabButton(UIButton button, int tabID)
 	{
-		throw new NotImplementedException();
+		XUIButton xuiButton = new XUIButton(button, (UIControl control) => SelectTab(tabID));
+		xuiButton.SetHighlightColours(highlightImage, highlightText);
+		xuiButton.InstallEventHandlers();
+		tabButtons[tabID] = xuiButton;
 	}
 
 	public UIButton GetTabButtonUI(int tabID)
 	{
-		throw new NotImplementedException();
+		XUIButton xuiButton;
+		return tabButtons.TryGetValue(tabID, out xuiButton) ? xuiButton.GetUIButton() : null;
 	}
 
 	public void SetTabButtonVisibility(int tabID, UIElement.VisibilityType visibility)
 	{
-		throw new NotImplementedException();
+		XUIButton xuiButton;
+		if (tabButtons.TryGetValue(tabID, out xuiButton))
+		{
+			xuiButton.SetVisibility(visibility);
+		}
 	}
 
 	public void HighlightTab(int tabID)
 	{
-		throw new NotImplementedException();
+		foreach (KeyValuePair<int, XUIButton> tab in tabButtons)
+		{
+			tab.Value.HighlightButton(tab.Key == tabID);
+		}
 	}
 
 	public void SelectTab(int tabID)
 	{
-		throw new NotImplementedException();
+		HighlightTab(tabID);
+		if (onClickTab != null)
+		{
+			onClickTab(tabID);
+		}
 	}
 }
