@@ -120,7 +120,7 @@ namespace ZALVATIA
 			bool loop = activeTimelineRange != null && activeEndAction == TimelineRange.EndAction.Loop;
 			float newTime = time + modifier.DeltaTime;
 			bool ended = newTime >= rangeEnd;
-			QueueEvents(time, Mathf.Min(newTime, rangeEnd), ended && !loop);
+			QueueEvents(time, Mathf.Min(newTime, rangeEnd), ended);
 			if (ended)
 			{
 				if (loop && rangeEnd > rangeStart)
@@ -159,7 +159,7 @@ namespace ZALVATIA
 			}
 		}
 
-		// Queues the events from 'from' up to 'to' ('to' itself only when play stops there), in time order.
+		// Queues the events from 'from' up to 'to' ('to' itself only when play reaches the end there), in time order.
 		private void QueueEvents(float from, float to, bool includeEnd)
 		{
 			int first = eventQueue.Count;
