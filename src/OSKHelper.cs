@@ -9,18 +9,49 @@ public class OSKHelper : MonoSingletonAuto<OSKHelper>
 {
 	public delegate void OSKDelegate(string text);
 
+	private bool isActive;
+	private string editText;
+	private bool editAllowBlank;
+	private int editMaxChars;
+	private OSKDelegate onFinalise;
+	private OSKDelegate onReject;
+	private OSKDelegate onCancel;
+
 	public void BeginEdit(string text, bool allowBlank, bool launcherMode, int maxTotalChars, int maxChars, OSKDelegate cbDisplayText, OSKDelegate cbFinalise, OSKDelegate cbReject, OSKDelegate cbCancel)
 	{
-		throw new NotImplementedException();
+		editText = (text.Length > maxTotalChars) ? text.Substring(0, maxTotalChars) : text;
+		editAllowBlank = allowBlank;
+		editMaxChars = maxChars;
+		onFinalise = cbFinalise;
+		onReject = cbReject;
+		onCancel = cbCancel;
+		isActive = true;
+		cbDisplayText(editText);
 	}
 
 	public bool GetIsActive()
 	{
-		throw new NotImplementedException();
+		return isActive;
 	}
 
 	public void Finish(bool accept)
 	{
-		throw new NotImplementedException();
+		if (!isActive)
+		{
+			return;
+		}
+		isActive = false;
+		if (!accept)
+		{
+			onCancel(editText);
+		}
+		else if ((!editAllowBlank && editText.Trim().Length == 0) || Array.Exists(editText.Split(' '), word => word.Length > editMaxChars))
+		{
+			onReject(editText);
+		}
+		else
+		{
+			onFinalise(editText);
+		}
 	}
 }

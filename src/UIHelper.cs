@@ -8,31 +8,33 @@ public class UIHelper
 {
 	public static void ShowServerWaitDialog()
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.ShowSpinner(true);
 	}
 
 	public static void ShowServerWaitDialog(float visibilityDelaySecs)
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.ShowSpinner(true, visibilityDelaySecs);
 	}
 
 	public static void DismissServerWaitDialog()
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.ShowSpinner(false);
 	}
 
 	public void SetWaitDialogBoxVisibility(bool visible)
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.uiCommonElements.uiElement_waitDialog.gameObject.SetActive(visible);
 	}
 
 	public void ShowFader(int zIndex)
 	{
-		throw new NotImplementedException();
+		UIElement fader = MonoSingleton<MenuController>.Instance.uiCommonElements.uiElement_faderImage;
+		fader.ZIndex = zIndex;
+		fader.gameObject.SetActive(true);
 	}
 
 	public void HideFader()
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.uiCommonElements.uiElement_faderImage.gameObject.SetActive(false);
 	}
 }
