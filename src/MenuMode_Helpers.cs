@@ -4,6 +4,7 @@
  * league icons, reward analytics and the Android back button.
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,106 +16,274 @@ public static class MenuMode_Helpers
 
 	public static int GetRank(int level)
 	{
-		throw new NotImplementedException();
+		int rank = 0;
+		for (int promotionLevel = 1; promotionLevel <= level; ++promotionLevel)
+		{
+			if (PlayerPromotionData.GetIsPromotionLevel(promotionLevel))
+			{
+				++rank;
+			}
+		}
+		return rank;
 	}
 
 	public static Color GetRankColor(int rank)
 	{
-		throw new NotImplementedException();
+		// rankColours holds an RGB triple (0-255) for each rank; ranks past the table keep the last.
+		int[] colours = MetaConstsManager.metaConsts.rankColours;
+		int index = 3 * Mathf.Clamp(rank, 0, colours.Length / 3 - 1);
+		return new Color(colours[index] / 255.0f, colours[index + 1] / 255.0f, colours[index + 2] / 255.0f);
 	}
 
 	public static string GetRankName(int rank)
 	{
-		throw new NotImplementedException();
+		return TextManager.Msg("RANK_Name" + rank);
 	}
 
 	public static int GetLevelForNextRank(int level)
 	{
-		throw new NotImplementedException();
+		return PlayerPromotionData.GetNextPromotionLevel(level);
 	}
 
 	public static float GetNormalisedRankProgress(int level)
 	{
-		throw new NotImplementedException();
+		int rankStart = level;
+		while (rankStart > 1 && !PlayerPromotionData.GetIsPromotionLevel(rankStart))
+		{
+			--rankStart;
+		}
+		int rankEnd = GetLevelForNextRank(level);
+		return (rankEnd > rankStart) ? Mathf.Clamp01((float)(level - rankStart) / (rankEnd - rankStart)) : 1.0f;
 	}
 
 	public static float GetNormalisedHealth()
 	{
-		throw new NotImplementedException();
+		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
+		return Mathf.Clamp01(profileManager.Health() / profileManager.AttributeHealthRemapValue());
 	}
 
 	public static string FormatTime(TimeSpan time)
 	{
-		throw new NotImplementedException();
+		return string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
 	}
 
 	public static void AttemptPurchaseWithGold(int cost, ServerDataManager.ServerResponseDel del, Action onShopClosed = null)
 	{
-		throw new NotImplementedException();
+		ClearCachedPurchaseCosts();
+		if (MonoSingletonAuto<ProfileManager>.Instance.Gold() >= cost)
+		{
+			cachedPurchaseCost_GoldSpent = cost;
+			del(false);
+			return;
+		}
+		// Not enough gold: the shop opens and the purchase counts as cancelled.
+		OpenShop(onShopClosed);
+		del(true);
 	}
 
 	public static void AttemptPurchaseWithCash(int cost, ServerDataManager.ServerResponseDel del)
 	{
-		throw new NotImplementedException();
+		AttemptPurchaseWithCash(cost, del, true);
 	}
 
 	public static void AttemptPurchaseWithCash(int cost, ServerDataManager.ServerResponseDel del, bool showShop)
 	{
-		throw new NotImplementedException();
+		ClearCachedPurchaseCosts();
+		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
+		int cashShort = cost - profileManager.Cash();
+		if (cashShort <= 0)
+		{
+			cachedPurchaseCost_CashSpent = cost;
+			del(false);
+			return;
+		}
+		// The cash that is missing is bought with gold first, when the player has that much gold.
+		int goldCost = MetaConstsManager.CashToGold(cashShort);
+		if (profileManager.Gold() < goldCost)
+		{
+			if (showShop)
+			{
+				OpenShop(null);
+			}
+			del(true);
+			return;
+		}
+		profileManager.RequestCashForGold(cashShort, delegate(bool error)
+		{
+			if (error)
+			{
+				ServerErrorHandler.ProcessServerError();
+				del(true);
+				return;
+			}
+			cachedPurchaseCost_CashSpent = cost;
+			cachedPurchaseCost_GoldSpent = goldCost;
+			del(false);
+		});
 	}
 
 	public static void AttemptPurchaseWithToken(int cost, ServerDataManager.ServerResponseDel del)
 	{
-		throw new NotImplementedException();
+		ClearCachedPurchaseCosts();
+		if (MonoSingletonAuto<ProfileManager>.Instance.Token() >= cost)
+		{
+			cachedPurchaseCost_TokenSpent = cost;
+			del(false);
+			return;
+		}
+		OpenShop(null);
+		del(true);
 	}
 
 	public static bool ProcessOfferTriggerPoint(string triggerPointID, Action onComplete = null)
 	{
-		throw new NotImplementedException();
+		string offerUID = MonoSingletonAuto<OfferManager>.Instance.ProcessTriggerPoint(triggerPointID);
+		if (offerUID == string.Empty)
+		{
+			if (onComplete != null)
+			{
+				onComplete();
+			}
+			return false;
+		}
+		PresentOffer(offerUID, onComplete);
+		return true;
 	}
 
 	public static void PresentOffer(string offerUID, Action onComplete = null)
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.StartCoroutine(PresentOffer_Async(offerUID, false, onComplete));
 	}
 
 	public static void PresentOfferConfirmation(string offerUID)
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.StartCoroutine(PresentOffer_Async(offerUID, true, null));
 	}
 
 	public static string GetCartelIconFromIndex(int index)
 	{
-		throw new NotImplementedException();
+		return "CartelIcon" + index;
 	}
 
 	public static string GetCartelLeagueIconFromIndex_Small(int index)
 	{
-		throw new NotImplementedException();
+		return "LeagueCartel" + index + "_Small";
 	}
 
 	public static string GetPlayerLeagueIconFromIndex_Small(int index)
 	{
-		throw new NotImplementedException();
+		return "LeaguePlayer" + index + "_Small";
 	}
 
 	public static string GetCartelAccessibilityAsManagedText(MetaCartel.Accessibility access)
 	{
-		throw new NotImplementedException();
+		return TextManager.Msg("CARTEL_Access" + (int)access);
 	}
 
 	public static void RecordAnalyticsForCardReward(List<MetaCard> cards, string source, string sourceID = null)
 	{
-		throw new NotImplementedException();
+		foreach (MetaCard card in cards)
+		{
+			CardDefinition definition = MonoSingletonAuto<CardDefinitionManager>.Instance.CardDefinitionFromExternalID(card.ExternalID);
+			bool commodity = card.IsCommodityCard();
+			MonoSingletonAuto<AnalyticsDataManager>.Instance.PlayerReceivesCard(source, sourceID ?? string.Empty, definition.friendlyID, definition.rarity, commodity ? 0 : card.GetValue(), commodity ? card.GetValue() : 1);
+		}
 	}
 
 	public static void TestPVPDefences(MetaID opponentID, int count)
 	{
-		throw new NotImplementedException();
+		MonoSingleton<MenuController>.Instance.StartCoroutine(TestPVPDefences_Async(opponentID));
 	}
 
 	public static bool TestForAndroidBackButton()
 	{
-		throw new NotImplementedException();
+		return Input.GetKeyDown(KeyCode.Escape);
+	}
+
+	private static void ClearCachedPurchaseCosts()
+	{
+		cachedPurchaseCost_GoldSpent = 0;
+		cachedPurchaseCost_CashSpent = 0;
+		cachedPurchaseCost_TokenSpent = 0;
+	}
+
+	private static void OpenShop(Action onShopClosed)
+	{
+		ModalShopDialog modalShopDialog = ModalShopDialog.FindDialogObject("UIRoot:ShopDialog");
+		if (modalShopDialog != null && modalShopDialog.SetDialogCamera(MenuController.CurrentPrimaryMenuScene()))
+		{
+			modalShopDialog.SetActionHandler(null, true);
+			modalShopDialog.SetCloseHandler(delegate
+			{
+				if (onShopClosed != null)
+				{
+					onShopClosed();
+				}
+			}, true);
+			modalShopDialog.InvokeDialogAsync();
+		}
+	}
+
+	private static IEnumerator PresentOffer_Async(string offerUID, bool confirmation, Action onComplete)
+	{
+		OfferManager offerManager = MonoSingletonAuto<OfferManager>.Instance;
+		ModalOfferDialog[] offerDialogs = Resources.FindObjectsOfTypeAll<ModalOfferDialog>();
+		if (offerDialogs.Length > 0 && offerDialogs[0].SetDialogCamera(MenuController.CurrentPrimaryMenuScene()))
+		{
+			ModalOfferDialog offerDialog = offerDialogs[0];
+			offerManager.presentingOffer = true;
+			offerDialog.BindOffer(offerManager.GetOfferContentFriendlyID(offerUID), offerUID);
+			bool loaded = false;
+			bool loadError = false;
+			offerDialog.LoadAssets(delegate(bool error)
+			{
+				loaded = true;
+				loadError = error;
+			});
+			while (!loaded)
+			{
+				yield return null;
+			}
+			if (!loadError)
+			{
+				offerDialog.InvokeDialog(confirmation);
+				// The dialog clears presentingOffer when it is dismissed.
+				while (offerManager.presentingOffer)
+				{
+					yield return null;
+				}
+			}
+			offerManager.presentingOffer = false;
+		}
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+
+	private static IEnumerator TestPVPDefences_Async(MetaID opponentID)
+	{
+		UIHelper.ShowServerWaitDialog(0f);
+		MissionData missionData = MonoSingletonAuto<MissionManager>.Instance.Mission(MetaConstsManager.metaConsts.pvpMissionUIDs[0]);
+		bool responseComplete = false;
+		bool responseError = false;
+		missionData.EnumerateStages(delegate(bool error)
+		{
+			responseComplete = true;
+			responseError = error;
+		});
+		while (!responseComplete)
+		{
+			yield return null;
+		}
+		UIHelper.DismissServerWaitDialog();
+		if (responseError)
+		{
+			ServerErrorHandler.ProcessServerError();
+			yield break;
+		}
+		// Not a PVP attack: the job cards play the PVP stage as a test of the defences.
+		MonoSingleton<MenuController>.Instance.RawLogicMode<MenuMode_JobCards>().SetMissionData(missionData, false, false, opponentID, null);
+		MenuController.TransitionToMode(MenuController.MenuModes.jobCards);
 	}
 }

@@ -8,6 +8,6 @@ public class NGUIInputManager : MonoSingleton<NGUIInputManager>
 {
 	public void ResetCompatibleRaycast()
 	{
-		throw new NotImplementedException();
+		// The menu of this version holds no NGUI camera, so no raycast is cached to reset.
 	}
 }

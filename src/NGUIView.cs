@@ -9,11 +9,12 @@ public static class NGUIView
 {
 	public static IEnumerator InstantiateViews()
 	{
-		throw new NotImplementedException();
+		// The menu scenes of this version hold no NGUI view to build.
+		yield break;
 	}
 
 	public static void AttachParentViews()
 	{
-		throw new NotImplementedException();
+		// No NGUI view was built, so none has a parent to attach to.
 	}
 }

@@ -11,7 +11,7 @@ public class NGUI_DecorationMaster : MonoSingletonAuto<NGUI_DecorationMaster>
 	{
 		public void RefreshDecorators()
 		{
-			throw new NotImplementedException();
+			// The menu of this version holds no NGUI decorator, so there is nothing to refresh.
 		}
 	}
 

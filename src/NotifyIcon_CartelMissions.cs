@@ -7,6 +7,7 @@ public static class NotifyIcon_CartelMissions
 {
 	public static void Update()
 	{
-		throw new NotImplementedException();
+		// The top strip of this version holds no cartel missions badge and no cartel mission
+		// reaches the client, so there is nothing to refresh.
 	}
 }

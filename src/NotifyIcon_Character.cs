@@ -7,6 +7,6 @@ public static class NotifyIcon_Character
 {
 	public static bool GetHasNewContent()
 	{
-		throw new NotImplementedException();
+		return MenuMode_CharacterNew.HasPurchasableClothes();
 	}
 }

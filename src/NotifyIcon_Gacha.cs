@@ -7,6 +7,7 @@ public static class NotifyIcon_Gacha
 {
 	public static bool GetHasNewEvent()
 	{
-		throw new NotImplementedException();
+		// A live event that is announced or running is news for the gacha button.
+		return MetaEventManager.eventItem != null && MetaEventManager.GetEventPeriod() != MetaEventManager.EventPeriod.Inactive;
 	}
 }

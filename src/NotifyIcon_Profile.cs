@@ -7,6 +7,7 @@ public static class NotifyIcon_Profile
 {
 	public static bool GetHasNewContent()
 	{
-		throw new NotImplementedException();
+		// Unspent attribute points, as the profile screen's attributes link shows.
+		return MonoSingletonAuto<ProfileManager>.Instance.AttributeAny() > 0;
 	}
 }

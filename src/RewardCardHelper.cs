@@ -9,6 +9,10 @@ public class RewardCardHelper
 {
 	public List<MetaCard> GatherRewards()
 	{
-		throw new NotImplementedException();
+		// New cards, then the amounts that commodity, ability, jigsaw and access cards gained.
+		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
+		List<MetaCard> rewards = new List<MetaCard>(profileManager.NewCards);
+		rewards.AddRange(profileManager.DeltaCards().FindAll(card => card.GetValue() > 0));
+		return rewards;
 	}
 }
