@@ -40,6 +40,20 @@ public class UIControl : UIElement
 		}
 	}
 
+	/// <summary>
+	/// Set by the touch of a UIRoot: a press fires the click event, a release the release event,
+	/// else the leave event.
+	/// </summary>
+	internal void OnTouch(StateType state, bool released)
+	{
+		State = state;
+		Action<UIControl> handler = state == StateType.Pressed ? onClickEvent : (released ? onReleaseEvent : onLeaveEvent);
+		if (handler != null)
+		{
+			handler(this);
+		}
+	}
+
 	public void ResetAllEvents()
 	{
 		onClickEvent = null;

@@ -138,6 +138,8 @@ public abstract class UIElement : MonoBehaviour
 	protected InvalidateFlags invalidateFlags = InvalidateFlags.All;
 	protected UIElement parent;
 	protected UIRoot root;
+	private Size measuredAvailableSize = new Size(float.NaN, float.NaN);
+	private static bool baseSubscribersRegistered;
 
 	public VisibilityType Visibility
 	{
@@ -540,6 +542,10 @@ public abstract class UIElement : MonoBehaviour
 		set
 		{
 			parent = value;
+			if (value != null)
+			{
+				root = value as UIRoot ?? value.root;
+			}
 		}
 	}
 
@@ -553,37 +559,92 @@ public abstract class UIElement : MonoBehaviour
 
 	protected virtual void Awake()
 	{
-		throw new NotImplementedException();
+		if (!baseSubscribersRegistered)
+		{
+			string[] layoutProperties = { "Visibility", "Margin", "MarginFloat", "HorizontalAlignment", "VerticalAlignment", "Width", "Height", "MinWidth", "MinHeight", "MaxWidth", "MaxHeight", "Row", "Column" };
+			foreach (string property in layoutProperties)
+			{
+				AddPropertyChangedHandler(typeof(UIElement), property, x => x.Invalidate(InvalidateFlags.Layout | InvalidateFlags.Render | InvalidateFlags.Mesh));
+			}
+			AddPropertyChangedHandler(typeof(UIElement), "Visibility", x => x.InvalidateRecursive(InvalidateFlags.Render | InvalidateFlags.Mesh, false));
+
+			string[] transformProperties = { "ZIndex", "Rotation", "Scale", "Pivot", "Offset", "HorizontalOffset", "VerticalOffset" };
+			foreach (string property in transformProperties)
+			{
+				AddPropertyChangedHandler(typeof(UIElement), property, x => x.InvalidateRecursive(InvalidateFlags.RenderTransform | InvalidateFlags.Render | InvalidateFlags.Mesh, true));
+			}
+			baseSubscribersRegistered = true;
+		}
+
+		if (parent == null && transform.parent != null)
+		{
+			parent = transform.parent.GetComponent<UIElement>();
+		}
+
+		for (Transform t = transform; t != null && root == null; t = t.parent)
+		{
+			root = t.GetComponent<UIRoot>();
+		}
 	}
 
+	protected virtual void OnEnable()
+	{
+		Invalidate(InvalidateFlags.All);
+	}
+
+	/// <summary>
+	/// An element that is not a child of another lays itself out: it takes the size it asks for.
+	/// The elements under a UIRoot are laid out by the root.
+	/// </summary>
 	protected virtual void Update()
 	{
-		throw new NotImplementedException();
+		if (parent == null && !(this is UIRoot))
+		{
+			UpdateLayout(new Size(float.PositiveInfinity, float.PositiveInfinity));
+		}
 	}
 
 	protected virtual void OnDisable()
 	{
-		throw new NotImplementedException();
+		Invalidate(InvalidateFlags.All);
 	}
 
 	protected virtual void OnDestroy()
 	{
-		throw new NotImplementedException();
+		if (parent != null)
+		{
+			parent.Invalidate(InvalidateFlags.Layout);
+		}
 	}
 
 	public virtual void AddChild(UIElement childToAdd)
 	{
-		throw new NotImplementedException();
+		childToAdd.Parent = this;
+		childToAdd.transform.parent = transform;
+		Invalidate(InvalidateFlags.Layout);
 	}
 
 	public virtual void DestroyChild(UIElement childToDestroy)
 	{
-		throw new NotImplementedException();
+		if (childToDestroy.Parent == this)
+		{
+			childToDestroy.Parent = null;
+		}
+		Destroy(childToDestroy.gameObject);
+		Invalidate(InvalidateFlags.Layout);
 	}
 
+	/// <summary>
+	/// Sets the flags; a measure or arrange is asked of the parents as well, since their layout
+	/// follows from this element's size.
+	/// </summary>
 	public void Invalidate(InvalidateFlags flags)
 	{
 		invalidateFlags |= flags;
+		if ((flags & InvalidateFlags.Layout) != 0 && parent != null)
+		{
+			parent.Invalidate(flags & InvalidateFlags.Layout);
+		}
 	}
 
 	public void InvalidateMeasure()
@@ -608,47 +669,298 @@ public abstract class UIElement : MonoBehaviour
 
 	public void InvalidateRecursive(InvalidateFlags flags, bool includeThis = true)
 	{
-		throw new NotImplementedException();
+		if (includeThis)
+		{
+			Invalidate(flags);
+		}
+
+		foreach (UIElement child in GetChildElements())
+		{
+			child.InvalidateRecursive(flags, true);
+		}
 	}
 
+	/// <summary>
+	/// Runs the layout passes now: those of the whole root for an element under one, else this
+	/// element's own.
+	/// </summary>
 	public void ForceUpdate()
 	{
-		throw new NotImplementedException();
+		if (root != null && root != this)
+		{
+			root.ForceUpdate();
+		}
+		else
+		{
+			UpdateLayout(LayoutSize());
+		}
 	}
 
+	protected virtual Size LayoutSize()
+	{
+		return new Size(float.PositiveInfinity, float.PositiveInfinity);
+	}
+
+	protected void UpdateLayout(Size availableSize)
+	{
+		Measure(availableSize);
+		float w = float.IsInfinity(availableSize.width) ? desiredSize.width : availableSize.width;
+		float h = float.IsInfinity(availableSize.height) ? desiredSize.height : availableSize.height;
+		Arrange(new Rect(0f, 0f, w, h));
+		Render(true);
+	}
+
+	/// <summary>
+	/// Sets DesiredSize: what MeasureOverride asks for inside the margins, with Width/Height and
+	/// the min/max limits (definition units) applied, plus the margins. A collapsed or inactive
+	/// element asks for nothing.
+	/// </summary>
 	public void Measure(Size availableSize)
 	{
-		throw new NotImplementedException();
+		if ((invalidateFlags & InvalidateFlags.Measure) == 0 && availableSize == measuredAvailableSize)
+		{
+			return;
+		}
+		invalidateFlags &= ~InvalidateFlags.Measure;
+		measuredAvailableSize = availableSize;
+
+		if (!TakesRoom())
+		{
+			desiredSize = Size.Zero;
+			return;
+		}
+
+		Rect m = MarginInPixels();
+		Size constraint = new Size(Mathf.Max(0f, availableSize.width - m.x - m.width), Mathf.Max(0f, availableSize.height - m.y - m.height));
+		constraint.width = Limit(constraint.width, width, minWidth, maxWidth);
+		constraint.height = Limit(constraint.height, height, minHeight, maxHeight);
+
+		Size size = MeasureOverride(constraint);
+		size.width = Limit(size.width, width, minWidth, maxWidth);
+		size.height = Limit(size.height, height, minHeight, maxHeight);
+		desiredSize = new Size(size.width + m.x + m.width, size.height + m.y + m.height);
 	}
 
+	/// <summary>
+	/// Places the element in finalRect (the parent's layout space, y down): the margins are taken
+	/// off, a non-stretched element gets its desired size and is aligned, and ArrangeOverride gives
+	/// the render size.
+	/// </summary>
 	public void Arrange(Rect finalRect)
 	{
-		throw new NotImplementedException();
+		if ((invalidateFlags & InvalidateFlags.Arrange) == 0 && finalRect == this.finalRect)
+		{
+			return;
+		}
+		invalidateFlags &= ~InvalidateFlags.Arrange;
+		this.finalRect = finalRect;
+		Size oldSize = _renderSize;
+		Vector2 oldOffset = renderOffset;
+
+		if (!TakesRoom())
+		{
+			_renderSize = Size.Zero;
+			renderOffset = new Vector2(finalRect.x, finalRect.y);
+		}
+		else
+		{
+			Rect m = MarginInPixels();
+			Size available = new Size(Mathf.Max(0f, finalRect.width - m.x - m.width), Mathf.Max(0f, finalRect.height - m.y - m.height));
+			Size arrangeSize = available;
+			if (horizontalAlignment != HorizontalAlignmentType.Stretch)
+			{
+				arrangeSize.width = Mathf.Min(available.width, Mathf.Max(0f, desiredSize.width - m.x - m.width));
+			}
+			if (verticalAlignment != VerticalAlignmentType.Stretch)
+			{
+				arrangeSize.height = Mathf.Min(available.height, Mathf.Max(0f, desiredSize.height - m.y - m.height));
+			}
+			arrangeSize.width = Limit(arrangeSize.width, width, minWidth, maxWidth);
+			arrangeSize.height = Limit(arrangeSize.height, height, minHeight, maxHeight);
+
+			_renderSize = ArrangeOverride(arrangeSize);
+
+			float x = available.width - _renderSize.width;
+			float y = available.height - _renderSize.height;
+			x = horizontalAlignment == HorizontalAlignmentType.Left ? 0f : (horizontalAlignment == HorizontalAlignmentType.Right ? x : x * 0.5f);
+			y = verticalAlignment == VerticalAlignmentType.Top ? 0f : (verticalAlignment == VerticalAlignmentType.Bottom ? y : y * 0.5f);
+			renderOffset = new Vector2(finalRect.x + m.x + x, finalRect.y + m.y + y);
+		}
+
+		if (_renderSize != oldSize || renderOffset != oldOffset)
+		{
+			InvalidateRecursive(InvalidateFlags.Render | InvalidateFlags.Mesh, true);
+		}
 	}
 
+	/// <summary>
+	/// Places the transform from the arranged rectangle and render transform, runs RenderOverride
+	/// and BuildMesh when something was invalidated, then renders the children when asked (or when
+	/// RenderRecursive is set).
+	/// </summary>
 	public void Render(bool recursive)
 	{
-		throw new NotImplementedException();
+		bool renderChildren = recursive || (invalidateFlags & InvalidateFlags.RenderRecursive) != 0;
+		if ((invalidateFlags & InvalidateFlags.RenderRecursive) != 0)
+		{
+			InvalidateRecursive(InvalidateFlags.Render, false);
+		}
+
+		if ((invalidateFlags & ~InvalidateFlags.Layout) != 0)
+		{
+			invalidateFlags &= InvalidateFlags.Layout;
+			ApplyRenderTransform();
+			RenderOverride();
+			BuildMesh(UIClipper.GetClipStatus(this));
+		}
+
+		if (renderChildren)
+		{
+			Vector2[] clipPolygon = ChildClipPolygon();
+			if (clipPolygon != null)
+			{
+				UIManager.ClippingStack.Push(clipPolygon);
+			}
+
+			foreach (UIElement child in GetChildElements())
+			{
+				child.root = this as UIRoot ?? root;
+				child.Render(true);
+			}
+
+			if (clipPolygon != null)
+			{
+				UIManager.ClippingStack.Pop();
+			}
+		}
 	}
 
+	/// <summary>
+	/// By default an element lays its child elements over each other and asks for the largest.
+	/// </summary>
 	protected virtual Size MeasureOverride(Size constraintSize)
 	{
-		throw new NotImplementedException();
+		Size size = Size.Zero;
+		foreach (UIElement child in GetChildElements())
+		{
+			child.Measure(constraintSize);
+			size.width = Mathf.Max(size.width, child.DesiredSize.width);
+			size.height = Mathf.Max(size.height, child.DesiredSize.height);
+		}
+		return size;
 	}
 
 	protected virtual Size ArrangeOverride(Size arrangeSize)
 	{
-		throw new NotImplementedException();
+		foreach (UIElement child in GetChildElements())
+		{
+			child.Arrange(new Rect(0f, 0f, arrangeSize.width, arrangeSize.height));
+		}
+		return arrangeSize;
 	}
 
 	protected virtual void RenderOverride()
 	{
-		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// An element with nothing to draw builds no mesh.
+	/// </summary>
 	protected virtual void BuildMesh(UIClipper.ClipStatus clipStatus)
 	{
-		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// The clip polygon (world space) that this element puts on the clipping stack for its
+	/// children, or null.
+	/// </summary>
+	protected virtual Vector2[] ChildClipPolygon()
+	{
+		return null;
+	}
+
+	/// <summary>
+	/// The child elements: the UIElement of each child GameObject, in order of ZIndex, then of the
+	/// hierarchy.
+	/// </summary>
+	public List<UIElement> GetChildElements()
+	{
+		List<UIElement> elements = new List<UIElement>();
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			UIElement element = transform.GetChild(i).GetComponent<UIElement>();
+			if (element != null)
+			{
+				if (element.parent == null)
+				{
+					element.parent = this;
+				}
+				int index = elements.Count;
+				while (index > 0 && elements[index - 1].zIndex > element.zIndex)
+				{
+					index--;
+				}
+				elements.Insert(index, element);
+			}
+		}
+		return elements;
+	}
+
+	/// <summary>
+	/// The rectangle of the element in its own transform space: the render size around the pivot.
+	/// </summary>
+	public Rect LocalRect()
+	{
+		return new Rect(-renderTransform.pivot.x * _renderSize.width, -renderTransform.pivot.y * _renderSize.height, _renderSize.width, _renderSize.height);
+	}
+
+	private bool TakesRoom()
+	{
+		return visibility != VisibilityType.Collapsed && visibility != VisibilityType.Gone && gameObject.activeSelf;
+	}
+
+	/// <summary>
+	/// The margin in pixels as x = left, y = top, width = right, height = bottom.
+	/// </summary>
+	private Rect MarginInPixels()
+	{
+		if (marginMode == MarginModes.Float)
+		{
+			return new Rect(UIUtility.AdjustForDefinition(marginFloat.xMin), UIUtility.AdjustForDefinition(marginFloat.yMin), UIUtility.AdjustForDefinition(marginFloat.xMax), UIUtility.AdjustForDefinition(marginFloat.yMax));
+		}
+		return new Rect(UIUtility.AdjustForDefinition((float)margin.left), UIUtility.AdjustForDefinition((float)margin.top), UIUtility.AdjustForDefinition((float)margin.right), UIUtility.AdjustForDefinition((float)margin.bottom));
+	}
+
+	private static float Limit(float value, float fixedValue, float min, float max)
+	{
+		if (!float.IsNaN(fixedValue))
+		{
+			value = UIUtility.AdjustForDefinition(fixedValue);
+		}
+		return Mathf.Max(UIUtility.AdjustForDefinition(min), Mathf.Min(value, UIUtility.AdjustForDefinition(max)));
+	}
+
+	/// <summary>
+	/// The transform sits at the pivot of the render rectangle, placed from the parent's top-left
+	/// corner (y up in the transform, y down in the layout), moved by Offset from the chosen edges.
+	/// A root or an element without a parent keeps the transform the scene gave it.
+	/// </summary>
+	private void ApplyRenderTransform()
+	{
+		if (parent == null || this is UIRoot)
+		{
+			return;
+		}
+
+		Vector2 pivot = renderTransform.pivot;
+		Vector2 parentPivot = parent.renderTransform.pivot;
+		float offsetX = horizontalOffset == HorizontalOffsetType.Left ? renderTransform.offset.x : -renderTransform.offset.x;
+		float offsetY = verticalOffset == VerticalOffsetType.Top ? renderTransform.offset.y : -renderTransform.offset.y;
+		float x = -parentPivot.x * parent._renderSize.width + renderOffset.x + offsetX + pivot.x * _renderSize.width;
+		float y = (1f - parentPivot.y) * parent._renderSize.height - renderOffset.y - offsetY - (1f - pivot.y) * _renderSize.height;
+		transform.localPosition = new Vector3(x, y, transform.localPosition.z);
+		transform.localRotation = Quaternion.Euler(renderTransform.rotation);
+		transform.localScale = new Vector3(renderTransform.scale.x, renderTransform.scale.y, 1f);
 	}
 
 	public bool GetIsVisibleInHierarchy()
@@ -661,24 +973,46 @@ public abstract class UIElement : MonoBehaviour
 		return parent == null || parent.GetIsVisibleInHierarchy();
 	}
 
+	/// <summary>
+	/// Shears the vertices: skew.x (degrees) moves x along y, skew.y moves y along x.
+	/// </summary>
 	protected void SkewVertices(Vector2 skew, List<Vector3> vertices)
 	{
-		throw new NotImplementedException();
+		for (int i = 0; i < vertices.Count; i++)
+		{
+			vertices[i] = Skew(skew, vertices[i]);
+		}
 	}
 
 	protected void SkewVertices(Vector2 skew, Vector3[] vertices)
 	{
-		throw new NotImplementedException();
+		for (int i = 0; i < vertices.Length; i++)
+		{
+			vertices[i] = Skew(skew, vertices[i]);
+		}
+	}
+
+	private static Vector3 Skew(Vector2 skew, Vector3 v)
+	{
+		return new Vector3(v.x + v.y * Mathf.Tan(skew.x * Mathf.Deg2Rad), v.y + v.x * Mathf.Tan(skew.y * Mathf.Deg2Rad), v.z);
 	}
 
 	protected void OnCastShadowsChanged(bool castShadows)
 	{
-		throw new NotImplementedException();
+		MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
+		if (meshRenderer != null)
+		{
+			meshRenderer.castShadows = castShadows;
+		}
 	}
 
 	protected void OnReceiveShadowsChanged(bool receiveShadows)
 	{
-		throw new NotImplementedException();
+		MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
+		if (meshRenderer != null)
+		{
+			meshRenderer.receiveShadows = receiveShadows;
+		}
 	}
 
 	/// <summary>

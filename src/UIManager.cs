@@ -18,32 +18,51 @@ public static class UIManager
 	public static IList<string> load_scene_groups;
 	public static IList<string> unload_scene_groups;
 
+	/// <summary>
+	/// HD when the short side of the screen has at least twice the SD reference (320 pixels).
+	/// </summary>
 	public static UIDefinition Definition
 	{
 		get
 		{
-			throw new NotImplementedException();
+			return ShortSide() >= 2f * ReferenceShortSide ? UIDefinition.HD : UIDefinition.SD;
 		}
 	}
 
+	/// <summary>
+	/// Pixels per definition unit: the short side of the screen over the SD reference.
+	/// </summary>
 	public static float DefinitionScalar
 	{
 		get
 		{
-			throw new NotImplementedException();
+			return ShortSide() / ReferenceShortSide;
 		}
 	}
 
+	/// <summary>
+	/// Scale of the art of the current definition (made for 1x in SD, 2x in HD) to the scalar.
+	/// </summary>
 	public static float ScaleAdjust
 	{
 		get
 		{
-			throw new NotImplementedException();
+			return DefinitionScalar / (Definition == UIDefinition.HD ? 2f : 1f);
 		}
 	}
 
+	/// <summary>
+	/// The clip polygon on top of the clipping stack, or null when nothing clips.
+	/// </summary>
 	public static Vector2[] GetClipPolygon()
 	{
-		throw new NotImplementedException();
+		return ClippingStack.Count > 0 ? ClippingStack.Peek() : null;
+	}
+
+	private const float ReferenceShortSide = 320f;
+
+	private static float ShortSide()
+	{
+		return Mathf.Min(Screen.width, Screen.height);
 	}
 }

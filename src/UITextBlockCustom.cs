@@ -5,8 +5,12 @@ using System;
 
 public class UITextBlockCustom : UITextBlock
 {
+	/// <summary>
+	/// Rebuilds the text now (layout and mesh), after its text or colours were set.
+	/// </summary>
 	public void Refresh()
 	{
-		throw new NotImplementedException();
+		Invalidate(InvalidateFlags.Render | InvalidateFlags.Mesh);
+		ForceUpdate();
 	}
 }

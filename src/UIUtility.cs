@@ -29,8 +29,22 @@ public static class UIUtility
 		return new RectOffset(AdjustForDefinition(rectOffset.left), AdjustForDefinition(rectOffset.right), AdjustForDefinition(rectOffset.top), AdjustForDefinition(rectOffset.bottom));
 	}
 
+	/// <summary>
+	/// The element's rectangle on the screen through its root's camera: x and y are the top-left
+	/// corner measured from the screen's top-left, width the width, and height the screen-space
+	/// (y up) difference from the top to the bottom edge, so negative.
+	/// </summary>
 	public static Rect CalculateRenderRect(UIElement element)
 	{
-		throw new NotImplementedException();
+		Camera camera = element.Root != null && element.Root.CameraUI != null ? element.Root.CameraUI : Camera.main;
+		Rect rect = element.LocalRect();
+		Vector3 topLeft = element.transform.TransformPoint(new Vector3(rect.xMin, rect.yMax, 0f));
+		Vector3 bottomRight = element.transform.TransformPoint(new Vector3(rect.xMax, rect.yMin, 0f));
+		if (camera != null)
+		{
+			topLeft = camera.WorldToScreenPoint(topLeft);
+			bottomRight = camera.WorldToScreenPoint(bottomRight);
+		}
+		return new Rect(topLeft.x, Screen.height - topLeft.y, bottomRight.x - topLeft.x, bottomRight.y - topLeft.y);
 	}
 }
