@@ -10,8 +10,17 @@ public class UIAtlases : MonoBehaviour
 	public UIAtlas atlasUIElementsHeist;
 	public UIAtlas atlasCartelIcons;
 
+	/// <summary>
+	/// Unloads the material of each atlas held.
+	/// </summary>
 	public void DestroyAtlasMaterials()
 	{
-		throw new NotImplementedException();
+		foreach (UIAtlas atlas in new UIAtlas[] { atlasLeagueIcons, atlasUIElementsHeist, atlasCartelIcons })
+		{
+			if (atlas != null)
+			{
+				atlas.ForceUnloadMaterial();
+			}
+		}
 	}
 }
