@@ -1,4 +1,4 @@
-// This attribute can be put on a public field to set which group key it belongs to
+// This attribute can be put on a field to set which group key it belongs to
 // BindGroupElements(string _groupKey, GameObject groupRoot, Object bindingObject) can then
 // assign children controls of groupRoot to the fields in bindingObject that have that group key
 
@@ -45,7 +45,7 @@ public sealed class UIFieldAttribute : Attribute
 	{
 		// Put all fields marked group into a dictionary
 		Dictionary<string, FieldInfo> fieldGroup = new Dictionary<string, FieldInfo>();
-		FieldInfo[] fields = bindingObject.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
+		FieldInfo[] fields = bindingObject.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 
 		// Get group fields into a dictionary
 		foreach (FieldInfo fieldInfo in fields)
