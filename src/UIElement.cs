@@ -883,7 +883,7 @@ public abstract class UIElement : MonoBehaviour
 	/// The child elements: the UIElement of each child GameObject, in order of ZIndex, then of the
 	/// hierarchy.
 	/// </summary>
-	public List<UIElement> GetChildElements()
+	internal List<UIElement> GetChildElements()
 	{
 		List<UIElement> elements = new List<UIElement>();
 		for (int i = 0; i < transform.childCount; i++)
@@ -909,7 +909,7 @@ public abstract class UIElement : MonoBehaviour
 	/// <summary>
 	/// The rectangle of the element in its own transform space: the render size around the pivot.
 	/// </summary>
-	public Rect LocalRect()
+	internal Rect LocalRect()
 	{
 		return new Rect(-renderTransform.pivot.x * _renderSize.width, -renderTransform.pivot.y * _renderSize.height, _renderSize.width, _renderSize.height);
 	}

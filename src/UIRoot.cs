@@ -151,6 +151,10 @@ public class UIRoot : UIDecorator
 		activeRoots.Remove(this);
 		foreach (int finger in touchStates.Where(x => x.Value.root == this).Select(x => x.Key).ToList())
 		{
+			if (touchStates[finger].scrollViewer != null)
+			{
+				touchStates[finger].scrollViewer.SetFocus(false);
+			}
 			touchStates.Remove(finger);
 		}
 		InputControl = null;

@@ -129,4 +129,58 @@ public class UiCoreTests : EngineReset
 		Assert.Same(line, screenButton.GetUIBorderLine());
 		Assert.Null(screenButton.GetUISystemText());
 	}
+
+	[Fact]
+	public void ModalRootTakesTheTouchFromTheRootsBelowUntilDeactivated()
+	{
+		UIManager.ProcessControlEvents = true;
+		UIRoot screen = MakeRoot();
+		screen.Activate();
+		int screenClicks = 0;
+		UIButton screenButton = Add<UIButton>(screen, "Button: Screen");
+		screenButton.onReleaseEvent += x => screenClicks++;
+		UIRoot dialog = new GameObject("UIRoot:Dialog").AddComponent<UIRoot>();
+		dialog.CameraUI = screen.CameraUI;
+		dialog.Modal = true;
+		dialog.ZIndex = 10;
+		dialog.Activate(true);
+		PlayerLoop.RunFrame(0.1f);
+
+		Assert.True(UIRoot.IsModalActive());
+		Tap(new Vector2(100f, 100f));
+		Assert.Equal(0, screenClicks);
+
+		dialog.Deactivate(true, false);
+		Assert.False(UIRoot.IsModalActive());
+		Assert.True(dialog.gameObject.activeSelf);
+		PlayerLoop.RunFrame(0.1f);
+		Assert.False(dialog.gameObject.activeSelf);
+		Tap(new Vector2(100f, 100f));
+		Assert.Equal(1, screenClicks);
+	}
+
+	[Fact]
+	public void ScrollViewerMovesItsContentTowardsTheTargetOverFrames()
+	{
+		UIRoot root = MakeRoot();
+		UIScrollViewer viewer = Add<UIScrollViewer>(root, "ScrollViewer");
+		viewer.HorizontalScrollBarVisibility = UIScrollViewer.ScrollBarVisibilityType.Auto;
+		UICanvas content = Add<UICanvas>(viewer, "Content");
+		content.Width = 2000f;
+		PlayerLoop.RunFrame(0.1f);
+
+		viewer.SetTargetPosition(new Vector3(400f, 0f, 0f));
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Equal(200f, viewer.ScrollPosition.x, 3);
+		for (int i = 0; i < 40; i++)
+		{
+			PlayerLoop.RunFrame(0.05f);
+		}
+		Assert.Equal(400f, viewer.ScrollPosition.x, 3);
+		Assert.Equal(-400f, content.RenderOffset.x, 3);
+
+		viewer.SetTargetPosition(new Vector3(100f, 0f, 0f), true);
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Equal(-100f, content.RenderOffset.x, 3);
+	}
 }
