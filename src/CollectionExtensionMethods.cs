@@ -27,9 +27,12 @@ public static class CollectionExtensionMethods
 		return item;
 	}
 
+	/// <summary>
+	/// Removes the last item and returns it.
+	/// </summary>
 	public static T Pop<T>(this List<T> list)
 	{
-		throw new NotImplementedException();
+		return list.Pop(list.Count - 1);
 	}
 
 	/// <summary>

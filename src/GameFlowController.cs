@@ -45,43 +45,101 @@ public class GameFlowController : MonoSingleton<GameFlowController>
 		return count;
 	}
 
+	private static float serverBootStartTime;
+	private static float lastActivityTime;
+
+	void Awake()
+	{
+		Core.Init();
+	}
+
+	void Start()
+	{
+		StartCoroutine(GameFlow.GameShell());
+	}
+
+	/// <summary>
+	/// Called by GameShell before each boot: clears the restart flags and brings back the boot
+	/// camera, which the boot hides once the global scenes load.
+	/// </summary>
 	public void OnGameShellRestart()
 	{
-		throw new NotImplementedException();
+		ForceRestart = false;
+		NotifyRestart = false;
+		PendingRestart = false;
+		LoadingServerData = false;
+		ServerBootTime = 0.0f;
+		if (bootCamera != null)
+		{
+			bootCamera.gameObject.SetActive(true);
+		}
 	}
 
+	/// <summary>
+	/// Loads the scene of components shared by every level (its AnimatorReferences registers them
+	/// with EnemyManager); the server data is in by then.
+	/// </summary>
 	public IEnumerator LoadCommonComponents()
 	{
-		throw new NotImplementedException();
+		LoadingServerData = false;
+		yield return StartCoroutine(SceneHelper.LoadSceneAdditive("CommonComponents"));
+		yield return Core.WaitForEndOfFrame;
 	}
 
+	/// <summary>
+	/// Chartboost needs waking on its own; no Chartboost plugin ships with this build, so there is
+	/// nothing to wake and its ads are never available.
+	/// </summary>
 	public void AwakeChartboost()
 	{
-		throw new NotImplementedException();
 	}
 
 	public static void OnBeginLoadServerData()
 	{
-		throw new NotImplementedException();
+		LoadingServerData = true;
+		serverBootStartTime = Time.realtimeSinceStartup;
+		ServerBootTime = 0.0f;
 	}
 
 	public static void UpdateServerBootTime()
 	{
-		throw new NotImplementedException();
+		ServerBootTime = Time.realtimeSinceStartup - serverBootStartTime;
 	}
 
 	public static void InitInactivityTimeOut()
 	{
-		throw new NotImplementedException();
+		NotifyRestart = false;
+		ResetInactivityTimeOut();
 	}
 
 	public static void ResetInactivityTimeOut()
 	{
-		throw new NotImplementedException();
+		lastActivityTime = Time.unscaledTime;
 	}
 
+	/// <summary>
+	/// Touch or mouse input counts as activity; without any for timeOutSeconds (and with the
+	/// time-out enabled) the restart is notified.
+	/// </summary>
 	public static InactivityTimeOutResult TestInactivityTimeOut(int timeOutSeconds)
 	{
-		throw new NotImplementedException();
+		if (!MonoSingleton<GameFlowController>.ValidInstance(true) || !Instance.enableInactivityTimeOut || timeOutSeconds <= 0)
+		{
+			return InactivityTimeOutResult.noRestart;
+		}
+
+		if (Input.touchCount > 0 || Input.GetMouseButton(0))
+		{
+			ResetInactivityTimeOut();
+			return InactivityTimeOutResult.noRestart;
+		}
+
+		if (Time.unscaledTime - lastActivityTime < timeOutSeconds)
+		{
+			return InactivityTimeOutResult.noRestart;
+		}
+
+		NotifyRestart = true;
+		return InactivityTimeOutResult.notifyRestart;
 	}
 }

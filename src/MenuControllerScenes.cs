@@ -115,27 +115,43 @@ public class MenuControllerScenes : MonoSingleton<MenuControllerScenes>
 
 	// Scene loading by group as ManagedMenuModeController.LoadScenesAndModes calls it.
 	public IEnumerable<string> EnumerateUnloadedScenes(IList<string> groupIDs) {
-		throw new System.NotImplementedException();
+		var scenes = new List<string>();
+		foreach(var scene in SceneHierarchyFromGroupIDs(groupIDs)) {
+			if(!SceneHelper.SceneLoaded(scene))
+				scenes.Add(scene);
+		}
+		return scenes;
 	}
 
+	// The scene that holds a menu mode's data loads like any other scene of the menu.
 	public IEnumerator LoadMenuModeDataSceneAsync(string scene) {
-		throw new System.NotImplementedException();
+		yield return StartCoroutine(LoadSceneAsync(scene));
 	}
 
 	public IEnumerator LoadProjectileGroup() {
-		throw new System.NotImplementedException();
+		yield return StartCoroutine(Load("Projectiles"));
 	}
 
 	public IEnumerator LoadSceneAsync(string scene) {
-		throw new System.NotImplementedException();
+		yield return StartCoroutine(SceneHelper.LoadSceneAdditive(scene));
 	}
 
+	// Every scene of the given groups, each once, in group order.
 	public IList<string> SceneHierarchyFromGroupIDs(IList<string> groupIDs) {
-		throw new System.NotImplementedException();
+		var scenes = new List<string>();
+		foreach(var id in groupIDs) {
+			var group = AttachedSceneGroup(id);
+			if(group == null)
+				continue;
+			foreach(var scene in group.sceneList)
+				scenes.AddUnique(scene);
+		}
+		return scenes;
 	}
 
 	public IEnumerator LoadSceneHierarchyAsync(IList<string> groupIDs) {
-		throw new System.NotImplementedException();
+		foreach(var id in groupIDs)
+			yield return StartCoroutine(Load(id));
 	}
 	
 	private void RefreshRootNodeCache() {

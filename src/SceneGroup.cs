@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -17,36 +18,136 @@ public class SceneGroup : MonoBehaviour
 		sceneList = new List<string>(sceneNames);
 	}
 
+	// The root object of each of the group's scenes, by scene name (a scene's root carries its name).
+	private Dictionary<string, GameObject> rootObjects = new Dictionary<string, GameObject>();
+	private bool loading;
+
 	/// <summary>
-	/// Starts loading the group's scenes; Loaded turns true when they are in.
+	/// Starts loading the group's scenes; Loaded turns true when they are in. Roots that an
+	/// Unload(false) kept are activated again instead of loaded anew. False when already loaded
+	/// or loading.
 	/// </summary>
 	public bool LoadAsync()
 	{
-		throw new NotImplementedException();
+		if (Loaded || loading)
+		{
+			return false;
+		}
+		loading = true;
+		MonoSingletonAuto<SceneManager>.Instance.StartCoroutine(LoadScenes());
+		return true;
 	}
 
+	private IEnumerator LoadScenes()
+	{
+		foreach (string scene in sceneList)
+		{
+			GameObject kept;
+			if (rootObjects.TryGetValue(scene, out kept) && kept != null)
+			{
+				kept.SetActive(kept.GetComponent<ZALVATIA.DisabledOnLoad>() == null);
+			}
+			else if (FindRootObject(scene) == null)
+			{
+				yield return Application.LoadLevelAdditiveAsync(scene);
+			}
+		}
+
+		rootObjects.Clear();
+		foreach (string scene in sceneList)
+		{
+			GameObject root = FindRootObject(scene);
+			if (root != null)
+			{
+				rootObjects[scene] = root;
+			}
+		}
+		loading = false;
+		Loaded = true;
+	}
+
+	// Inactive roots count too, so the search goes over every live object.
+	private GameObject FindRootObject(string scene)
+	{
+		foreach (GameObject obj in Resources.FindObjectsOfTypeAll<GameObject>())
+		{
+			if (obj.name == scene && IsValidRootObject(obj))
+			{
+				return obj;
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Destroys the group's root objects, or with destroy false only deactivates them, keeping them
+	/// for the next load.
+	/// </summary>
 	public void Unload(bool destroy)
 	{
-		throw new NotImplementedException();
+		foreach (GameObject root in rootObjects.Values)
+		{
+			if (root == null)
+			{
+				continue;
+			}
+			if (destroy)
+			{
+				Destroy(root);
+			}
+			else
+			{
+				root.SetActive(false);
+			}
+		}
+		if (destroy)
+		{
+			rootObjects.Clear();
+		}
+		Loaded = false;
 	}
 
 	protected void UnloadImmediate()
 	{
-		throw new NotImplementedException();
+		foreach (GameObject root in rootObjects.Values)
+		{
+			if (root != null)
+			{
+				DestroyImmediate(root);
+			}
+		}
+		rootObjects.Clear();
+		Loaded = false;
 	}
 
 	public void ActivateRootNodes(bool activate, bool recursive)
 	{
-		throw new NotImplementedException();
+		foreach (GameObject root in rootObjects.Values)
+		{
+			if (recursive)
+			{
+				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+				{
+					t.gameObject.SetActive(activate);
+				}
+			}
+			else
+			{
+				root.SetActive(activate);
+			}
+		}
 	}
 
+	/// <summary>
+	/// A copy of the scene-name to root-object map of the loaded scenes (empty while unloaded).
+	/// </summary>
 	public Dictionary<string, GameObject> CloneRootObjectMap()
 	{
-		throw new NotImplementedException();
+		return Loaded ? new Dictionary<string, GameObject>(rootObjects) : new Dictionary<string, GameObject>();
 	}
 
 	protected virtual bool IsValidRootObject(GameObject obj)
 	{
-		throw new NotImplementedException();
+		return obj.transform.parent == null;
 	}
 }

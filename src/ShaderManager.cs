@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Sets the global shader level of detail and warms up the shaders.
@@ -7,11 +8,11 @@ public class ShaderManager : MonoSingletonAuto<ShaderManager>
 {
 	public void SetGlobalMaximumLOD(int lod)
 	{
-		throw new NotImplementedException();
+		Shader.globalMaximumLOD = lod;
 	}
 
 	public void WarmupAllShaders()
 	{
-		throw new NotImplementedException();
+		Shader.WarmupAllShaders();
 	}
 }

@@ -13,8 +13,25 @@ public class ShuffleBag<T>
 		items.Add(new KeyValuePair<T, int>(item, weight));
 	}
 
+	/// <summary>
+	/// Draws an item with a chance in proportion to its weight.
+	/// </summary>
 	public T NextItem()
 	{
-		throw new NotImplementedException();
+		int total = 0;
+		foreach (KeyValuePair<T, int> item in items)
+		{
+			total += item.Value;
+		}
+		int pick = ZALVATIA.Utils.RandomInt(total);
+		foreach (KeyValuePair<T, int> item in items)
+		{
+			pick -= item.Value;
+			if (pick < 0)
+			{
+				return item.Key;
+			}
+		}
+		return default(T);
 	}
 }

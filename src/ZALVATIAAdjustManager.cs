@@ -6,8 +6,10 @@ using UnityEngine;
 
 public class ZALVATIAAdjustManager : MonoSingletonAuto<ZALVATIAAdjustManager>
 {
+	/// <summary>
+	/// No Adjust SDK ships with this build, so there is no attribution to start.
+	/// </summary>
 	public void Init()
 	{
-		throw new NotImplementedException();
 	}
 }

@@ -23,8 +23,12 @@ public class ZALVATIANotification
 		this.userInfo = userInfo;
 	}
 
+	/// <summary>
+	/// Only a notification whose payload names its user (the "ID" that scheduling sets) reaches the
+	/// listeners.
+	/// </summary>
 	public bool CanBeDispatched()
 	{
-		throw new NotImplementedException();
+		return userInfo != null && userInfo.ContainsKey("ID");
 	}
 }

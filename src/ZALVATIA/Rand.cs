@@ -19,7 +19,7 @@ namespace ZALVATIA
 
 		public static uint Random32()
 		{
-			throw new NotImplementedException();
+			return (uint)(Utils.RandomDouble() * 4294967296.0);
 		}
 
 		/// <summary>

@@ -13,6 +13,12 @@ namespace UnityEngine
 		{
 		}
 
+		public static int globalMaximumLOD { get; set; }
+
+		public static void WarmupAllShaders()
+		{
+		}
+
 		/// <summary>No shader files exist here: every name finds a blank placeholder, one per name.</summary>
 		public static Shader Find(string name)
 		{
