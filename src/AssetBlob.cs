@@ -33,18 +33,41 @@ public class AssetBlob
 		this.assetPaths.AddRange(assetPaths);
 	}
 
+	private List<AssetRef> assetRefs = new List<AssetRef>();
+
+	/// <summary>
+	/// Loads every asset of the blob; OnLoadedCallback is called once all are loaded.
+	/// </summary>
 	public void Load(bool async)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<AssetManager>.Instance.StartCoroutine(LoadAndYield(async));
 	}
 
 	public IEnumerator LoadAndYield(bool async)
 	{
-		throw new NotImplementedException();
+		foreach (string assetPath in assetPaths)
+		{
+			assetRefs.Add(AssetManager.LoadAsset(assetPath, async));
+		}
+		foreach (AssetRef assetRef in assetRefs)
+		{
+			while (!assetRef.Loaded)
+			{
+				yield return null;
+			}
+		}
+		if (OnLoadedCallback != null)
+		{
+			OnLoadedCallback(this);
+		}
 	}
 
 	public void Unload()
 	{
-		throw new NotImplementedException();
+		foreach (AssetRef assetRef in assetRefs)
+		{
+			assetRef.UnloadAsset();
+		}
+		assetRefs.Clear();
 	}
 }

@@ -6,11 +6,19 @@ using System;
 public class AssetRef
 {
 	public string AssetPath { get; private set; }
-	public UnityEngine.Object Asset { get; private set; }
-	public bool Loaded { get; private set; }
+	public UnityEngine.Object Asset { get; internal set; }
+	public bool Loaded { get; internal set; }
+
+	/// <summary>How many loads hold this asset; AssetManager lets it go at zero.</summary>
+	internal int refCount;
+
+	internal AssetRef(string assetPath)
+	{
+		AssetPath = assetPath;
+	}
 
 	public void UnloadAsset()
 	{
-		throw new NotImplementedException();
+		AssetManager.UnloadAsset(this);
 	}
 }

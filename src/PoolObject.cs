@@ -6,8 +6,10 @@ using UnityEngine;
 /// </summary>
 public class PoolObject : MonoBehaviour
 {
+	internal bool available;
+
 	public bool IsAvailable
 	{
-		get { throw new NotImplementedException(); }
+		get { return available; }
 	}
 }

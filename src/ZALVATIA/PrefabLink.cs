@@ -17,9 +17,26 @@ namespace ZALVATIA
 		{
 		}
 
+		/// <summary>The linked prefab whose content is nested here.</summary>
+		public GameObject prefab;
+
+		[NonSerialized]
+		private GameObject linkedInstance;
+
+		/// <summary>
+		/// Instantiates the linked prefab under this object once, however often it is called.
+		/// </summary>
 		public void Awake()
 		{
-			throw new NotImplementedException();
+			if (prefab == null || linkedInstance != null)
+			{
+				return;
+			}
+			linkedInstance = Instantiate(prefab) as GameObject;
+			linkedInstance.name = prefab.name;
+			linkedInstance.transform.parent = transform;
+			linkedInstance.transform.localPosition = Vector3.zero;
+			linkedInstance.transform.localRotation = Quaternion.identity;
 		}
 	}
 }
