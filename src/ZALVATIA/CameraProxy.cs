@@ -9,14 +9,26 @@ namespace ZALVATIA
 	/// </summary>
 	public class CameraProxy : MonoBehaviour
 	{
+		private static List<CameraProxy> globalActiveList = new List<CameraProxy>();
+
 		public static List<CameraProxy> GlobalActiveList
 		{
-			get { throw new NotImplementedException(); }
+			get { return globalActiveList; }
 		}
 
 		public static int GlobalProxyListSize()
 		{
-			throw new NotImplementedException();
+			return globalActiveList.Count;
+		}
+
+		void OnEnable()
+		{
+			globalActiveList.Add(this);
+		}
+
+		void OnDisable()
+		{
+			globalActiveList.Remove(this);
 		}
 	}
 }
