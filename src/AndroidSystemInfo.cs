@@ -16,10 +16,10 @@ public class AndroidSystemInfo
 				{
 					using (var display = new AndroidJavaObject ("android.util.DisplayMetrics")) {
 						using (var activity = up.GetStatic<AndroidJavaObject> ("currentActivity"))
-						using (var window = activity.Call<AndroidJavaObject> ("getWindowManager"))
-						using (var info = window.Call<AndroidJavaObject> ("getDefaultDisplay"))
+						using (var window = activity?.Call<AndroidJavaObject> ("getWindowManager"))
+						using (var info = window?.Call<AndroidJavaObject> ("getDefaultDisplay"))
 						{
-							info.Call ("getMetrics", display);
+							info?.Call ("getMetrics", display);
 						
 							Density = display.Get<float> ("density");
 							DensityDPI = display.Get<int> ("densityDpi");
