@@ -128,6 +128,10 @@ public class SceneAndAssetTests : EngineReset
 			Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
 			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
 			Directory.Delete(root, true);
+			if (File.Exists(installed))
+			{
+				File.Delete(installed);
+			}
 		}
 	}
 
