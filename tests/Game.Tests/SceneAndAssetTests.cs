@@ -199,4 +199,39 @@ public class SceneAndAssetTests : EngineReset
 		Assert.Equal(new Vector3(0, 2, -5), cameraObject.transform.position);
 		Assert.Equal(new Vector3(0, 2, -5), MonoSingletonAuto<CameraManager>.Instance.GetCameraPosition());
 	}
+
+	[Fact]
+	public void CameraMovesToCoverPointsAndFollowsActiveProxies()
+	{
+		GameObject cameraObject = new GameObject("Main Camera", typeof(Camera));
+		cameraObject.tag = "MainCamera";
+		GameObject end = new GameObject("CoverCam", typeof(Camera));
+		end.GetComponent<Camera>().enabled = false;
+		end.transform.position = new Vector3(4, 1, 0);
+		end.GetComponent<Camera>().fieldOfView = 40.0f;
+		MoveToCoverPointInfo info = new MoveToCoverPointInfo();
+		info.endCamera = end.GetComponent<Camera>();
+		info.runningTime = 0.5f;
+
+		CameraManager.StartMoveToCoverPoint(info, false);
+		PlayerLoop.RunFrame(Frame);
+		Assert.Equal(CameraManager.CameraMode.MoveToCoverPoint, CameraManager.GetCameraMode());
+		Assert.InRange(cameraObject.transform.position.x, 0.001f, 3.9f);
+		RunFrames(15);
+		Assert.Equal(CameraManager.CameraMode.AtCoverPoint, CameraManager.GetCameraMode());
+		Assert.Equal(new Vector3(4, 1, 0), cameraObject.transform.position);
+		Assert.Equal(40.0f, cameraObject.GetComponent<Camera>().fieldOfView);
+
+		// A timeline's camera proxy takes the camera while it is active; then the camera blends back.
+		new GameObject("Timeline", typeof(CameraTimelineHandler));
+		GameObject proxy = new GameObject("CameraProxy", typeof(ZALVATIA.CameraProxy));
+		proxy.transform.position = new Vector3(0, 9, 0);
+		RunFrames(1);
+		Assert.Equal(1, ZALVATIA.CameraProxy.GlobalProxyListSize());
+		Assert.Equal(new Vector3(0, 9, 0), cameraObject.transform.position);
+		proxy.SetActive(false);
+		RunFrames(20);
+		Assert.Equal(0, ZALVATIA.CameraProxy.GlobalProxyListSize());
+		Assert.Equal(new Vector3(4, 1, 0), cameraObject.transform.position);
+	}
 }
