@@ -7,13 +7,32 @@ using UnityEngine;
 /// </summary>
 public class ActionController : MonoSingleton<ActionController>
 {
+	/// <summary>
+	/// Every cover point's action scene starts switched off: the cover point manager switches
+	/// each on when its cover point becomes active.
+	/// </summary>
 	public IEnumerator CreateLevel()
 	{
-		throw new NotImplementedException();
+		MissionManager.ActiveCoverPoint = null;
+		DisableActionScenes();
+		yield return null;
 	}
 
 	public IEnumerator ReleaseLevel()
 	{
-		throw new NotImplementedException();
+		DisableActionScenes();
+		MissionManager.ActiveCoverPoint = null;
+		yield return null;
+	}
+
+	private void DisableActionScenes()
+	{
+		foreach (CoverPoint coverPoint in LevelController.Instance.GetComponentsInChildren<CoverPoint>(true))
+		{
+			if (coverPoint.actionScene != null)
+			{
+				coverPoint.actionScene.SetActive(false);
+			}
+		}
 	}
 }

@@ -8,10 +8,16 @@ public class ActionSceneCounter : ActionScene
 {
 	public int numCompletionsRequired = 0;
 
+	private int numCompletions = 0;
+
 	public bool Complete { get; private set; }
 
 	public void OnChildElementComplete()
 	{
-		throw new NotImplementedException();
+		numCompletions++;
+		if (numCompletions >= numCompletionsRequired)
+		{
+			Complete = true;
+		}
 	}
 }

@@ -21,13 +21,26 @@ public class CoverPoint : MonoBehaviour
 	public bool endOfLevelCoverPoint = false;
 	public bool showPlayerHUDs = true;
 
+	/// <summary>The place of the main player at this cover point (its first positioner).</summary>
 	public GameObject GetMainPlayerCover()
 	{
-		throw new NotImplementedException();
+		CoverPointPositioner[] positioners = GetComponentsInChildren<CoverPointPositioner>(true);
+		return positioners.Length == 0 ? null : positioners[0].gameObject;
 	}
 
+	/// <summary>Makes the camera that this cover point moves to end where the main camera is now.</summary>
 	public void UpdateCoverPointCameraToMainCamera()
 	{
-		throw new NotImplementedException();
+		CameraTrigger[] triggers = GetComponentsInChildren<CameraTrigger>(true);
+		CameraTrigger trigger = triggers.Length == 0 ? null : triggers[0];
+		Camera mainCamera = Camera.main;
+		if (trigger == null || trigger.moveToCoverPointInfo == null || trigger.GetEndCamera() == null || mainCamera == null)
+		{
+			return;
+		}
+		Camera endCamera = trigger.GetEndCamera();
+		endCamera.transform.position = mainCamera.transform.position;
+		endCamera.transform.rotation = mainCamera.transform.rotation;
+		endCamera.fieldOfView = mainCamera.fieldOfView;
 	}
 }

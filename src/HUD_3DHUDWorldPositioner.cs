@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Places a HUD element over a world position, with world and screen offsets.
+/// Places a HUD element over a world position, with world and screen offsets: each frame it
+/// sits where the main camera shows the target, in pixels from the screen centre.
 /// </summary>
 public class HUD_3DHUDWorldPositioner : MonoBehaviour
 {
@@ -12,6 +13,29 @@ public class HUD_3DHUDWorldPositioner : MonoBehaviour
 
 	public void SetWorldTargetPositionAndUpdate(Vector3 position, bool update)
 	{
-		throw new NotImplementedException();
+		worldTargetPosition = position;
+		if (update)
+		{
+			UpdatePosition();
+		}
+	}
+
+	public void LateUpdate()
+	{
+		UpdatePosition();
+	}
+
+	private void UpdatePosition()
+	{
+		Camera camera = Camera.main;
+		if (camera == null)
+		{
+			return;
+		}
+		Vector3 screenPoint = camera.WorldToScreenPoint(worldTargetPosition + worldTargetAdjust);
+		screenPoint.x -= 0.5f * Screen.width;
+		screenPoint.y -= 0.5f * Screen.height;
+		screenPoint.z = transform.localPosition.z;
+		transform.localPosition = screenPoint + screenPosAdjust;
 	}
 }

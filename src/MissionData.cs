@@ -8,66 +8,94 @@ public class MissionData
 {
 	public enum DisplayType
 	{
+		Normal,
 		Cartel,
 	}
 
+	public string uid;
+	public string name;
+	public int selectedStage;
+	public ServerTime startTime;
+	public ServerTime endTime;
+	public DisplayType displayType;
+	public int entryRequirementsGoldCost;
+	public bool boss;
+	public bool swat;
+	public string levelName;
+	public string description;
+	public string difficulty;
+	public string location;
+	public string stageTypeName;
+	public MetaMissionType missionType;
+	public float targetValue;
+	public float timeLimit;
+	public string[] enemyProfile;
+
 	public string UID()
 	{
-		throw new NotImplementedException();
+		return uid;
 	}
 
 	public string Name()
 	{
-		throw new NotImplementedException();
+		return name;
 	}
 
 	public int SelectedStage()
 	{
-		throw new NotImplementedException();
+		return selectedStage;
 	}
 
 	public void EnumerateStages(ServerDataManager.ServerResponseDel response)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ProfileManager>.Instance.RequestStagesData(uid, response);
 	}
 
 	public TimeSpan TimeTillStart()
 	{
-		throw new NotImplementedException();
+		if (startTime == null)
+		{
+			return TimeSpan.Zero;
+		}
+		return startTime.SpanToServer();
 	}
 
 	public ServerTime EndTime()
 	{
-		throw new NotImplementedException();
+		return endTime;
 	}
 
 	public DisplayType GetDisplayType()
 	{
-		throw new NotImplementedException();
+		return displayType;
 	}
 
 	public int EntryRequirementsGoldCost()
 	{
-		throw new NotImplementedException();
+		return entryRequirementsGoldCost;
 	}
 
 	public bool Active()
 	{
-		throw new NotImplementedException();
+		return TimeTillStart() <= TimeSpan.Zero && (endTime == null || endTime.IsInTheFuture());
 	}
 
 	public TimeSpan RemainingTime()
 	{
-		throw new NotImplementedException();
+		if (endTime == null)
+		{
+			return TimeSpan.MaxValue;
+		}
+		return endTime.SpanToServer();
 	}
 
 	public bool IsBoss()
 	{
-		throw new NotImplementedException();
+		return boss;
 	}
 
 	public bool IsSwat()
 	{
-		throw new NotImplementedException();
+		return swat;
 	}
 }

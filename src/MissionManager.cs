@@ -21,25 +21,37 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 		public int healthLossPercent;
 		public bool isPVPMission;
 		public MetaID pvpOpponentID;
+		public MetaMissionType missionType;
+		public bool bossMission;
+		public bool tutorialMission;
+		public float timeLimit;
+		public string[] enemyProfile;
 
 		public IEnumerable<EnemyCard> AllEnemyCards()
 		{
-			throw new NotImplementedException();
+			if (enemyProfile == null)
+			{
+				yield break;
+			}
+			foreach (string enemy in enemyProfile)
+			{
+				yield return new EnemyCard(enemy);
+			}
 		}
 
 		public bool IsBossMission()
 		{
-			throw new NotImplementedException();
+			return bossMission;
 		}
 
 		public bool IsTutorialMission()
 		{
-			throw new NotImplementedException();
+			return tutorialMission;
 		}
 
 		public bool MissionHasTimer()
 		{
-			throw new NotImplementedException();
+			return timeLimit > 0.0f;
 		}
 	}
 
@@ -48,20 +60,39 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 	{
 		public int TotalPlays(string missionUID)
 		{
-			throw new NotImplementedException();
+			return PlayerPrefs.GetInt("MissionPlays_" + missionUID, 0);
 		}
 
 		public int TotalWins(string missionUID)
 		{
-			throw new NotImplementedException();
+			return PlayerPrefs.GetInt("MissionWins_" + missionUID, 0);
+		}
+
+		public void RecordPlay(string missionUID, bool won)
+		{
+			PlayerPrefs.SetInt("MissionPlays_" + missionUID, TotalPlays(missionUID) + 1);
+			if (won)
+			{
+				PlayerPrefs.SetInt("MissionWins_" + missionUID, TotalWins(missionUID) + 1);
+			}
+			PlayerPrefs.Save();
 		}
 	}
+
+	private static float levelTimeRemaining;
+	private static float playerTime;
+	private static float playerTimeInIdle;
+	private static int scoreMultiplier = 1;
+	private MissionStats missionStats = new MissionStats();
+	private float playerDamage;
+	private LevelController.LevelExitReason exitReason = LevelController.LevelExitReason.none;
+
 
 	public static MissionInstance ActiveMissionInstance { get; private set; }
 
 	public static MissionData ActiveUIMissionData { get; set; }
 
-	public static CoverPoint ActiveCoverPoint { get; private set; }
+	public static CoverPoint ActiveCoverPoint { get; internal set; }
 
 	public static bool ShowDebugMenu { get; set; }
 
@@ -79,36 +110,42 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 
 	public bool GameMusicOn
 	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
+		get { return PlayerPrefs.GetInt("GameMusicOn", 1) != 0; }
+		set { PlayerPrefs.SetInt("GameMusicOn", value ? 1 : 0); PlayerPrefs.Save(); }
 	}
 
 	public bool GameSfxOn
 	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
+		get { return PlayerPrefs.GetInt("GameSfxOn", 1) != 0; }
+		set { PlayerPrefs.SetInt("GameSfxOn", value ? 1 : 0); PlayerPrefs.Save(); }
 	}
 
 	public bool LeftHandOn
 	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
+		get { return PlayerPrefs.GetInt("LeftHandOn", 0) != 0; }
+		set { PlayerPrefs.SetInt("LeftHandOn", value ? 1 : 0); PlayerPrefs.Save(); }
 	}
 
 	public bool AimAboveOn
 	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
+		get { return PlayerPrefs.GetInt("AimAboveOn", 0) != 0; }
+		set { PlayerPrefs.SetInt("AimAboveOn", value ? 1 : 0); PlayerPrefs.Save(); }
 	}
 
 	public MetaMissionType CurrentMissionType
 	{
-		get { throw new NotImplementedException(); }
+		get { return ActiveMissionInstance == null ? MetaMissionType.CrewHits : ActiveMissionInstance.missionType; }
 	}
 
 	public LevelController.LevelExitReason ExitReason
 	{
-		get { throw new NotImplementedException(); }
+		get { return exitReason; }
+		internal set { exitReason = value; }
+	}
+
+	public float PlayerDamage
+	{
+		get { return playerDamage; }
 	}
 
 	public int NumMissions
@@ -118,47 +155,68 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 
 	public static float UpdateLevelTimer()
 	{
-		throw new NotImplementedException();
+		levelTimeRemaining = Mathf.Max(0.0f, levelTimeRemaining - Time.deltaTime);
+		return levelTimeRemaining;
 	}
 
 	public static void ForceBossTimeLimitUp()
 	{
-		throw new NotImplementedException();
+		levelTimeRemaining = 0.0f;
 	}
 
 	public static void ClearScoreMultiplier()
 	{
-		throw new NotImplementedException();
+		scoreMultiplier = 1;
 	}
 
 	public static void UpdatePlayerTime()
 	{
-		throw new NotImplementedException();
+		playerTime += Time.deltaTime;
 	}
 
 	public static void UpdatePlayerTimeOutOfCover()
 	{
-		throw new NotImplementedException();
+		PlayerTimeOutOfCover += Time.deltaTime;
 	}
 
 	public static void UpdatePlayerTimeInIdle()
 	{
-		throw new NotImplementedException();
+		playerTimeInIdle += Time.deltaTime;
 	}
 
 	public static bool IsTargetMission()
 	{
-		throw new NotImplementedException();
+		if (ActiveMissionInstance == null)
+		{
+			return false;
+		}
+		switch (ActiveMissionInstance.missionType)
+		{
+		case MetaMissionType.AccuracyLimit:
+		case MetaMissionType.CollateralDamage:
+		case MetaMissionType.AmmoLimit:
+		case MetaMissionType.CoverPointTimeLimit:
+		case MetaMissionType.Destruction:
+		case MetaMissionType.RaidBossDestruction:
+		case MetaMissionType.CartelRaidBossDestruction:
+			return true;
+		}
+		return false;
 	}
 
+	/// <summary>Forgets the mission of the last profile before the game boots again.</summary>
 	public void PreBoot()
 	{
-		throw new NotImplementedException();
+		ActiveMissionInstance = null;
+		ActiveUIMissionData = null;
+		ActiveCoverPoint = null;
+		exitReason = LevelController.LevelExitReason.none;
 	}
 
+	/// <summary>Sets the audio groups to the stored settings once the game has booted.</summary>
 	public void OnBoot()
 	{
-		throw new NotImplementedException();
+		UpdateAudioState(GameMusicOn, GameSfxOn);
 	}
 
 	public MissionData Mission(string missionUID)
@@ -178,46 +236,115 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 
 	public MissionStats LocalMissionStats()
 	{
-		throw new NotImplementedException();
+		return missionStats;
 	}
 
 	public void UpdateAudioState(bool musicOn, bool sfxOn)
 	{
-		throw new NotImplementedException();
+		Fabric.EventManager.Instance.PostEvent("Group_Music", Fabric.EventAction.SetVolume, musicOn ? 1.0f : 0.0f);
+		Fabric.EventManager.Instance.PostEvent("Group_Sfx", Fabric.EventAction.SetVolume, sfxOn ? 1.0f : 0.0f);
 	}
 
 	public void RegisterPlayerDamage(float damage)
 	{
-		throw new NotImplementedException();
+		playerDamage += damage;
 	}
 
 	public void EnumerateAvailableMissions(ServerDataManager.ServerResponseDel response)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ProfileManager>.Instance.RequestGetAvailableMissions(response);
 	}
 
 	public void RequestEnterMission(string missionUID, int stage, ServerDataManager.ServerResponseDel response)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ProfileManager>.Instance.RequestPlayStage(missionUID, stage, response);
 	}
 
 	public void RequestProceedMission(string missionUID, int stage, bool skippedRequirements, int goldCost, ServerDataManager.ServerResponseDel response)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ProfileManager>.Instance.RequestPlayStageStart(delegate(bool error)
+		{
+			if (!error)
+			{
+				StartMission(missionUID, false, null);
+			}
+			response(error);
+		});
 	}
 
 	public void RequestEnterPVPMission(int baseID, ServerDataManager.ServerResponseDel response)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ProfileManager>.Instance.RequestPvPAttack(baseID, response);
 	}
 
 	public void RequestProceedPVPMission(string missionUID, MetaID opponentID, MetaUTF8String opponentName, ServerDataManager.ServerResponseDel response)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ProfileManager>.Instance.RequestPvPAttackStart(delegate(bool error)
+		{
+			if (!error)
+			{
+				StartMission(missionUID, true, opponentID);
+			}
+			response(error);
+		});
 	}
 
 	public void RequestProceedPVPTestMission(string missionUID, MetaID opponentID, ServerDataManager.ServerResponseDel response)
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ProfileManager>.Instance.RequestPlayStageStart(delegate(bool error)
+		{
+			if (!error)
+			{
+				StartMission(missionUID, false, opponentID);
+			}
+			response(error);
+		});
+	}
+
+	/// <summary>
+	/// Makes the mission instance that the level plays (its details from the mission shown in the
+	/// menus when it is this one) and clears the level's counters.
+	/// </summary>
+	internal void StartMission(string missionUID, bool isPVP, MetaID opponentID)
+	{
+		MissionInstance instance = new MissionInstance();
+		instance.missionUID = missionUID;
+		instance.missionPlays = missionStats.TotalPlays(missionUID);
+		instance.isPVPMission = isPVP;
+		instance.pvpOpponentID = opponentID;
+		TutorialEventManager.TutorialData tutorial = MonoSingletonAuto<TutorialEventManager>.Instance.GetActive("firstPlay");
+		instance.tutorialMission = tutorial != null && tutorial.data != null && tutorial.data.Length > 0 && tutorial.data[0] == missionUID;
+		MissionData data = ActiveUIMissionData;
+		if (data != null && data.UID() == missionUID)
+		{
+			instance.missionDescription = data.description;
+			instance.missionDifficulty = data.difficulty;
+			instance.missionLocation = data.location;
+			instance.stageTypeName = data.stageTypeName;
+			instance.missionType = data.missionType;
+			instance.bossMission = data.IsBoss();
+			instance.timeLimit = data.timeLimit;
+			instance.enemyProfile = data.enemyProfile;
+			if (!string.IsNullOrEmpty(data.levelName))
+			{
+				GameFlowController.LevelToLoad = data.levelName;
+			}
+		}
+		float target = (data != null && data.UID() == missionUID) ? data.targetValue : 0.0f;
+		MaxCoverTimeAllowed = (instance.missionType == MetaMissionType.CoverPointTimeLimit) ? target : 0.0f;
+		MaxCiviliansKillsAllowed = (instance.missionType == MetaMissionType.CollateralDamage) ? (int)target : 0;
+		MinPropertyDamageValue = (instance.missionType == MetaMissionType.Destruction || instance.missionType == MetaMissionType.RaidBossDestruction || instance.missionType == MetaMissionType.CartelRaidBossDestruction) ? (int)target : 0;
+		MinAccuracyRequired = (instance.missionType == MetaMissionType.AccuracyLimit) ? target : 0.0f;
+		MaxShotsAllowed = (instance.missionType == MetaMissionType.AmmoLimit) ? (int)target : 0;
+
+		ActiveMissionInstance = instance;
+		ActiveCoverPoint = null;
+		exitReason = LevelController.LevelExitReason.none;
+		levelTimeRemaining = instance.timeLimit;
+		playerTime = 0.0f;
+		playerTimeInIdle = 0.0f;
+		PlayerTimeOutOfCover = 0.0f;
+		playerDamage = 0.0f;
+		scoreMultiplier = 1;
 	}
 }

@@ -6,13 +6,17 @@ using UnityEngine;
 /// </summary>
 public class SectionController : MonoSingleton<SectionController>
 {
+	private float totalDistance;
+	private Camera attachedCamera;
+
+	/// <summary>The length of road the section covers: a vehicle at this velocity for this time.</summary>
 	public void CalculateTotalDistance(float velocity, float time)
 	{
-		throw new NotImplementedException();
+		totalDistance = velocity * time;
 	}
 
 	public void AttachCamera(Camera camera)
 	{
-		throw new NotImplementedException();
+		attachedCamera = camera;
 	}
 }
