@@ -8,6 +8,15 @@ using UnityEngine;
 public class ActionController : MonoSingleton<ActionController>
 {
 	/// <summary>
+	/// Looking itself up caches the instance, so the level modes' ValidInstance() checks see the
+	/// level's ActionController.
+	/// </summary>
+	public void Awake()
+	{
+		_ = Instance;
+	}
+
+	/// <summary>
 	/// Every cover point's action scene starts switched off: the cover point manager switches
 	/// each on when its cover point becomes active.
 	/// </summary>

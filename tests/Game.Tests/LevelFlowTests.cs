@@ -75,6 +75,7 @@ public class LevelFlowTests : EngineReset
 	{
 		CoverPoint[] covers;
 		LevelController level = MakeLevel(out covers, 2, 1);
+		Assert.True(MonoSingleton<ActionController>.ValidInstance());
 		BootToPlaying(level);
 		CoverPointManager cpm = CoverPointManager.Instance;
 
