@@ -104,12 +104,24 @@ public class LevelFlowTests : EngineReset
 	}
 
 	[Fact]
-	public void EscapePausesOnlyWhileThePauseButtonShows()
+	public void EscapeOrThePauseButtonPausesOnlyWhileTheButtonShows()
 	{
 		CoverPoint[] covers;
 		LevelController level = MakeLevel(out covers, 1);
-		new GameObject("HUD_PauseButton").AddComponent<HUD_ElementBase>();
 		new GameObject("HUD_Pause").AddComponent<HUD_ElementBase>();
+		// The pause button as its prefab holds it: a touch area that the HUD camera sees.
+		GameObject pauseButton = new GameObject("HUD_PauseButton");
+		pauseButton.AddComponent<HUD_3DPauseButton>();
+		GameObject area = new GameObject("Button");
+		area.transform.parent = pauseButton.transform;
+		area.transform.position = new Vector3(0, 0, 10);
+		Mesh quad = new Mesh();
+		quad.vertices = new Vector3[] { new Vector3(-1, -1, 0), new Vector3(1, 1, 0) };
+		area.AddComponent<MeshFilter>().mesh = quad;
+		area.AddComponent<MeshRenderer>();
+		area.AddComponent<HUD_PressHandlingSimple>().pressExtentsObject = area;
+		new GameObject("3DHUDCamera").AddComponent<Camera>();
+		HUDManager.AddHUDElement(pauseButton);
 		BootToPlaying(level);
 		PauseManager pause = MonoSingletonAuto<PauseManager>.Instance;
 
@@ -122,6 +134,7 @@ public class LevelFlowTests : EngineReset
 		LevelController.ShowPauseButton(true);
 		Input.PressKey(KeyCode.Escape);
 		PlayerLoop.RunFrame(0.1f);
+		Input.ReleaseKey(KeyCode.Escape);
 		PlayerLoop.RunFrame(0.1f);
 		Assert.True(pause.GamePaused);
 		Assert.True(HUDManager.isShowing("HUD_Pause"));
@@ -130,6 +143,12 @@ public class LevelFlowTests : EngineReset
 		PlayerLoop.RunFrame(0.1f);
 		Assert.False(pause.GamePaused);
 		Assert.False(HUDManager.isShowing("HUD_Pause"));
+
+		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0));
+		Input.PressMouseButton(0);
+		PlayerLoop.RunFrame(0.1f);
+		PlayerLoop.RunFrame(0.1f);
+		Assert.True(pause.GamePaused);
 	}
 
 	[Fact]
