@@ -134,7 +134,7 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 
 	public MetaMissionType CurrentMissionType
 	{
-		get { return ActiveMissionInstance == null ? MetaMissionType.CrewHits : ActiveMissionInstance.missionType; }
+		get { return ActiveMissionInstance.missionType; }
 	}
 
 	public LevelController.LevelExitReason ExitReason
