@@ -252,6 +252,35 @@ public class LevelFlowTests : EngineReset
 	}
 
 	[Fact]
+	public void TheCashCounterCountsToItsTargetBothWays()
+	{
+		HUD_3DCashAmount cash = new GameObject("HUD_CashAmount").AddComponent<HUD_3DCashAmount>();
+		GameObject text = new GameObject("Text:Cash");
+		text.transform.parent = cash.transform;
+		TextMesh mesh = text.AddComponent<TextMesh>();
+		text.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		cash.SetCash(0, true);
+		cash.Show(true);
+		Assert.Equal("$0", mesh.text);
+
+		cash.SetCash(40);
+		PlayerLoop.RunFrame(0.1f);
+		Assert.Equal("$2", mesh.text);
+		for (int i = 0; i < 60; i++)
+		{
+			PlayerLoop.RunFrame(0.1f);
+		}
+		Assert.Equal("$40", mesh.text);
+
+		cash.SetCash(30);
+		for (int i = 0; i < 60; i++)
+		{
+			PlayerLoop.RunFrame(0.1f);
+		}
+		Assert.Equal("$30", mesh.text);
+	}
+
+	[Fact]
 	public void TimelineHudShowsAfterItsDelayAndStops()
 	{
 		HUD_TimelineController hud = new GameObject("HUD_EnemyTarget").AddComponent<HUD_TimelineController>();
