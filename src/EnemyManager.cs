@@ -16,45 +16,214 @@ public class EnemyManager : MonoSingletonAuto<EnemyManager>
 
 	public Transform shieldPrefab;
 	public Transform shieldPrefabCrew;
+	public Transform crownPrefab;
+	public GameObject commonComponents;
+	public int enemiesDied;
+
+	private Dictionary<string, EnemyDefinition> enemyDefinitions = new Dictionary<string, EnemyDefinition>();
+	private Dictionary<string, EnemySkinGroup> skinGroups = new Dictionary<string, EnemySkinGroup>();
+	private Dictionary<string, string[]> deckSets = new Dictionary<string, string[]>();
+	private Dictionary<string, EnemyDeck> enemyDecks = new Dictionary<string, EnemyDeck>();
+	private AssetBlob enemyAssets;
 
 	public static Player GetMainPlayer()
 	{
-		throw new NotImplementedException();
+		return Player.mainPlayerStatic;
 	}
 
 	public static List<Player> GetPlayerList()
 	{
-		throw new NotImplementedException();
+		return new List<Player>((Player[])FindObjectsOfType(typeof(Player)));
 	}
 
 	public static float GetMainPlayerHealth()
 	{
-		throw new NotImplementedException();
+		Player player = GetMainPlayer();
+		if (player == null)
+		{
+			return 0f;
+		}
+		return player.GetHealth();
 	}
 
+	/// <summary>The main player's health in percent of its maximum.</summary>
 	public static float GetMainPlayerHealthPercent()
 	{
-		throw new NotImplementedException();
+		Player player = GetMainPlayer();
+		if (player == null || player.healthComponent == null)
+		{
+			return 0f;
+		}
+		return player.healthComponent.NormalisedHealth() * 100f;
 	}
 
+	/// <summary>Pulls an enemy card from the spawn's deck, makes the enemy from its definition at
+	/// the spawn point: body, health, weapons, damage, brain. False when none could be made.</summary>
 	public static bool SpawnEnemy(CharBaseSpawn spawn)
 	{
-		throw new NotImplementedException();
+		EnemyBaseSpawn enemySpawn = spawn as EnemyBaseSpawn;
+		EnemyDeck deck = Instance.EnemyDeck(spawn.enemyDeck);
+		if (enemySpawn == null || deck == null)
+		{
+			return false;
+		}
+		EnemyCard card = deck.PullCard() as EnemyCard;
+		if (card == null)
+		{
+			return false;
+		}
+		if (spawn.debugEnemyArchetype != string.Empty)
+		{
+			card = new EnemyCard(card, spawn.debugEnemyArchetype);
+		}
+		GameObject body = Instance.EnemyBody(Instance.EnemyDefinition(card.name));
+		if (body == null)
+		{
+			return false;
+		}
+		GameObject enemyObject = SceneManager.ObjectPools.Instantiate(body, spawn.transform.position, spawn.transform.rotation, null, true);
+		if (enemyObject == null)
+		{
+			return false;
+		}
+		SceneManager.AddToPartition(enemyObject, PartitionID.Enemy);
+		Instance.SetupEnemy(enemyObject, enemySpawn, card);
+		return true;
+	}
+
+	/// <summary>The deck of a deck set, made (and shuffled) on its first use.</summary>
+	public EnemyDeck EnemyDeck(string deckSetID)
+	{
+		deckSetID = deckSetID.ToLower();
+		EnemyDeck deck;
+		if (!enemyDecks.TryGetValue(deckSetID, out deck))
+		{
+			string[] cards;
+			if (!deckSets.TryGetValue(deckSetID, out cards))
+			{
+				return null;
+			}
+			deck = new EnemyDeck(cards, true);
+			enemyDecks[deckSetID] = deck;
+		}
+		return deck;
+	}
+
+	private GameObject EnemyBody(EnemyDefinition definition)
+	{
+		EnemySkinGroup skinGroup;
+		if (definition.skinGroup == null || !skinGroups.TryGetValue(definition.skinGroup, out skinGroup) || skinGroup.assetPaths == null || skinGroup.assetPaths.Length == 0)
+		{
+			return null;
+		}
+		AssetRef assetRef = AssetManager.FindAsset(skinGroup.assetPaths[UnityEngine.Random.Range(0, skinGroup.assetPaths.Length)]);
+		if (assetRef == null)
+		{
+			return null;
+		}
+		return assetRef.Asset as GameObject;
+	}
+
+	/// <summary>Sets up a spawned enemy from its card: health, aggression, damage taken, weapons
+	/// and their damage per second, and its brain.</summary>
+	public void SetupEnemy(GameObject enemyObject, EnemyBaseSpawn spawn, EnemyCard card)
+	{
+		EnemyBaseController controller = Helper.GetOrAddComponent<EnemyBaseController>(enemyObject);
+		Health health = Helper.GetOrAddComponent<Health>(enemyObject);
+		float hp = UnityEngine.Random.Range(card.HPMin, card.HPMax);
+		health.SetFullHealth(hp, hp);
+		controller.healthComponent = health;
+		controller.aggression = card.aggression / 100f;
+		controller.damageReceiveString = card.damageReceiveString;
+		controller.specialTarget = spawn.eventSpecialTarget;
+
+		foreach (CharacterBoneCollider bone in enemyObject.GetComponentsInChildren<CharacterBoneCollider>(true))
+		{
+			DamageHandlerCarrier carrier = Helper.GetOrAddComponent<DamageHandlerCarrier>(bone.gameObject);
+			if (carrier.damageHandler == null)
+			{
+				carrier.damageHandler = new DamageHandler();
+			}
+			carrier.damageHandler.ParseReceiver(card.damageReceiveString);
+		}
+
+		AIBrain brain = null;
+		if (spawn.useAIBrain)
+		{
+			brain = Helper.GetOrAddComponent<AIBrain>(enemyObject);
+			brain.enemyCard = card;
+			brain.behaviour = spawn.aiActions != string.Empty ? spawn.aiActions : card.aiType;
+			if (spawn.isBoss)
+			{
+				brain.enemyType = AIBrain.EnemyType.Boss;
+			}
+			else if (enemyObject.name.Contains("CIV"))
+			{
+				brain.enemyType = controller.IsFemale() ? AIBrain.EnemyType.CivilianFemale : AIBrain.EnemyType.CivilianMale;
+			}
+			controller.aiBrain = brain;
+		}
+		controller.SetSpawnNode(spawn);
+
+		int weaponID = controller.CheckForWeaponOverride(card.weaponID);
+		if (weaponID > 0)
+		{
+			Weapon.OwnerType ownerType = spawn.isBoss ? Weapon.OwnerType.EnemyBoss : Weapon.OwnerType.Enemy;
+			WeaponDatabase.WeaponInstance instance = WeaponDatabase.CreateWeaponInstance(weaponID);
+			GameObject weaponObject = instance != null ? MonoSingletonAuto<WeaponManager>.Instance.CreateWeapon(instance, ownerType, controller.GetCharacterTypeMask()) : null;
+			if (weaponObject != null)
+			{
+				Weapon weaponScript = weaponObject.GetComponent<Weapon>();
+				if (weaponScript != null)
+				{
+					weaponScript.attackSource = Weapon.AttackSource.Enemy;
+				}
+				controller.SetWeapon(weaponObject.transform);
+				SetWeaponDPS(weaponObject, UnityEngine.Random.Range(card.DPSMin, card.DPSMax), card.damageWeaponString);
+			}
+		}
+		controller.SetupSecondaryWeapon(card);
+		controller.PostWeaponSetup();
+		if (brain != null)
+		{
+			brain.PostWeaponAdd();
+		}
+
+		spawn.enemy = enemyObject.transform;
+		spawn.enemyController = controller;
 	}
 
 	public static void EnemyHasDied()
 	{
-		throw new NotImplementedException();
+		Instance.enemiesDied++;
 	}
 
+	/// <summary>Gives the weapon an attack handler that deals the damage per second over its rate
+	/// of fire and blast count, with the enemy's damage string.</summary>
 	public static void SetWeaponDPS(GameObject weapon, float dps, string damageString)
 	{
-		throw new NotImplementedException();
+		WeaponProjectile weaponScript = weapon.GetComponent<WeaponProjectile>();
+		if (weaponScript == null || weaponScript.WeaponDBInstance == null)
+		{
+			return;
+		}
+		float shotsPerSecond = Mathf.Max(weaponScript.WeaponDBInstance.bulletsPerSecond, 0.0001f);
+		int blasts = Mathf.Max(weaponScript.WeaponDBInstance.blastCount, 1);
+		string attackString = "BASE=" + (dps / shotsPerSecond / blasts).ToString(System.Globalization.CultureInfo.InvariantCulture);
+		if (!string.IsNullOrEmpty(damageString))
+		{
+			attackString += " " + damageString;
+		}
+		DamageHandler handler = new DamageHandler();
+		weaponScript.attackDamageHandler = handler;
+		attackString = MonoSingletonAuto<MetaAbilityManager>.Instance.ModifyEnemyDamageString(attackString, weaponScript);
+		handler.ParseAttacker(attackString, weaponScript.WeaponDBInstance);
+		handler.ParseConditionStrings();
 	}
 
 	public void RegisterCommonComponents(GameObject commonComponents)
 	{
-		throw new NotImplementedException();
+		this.commonComponents = commonComponents;
 	}
 
 	public void RegisterShieldPrefabs(Transform shield, Transform shieldCrew)
@@ -65,31 +234,118 @@ public class EnemyManager : MonoSingletonAuto<EnemyManager>
 
 	public void RegisterCrown(Transform crown)
 	{
-		throw new NotImplementedException();
+		crownPrefab = crown;
 	}
 
+	/// <summary>Whether this shot of an enemy of this accuracy (0 to 100 percent) hits the player.</summary>
 	public bool TimeToHitPlayer(float accuracy)
 	{
-		throw new NotImplementedException();
+		return UnityEngine.Random.Range(0f, 100f) < accuracy;
 	}
 
+	/// <summary>The definition of an enemy archetype; an unknown one has no weapons and no damage
+	/// string.</summary>
 	public EnemyDefinition EnemyDefinition(string definitionName)
 	{
-		throw new NotImplementedException();
+		EnemyDefinition definition;
+		if (definitionName != null && enemyDefinitions.TryGetValue(definitionName.ToLower(), out definition))
+		{
+			return definition;
+		}
+		definition = new EnemyDefinition();
+		definition.friendlyID = definitionName;
+		return definition;
 	}
 
 	public IEnumerator LoadEnemies_Async()
 	{
-		throw new NotImplementedException();
+		enemyAssets = new AssetBlob();
+		if (MissionManager.ActiveMissionInstance != null)
+		{
+			foreach (EnemyCard card in MissionManager.ActiveMissionInstance.AllEnemyCards())
+			{
+				EnemySkinGroup skinGroup;
+				string group = EnemyDefinition(card.name).skinGroup;
+				if (group != null && skinGroups.TryGetValue(group, out skinGroup) && skinGroup.assetPaths != null)
+				{
+					enemyAssets.AddAssets(skinGroup.assetPaths);
+				}
+			}
+		}
+		yield return StartCoroutine(enemyAssets.LoadAndYield(true));
 	}
 
 	public IEnumerator UnloadEnemies_Async()
 	{
-		throw new NotImplementedException();
+		if (enemyAssets != null)
+		{
+			enemyAssets.Unload();
+			enemyAssets = null;
+		}
+		yield break;
 	}
 
+	/// <summary>Requests the enemy definitions, skin groups and deck sets.</summary>
 	public void LoadData()
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("EnemyDefinitions.JSON", LoadEnemyDefinitions);
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("EnemySkinGroups.JSON", LoadSkinGroups);
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("EnemyDeckSets.JSON", LoadDeckSets);
+	}
+
+	public bool LoadEnemyDefinitions(string data)
+	{
+		try
+		{
+			Dictionary<string, EnemyDefinition> table = new Dictionary<string, EnemyDefinition>();
+			foreach (EnemyDefinition definition in ZalleLix.ToObject<List<EnemyDefinition>>(data, ZalleLix.JsonLib.FastJson))
+			{
+				table[definition.friendlyID.ToLower()] = definition;
+			}
+			enemyDefinitions = table;
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public bool LoadSkinGroups(string data)
+	{
+		try
+		{
+			Dictionary<string, EnemySkinGroup> table = new Dictionary<string, EnemySkinGroup>();
+			foreach (EnemySkinGroup group in ZalleLix.ToObject<List<EnemySkinGroup>>(data, ZalleLix.JsonLib.FastJson))
+			{
+				table[group.groupKey] = group;
+			}
+			skinGroups = table;
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	/// <summary>Each deck set lists the enemy cards (their profile strings) of one deck.</summary>
+	public bool LoadDeckSets(string data)
+	{
+		try
+		{
+			Dictionary<string, string[]> table = new Dictionary<string, string[]>();
+			foreach (EnemyDeckSet deckSet in ZalleLix.ToObject<List<EnemyDeckSet>>(data, ZalleLix.JsonLib.FastJson))
+			{
+				table[deckSet.deckSetID.ToLower()] = deckSet.decks;
+			}
+			deckSets = table;
+			enemyDecks = new Dictionary<string, EnemyDeck>();
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+		return true;
 	}
 }

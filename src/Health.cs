@@ -14,53 +14,88 @@ public class Health : MonoBehaviour
 
 	public float MaxHealth { get; private set; }
 
+	private int dynamicMode;
+	private int deathFrame = -1;
+
 	public bool IsDead()
 	{
-		throw new NotImplementedException();
+		return health <= 0f;
 	}
 
+	/// <summary>Alive, or died in this frame (so the killing hit still lands).</summary>
 	public bool WasRecentlyAlive()
 	{
-		throw new NotImplementedException();
+		return MaxHealth > 0f && (!IsDead() || deathFrame == Time.frameCount);
 	}
 
 	public float NormalisedHealth()
 	{
-		throw new NotImplementedException();
+		if (MaxHealth <= 0f)
+		{
+			return 0f;
+		}
+		return health / MaxHealth;
 	}
 
 	public void SetDamage(float damage)
 	{
-		throw new NotImplementedException();
+		if (IsDead())
+		{
+			return;
+		}
+		health -= damage;
+		if (IsDead())
+		{
+			deathFrame = Time.frameCount;
+			if (onDeathEvent != null)
+			{
+				onDeathEvent();
+			}
+		}
 	}
 
-	public void SetFullHealth(float baseHealth, float multiplier)
+	/// <summary>Sets the current health and the maximum it may reach (the player passes its
+	/// profile health and its health attribute).</summary>
+	public void SetFullHealth(float baseHealth, float maxHealth)
 	{
-		throw new NotImplementedException();
+		MaxHealth = Mathf.Max(baseHealth, maxHealth);
+		health = baseHealth;
 	}
 
 	public void IncrementHealth(float amount)
 	{
-		throw new NotImplementedException();
+		if (IsDead())
+		{
+			return;
+		}
+		health = Mathf.Min(health + amount, MaxHealth);
 	}
 
 	public void Reset()
 	{
-		throw new NotImplementedException();
+		health = MaxHealth;
+		deathFrame = -1;
 	}
 
 	public void MakeDynamic(int mode)
 	{
-		throw new NotImplementedException();
+		dynamicMode = mode;
 	}
 
 	public void ClearHealthBar()
 	{
-		throw new NotImplementedException();
+		if (EnemyHealthBar != null)
+		{
+			EnemyHealthBar.gameObject.SetActive(false);
+		}
 	}
 
 	public void DestroyHudIcons()
 	{
-		throw new NotImplementedException();
+		if (EnemyHealthBar != null)
+		{
+			Destroy(EnemyHealthBar.gameObject);
+			EnemyHealthBar = null;
+		}
 	}
 }

@@ -6,8 +6,19 @@ using UnityEngine;
 /// </summary>
 public class HelicopterBoss : MonoBehaviour
 {
+	public int stage;
+	public GameObject[] stageObjects;
+
+	/// <summary>One crew member died: the next stage; only its object is shown.</summary>
 	public void IncrementStage()
 	{
-		throw new NotImplementedException();
+		stage++;
+		for (int i = 0; stageObjects != null && i < stageObjects.Length; i++)
+		{
+			if (stageObjects[i] != null)
+			{
+				stageObjects[i].SetActive(i == stage);
+			}
+		}
 	}
 }

@@ -34,13 +34,26 @@ public class HitInfo
 	public bool noXP;
 	public int partScore;
 
+	private float damage;
+
 	public void SetDamage(float damage)
 	{
-		throw new NotImplementedException();
+		this.damage = damage;
 	}
 
+	/// <summary>The damage of this hit: the attacker's resolved damage where it has a handler,
+	/// else the damage set, then scaled by the receiver's handler.</summary>
 	public float GetHitDamage()
 	{
-		throw new NotImplementedException();
+		float hitDamage = damage;
+		if (attackDamageHandler != null)
+		{
+			hitDamage = attackDamageHandler.GetResolvedDamage();
+		}
+		if (receiverDamageHandler != null)
+		{
+			hitDamage = receiverDamageHandler.ApplyReceiver(hitDamage);
+		}
+		return hitDamage;
 	}
 }

@@ -9,8 +9,28 @@ public class ShieldController : MonoBehaviour
 	public AIAction_Shield aiActionShield;
 	public float damage;
 
+	/// <summary>A hit on the shield's collider: its damage (its health) goes down; at zero the
+	/// shield action drops it.</summary>
+	public void Hit(HitInfo hitInfo)
+	{
+		if (aiActionShield == null)
+		{
+			return;
+		}
+		damage -= hitInfo.GetHitDamage();
+		if (damage <= 0f)
+		{
+			aiActionShield.ShieldDestroyed();
+		}
+		else
+		{
+			aiActionShield.ShieldDamaged();
+		}
+	}
+
 	public void DetachShield()
 	{
-		throw new NotImplementedException();
+		transform.parent = null;
+		aiActionShield = null;
 	}
 }

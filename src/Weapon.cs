@@ -45,27 +45,30 @@ public abstract class Weapon : MonoBehaviour
 
 	protected virtual void Awake()
 	{
-		throw new NotImplementedException();
+		StatIndex = -1;
 	}
 
 	protected virtual void Start()
 	{
-		throw new NotImplementedException();
 	}
 
 	protected virtual void Update()
 	{
-		throw new NotImplementedException();
+		logicController.UpdateController();
 	}
 
 	public void BindWeaponDB(WeaponDatabase.WeaponInstance weaponInstance)
 	{
-		throw new NotImplementedException();
+		WeaponDBInstance = weaponInstance;
 	}
 
+	/// <summary>Registers the weapon (and the weapons under the object) for shot statistics.</summary>
 	public void RegisterWeapon(GameObject weaponObject)
 	{
-		throw new NotImplementedException();
+		foreach (Weapon weapon in weaponObject.GetComponentsInChildren<Weapon>(true))
+		{
+			weapon.StatIndex = WeaponStatManager.RegisterWeapon(weapon);
+		}
 	}
 
 	public void SetIsCraftWeapon(bool craftWeapon, int abilityCardID)
@@ -81,32 +84,51 @@ public abstract class Weapon : MonoBehaviour
 
 	public WeaponDatabase.AmmoType GetAmmoType()
 	{
-		throw new NotImplementedException();
+		return WeaponDBInstance.ammoType;
+	}
+
+	/// <summary>A stat of the record, or as the attack damage handler (seeded from the record,
+	/// changed by parts and cards) resolves it.</summary>
+	private float ResolvedStat(string statName, float baseValue)
+	{
+		if (attackDamageHandler != null)
+		{
+			float resolved = attackDamageHandler.GetResolvedDamage(statName);
+			if (resolved > 0f)
+			{
+				return resolved;
+			}
+		}
+		return baseValue;
 	}
 
 	public virtual int GetClipCapacity(bool bBaseCapacity = false, bool flashCard = true)
 	{
-		throw new NotImplementedException();
+		if (bBaseCapacity)
+		{
+			return WeaponDBInstance.clipCapacity;
+		}
+		return (int)ResolvedStat("clip", WeaponDBInstance.clipCapacity);
 	}
 
 	public float GetReloadTime()
 	{
-		throw new NotImplementedException();
+		return ResolvedStat("reload", WeaponDBInstance.reloadTime);
 	}
 
 	public float GetBulletsPerSecond()
 	{
-		throw new NotImplementedException();
+		return ResolvedStat("rof", WeaponDBInstance.bulletsPerSecond);
 	}
 
 	public float GetBulletLifetime()
 	{
-		throw new NotImplementedException();
+		return WeaponDBInstance.bulletLifetime;
 	}
 
 	public float GetBulletSpeed()
 	{
-		throw new NotImplementedException();
+		return WeaponDBInstance.bulletSpeed;
 	}
 
 	protected void RegisterLogicMode(int mode, LogicModeBase.BeginDelegate begin, LogicModeBase.UpdateDelegate update, LogicModeBase.EndDelegate end, LogicModeBase.ChangeDelegate change)
