@@ -35,11 +35,15 @@ public class CharacterCombatTests : EngineReset
 		return enemy;
 	}
 
+	// The level's AI managers (the brain registry and presets, and the alerts), under the level root.
 	static AIBrainManager BrainManager(params string[] animControllers)
 	{
 		GameObject level = new GameObject("Level");
 		GameObject go = new GameObject("AIBrainManager");
 		go.transform.parent = level.transform;
+		GameObject alerts = new GameObject("AIAlertManager");
+		alerts.transform.parent = level.transform;
+		alerts.AddComponent<AIAlertManager>();
 		AIBrainManager manager = go.AddComponent<AIBrainManager>();
 		foreach (string controllerName in animControllers)
 		{
@@ -135,9 +139,6 @@ public class CharacterCombatTests : EngineReset
 	public void F9_F13_F16_AKillingHitRaisesTheDeathEventOnceAndTheDeathActionRemovesTheBrain()
 	{
 		BrainManager();
-		GameObject alerts = new GameObject("AIAlertManager");
-		alerts.transform.parent = new GameObject("Level2").transform;
-		alerts.AddComponent<AIAlertManager>();
 		EnemyBaseController enemy = Enemy("Grunt", new Vector3(0f, 0f, 10f), 50f, "BASE%100");
 		AIBrain brain = Brain(enemy, "hit death");
 		HelicopterBoss heli = new GameObject("Heli").AddComponent<HelicopterBoss>();
@@ -202,7 +203,11 @@ public class CharacterCombatTests : EngineReset
 	public void F14_PresetsGiveTheBrainItsAnimSetAndThreatAndAnUnknownPresetNothing()
 	{
 		BrainManager("Enemy_Melee", "Enemy_Shield", "Enemy_HeavyWeaponStrafe");
-		AIBrain melee = Brain(Enemy("Grunt", Vector3.zero, 100f, string.Empty), "Melee");
+		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
+		spawn.spawnTime = 1000f;
+		EnemyBaseController meleeEnemy = Enemy("Grunt", Vector3.zero, 100f, string.Empty);
+		AIBrain melee = Brain(meleeEnemy, "Melee");
+		meleeEnemy.SetSpawnNode(spawn);
 		AIBrain shield = Brain(Enemy("Grunt Shield", new Vector3(3f, 0f, 0f), 100f, string.Empty), "heavyorshield");
 		AIBrain unknown = Brain(Enemy("Grunt 2", new Vector3(6f, 0f, 0f), 100f, string.Empty), "nosuchpreset");
 		Run(2);
@@ -253,9 +258,6 @@ public class CharacterCombatTests : EngineReset
 	public void F17_AnAlerterAlertsTheBrainsInItsRadiusThatListenToItsType()
 	{
 		BrainManager();
-		GameObject alertsObject = new GameObject("AIAlertManager");
-		alertsObject.transform.parent = new GameObject("Level2").transform;
-		alertsObject.AddComponent<AIAlertManager>();
 		AIBrain near = Brain(Enemy("Near", new Vector3(1f, 0f, 0f), 100f, string.Empty), "alert");
 		AIBrain far = Brain(Enemy("Far", new Vector3(30f, 0f, 0f), 100f, string.Empty), "alert");
 		AIBrain deaf = Brain(Enemy("Deaf", new Vector3(-1f, 0f, 0f), 100f, string.Empty), "alert");
