@@ -33,7 +33,7 @@ public class EnemyManager : MonoSingletonAuto<EnemyManager>
 
 	public static List<Player> GetPlayerList()
 	{
-		return new List<Player>((Player[])FindObjectsOfType(typeof(Player)));
+		return new List<Player>(FindObjectsOfType<Player>());
 	}
 
 	public static float GetMainPlayerHealth()

@@ -24,7 +24,7 @@ public class PVPEnemyTriggerMarkerManager : MonoSingletonAuto<PVPEnemyTriggerMar
 		}
 		List<PVPEnemyTriggerMarker> free = new List<PVPEnemyTriggerMarker>();
 		List<PVPEnemyTriggerMarker> matching = new List<PVPEnemyTriggerMarker>();
-		foreach (PVPEnemyTriggerMarker marker in (PVPEnemyTriggerMarker[])FindObjectsOfType(typeof(PVPEnemyTriggerMarker)))
+		foreach (PVPEnemyTriggerMarker marker in FindObjectsOfType<PVPEnemyTriggerMarker>())
 		{
 			if (taken.Contains(marker))
 			{

@@ -332,4 +332,69 @@ public class CharacterCombatTests : EngineReset
 		Run(1);
 		Assert.Single(TargetMarkerManager.GetTargetMarkerList(TargetMarker.TargetType.Enemy));
 	}
+
+	[Fact]
+	public void F7_AnExplosionHurtsTheTargetsOfItsTypeFullyInsideItsRadiusLessToTheOuterRadiusAndNoneBeyond()
+	{
+		EnemyBaseController near = Enemy("Near", new Vector3(1f, 0f, 0f), 100f, string.Empty);
+		EnemyBaseController edge = Enemy("Edge", new Vector3(3f, 0f, 0f), 100f, string.Empty);
+		EnemyBaseController far = Enemy("Far", new Vector3(6f, 0f, 0f), 100f, string.Empty);
+		Run(1);
+
+		// as WeaponThrown sets up the explosion it spawns
+		SplashDamage splash = new GameObject("Explosion").AddComponent<SplashDamage>();
+		splash.SetSplashDamage(40f);
+		splash.radius = 2f;
+		splash.radiusOuter = 4f;
+		splash.SetTargetType(TargetMarker.TargetType.Enemy);
+		Run(2);
+
+		Assert.Equal(60f, near.GetHealth());
+		Assert.Equal(80f, edge.GetHealth());
+		Assert.Equal(100f, far.GetHealth());
+
+		SplashDamage other = new GameObject("Explosion 2").AddComponent<SplashDamage>();
+		other.SetSplashDamage(40f);
+		other.radius = 2f;
+		other.SetTargetType(TargetMarker.TargetType.Player);
+		Run(1);
+		Assert.Equal(60f, near.GetHealth());
+	}
+
+	[Fact]
+	public void F6_TheScopeZoomsInOverItsZoomTimeIsReadyToFireThenZoomsOutAndHides()
+	{
+		GameObject go = new GameObject("ScopeCamera");
+		Camera camera = go.AddComponent<Camera>();
+		camera.enabled = false;
+		ScopeCamera scope = go.AddComponent<ScopeCamera>();
+		scope.camera = camera;
+		scope.zoomFieldOfView = 20f;
+		scope.zoomTime = 0.2f;
+		scope.vInitialWorldLookAtPosition = new Vector3(0f, 0f, 10f);
+		Assert.False(scope.InZoom());
+
+		scope.ActivateScopeCamera();
+		Run(2);
+		Assert.True(scope.InZoom());
+		Assert.False(scope.IsReadyToFire());
+		Assert.Equal(40f, camera.fieldOfView, 3);
+		Run(2);
+		Assert.True(scope.IsReadyToFire());
+		Assert.Equal(20f, camera.fieldOfView, 3);
+
+		scope.AdjustAiming(new Vector3(0.25f, 0f, 0f));
+		Assert.True(camera.transform.forward.x > 0.05f);
+		scope.SetCameraRecoilAnimations(go.AddComponent<Animation>());
+		scope.Fire();
+
+		scope.DeactivateScopeCamera();
+		Assert.False(scope.IsReadyToFire());
+		Run(1);
+		Assert.True(scope.InZoom());
+		Run(4);
+		Assert.False(scope.InZoom());
+		Assert.False(camera.enabled);
+		Assert.Equal(60f, camera.fieldOfView, 3);
+	}
 }
