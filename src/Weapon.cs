@@ -123,12 +123,12 @@ public abstract class Weapon : MonoBehaviour
 
 	public float GetBulletLifetime()
 	{
-		return WeaponDBInstance.bulletLifetime;
+		return ResolvedStat("life", WeaponDBInstance.bulletLifetime);
 	}
 
 	public float GetBulletSpeed()
 	{
-		return WeaponDBInstance.bulletSpeed;
+		return ResolvedStat("speed", WeaponDBInstance.bulletSpeed);
 	}
 
 	protected void RegisterLogicMode(int mode, LogicModeBase.BeginDelegate begin, LogicModeBase.UpdateDelegate update, LogicModeBase.EndDelegate end, LogicModeBase.ChangeDelegate change)

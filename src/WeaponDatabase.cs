@@ -87,29 +87,91 @@ public class WeaponDatabase : MonoSingletonAuto<WeaponDatabase>
 		get { return 9999999; }
 	}
 
+	private static List<WeaponBaseCardDefinition> baseCards;
+	private static List<WeaponCraftPartCardDefinition> craftParts;
+
+	/// <summary>Requests the weapon card data: the base weapons and their craft parts.</summary>
 	public static void LoadData()
 	{
-		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistWeaponBaseCards.JSON", LoadWeaponData);
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistWeaponBaseCards.JSON", LoadBaseCards);
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistWeaponCraftPartCards.JSON", LoadCraftParts);
 	}
 
-	/// <summary>Reads the weapon records of the weapon card data, keyed by external ID.</summary>
-	public static bool LoadWeaponData(string data)
+	public static bool LoadBaseCards(string data)
 	{
 		try
 		{
-			List<WeaponDBItem> items = ZalleLix.ToObject<List<WeaponDBItem>>(data, ZalleLix.JsonLib.FastJson);
-			Dictionary<int, WeaponDBItem> table = new Dictionary<int, WeaponDBItem>();
-			foreach (WeaponDBItem item in items)
-			{
-				table[item.externalID] = item;
-			}
-			weapons = table;
+			baseCards = ZalleLix.ToObject<List<WeaponBaseCardDefinition>>(data, ZalleLix.JsonLib.FastJson);
 		}
 		catch (Exception)
 		{
 			return false;
 		}
+		BuildCraftWeapons();
 		return true;
+	}
+
+	public static bool LoadCraftParts(string data)
+	{
+		try
+		{
+			craftParts = ZalleLix.ToObject<List<WeaponCraftPartCardDefinition>>(data, ZalleLix.JsonLib.FastJson);
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+		BuildCraftWeapons();
+		return true;
+	}
+
+	/// <summary>Once both files are in: one record per base weapon, under the craft weapon ID of
+	/// its type, its stats resolved from the damage strings of its initial craft parts.</summary>
+	private static void BuildCraftWeapons()
+	{
+		if (baseCards == null || craftParts == null)
+		{
+			return;
+		}
+		Dictionary<int, WeaponDBItem> table = new Dictionary<int, WeaponDBItem>();
+		foreach (WeaponBaseCardDefinition card in baseCards)
+		{
+			int externalID = MonoSingletonAuto<MetaWeaponManager>.Instance.CraftWeaponDBidFromType(card.type);
+			if (externalID < 0)
+			{
+				continue;
+			}
+			string damage = string.Empty;
+			foreach (WeaponCraftPartCardDefinition part in craftParts)
+			{
+				if (card.initialCraftParts != null && Array.IndexOf(card.initialCraftParts, part.friendlyID) >= 0 && !string.IsNullOrEmpty(part.damageString))
+				{
+					damage += " " + part.damageString;
+				}
+			}
+			DamageHandler stats = new DamageHandler();
+			stats.ParseAttacker(damage, null);
+
+			WeaponDBItem item = new WeaponDBItem();
+			item.externalID = externalID;
+			item.name = card.friendlyID;
+			item.type = Enum.IsDefined(typeof(WeaponType), card.type) ? (WeaponType)Enum.Parse(typeof(WeaponType), card.type) : WeaponType.Undefined;
+			item.ammoType = AmmoType.Normal;
+			item.fireType = Enum.IsDefined(typeof(WeaponProjectile.FireMode), card.type) ? (int)Enum.Parse(typeof(WeaponProjectile.FireMode), card.type) : (int)WeaponProjectile.FireMode.Single;
+			item.animType = Enum.IsDefined(typeof(WeaponResourceHolder.AnimControllerType), card.type) ? card.type : WeaponResourceHolder.AnimControllerType.Regular.ToString();
+			item.projectileSet = WeaponResourceHolder.ProjectileSetTypes.Set_AR.ToString();
+			item.prefabPath = string.Empty;
+			item.bulletAttack = stats.GetResolvedDamage("base");
+			item.clipCapacity = (int)stats.GetResolvedDamage("clip");
+			item.reloadTime = stats.GetResolvedDamage("reload");
+			item.bulletsPerSecond = stats.GetResolvedDamage("rof");
+			item.bulletSpeed = stats.GetResolvedDamage("speed");
+			item.bulletLifetime = stats.GetResolvedDamage("life");
+			item.burstCount = 1;
+			item.blastCount = 1;
+			table[externalID] = item;
+		}
+		weapons = table;
 	}
 
 	public static WeaponDBItem GetWeaponByID(int externalID)

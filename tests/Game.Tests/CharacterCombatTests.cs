@@ -277,7 +277,13 @@ public class CharacterCombatTests : EngineReset
 	[Fact]
 	public void F5_AClipEmptiesAndTheReloadRefillsItAfterTheReloadTimeOfTheData()
 	{
-		Assert.True(WeaponDatabase.LoadWeaponData("[{\"externalID\":2001,\"name\":\"SMG\",\"fireType\":2,\"clipCapacity\":3,\"reloadTime\":0.5,\"bulletsPerSecond\":10,\"blastCount\":1,\"animType\":\"Rifle\",\"projectileSet\":\"Set_AR\"}]"));
+		Assert.True(WeaponDatabase.LoadBaseCards("[{\"externalID\":3003,\"friendlyID\":\"weaponAutomatic\",\"type\":\"Automatic\",\"initialCraftParts\":[\"craftAutoBarrel\",\"craftAutoMagazine\",\"craftAutoStock\"]}]"));
+		Assert.Null(WeaponDatabase.GetWeaponByID(1103));
+		Assert.False(WeaponDatabase.LoadCraftParts("{broken"));
+		Assert.True(WeaponDatabase.LoadCraftParts("[{\"friendlyID\":\"craftAutoBarrel\",\"damageString\":\"BASE=15\"},{\"friendlyID\":\"craftAutoMagazine\",\"damageString\":\"clip=3 reload=0.5\"},{\"friendlyID\":\"craftAutoStock\",\"damageString\":\"rof=10\"},{\"friendlyID\":\"craftPistolStock\",\"damageString\":\"rof=2\"}]"));
+		WeaponDatabase.WeaponInstance instance = WeaponDatabase.CreateWeaponInstance(1103);
+		Assert.Equal(15f, instance.bulletAttack);
+		Assert.True(instance.CraftWeapon());
 		EnemyBaseController enemy = Enemy("Grunt", Vector3.zero, 100f, string.Empty);
 		GameObject weaponObject = new GameObject("Weapon");
 		WeaponProjectile weapon = weaponObject.AddComponent<WeaponProjectile>();
@@ -285,7 +291,7 @@ public class CharacterCombatTests : EngineReset
 		weapon.doMuzzleFlash = false;
 		// as WeaponManager.BindWeaponPackage binds a weapon
 		weapon.ownerType = Weapon.OwnerType.Enemy;
-		weapon.BindWeaponDB(WeaponDatabase.CreateWeaponInstance(2001));
+		weapon.BindWeaponDB(instance);
 		weapon.RegisterWeapon(weaponObject);
 		enemy.SetWeapon(weaponObject.transform);
 		Run(1);
