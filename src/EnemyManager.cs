@@ -285,61 +285,44 @@ public class EnemyManager : MonoSingletonAuto<EnemyManager>
 		yield break;
 	}
 
-	/// <summary>Requests the enemy definitions, skin groups and deck sets.</summary>
+	/// <summary>The enemy data file: archetype definitions, skin groups and deck sets.</summary>
+	private class EnemyData
+	{
+		public List<EnemyDefinition> enemyDefinitions;
+		public List<EnemySkinGroup> enemySkinGroups;
+		public List<EnemyDeckSet> enemyDeckSets;
+	}
+
 	public void LoadData()
 	{
-		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("EnemyDefinitions.JSON", LoadEnemyDefinitions);
-		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("EnemySkinGroups.JSON", LoadSkinGroups);
-		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("EnemyDeckSets.JSON", LoadDeckSets);
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("EnemyData.JSON", LoadEnemyData);
 	}
 
-	public bool LoadEnemyDefinitions(string data)
+	/// <summary>Reads the enemy data; each deck set lists the enemy cards (their profile strings)
+	/// of one deck, dealt on its first use.</summary>
+	public bool LoadEnemyData(string data)
 	{
 		try
 		{
-			Dictionary<string, EnemyDefinition> table = new Dictionary<string, EnemyDefinition>();
-			foreach (EnemyDefinition definition in ZalleLix.ToObject<List<EnemyDefinition>>(data, ZalleLix.JsonLib.FastJson))
+			EnemyData enemyData = ZalleLix.ToObject<EnemyData>(data, ZalleLix.JsonLib.FastJson);
+			Dictionary<string, EnemyDefinition> definitions = new Dictionary<string, EnemyDefinition>();
+			foreach (EnemyDefinition definition in enemyData.enemyDefinitions)
 			{
-				table[definition.friendlyID.ToLower()] = definition;
+				definitions[definition.friendlyID.ToLower()] = definition;
 			}
-			enemyDefinitions = table;
-		}
-		catch (Exception)
-		{
-			return false;
-		}
-		return true;
-	}
-
-	public bool LoadSkinGroups(string data)
-	{
-		try
-		{
-			Dictionary<string, EnemySkinGroup> table = new Dictionary<string, EnemySkinGroup>();
-			foreach (EnemySkinGroup group in ZalleLix.ToObject<List<EnemySkinGroup>>(data, ZalleLix.JsonLib.FastJson))
+			Dictionary<string, EnemySkinGroup> groups = new Dictionary<string, EnemySkinGroup>();
+			foreach (EnemySkinGroup group in enemyData.enemySkinGroups)
 			{
-				table[group.groupKey] = group;
+				groups[group.groupKey] = group;
 			}
-			skinGroups = table;
-		}
-		catch (Exception)
-		{
-			return false;
-		}
-		return true;
-	}
-
-	/// <summary>Each deck set lists the enemy cards (their profile strings) of one deck.</summary>
-	public bool LoadDeckSets(string data)
-	{
-		try
-		{
-			Dictionary<string, string[]> table = new Dictionary<string, string[]>();
-			foreach (EnemyDeckSet deckSet in ZalleLix.ToObject<List<EnemyDeckSet>>(data, ZalleLix.JsonLib.FastJson))
+			Dictionary<string, string[]> decks = new Dictionary<string, string[]>();
+			foreach (EnemyDeckSet deckSet in enemyData.enemyDeckSets)
 			{
-				table[deckSet.deckSetID.ToLower()] = deckSet.decks;
+				decks[deckSet.deckSetID.ToLower()] = deckSet.decks;
 			}
-			deckSets = table;
+			enemyDefinitions = definitions;
+			skinGroups = groups;
+			deckSets = decks;
 			enemyDecks = new Dictionary<string, EnemyDeck>();
 		}
 		catch (Exception)

@@ -167,9 +167,9 @@ public class CharacterCombatTests : EngineReset
 	public void F12_F13_DecksPullByFrequencyTakeBuffsAndSetUpTheEnemyFromItsCard()
 	{
 		EnemyManager manager = EnemyManager.Instance;
-		Assert.True(manager.LoadEnemyDefinitions("[{\"friendlyID\":\"Grunt\",\"weaponExternalID\":[1001,1002],\"damageReceiveString\":\"BASE%80\"}]"));
-		Assert.False(manager.LoadDeckSets("not json"));
-		Assert.True(manager.LoadDeckSets("[{\"deckSetID\":\"Street\",\"decks\":[\"enemy:grunt|H:100|DPS:10|FRQ:1|AI:melee|DFDK:thugs\",\"enemy:heavy|H:300|FRQ:0\"]}]"));
+		Assert.False(manager.LoadEnemyData("not json"));
+		Assert.True(manager.LoadEnemyData("{\"enemyDefinitions\":[{\"friendlyID\":\"Grunt\",\"weaponExternalID\":[1001,1002],\"damageReceiveString\":\"BASE%80\"}],\"enemySkinGroups\":[],"
+			+ "\"enemyDeckSets\":[{\"deckSetID\":\"Street\",\"decks\":[\"enemy:grunt|H:100|DPS:10|FRQ:1|AI:melee|DFDK:thugs\",\"enemy:heavy|H:300|FRQ:0\"]}]}"));
 
 		EnemyDeck deck = manager.EnemyDeck("street");
 		Assert.Null(manager.EnemyDeck("nowhere"));
