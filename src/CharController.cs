@@ -42,10 +42,6 @@ public abstract class CharController : MonoBehaviour
 
 	protected virtual void Start()
 	{
-		if (anim == null)
-		{
-			anim = GetComponent<Animator>();
-		}
 		if (healthComponent == null)
 		{
 			healthComponent = GetComponent<Health>();
@@ -53,14 +49,6 @@ public abstract class CharController : MonoBehaviour
 		if (aiBrain == null)
 		{
 			aiBrain = GetComponent<AIBrain>();
-		}
-		if (headBone == null)
-		{
-			headBone = SearchHierarchyForBone(transform, "Head");
-		}
-		if (transformLeftFoot == null)
-		{
-			transformLeftFoot = SearchHierarchyForBone(transform, "L_Foot");
 		}
 	}
 
@@ -209,11 +197,16 @@ public abstract class CharController : MonoBehaviour
 		return healthComponent.health;
 	}
 
+	/// <summary>The head bone, looked up (with the left foot) in the body once it is there.</summary>
 	public Transform GetHead()
 	{
 		if (headBone == null)
 		{
 			headBone = SearchHierarchyForBone(transform, "Head");
+		}
+		if (transformLeftFoot == null)
+		{
+			transformLeftFoot = SearchHierarchyForBone(transform, "L_Foot");
 		}
 		return headBone;
 	}

@@ -133,6 +133,7 @@ public class EnemyManager : MonoSingletonAuto<EnemyManager>
 		float hp = UnityEngine.Random.Range(card.HPMin, card.HPMax);
 		health.SetFullHealth(hp, hp);
 		controller.healthComponent = health;
+		controller.anim = enemyObject.GetComponent<Animator>();
 		controller.aggression = card.aggression / 100f;
 		controller.damageReceiveString = card.damageReceiveString;
 		controller.specialTarget = spawn.eventSpecialTarget;

@@ -20,7 +20,7 @@ public class CharacterCombatTests : EngineReset
 	{
 		GameObject go = new GameObject(name);
 		go.transform.position = position;
-		go.AddComponent<Animator>();
+		Animator animator = go.AddComponent<Animator>();
 		Health health = go.AddComponent<Health>();
 		health.SetFullHealth(hp, hp);
 		GameObject body = new GameObject("Body");
@@ -32,6 +32,7 @@ public class CharacterCombatTests : EngineReset
 		body.AddComponent<CharacterBoneCollider>();
 		EnemyBaseController enemy = go.AddComponent<EnemyBaseController>();
 		enemy.healthComponent = health;
+		enemy.anim = animator;
 		return enemy;
 	}
 
