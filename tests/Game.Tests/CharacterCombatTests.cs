@@ -137,7 +137,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F9_F13_F16_AKillingHitRaisesTheDeathEventOnceAndTheDeathActionRemovesTheBrain()
+	public void F13_F16_AKillingHitRaisesTheDeathEventOnceAndTheDeathActionRemovesTheBrain()
 	{
 		BrainManager();
 		EnemyBaseController enemy = Enemy("Grunt", new Vector3(0f, 0f, 10f), 50f, "BASE%100");
@@ -183,6 +183,13 @@ public class CharacterCombatTests : EngineReset
 		Assert.Equal(150f, grunt.HPMin);
 		Assert.Equal(1001, grunt.weaponID);
 		Assert.Equal(1002, grunt.secondaryWeaponID);
+
+		DestructionDeck props = new DestructionDeck(new[] { "window|H:50|VAL:200", "car|H:400|VAL:1500|DMG:30" });
+		DestructionCard firstProp = (DestructionCard)props.PullCard();
+		DestructionCard secondProp = (DestructionCard)props.PullCard();
+		Assert.NotSame(firstProp, secondProp);
+		Assert.Equal(1700f, firstProp.cash + secondProp.cash);
+		Assert.Same(firstProp, props.PullCard());
 
 		BrainManager();
 		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
