@@ -98,6 +98,10 @@ public class AIBrain : MonoBehaviour
 
 	private void Start()
 	{
+		if (ownerChar == null)
+		{
+			Awake();
+		}
 		if (ownerChar != null)
 		{
 			ownerChar.aiBrain = this;
