@@ -1,17 +1,36 @@
 using System;
 
 /// <summary>
-/// Polls the cartel chat and tells whether new messages are waiting.
+/// Polls the cartel chat every chatCartelMessagesRefreshInterval seconds while the player is in a
+/// cartel, and tells whether the last poll brought new messages (the chat's hash changed).
 /// </summary>
 public class ChatCartelManager : MonoSingletonAuto<ChatCartelManager>
 {
+	DateTime lastCheck = DateTime.MinValue;
+	bool hasPending;
+
 	public void DoUpdate()
 	{
-		throw new NotImplementedException();
+		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
+		DateTime now = profileManager.GetServerTime();
+		if (!profileManager.SafeToRequest() || !profileManager.GetProfile().CartelUID.Valid()
+			|| (now - lastCheck).TotalSeconds < MetaConstsManager.metaConsts.chatCartelMessagesRefreshInterval)
+		{
+			return;
+		}
+		lastCheck = now;
+		string hashBefore = profileManager.cartelChat.chatHash;
+		profileManager.RequestCartelChatGetAll(MetaConstsManager.metaConsts.chatCartelMaxMessageCount, delegate(bool error)
+		{
+			if (!error)
+			{
+				hasPending = profileManager.cartelChat.chatHash != hashBefore;
+			}
+		});
 	}
 
 	public bool GetHasPending()
 	{
-		throw new NotImplementedException();
+		return hasPending;
 	}
 }

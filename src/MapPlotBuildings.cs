@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using LitJson;
 
 /// <summary>
 /// The building table: one Info per building level, found by the building's external id.
@@ -14,6 +16,7 @@ public static class MapPlotBuildings
 			Gacha,
 		}
 
+		public int externalID;
 		public string friendlyID;
 		public string bType;
 		public int level;
@@ -25,10 +28,14 @@ public static class MapPlotBuildings
 		public BuffManager.Buffs buffType;
 		public float buffValue;
 		public int storedCash;
+		public string benefit;
+		public int buildTime;
+		public int income;
+		public int incomeTime;
 
 		public BenefitType GetBenefitType()
 		{
-			throw new NotImplementedException();
+			return (BenefitType)Enum.Parse(typeof(BenefitType), benefit);
 		}
 
 		/// <summary>
@@ -36,17 +43,31 @@ public static class MapPlotBuildings
 		/// </summary>
 		public TimeSpan GetAdjustedBuildTime()
 		{
-			throw new NotImplementedException();
+			float bias = MonoSingletonAuto<ProfileManager>.Instance.AttributeBusinessRemapValue() / 100f;
+			return TimeSpan.FromSeconds(buildTime / bias);
 		}
 	}
 
+	static List<Info> buildings = new List<Info>();
+
 	public static void LoadData()
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("MapPlotBuildings.JSON", (data) =>
+		{
+			try
+			{
+				buildings = JsonMapper.ToObject<List<Info>>(data);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+			return true;
+		});
 	}
 
 	public static Info GetFromExternalID(int externalID)
 	{
-		throw new NotImplementedException();
+		return buildings.Find(x => x.externalID == externalID);
 	}
 }

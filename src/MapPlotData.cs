@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using LitJson;
 
 /// <summary>
 /// The map plot table: one Info per plot (state) of the map, with its name.
@@ -7,26 +9,43 @@ public static class MapPlotData
 {
 	public class Info
 	{
+		public int id;
+		public string name;
+		public int cost;
 		public int[] adjacents;
 	}
 
+	static List<Info> plots = new List<Info>();
+
 	public static void LoadData()
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("MapPlots.JSON", (data) =>
+		{
+			try
+			{
+				plots = JsonMapper.ToObject<List<Info>>(data);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+			return true;
+		});
 	}
 
 	public static Info Get(int plotID)
 	{
-		throw new NotImplementedException();
+		return plots.Find(x => x.id == plotID);
 	}
 
 	public static string GetLocalisedName(int plotID)
 	{
-		throw new NotImplementedException();
+		return TextManager.Msg(GetNonLocalisedName(plotID));
 	}
 
 	public static string GetNonLocalisedName(int plotID)
 	{
-		throw new NotImplementedException();
+		Info info = Get(plotID);
+		return (info != null) ? info.name : string.Empty;
 	}
 }

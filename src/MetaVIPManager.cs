@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using LitJson;
 
 /// <summary>
 /// The VIP table: one Info per VIP level (reached by VIP tokens), and the player's token count
@@ -8,6 +10,7 @@ public class MetaVIPManager : MonoSingletonAuto<MetaVIPManager>
 {
 	public class Info
 	{
+		public int tokens;
 		public string badgeSprite;
 		public float healthRestore;
 		public int freeShuffle;
@@ -16,38 +19,63 @@ public class MetaVIPManager : MonoSingletonAuto<MetaVIPManager>
 		public bool playerAccess;
 	}
 
+	List<Info> vipLevels = new List<Info>();
+	int prevVIPToken;
+
 	public void LoadData()
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistVIP.JSON", (data) =>
+		{
+			try
+			{
+				vipLevels = JsonMapper.ToObject<List<Info>>(data);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+			return true;
+		});
 	}
 
+	/// <summary>
+	/// The highest VIP level that this many tokens reach; null when they reach none.
+	/// </summary>
 	public Info GetVIPLevel(int vipTokens)
 	{
-		throw new NotImplementedException();
+		Info level = null;
+		foreach (Info info in vipLevels)
+		{
+			if (vipTokens >= info.tokens && (level == null || info.tokens > level.tokens))
+			{
+				level = info;
+			}
+		}
+		return level;
 	}
 
 	public Info GetVIPInfo()
 	{
-		throw new NotImplementedException();
+		return GetVIPLevel(GetCurrVIPToken());
 	}
 
 	public void SetVIPToken()
 	{
-		throw new NotImplementedException();
+		prevVIPToken = GetCurrVIPToken();
 	}
 
 	public int GetCurrVIPToken()
 	{
-		throw new NotImplementedException();
+		return MonoSingletonAuto<ProfileManager>.Instance.VIPToken();
 	}
 
 	public int GetPrevVIPToken()
 	{
-		throw new NotImplementedException();
+		return prevVIPToken;
 	}
 
 	public bool HasVIPChanged()
 	{
-		throw new NotImplementedException();
+		return GetVIPLevel(GetCurrVIPToken()) != GetVIPLevel(prevVIPToken);
 	}
 }

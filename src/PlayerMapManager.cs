@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Questions about the player's map, answered from the profile's plots and chests and the plot
@@ -12,79 +13,109 @@ public static class PlayerMapManager
 	/// </summary>
 	public static readonly string mansionBuildingType = "Mansion";
 
+	static MetaPlot FindMansion()
+	{
+		foreach (MetaPlot plot in MonoSingletonAuto<ProfileManager>.Instance.Plots)
+		{
+			MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
+			if (info != null && info.bType == mansionBuildingType)
+			{
+				return plot;
+			}
+		}
+		return null;
+	}
+
 	public static bool GetMapIsSetup()
 	{
-		throw new NotImplementedException();
+		return FindMansion() != null;
 	}
 
 	public static int GetNumberOwned()
 	{
-		throw new NotImplementedException();
+		return MonoSingletonAuto<ProfileManager>.Instance.Plots.FindAll(x => x.ExternalID != 0).Count;
 	}
 
 	public static int GetNumberOwned(string friendlyID)
 	{
-		throw new NotImplementedException();
+		return MonoSingletonAuto<ProfileManager>.Instance.Plots.FindAll(x =>
+		{
+			MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(x.ExternalID);
+			return info != null && info.friendlyID == friendlyID;
+		}).Count;
 	}
 
 	public static int GetMaxBuildable()
 	{
-		throw new NotImplementedException();
+		return MonoSingletonAuto<ProfileManager>.Instance.Plots.Count;
 	}
 
 	public static int GetFreePlotID()
 	{
-		throw new NotImplementedException();
+		MetaPlot plot = MonoSingletonAuto<ProfileManager>.Instance.Plots.Find(x => x.ExternalID == 0);
+		return (plot != null) ? plot.ID : -1;
 	}
 
 	public static MetaPlot GetPlotData(int stateIndex)
 	{
-		throw new NotImplementedException();
+		return MonoSingletonAuto<ProfileManager>.Instance.Plots.Find(x => x.ID == stateIndex);
 	}
 
 	public static int GetHomeStateIndex()
 	{
-		throw new NotImplementedException();
+		MetaPlot mansion = FindMansion();
+		return (mansion != null) ? mansion.ID : -1;
 	}
 
 	public static int GetMansionLevel()
 	{
-		throw new NotImplementedException();
+		MetaPlot mansion = FindMansion();
+		return (mansion != null) ? MapPlotBuildings.GetFromExternalID(mansion.ExternalID).level : 0;
 	}
 
 	public static bool GetIsMansionLevel1(MetaPlot plot)
 	{
-		throw new NotImplementedException();
+		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
+		return info != null && info.bType == mansionBuildingType && info.level == 1;
 	}
 
 	public static bool GetIsCartelMansion(MetaPlot plot)
 	{
-		throw new NotImplementedException();
+		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
+		return info != null && info.friendlyID == "blueprintCartelMansion";
 	}
 
 	public static bool GetIsBust(MetaPlot plot)
 	{
-		throw new NotImplementedException();
+		return plot.Bust;
 	}
 
 	public static int GetCostToPurchase(int stateIndex)
 	{
-		throw new NotImplementedException();
+		return MapPlotData.Get(stateIndex).cost;
 	}
 
 	public static bool GetCanSkipBuildTime(MetaPlot plot)
 	{
-		throw new NotImplementedException();
+		return plot.TimeTillUpgrade.IsInTheFuture();
 	}
 
 	public static void GetBuildingProgress(MetaPlot plot, out float progress, out string timeLeft)
 	{
-		throw new NotImplementedException();
+		TimeSpan span;
+		GetBuildingProgress(plot, out progress, out span);
+		timeLeft = FormatTimeLeft(span);
 	}
 
 	public static void GetBuildingProgress(MetaPlot plot, out float progress, out TimeSpan timeLeft)
 	{
-		throw new NotImplementedException();
+		TimeSpan total = plot.TimeTillUpgrade.Time() - plot.TimeStartedUpgrade.Time();
+		timeLeft = plot.TimeTillUpgrade.SpanToServer();
+		if (timeLeft < TimeSpan.Zero)
+		{
+			timeLeft = TimeSpan.Zero;
+		}
+		progress = (total.TotalSeconds > 0) ? Mathf.Clamp01((float)(1.0 - timeLeft.TotalSeconds / total.TotalSeconds)) : 1f;
 	}
 
 	/// <summary>
@@ -92,27 +123,59 @@ public static class PlayerMapManager
 	/// </summary>
 	public static bool GetResourceProgress(MetaPlot plot, out float progress, out string timeLeft)
 	{
-		throw new NotImplementedException();
+		progress = 0f;
+		timeLeft = string.Empty;
+		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
+		if (info == null || plot.TimeTillUpgrade.IsInTheFuture() || plot.Bust || info.incomeTime <= 0)
+		{
+			return false;
+		}
+		float elapsed = (float)plot.TimeTillUpgrade.SpanFromServer().TotalSeconds;
+		if (elapsed >= info.incomeTime)
+		{
+			return false;
+		}
+		progress = Mathf.Clamp01(elapsed / info.incomeTime);
+		timeLeft = FormatTimeLeft(TimeSpan.FromSeconds(info.incomeTime - elapsed));
+		return true;
 	}
 
 	public static int GetPlotResourcesForCollection(MetaPlot plot)
 	{
-		throw new NotImplementedException();
+		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
+		if (info == null || plot.TimeTillUpgrade.IsInTheFuture() || plot.Bust || info.incomeTime <= 0)
+		{
+			return 0;
+		}
+		float elapsed = (float)plot.TimeTillUpgrade.SpanFromServer().TotalSeconds;
+		return Mathf.FloorToInt(info.income * Mathf.Clamp01(elapsed / info.incomeTime));
 	}
 
 	public static bool GetDoesPlotHaveResourcesForCollection(MetaPlot plot)
 	{
-		throw new NotImplementedException();
+		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
+		if (info == null)
+		{
+			return false;
+		}
+		if (info.GetBenefitType() == MapPlotBuildings.Info.BenefitType.Cash)
+		{
+			return GetPlotResourcesForCollection(plot) > 0;
+		}
+		float progress;
+		string timeLeft;
+		return !plot.TimeTillUpgrade.IsInTheFuture() && !plot.Bust && !GetResourceProgress(plot, out progress, out timeLeft);
 	}
 
 	public static bool GetHasSeenTribute(MetaID chestID)
 	{
-		throw new NotImplementedException();
+		return PlayerPrefs.GetInt("TributeSeen_" + chestID, 0) == 1;
 	}
 
 	public static void MarkTributeAsSeen(MetaID chestID)
 	{
-		throw new NotImplementedException();
+		PlayerPrefs.SetInt("TributeSeen_" + chestID, 1);
+		PlayerPrefs.Save();
 	}
 
 	/// <summary>
@@ -120,6 +183,11 @@ public static class PlayerMapManager
 	/// </summary>
 	public static string GetPVPEnemyAttackCost()
 	{
-		throw new NotImplementedException();
+		return MonoSingletonAuto<PVPManager>.Instance.attackCost;
+	}
+
+	static string FormatTimeLeft(TimeSpan span)
+	{
+		return string.Format("{0:00}:{1:00}:{2:00}", (int)span.TotalHours, span.Minutes, span.Seconds);
 	}
 }

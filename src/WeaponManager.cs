@@ -495,7 +495,24 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
 
         IEnumerator RefreshCraftWeapon_Async(string weaponType, Func<bool> del)
         {
-            throw new NotImplementedException();
+            CraftingWeapon weapon = weaponTypeToCraftWeaponMap[weaponType];
+            foreach (string partType in weapon.partTypeToCurrentPartMap.Keys.ToArray())
+            {
+                CraftingPart part = weapon.CurrentPart(partType);
+                if (part != null)
+                {
+                    yield return part.LoadPartAsync();
+                }
+            }
+            weapon.weaponRoot = WeaponManager.Instance.ComposeMetaWeaponAndTransitions(weaponType, weapon.weaponRoot, weapon.partTypeToCurrentPartMap.Values.ToArray());
+            GameObject stage;
+            if (weaponTypeToWeaponStageMap.TryGetValue(weaponType, out stage))
+            {
+                weapon.weaponRoot.transform.parent = stage.transform;
+            }
+            weaponTypeToWeaponRootMap[weaponType] = weapon.weaponRoot.gameObject;
+            weapon.FlushUnusedPartAssets();
+            del();
         }
 
         public void SelectNextWeapon()
