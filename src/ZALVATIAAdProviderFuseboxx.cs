@@ -5,6 +5,7 @@ using UnityEngine;
 public sealed class ZALVATIAAdProviderFuseboxx : ZALVATIAAdProvider
 {
     private string FuseZoneID = string.Empty;
+    private bool videoAvailable;
     public ZALVATIAAdProviderFuseboxx()
     {
 
@@ -18,7 +19,7 @@ public sealed class ZALVATIAAdProviderFuseboxx : ZALVATIAAdProvider
     }
     public bool IsVideoAvailable()
     {
-        return true;
+        return videoAvailable;
     }
     public void ShowVideoAd()
     {
@@ -78,6 +79,7 @@ public sealed class ZALVATIAAdProviderFuseboxx : ZALVATIAAdProvider
     }
     void FuseSDK_AdAvailabilityResponse(bool adAvailable, FuseMisc.FuseError error)
     {
+        videoAvailable = adAvailable;
         if (adAvailable)
         {
 

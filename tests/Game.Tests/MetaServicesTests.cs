@@ -1,0 +1,45 @@
+using UnityEngine;
+using Xunit;
+
+public class MetaServicesTests : EngineReset
+{
+	[Fact]
+	public void AdsAreNeverAvailableAndTheNoProviderBranchAnswersFalse()
+	{
+		ZALVATIAAdManager ads = MonoSingletonAuto<ZALVATIAAdManager>.Instance;
+
+		// a network other than Fuseboxx makes no provider: nothing can be shown
+		ads.Initialize(ZALVATIAAdNetworks.AdColony);
+		Assert.False(ads.ShowVideoAd());
+		Assert.False(ads.IsVideoAvailable());
+
+		// Fuseboxx asks for a video and is told there is none
+		ads.Initialize(ZALVATIAAdNetworks.Fuseboxx, "custom1");
+		ads.CacheVideoAd();
+		Assert.Equal("custom1", ads.CustomID);
+		Assert.False(ads.IsVideoAvailable());
+		Assert.False(ads.IsInterstitialAvailable());
+	}
+
+	[Fact]
+	public void SocialSignInEndsNotSignedInWithNoUserID()
+	{
+		ZALVATIAUnitySocialHelper social = new GameObject("Social").AddComponent<ZALVATIAUnitySocialHelper>();
+		int calls = 0;
+		bool signedIn = true;
+		bool timedOut = true;
+		social.SignIn((authenticated, timeout, id) => { calls++; signedIn = authenticated; timedOut = timeout; });
+		social.TrySilentSignIn((authenticated, timeout, id) => { calls++; signedIn = authenticated; timedOut = timeout; });
+		for (int i = 0; i < 5 && social.IsSigningIn(); i++)
+		{
+			PlayerLoop.RunFrame(0.1f);
+		}
+
+		Assert.Equal(1, calls);
+		Assert.False(signedIn);
+		Assert.False(timedOut);
+		Assert.False(social.IsSigningIn());
+		Assert.False(social.IsUserAuthenticated());
+		Assert.Equal(string.Empty, social.GetUserID());
+	}
+}
