@@ -42,4 +42,18 @@ public class MetaServicesTests : EngineReset
 		Assert.False(social.IsUserAuthenticated());
 		Assert.Equal(string.Empty, social.GetUserID());
 	}
+
+	[Fact]
+	public void PushRegistersOnceAndTagsReachGameThrive()
+	{
+		MetaConstsManager.metaConsts = new MetaConsts { enableGameThriveAndroid = true };
+		MonoSingletonAuto<ZALVATIAGameThrive>.Instance.Init();
+		MonoSingletonAuto<ZALVATIAGameThrive>.Instance.Init();
+		ZALVATIAGameThrive.SendTag("InviteID", "ABC123");
+		ZALVATIAGameThrive.SendTag("Level", "4");
+
+		Assert.Equal("YOUR_GAMETHRIVE_APP_ID", GameThrive.appId);
+		Assert.Equal("ABC123", GameThrive.tags["InviteID"]);
+		Assert.Equal("4", GameThrive.tags["Level"]);
+	}
 }
