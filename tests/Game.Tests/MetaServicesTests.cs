@@ -56,4 +56,37 @@ public class MetaServicesTests : EngineReset
 		Assert.Equal("ABC123", GameThrive.tags["InviteID"]);
 		Assert.Equal("4", GameThrive.tags["Level"]);
 	}
+
+	[Fact]
+	public void TwitterInitialisesButAPostWithoutSignInIsDropped()
+	{
+		new GameObject("TwitterListener").AddComponent<ZALVATIATwitterEventListener>();
+		int failedLogins = 0;
+		int failedPosts = 0;
+		System.Action<string> onLoginFailed = e => failedLogins++;
+		System.Action<string> onPostFailed = e => failedPosts++;
+		Prime31.TwitterManager.loginFailedEvent += onLoginFailed;
+		Prime31.TwitterManager.requestDidFailEvent += onPostFailed;
+		try
+		{
+			ZALVATIATwitterManager.Init();
+			Assert.True(ZALVATIATwitterManager.isInitialized);
+
+			ZALVATIATwitterManager.PostMessage("Join my cartel", "http://example.invalid/invite");
+			ZALVATIATwitterManager.PostMessage("Second try", "http://example.invalid/invite");
+			for (int i = 0; i < 3; i++)
+			{
+				PlayerLoop.RunFrame(0.1f);
+			}
+
+			Assert.Equal(2, failedLogins);
+			Assert.Equal(0, failedPosts);
+			Assert.False(ZALVATIATwitterManager.isLoggingIn);
+		}
+		finally
+		{
+			Prime31.TwitterManager.loginFailedEvent -= onLoginFailed;
+			Prime31.TwitterManager.requestDidFailEvent -= onPostFailed;
+		}
+	}
 }
