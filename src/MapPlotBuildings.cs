@@ -30,7 +30,6 @@ public static class MapPlotBuildings
 		public int storedCash;
 		public string benefit;
 		public int buildTime;
-		public int income;
 		public int incomeTime;
 
 		public BenefitType GetBenefitType()

@@ -11,7 +11,6 @@ public static class MapPlotData
 	{
 		public int id;
 		public string name;
-		public int cost;
 		public int[] adjacents;
 	}
 

@@ -41,7 +41,7 @@ public static class PlayerMapManager
 		return MonoSingletonAuto<ProfileManager>.Instance.Plots.FindAll(x =>
 		{
 			MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(x.ExternalID);
-			return info != null && info.friendlyID == friendlyID;
+			return info != null && info.neededCard == friendlyID;
 		}).Count;
 	}
 
@@ -82,7 +82,7 @@ public static class PlayerMapManager
 	public static bool GetIsCartelMansion(MetaPlot plot)
 	{
 		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
-		return info != null && info.friendlyID == "blueprintCartelMansion";
+		return info != null && info.neededCard == "blueprintCartelMansion";
 	}
 
 	public static bool GetIsBust(MetaPlot plot)
@@ -90,9 +90,12 @@ public static class PlayerMapManager
 		return plot.Bust;
 	}
 
+	/// <summary>
+	/// Every state costs the same to unlock: the tweak sheet's next plot unlock cost.
+	/// </summary>
 	public static int GetCostToPurchase(int stateIndex)
 	{
-		return MapPlotData.Get(stateIndex).cost;
+		return MetaConstsManager.metaConsts.nextPlotUnlockCost;
 	}
 
 	public static bool GetCanSkipBuildTime(MetaPlot plot)
@@ -148,7 +151,7 @@ public static class PlayerMapManager
 			return 0;
 		}
 		float elapsed = (float)plot.TimeTillUpgrade.SpanFromServer().TotalSeconds;
-		return Mathf.FloorToInt(info.income * Mathf.Clamp01(elapsed / info.incomeTime));
+		return Mathf.FloorToInt(info.storedCash * Mathf.Clamp01(elapsed / info.incomeTime));
 	}
 
 	public static bool GetDoesPlotHaveResourcesForCollection(MetaPlot plot)
