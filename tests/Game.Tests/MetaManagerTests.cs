@@ -39,6 +39,13 @@ public class MetaManagerTests : EngineReset
 		Assert.Null(pvp.PVPEnemyBase(2));
 		Assert.True(pvp.IsPVPStage("pvpDefend"));
 		Assert.False(pvp.IsPVPStage("mission01"));
+
+		// PvP switched off: not shown, and the boot check answers at once without asking the server
+		bool? bootError = null;
+		pvp.ValidateOnBoot(error => bootError = error);
+		Assert.False(bootError.Value);
+		Assert.False(pvp.PVPIsShowing());
+		Assert.False(pvp.UpdateProfile(error => { }));
 	}
 
 	[Fact]
