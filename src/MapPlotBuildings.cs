@@ -38,12 +38,13 @@ public static class MapPlotBuildings
 		}
 
 		/// <summary>
-		/// The build time after the player's reductions.
+		/// The build time after the player's reductions: the business attribute, remapped, is the
+		/// percentage taken off buildTime.
 		/// </summary>
 		public TimeSpan GetAdjustedBuildTime()
 		{
-			float bias = MonoSingletonAuto<ProfileManager>.Instance.AttributeBusinessRemapValue() / 100f;
-			return TimeSpan.FromSeconds(buildTime / bias);
+			int reduction = MonoSingletonAuto<ProfileManager>.Instance.AttributeBusinessRemapValue();
+			return TimeSpan.FromSeconds(buildTime * (100 - reduction) / 100.0);
 		}
 	}
 
