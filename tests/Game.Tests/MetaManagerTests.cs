@@ -64,4 +64,39 @@ public class MetaManagerTests : EngineReset
 		// past the last entry of the table there is no price
 		Assert.Equal(-1, MetaConstsManager.CashToGold(20000));
 	}
+
+	[Fact]
+	public void MapAnswersFromTheProfilesPlots()
+	{
+		MetaConstsManager.metaConsts = new MetaConsts { nextPlotUnlockCost = 2500 };
+		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Respond(CardMessageResponseID.ResponsePlots, "[{\"ID\":3,\"ExternalID\":0,\"TimeStartedUpgrade\":\"" + (now - 7200) + "\",\"TimeTillUpgrade\":\"" + (now - 3600) + "\"},"
+			+ "{\"ID\":5,\"ExternalID\":31001,\"TimeStartedUpgrade\":\"" + (now - 1800) + "\",\"TimeTillUpgrade\":\"" + (now + 1800) + "\",\"Bust\":true}]");
+
+		Assert.Equal(2, PlayerMapManager.GetMaxBuildable());
+		Assert.Equal(1, PlayerMapManager.GetNumberOwned());
+		Assert.Equal(3, PlayerMapManager.GetFreePlotID());
+		Assert.Null(PlayerMapManager.GetPlotData(9));
+		Assert.Equal(2500, PlayerMapManager.GetCostToPurchase(9));
+
+		MetaPlot building = PlayerMapManager.GetPlotData(5);
+		float progress;
+		System.TimeSpan timeLeft;
+		PlayerMapManager.GetBuildingProgress(building, out progress, out timeLeft);
+		Assert.InRange(progress, 0.49f, 0.51f);
+		Assert.InRange(timeLeft.TotalMinutes, 29.0, 30.0);
+		Assert.True(PlayerMapManager.GetIsBust(building));
+		Assert.True(PlayerMapManager.GetCanSkipBuildTime(building));
+		// a finished plot has nothing left to skip and its bar is full
+		MetaPlot finished = PlayerMapManager.GetPlotData(3);
+		Assert.False(PlayerMapManager.GetCanSkipBuildTime(finished));
+		string left;
+		PlayerMapManager.GetBuildingProgress(finished, out progress, out left);
+		Assert.Equal(1f, progress);
+		Assert.Equal("00:00:00", left);
+
+		PlayerMapManager.MarkTributeAsSeen(new MetaID("chest7"));
+		Assert.True(PlayerMapManager.GetHasSeenTribute(new MetaID("chest7")));
+		Assert.False(PlayerMapManager.GetHasSeenTribute(new MetaID("chest8")));
+	}
 }
