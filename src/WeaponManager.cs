@@ -501,14 +501,14 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
                 CraftingPart part = weapon.CurrentPart(partType);
                 if (part != null)
                 {
-                    yield return part.LoadPartAsync();
+                    yield return WeaponManager.Instance.StartCoroutine(part.LoadPartAsync());
                 }
             }
             weapon.weaponRoot = WeaponManager.Instance.ComposeMetaWeaponAndTransitions(weaponType, weapon.weaponRoot, weapon.partTypeToCurrentPartMap.Values.ToArray());
             GameObject stage;
             if (weaponTypeToWeaponStageMap.TryGetValue(weaponType, out stage))
             {
-                weapon.weaponRoot.transform.parent = stage.transform;
+                weapon.weaponRoot.transform.SetParent(stage.transform, false);
             }
             weaponTypeToWeaponRootMap[weaponType] = weapon.weaponRoot.gameObject;
             weapon.FlushUnusedPartAssets();
