@@ -99,4 +99,25 @@ public class MetaManagerTests : EngineReset
 		Assert.True(PlayerMapManager.GetHasSeenTribute(new MetaID("chest7")));
 		Assert.False(PlayerMapManager.GetHasSeenTribute(new MetaID("chest8")));
 	}
+
+	[Fact]
+	public void GachaRewardsExpandIntoTheirCards()
+	{
+		MetaGachaManager.metaGachaBestDic = new System.Collections.Generic.Dictionary<string, MetaGachaBest>
+		{
+			{ "gachaBronze", new MetaGachaBest { Name = "gachaBronze", Rewards = new System.Collections.Generic.List<string> { "partMaleHead1", "commodityCash:100" } } },
+			{ "gachaGold", new MetaGachaBest { Name = "gachaGold", Rewards = new System.Collections.Generic.List<string> { "abilityArmour_2" } } },
+		};
+
+		Assert.Equal(new[] { "partMaleHead1", "commodityCash:100", "commodityGold:10", "abilityArmour_2" },
+			MetaGachaManager.ExpandRewards(new[] { "gachaBronze", "commodityGold:10", "gachaGold" }));
+		// a single-card gacha is shown as the card itself, a larger one as wrapped cards
+		var ex = MetaGachaManager.ExpandRewardsEx(new[] { "gachaGold", "gachaBronze" });
+		Assert.Equal("abilityArmour_2", ex[0].Key);
+		Assert.True(ex[0].Value);
+		Assert.False(ex[1].Value);
+		// an unknown name is no gacha: it stays as it is
+		Assert.Null(MetaGachaManager.FindGachaItem("gachaMystery"));
+		Assert.Equal(new[] { "gachaMystery" }, MetaGachaManager.ExpandReward("gachaMystery"));
+	}
 }
