@@ -129,7 +129,7 @@ public static class PlayerMapManager
 		progress = 0f;
 		timeLeft = string.Empty;
 		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
-		if (info == null || plot.TimeTillUpgrade.IsInTheFuture() || plot.Bust || info.incomeTime <= 0)
+		if (info == null || plot.TimeTillUpgrade.IsInTheFuture() || plot.Bust)
 		{
 			return false;
 		}
@@ -146,7 +146,7 @@ public static class PlayerMapManager
 	public static int GetPlotResourcesForCollection(MetaPlot plot)
 	{
 		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
-		if (info == null || plot.TimeTillUpgrade.IsInTheFuture() || plot.Bust || info.incomeTime <= 0)
+		if (info == null || plot.TimeTillUpgrade.IsInTheFuture() || plot.Bust)
 		{
 			return 0;
 		}
