@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 /// <summary>
 /// A card the player (or another player) owns, as the server sends it: the definition it is an
@@ -34,12 +35,16 @@ public class MetaCard
 
 	public int GetValue()
 	{
-		throw new NotImplementedException();
+		return (Data == null || Data.Length == 0) ? 0 : int.Parse(Data[0], CultureInfo.InvariantCulture);
 	}
 
 	public void SetValue(int value)
 	{
-		throw new NotImplementedException();
+		if (Data == null || Data.Length == 0)
+		{
+			Data = new string[1];
+		}
+		Data[0] = value.ToString(CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>
@@ -47,46 +52,47 @@ public class MetaCard
 	/// </summary>
 	public Type CardType()
 	{
-		throw new NotImplementedException();
+		CardDefinition definition = MonoSingletonAuto<CardDefinitionManager>.Instance.CardDefinitionFromExternalID(ExternalID);
+		return (definition == null) ? null : MonoSingletonAuto<CardDefinitionManager>.Instance.CardTypeFromDefinitionType(definition.GetType());
 	}
 
 	public bool VerifyType<T>() where T : CardTypeBase
 	{
-		throw new NotImplementedException();
+		return CardType() == typeof(T);
 	}
 
 	public bool IsCharacterBaseCard()
 	{
-		throw new NotImplementedException();
+		return VerifyType<CharacterCard>();
 	}
 
 	public bool IsAbilityCard()
 	{
-		throw new NotImplementedException();
+		return VerifyType<AbilityCard>();
 	}
 
 	public bool IsWeaponBaseCard()
 	{
-		throw new NotImplementedException();
+		return VerifyType<WeaponBaseCard>();
 	}
 
 	public bool IsCommodityCard()
 	{
-		throw new NotImplementedException();
+		return VerifyType<CommodityCard>();
 	}
 
 	public bool IsJigsawCard()
 	{
-		throw new NotImplementedException();
+		return VerifyType<WeaponBasePartCard>();
 	}
 
 	public bool IsAccessCard()
 	{
-		throw new NotImplementedException();
+		return VerifyType<AccessCard>();
 	}
 
 	public bool IsPVPStageCard()
 	{
-		throw new NotImplementedException();
+		return VerifyType<PVPStageCard>();
 	}
 }

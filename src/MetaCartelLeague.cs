@@ -9,8 +9,11 @@ public class MetaCartelLeague
 	public int LeagueIndex;
 	public List<MetaCartelLBSlot> Members;
 
+	/// <summary>
+	/// Orders the members by trophies, most first.
+	/// </summary>
 	public void Sort()
 	{
-		throw new NotImplementedException();
+		Members.Sort((a, b) => b.Trophies.CompareTo(a.Trophies));
 	}
 }

@@ -3,4 +3,6 @@
 /// </summary>
 public class MetaChatMessageAll
 {
+	public string ChatHash;
+	public System.Collections.Generic.List<MetaChatMessage> Messages = new System.Collections.Generic.List<MetaChatMessage>();
 }

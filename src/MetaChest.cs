@@ -5,6 +5,11 @@ using System;
 /// </summary>
 public class MetaChest
 {
+	/// <summary>
+	/// The gold commodity (ProfileManager.Gold): a chest pays gold, a tribute asks for cards.
+	/// </summary>
+	private const int GoldExternalID = 18000;
+
 	public int ID;
 	public MetaID InternalID;
 	public ServerTime ActiveTime;
@@ -12,6 +17,6 @@ public class MetaChest
 
 	public bool IsChest()
 	{
-		throw new NotImplementedException();
+		return Rewards != null && Rewards.Length > 0 && MonoSingletonAuto<CardDefinitionManager>.Instance.FriendlyIDToExternalID(Rewards[0]) == GoldExternalID;
 	}
 }

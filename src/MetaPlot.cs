@@ -15,6 +15,6 @@ public class MetaPlot
 
 	public bool IsBuilding()
 	{
-		throw new NotImplementedException();
+		return ExternalID != 0;
 	}
 }
