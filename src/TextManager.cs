@@ -81,7 +81,8 @@ public class TextManager : MonoSingletonAuto<TextManager>
 	private static Dictionary<string, string> Messages()
 	{
 		ValidateGameText(GameTextAsset);
-		string language = MonoSingletonAuto<LanguageManager>.Instance.GameLanguage ?? ProjectGlobals.defaultLanguage;
+		string language = MonoSingletonAuto<LanguageManager>.ValidInstance() ? MonoSingletonAuto<LanguageManager>.Instance.GameLanguage : null;
+		language = language ?? ProjectGlobals.defaultLanguage;
 		Dictionary<string, string> messages;
 		return gameText.TryGetValue(language, out messages) ? messages : new Dictionary<string, string>();
 	}
