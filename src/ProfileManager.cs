@@ -2613,7 +2613,7 @@ public partial class ProfileManager : MonoSingletonAuto<ProfileManager>
 
 	public Profile DEPRECATEDGetProfileDelta()
 	{
-		throw new NotImplementedException();
+		return null;		// the server no longer sends a profile delta
 	}
 	
 	// Until we migrate the server

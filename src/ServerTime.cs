@@ -89,7 +89,7 @@ public class ServerTime
 
 	public DateTime LocalTime()
 	{
-		throw new NotImplementedException();
+		return time.ToLocalTime();
 	}
 
 	public override string ToString()

@@ -1,0 +1,160 @@
+// Stand-in for the game's server: buying with the game's currencies (items, health, cash for gold),
+// the daily and constant rewards and offers. Store receipts are never valid: nothing is paid here.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		int MaxHealth(Player p)
+		{
+			return Tweak.playerBaseHealth + Count(p, 18006) * Tweak.playerHealthIncrement;
+		}
+
+		// full health for gold: the hours missing at playerHealthPerHour, priced by the tweak's timeToGold table
+		void PurchaseHealth(Call c)
+		{
+			float missing = MaxHealth(c.Player) - c.Player.Profile.Health;
+			if (missing > 0)
+			{
+				AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling(missing / Tweak.playerHealthPerHour * 3600f), Tweak.timeToGold));
+			}
+			c.Player.Profile.Health = MaxHealth(c.Player);
+			c.Player.Profile.LastHealthUpdate = Now();
+			SendProfile(c);
+		}
+
+		// Ints: tokens paid; each token buys playerHealthPerToken hours of recovery
+		void PurchaseHealthSegment(Call c)
+		{
+			AddCommodity(c, Token, -c.Request.Int(0));
+			c.Player.Profile.Health = Math.Min(MaxHealth(c.Player), c.Player.Profile.Health + c.Request.Int(0) * Tweak.playerHealthPerToken * Tweak.playerHealthPerHour);
+			c.Player.Profile.LastHealthUpdate = Now();
+			SendProfile(c);
+		}
+
+		// Ints: cash wanted; paid in gold by the tweak's cashToGold table
+		void CashForGold(Call c)
+		{
+			int cash = c.Request.Int(0);
+			AddCommodity(c, Gold, -PieceWiseLinear(cash, Tweak.cashToGold));
+			AddCommodity(c, Cash, cash);
+		}
+
+		static int PieceWiseLinear(int value, int[] ranges)
+		{
+			for (int x = 2; x < ranges.Length; x += 2)
+			{
+				if (ranges[x] > value)
+				{
+					return (int)Math.Ceiling(ranges[x - 1] + (double)(value - ranges[x - 2]) * (ranges[x + 1] - ranges[x - 1]) / (ranges[x] - ranges[x - 2]));
+				}
+			}
+			throw new InvalidOperationException("beyond the table: " + value);
+		}
+
+		// Strs: item id, a row of data/ with id, items, GoldCost, CashCost, CanBuyWithGold, CanBuyWithCash
+		void PurchaseItem(Call c)
+		{
+			JsonData item = RowOf("id", c.Request.Str(0));
+			if (item == null || !item.ContainsKey("items"))
+			{
+				throw new InvalidOperationException("no item " + c.Request.Str(0));
+			}
+			if (Flag(item, "CanBuyWithCash") && Count(c.Player, Cash) >= (int)item["CashCost"])
+			{
+				AddCommodity(c, Cash, -(int)item["CashCost"]);
+			}
+			else if (Flag(item, "CanBuyWithGold"))
+			{
+				AddCommodity(c, Gold, -(int)item["GoldCost"]);
+			}
+			else
+			{
+				throw new InvalidOperationException("cannot pay for " + c.Request.Str(0));
+			}
+			List<string> rewards = new List<string>();
+			foreach (JsonData reward in item["items"])
+			{
+				Grant(c, (string)reward);
+				rewards.Add((string)reward);
+			}
+			c.Data(CardMessageResponseID.ResponseRawRewards, rewards);
+		}
+
+		static bool Flag(JsonData row, string field)
+		{
+			return row.ContainsKey(field) && row[field] != null && row[field].IsBoolean && (bool)row[field];
+		}
+
+		void PurchasePreValidate(Call c)
+		{
+		}
+
+		void PurchaseValidateAppleSegment(Call c)
+		{
+		}
+
+		void PurchaseValidateApple(Call c)
+		{
+			throw new InvalidOperationException("receipt not valid");
+		}
+
+		void PurchaseValidateGoogle(Call c)
+		{
+			throw new InvalidOperationException("receipt not valid");
+		}
+
+		void PurchaseValidateAmazon(Call c)
+		{
+			throw new InvalidOperationException("receipt not valid");
+		}
+
+		// Ints: cash, special, as the client's daily rain table gave them
+		void DailyReward(Call c)
+		{
+			AddCommodity(c, Cash, c.Request.Int(0) + c.Request.Int(1));
+			c.Player.Profile.RainDay++;
+			c.Player.Profile.RainLastTime = Now();
+			SendProfile(c);
+		}
+
+		// Ints: slot (0 the initial rewards, 1 the constant ones); the rewards of ConstantRewards.JSON's row
+		// at the slot's index are given, and the next one is due after its duration (seconds)
+		void ConstantReward(Call c)
+		{
+			JsonData rows = JsonMapper.ToObject(System.IO.File.ReadAllText(System.IO.Path.Combine(DataFolder, "ConstantRewards.JSON")));
+			Profile profile = c.Player.Profile;
+			int index = c.Request.Int(0) == 0 ? profile.InitialRewardIndex : profile.ConstantRewardIndex;
+			if (index < 0 || index >= rows.Count)
+			{
+				throw new InvalidOperationException("no reward " + index);
+			}
+			foreach (JsonData reward in rows[index]["rewards"])
+			{
+				Grant(c, (string)reward);
+			}
+			ServerTime next = new ServerTime(DateTime.UtcNow.AddSeconds((int)rows[index]["duration"]));
+			if (c.Request.Int(0) == 0)
+			{
+				profile.InitialRewardIndex++;
+				profile.InitialRewardTime = next;
+			}
+			else
+			{
+				profile.ConstantRewardIndex++;
+				profile.ConstantRewardTime = next;
+			}
+			SendProfile(c);
+		}
+
+		void ConsumeOffer(Call c)
+		{
+			c.Player.Profile.ConsumedOffers = (c.Player.Profile.ConsumedOffers ?? new string[0]).Concat(new string[] { c.Request.Str(0) }).ToArray();
+			SendProfile(c);
+		}
+	}
+}
