@@ -249,6 +249,7 @@ public class ServerDataManager : MonoSingletonAuto<ServerDataManager>
 	void HandleReply(Request request, string reply)
 	{
 		bool error = false;
+		SetServerError(ServerErrorType.None, string.Empty);
 		JsonData lines = JsonMapper.ToObject(reply);
 		for (int i = 0; i < lines.Count; ++i)
 		{

@@ -50,7 +50,8 @@ namespace GameServer
 			{
 				if (ranges[x] > value)
 				{
-					return (int)Math.Ceiling(ranges[x - 1] + (double)(value - ranges[x - 2]) * (ranges[x + 1] - ranges[x - 1]) / (ranges[x] - ranges[x - 2]));
+					float valNorm = (value - (float)ranges[x]) / (ranges[x - 2] - ranges[x]);
+					return (int)Math.Ceiling((ranges[x - 1] - ranges[x + 1]) * valNorm + ranges[x + 1]);
 				}
 			}
 			throw new InvalidOperationException("beyond the table: " + value);

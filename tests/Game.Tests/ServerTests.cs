@@ -1,0 +1,278 @@
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using Account = GameServer.Player;
+
+/// <summary>
+/// Login, server errors and the requests of ProfileManager against the game server stand-in,
+/// started in-process on a free port with the repository's data/ folder.
+/// </summary>
+public class ServerTests : EngineReset, IDisposable
+{
+	readonly Server server;
+	ProfileManager pm;
+
+	public ServerTests()
+	{
+		PlayerPrefs.DeleteAll();
+		GameFlowController.ForceRestart = false;
+		server = new Server(Server.FindDataFolder());
+		server.Start(0);
+		ServerDataManager.ServerURL = server.Url;
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(20);
+		while (!done())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			PlayerLoop.RunFrame(0.02f);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	void LogIn()
+	{
+		pm = ProfileManager.Instance;
+		pm.ForceRestart();
+		pm.StartCoroutine(pm.WaitForInit());
+		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
+	}
+
+	// runs one request over frames; true when it failed
+	static bool Send(Action<ServerDataManager.ServerResponseDel> request)
+	{
+		bool? error = null;
+		request(delegate(bool err) { error = err; });
+		RunUntil(() => error.HasValue);
+		return error.Value;
+	}
+
+	Account Me()
+	{
+		return server.Players[(string)pm.GetUID()];
+	}
+
+	[Fact]
+	public void A5_LogIn_CreatesAProfileThenLogsTheStoredOneIn()
+	{
+		LogIn();
+		MetaID first = pm.GetUID();
+		Assert.True(first.Valid());
+		Assert.True(ServerDataManager.Instance.LoadedDataFiles() > 0);
+		Assert.NotNull(MetaConstsManager.metaConsts);
+		Assert.Single(server.Players);
+
+		LogIn();
+		Assert.Equal(first, pm.GetUID());
+		Assert.Single(server.Players);
+	}
+
+	[Fact]
+	public void A6_ServerDown_EndsInNetworkErrorThatTheErrorDialogAnswers()
+	{
+		server.Stop();
+		pm = ProfileManager.Instance;
+		pm.ClearCards();
+		Assert.True(Send(pm.RequestProfile));
+		Assert.Equal(ServerDataManager.ServerErrorType.NetworkError, ServerDataManager.Instance.GetErrorType());
+
+		Assert.True(ServerErrorHandler.ProcessServerError());
+		Assert.True(GameFlowController.ForceRestart);
+	}
+
+	[Fact]
+	public void G1_Plots_UnlockFirstFreeThenNextForItsCash()
+	{
+		LogIn();
+		Assert.False(Send(d => pm.RequestPlotUnlockFirst(1, d)));
+		Assert.True(Send(d => pm.RequestPlotUnlock(1, d)));
+		int cost = MetaConstsManager.metaConsts.nextPlotUnlockCost;
+		Assert.True(Send(d => pm.RequestPlotUnlock(2, d)));
+		Assert.False(Send(d => pm.DebugRequestAddReward("18001:" + (cost + 5), d)));
+		Assert.False(Send(d => pm.RequestPlotUnlock(2, d)));
+		Assert.Equal(new int[] { 1, 2 }, pm.Plots.Select(p => p.ID).OrderBy(i => i).ToArray());
+		Assert.Equal(5, pm.Cash());
+
+		pm.Plots.Clear();
+		Assert.False(Send(pm.RequestPlotGetAll));
+		Assert.Equal(2, pm.Plots.Count);
+	}
+
+	[Fact]
+	public void G1_CardsAndAbilities_SpendAttributePointsAndUseAWeapon()
+	{
+		LogIn();
+		Assert.False(Send(d => pm.DebugRequestAddReward("18003:3", d)));
+		Assert.False(Send(d => pm.RequestSpendAttribute(2, 18004, d)));
+		Assert.Equal(1, pm.AttributeAny());
+		Assert.Equal(2, pm.AttributeAttack());
+		Assert.True(Send(d => pm.RequestSpendAttribute(2, 18005, d)));
+
+		MetaCard card = pm.GetCards()[0];
+		Assert.False(Send(d => pm.RequestUseWeapon(card.InternalID, d)));
+		Assert.Equal(card.InternalID, pm.GetWeapon());
+	}
+
+	[Fact]
+	public void G1_ChestsAndPost_CollectAChestAndReadThenDismissAPost()
+	{
+		LogIn();
+		MetaChest chest = new MetaChest();
+		chest.ID = 7;
+		chest.InternalID = "X1";
+		chest.ActiveTime = Server.Now();
+		chest.Rewards = new string[] { "18001:40" };
+		Me().Chests.Add(chest);
+		Assert.False(Send(pm.RequestChestGetAll));
+		Assert.Single(pm.Chests);
+		int cash0 = pm.Cash();
+		Assert.False(Send(d => pm.RequestChestCollect(7, d)));
+		Assert.Empty(pm.Chests);
+		Assert.Equal(cash0 + 40, pm.Cash());
+
+		Assert.False(Send(d => pm.DebugRequestAddPost(false, "t", "b", string.Empty, new string[0], false, d)));
+		MetaMessage post = pm.GetMessages().Single();
+		Assert.False(Send(d => pm.RequestReadPost(new MetaID[] { post.InternalID }, d)));
+		Assert.NotNull(post.OpenedDate);
+		Assert.False(Send(d => pm.RequestDismissPost(new MetaID[] { post.InternalID }, d)));
+		Assert.Empty(pm.GetMessages());
+		Assert.Empty(Me().Posts);
+	}
+
+	[Fact]
+	public void G1_StagePlayAndResults_EndStagePaysAndLeavesResultsToClose()
+	{
+		LogIn();
+		Assert.True(Send(d => pm.RequestEndStage(true, 10, 30, 0, 0, new string[0], d)));
+		Assert.False(Send(d => pm.RequestPlayStage("M1", 0, d)));
+		Assert.True(pm.ProceedPlayStage.GoodToGo);
+		int cash0 = pm.Cash();
+		Assert.False(Send(d => pm.RequestEndStage(true, 10, 30, 0, 0, new string[0], d)));
+		Assert.Equal(1, pm.LastStageStats.Won);
+		Assert.Equal(cash0 + 30, pm.Cash());
+
+		Assert.False(Send(pm.RequestPendingStageResults));
+		string uid = pm.StageResults.Single().UID;
+		Assert.False(Send(d => pm.RequestCloseStageResults(uid, d)));
+		Assert.Empty(pm.StageResults);
+	}
+
+	[Fact]
+	public void G1_Purchases_CashForGoldByTheTableAndNoStoreReceiptIsValid()
+	{
+		LogIn();
+		Assert.True(Send(d => pm.RequestPurchaseValidateGoogle("sig", "msg", "offer", d)));
+		int[] table = MetaConstsManager.metaConsts.cashToGold;
+		int cash = (table[0] + table[2]) / 2;
+		int cash0 = pm.Cash();
+		Assert.False(Send(d => pm.DebugRequestAddReward("18000:" + table[3], d)));
+		int gold0 = pm.Gold();
+		Assert.False(Send(d => pm.RequestCashForGold(cash, d)));
+		Assert.Equal(cash0 + cash, pm.Cash());
+		Assert.Equal(gold0 - MetaConstsManager.CashToGold(cash), pm.Gold());
+	}
+
+	[Fact]
+	public void G1_Cartel_CreateAsLeaderThenLeave()
+	{
+		LogIn();
+		Assert.False(Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d)));
+		Assert.False(Send(d => pm.RequestCreateCartel("Crew & Co", "motto", 2, (MetaCartel.Accessibility)0, 1, d)));
+		Assert.Equal("Crew & Co", pm.CartelData.Name.text);
+		Assert.Equal(pm.CartelData.InternalID, pm.GetProfile().CartelUID);
+		Assert.False(Send(pm.RequestCartelMember));
+		Assert.Equal(MetaCartelRank.Leader, pm.CartelMember.Rank);
+		Assert.False(Send(d => pm.RequestSearchCartel("crew", 5, d)));
+		Assert.Single(pm.GetCartelOverviews());
+
+		Assert.False(Send(pm.RequestLeaveCartel));
+		Assert.Null(pm.CartelData);
+		Assert.Null(pm.GetProfile().CartelUID);
+	}
+
+	[Fact]
+	public void G1_Chat_PutInTheGlobalRoomAndGetItBack()
+	{
+		LogIn();
+		Assert.False(Send(pm.RequestFindChatRoom));
+		Assert.True(pm.ChatRoomID.Valid());
+		Assert.False(Send(d => pm.RequestChatPut(pm.ChatRoomID, "hello", d)));
+		Assert.False(Send(d => pm.RequestChatPut(pm.ChatRoomID, "again", d)));
+		Assert.False(Send(d => pm.RequestChatGetN(pm.ChatRoomID, 1, d)));
+		Assert.Single(pm.ChatMessages);
+		Assert.Equal(new string[] { "again" }, server.ChatRooms[(string)pm.ChatRoomID].Lines[1].Texts.Select(t => ((MetaUTF8String)t).text));
+	}
+
+	[Fact]
+	public void G1_PvP_AttackAnotherPlayersBaseAndBuyAShield()
+	{
+		LogIn();
+		Account other = new Account();
+		other.ID = "P-other";
+		other.Profile.Name = new MetaUTF8String("Rival");
+		other.Cards.Add(new MetaCard { ExternalID = Server.Cash, InternalID = "C-other", Data = new string[] { "100" } });
+		server.Players[other.ID] = other;
+		Assert.False(Send(pm.RequestPvPHeartBeat));
+		MetaPvPBase target = pm.PvpBases.Single();
+		Assert.Equal("Rival", target.Name.text);
+		Assert.False(Send(d => pm.RequestPvPAttack(target.InternalID, d)));
+		int cash0 = pm.Cash();
+		Assert.False(Send(d => pm.RequestPvPAttackEnd(true, 1, 0, 0, new string[0], d)));
+		Assert.Equal(cash0 + 10, pm.Cash());
+		Assert.Equal(MetaPvPBaseState.Destroyed, pm.PvpBases.Single().State);
+		Assert.True(other.BattleLog.Single().Defeated);
+
+		int days = MetaConstsManager.metaConsts.pvpShieldDays[0];
+		int price = int.Parse(MetaConstsManager.metaConsts.pvpShieldCosts[0].Split(':')[1]);
+		Assert.False(Send(d => pm.DebugRequestAddReward("18000:" + price, d)));
+		int gold0 = pm.Gold();
+		Assert.False(Send(d => pm.RequestPvPBuyShield(days, d)));
+		Assert.True(pm.PvpData.ShieldTime.Time() > DateTime.UtcNow.AddDays(days).AddMinutes(-1));
+		Assert.Equal(gold0 - price, pm.Gold());
+	}
+
+	[Fact]
+	public void G1_LeaderboardsAndLeagues_RankThePlayersByXP()
+	{
+		LogIn();
+		Account other = new Account();
+		other.ID = "P-other";
+		other.Profile.Name = new MetaUTF8String("Rival");
+		other.Cards.Add(new MetaCard { ExternalID = Server.XP, InternalID = "C-other", Data = new string[] { "100" } });
+		server.Players[other.ID] = other;
+		Assert.False(Send(pm.RequestPersonalLB));
+		Assert.Equal("Rival", pm.LBPersonal.Top50[0].Name.text);
+		Assert.Equal(1, pm.LBPersonal.OurPosition);
+		Assert.False(Send(pm.RequestPersonalLeague));
+		Assert.Equal(2, pm.LeaguePersonal.Members.Count);
+		Assert.False(Send(pm.RequestCartelLB));
+		Assert.Empty(pm.LBCartel.Top50);
+	}
+
+	[Fact]
+	public void G1_Profile_RenameAndPeekAnother()
+	{
+		LogIn();
+		Assert.False(Send(d => pm.RequestProfileRename("Big Boss", d)));
+		Assert.Equal("Big Boss", pm.GetName());
+		Assert.Equal("Big Boss", Me().Profile.Name.text);
+
+		Account other = new Account();
+		other.ID = "P-other";
+		other.Profile.Name = new MetaUTF8String("Rival");
+		server.Players[other.ID] = other;
+		Assert.False(Send(d => pm.RequestPeekProfile("P-other", d)));
+		Assert.Equal("Rival", pm.ProfilePeek.Name.text);
+	}
+}
