@@ -42,6 +42,10 @@ public class ServerTests : EngineReset, IDisposable
 
 	void LogIn()
 	{
+		if (MonoSingleton<ZALVATIAUnitySocialHelper>.Instance == null)
+		{
+			new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+		}
 		pm = ProfileManager.Instance;
 		pm.ForceRestart();
 		pm.StartCoroutine(pm.WaitForInit());
@@ -89,6 +93,13 @@ public class ServerTests : EngineReset, IDisposable
 
 		Assert.True(ServerErrorHandler.ProcessServerError());
 		Assert.True(GameFlowController.ForceRestart);
+
+		// with the retry handler registered the request is held; the dialog's first button (restart) fails it
+		GameFlowController.PendingRestart = false;
+		ServerErrorHandler.RegisterServerRetryHandler();
+		Assert.True(Send(pm.RequestProfile));
+		Assert.True(GameFlowController.PendingRestart);
+		Assert.False(ServerDataManager.Instance.FailLastRequest());
 	}
 
 	[Fact]
