@@ -47,7 +47,10 @@ namespace GameServer
 			c.Player = p;
 			foreach (string card in Tweak.characterStartingCards ?? new string[0])
 			{
-				Grant(c, card);
+				if (FriendlyIDs.ContainsKey(card))			// as the client reads the list, unknown ids are skipped
+				{
+					Grant(c, card);
+				}
 			}
 			c.Generic(new string[] { p.ID, p.Session, p.Secret, p.AnalID }, new int[] { p.Nonce });
 		}
