@@ -229,6 +229,7 @@ public class ServerDataManager : MonoSingletonAuto<ServerDataManager>
 	void Fail(ServerErrorType type, string text)
 	{
 		SetServerError(type, text);
+		metaConnectivity = MetaConnectivity.OK;			// a retry has ended; the error handlers take the failure
 		if (networkErrorDel != null)
 		{
 			currentFailed = true;				// held until RetryLastRequest or FailLastRequest
