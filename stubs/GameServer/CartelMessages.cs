@@ -373,10 +373,22 @@ namespace GameServer
 			SendChat(c, Room(c.Request.MID(0)).Lines.Where(l => l.Time.Time() >= from));
 		}
 
+		// Strs: the client's chat hash; Ints: how many messages; MIDs: room
 		void ChatGetAllQ(Call c)
 		{
-			Room(c.Request.MID(0));
-			c.Generic(new MetaChatMessageAll());
+			c.Generic(ChatSince(Room(c.Request.MID(0)), c.Request.Str(0), c.Request.Int(0)));
+		}
+
+		// the hash is the number of lines: a client with another hash gets the last count lines
+		MetaChatMessageAll ChatSince(Chat chat, string clientHash, int count)
+		{
+			MetaChatMessageAll all = new MetaChatMessageAll();
+			all.ChatHash = chat.Lines.Count.ToString();
+			if (all.ChatHash != clientHash)
+			{
+				all.Messages = chat.Lines.Skip(Math.Max(0, chat.Lines.Count - count)).Select(l => l.Message).ToList();
+			}
+			return all;
 		}
 
 		void CartelChatPut(Call c)
@@ -397,8 +409,7 @@ namespace GameServer
 
 		void CartelChatGetAllQ(Call c)
 		{
-			MyCartel(c);
-			c.Generic(new MetaChatMessageAll());
+			c.Generic(ChatSince(MyCartel(c).Chat, c.Request.Str(0), c.Request.Int(0)));
 		}
 
 		void CartelChatGetFrom(Call c)

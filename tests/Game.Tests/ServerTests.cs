@@ -223,6 +223,9 @@ public class ServerTests : EngineReset, IDisposable
 		Assert.False(Send(d => pm.RequestChatGetN(pm.ChatRoomID, 1, d)));
 		Assert.Single(pm.ChatMessages);
 		Assert.Equal(new string[] { "again" }, server.ChatRooms[(string)pm.ChatRoomID].Lines[1].Texts.Select(t => ((MetaUTF8String)t).text));
+		// the chat cache takes the hash of the room's state
+		Assert.False(Send(d => pm.RequestChatGetAll(pm.ChatRoomID, 5, d)));
+		Assert.Equal("2", pm.globalChat.chatHash);
 	}
 
 	[Fact]
