@@ -1,7 +1,7 @@
 /*
  * One day of the daily login rewards as shown to the player: either an upcoming day (its start
  * time and its reward data) or a completed day read back from the string stored when it was
- * collected.
+ * collected ("day|cash|special|cashValue", written by DailyLoginManager.RequestEndMakeItRain).
  */
 using System;
 
@@ -9,6 +9,8 @@ public class DailyLoginDisplay
 {
 	public ServerTime startTime;
 	public MakeItRainData rainData;
+	public int cash;
+	public int special;
 
 	public DailyLoginDisplay(ServerTime startTime, MakeItRainData rainData)
 	{
@@ -18,6 +20,11 @@ public class DailyLoginDisplay
 
 	public DailyLoginDisplay(string completedDisplayData)
 	{
-		throw new NotImplementedException();
+		string[] values = completedDisplayData.Split('|');
+		rainData = new MakeItRainData();
+		rainData.day = int.Parse(values[0]);
+		cash = int.Parse(values[1]);
+		special = int.Parse(values[2]);
+		rainData.cashValue = int.Parse(values[3]);
 	}
 }
