@@ -14,6 +14,7 @@ public sealed class MenuMode_JobList_v2 : MenuMode
 	private UIStackPanel uiStackPanelJobs;
 	private XUIButton buttonCollect = new XUIButton();
 	private List<XUIButton> jobButtons = new List<XUIButton>();
+	private List<string> jobUIDs = new List<string>();
 
 	public static bool GetHasRewardsToBeCollected()
 	{
@@ -58,6 +59,18 @@ public sealed class MenuMode_JobList_v2 : MenuMode
 		MenuController.ForceUIRootUpdate(modeScene);
 	}
 
+	public override void Update(MenuController menuController)
+	{
+		base.Update(menuController);
+
+		// The tutorial's arrow points at the panel of the mission it leads to.
+		int focus = jobUIDs.IndexOf(UITutorialArrowHelpers.GetFocusOn_JobList_PanelUID());
+		if (focus >= 0)
+		{
+			UITutorialArrow.Track(jobButtons[focus].GetUIButton(), UITutorialArrow.Position.LeftEdge, UITutorialArrow.ZTrack.Relative, 10);
+		}
+	}
+
 	public override void End(MenuController menuController, int nextMode)
 	{
 		buttonCollect.RemoveEventHandlers();
@@ -83,6 +96,7 @@ public sealed class MenuMode_JobList_v2 : MenuMode
 			XUIButton jobButton = new XUIButton(goPanel.GetComponent<UIButton>(), uiControl => MenuMode_MainMenu.ShowMissionDialog_Async(missionData), XUIButton.StateType.AnimateBorderColours);
 			jobButton.InstallEventHandlers();
 			jobButtons.Add(jobButton);
+			jobUIDs.Add(missionData.UID());
 		}
 		MenuController.ForceUIRootUpdate(modeScene);
 	}
@@ -94,6 +108,7 @@ public sealed class MenuMode_JobList_v2 : MenuMode
 			jobButton.RemoveEventHandlers();
 		}
 		jobButtons.Clear();
+		jobUIDs.Clear();
 		uiStackPanelJobs.DestroyChildElements();
 	}
 

@@ -51,6 +51,16 @@ public sealed class MenuMode_Jobs : MenuMode
 		MenuController.ForceUIRootUpdate(modeScene);
 	}
 
+	public override void Update(MenuController menuController)
+	{
+		base.Update(menuController);
+
+		if (UITutorialArrowHelpers.GetFocusOn_Jobs_Play() == missionData.UID())
+		{
+			UITutorialArrow.Track(buttonPlay.GetUIButton(), UITutorialArrow.Position.LeftEdge, UITutorialArrow.ZTrack.Relative, 10);
+		}
+	}
+
 	public override void End(MenuController menuController, int nextMode)
 	{
 		ModalTopStripDialog.HideBackButton();
