@@ -69,6 +69,11 @@ public sealed class MenuMode_DailyLogin : MenuMode
 			uiTextBlockCash.Text = string.Format("{0}", cashSwipe.Cash);
 			return;
 		}
+		RefreshStart();
+	}
+
+	private void RefreshStart()
+	{
 		bool canStart = nextStartTime.IsInThePast();
 		buttonStart.EnableButton(canStart);
 		uiTextBlockTime.Text = canStart ? string.Empty : MenuMode_Helpers.FormatTime(nextStartTime.SpanToServer());
@@ -92,6 +97,7 @@ public sealed class MenuMode_DailyLogin : MenuMode
 			uiTextBlockDayCash[i].Text = string.Format("{0}", days[i].rainData.cashValue);
 		}
 		nextStartTime = days[0].startTime;
+		RefreshStart();
 
 		IList<DailyLoginDisplay> completed = dailyLoginManager.GetCompletedRewards();
 		uiTextBlockLast.Text = (completed.Count > 0) ? string.Format("{0}", completed[0].cash) : string.Empty;

@@ -1,7 +1,8 @@
 /*
  * Gacha screen (mode gacha), the Gacha tab of the bottom strip: one button for each gacha that
- * MetaGachaManager lists, showing the price of its shop item. A pull pays that price, buys the
- * item (RequestPurchaseItem) and shows the cards it gave.
+ * MetaGachaManager lists, showing the price of the first shop item that gives it (none for a
+ * gacha that no item gives). A pull pays that price, buys the item (RequestPurchaseItem) and
+ * shows the cards it gave.
  */
 using System;
 using System.Collections.Generic;
@@ -13,6 +14,7 @@ public sealed class MenuMode_Gacha : MenuMode
 
 	private List<XUIButton> gachaButtons = new List<XUIButton>();
 	private List<string> gachaNames = new List<string>();
+	private List<PurchaseItem> gachaItems = new List<PurchaseItem>();
 
 	public override void Awake(MenuController menuController)
 	{
@@ -22,9 +24,9 @@ public sealed class MenuMode_Gacha : MenuMode
 
 		foreach (MetaGachaBest gacha in MetaGachaManager.metaGachaBest)
 		{
-			string gachaName = gacha.Name;
-			gachaNames.Add(gachaName);
-			gachaButtons.Add(new XUIButton(Helper.FindInChildren<UIButton>(goRoot, "Button: " + gachaName), uiControl => Pull(gachaName), XUIButton.StateType.AnimateBorderColours));
+			int index = gachaNames.Count;
+			gachaNames.Add(gacha.Name);
+			gachaButtons.Add(new XUIButton(Helper.FindInChildren<UIButton>(goRoot, "Button: " + gacha.Name), uiControl => Pull(gachaItems[index]), XUIButton.StateType.AnimateBorderColours));
 		}
 	}
 
@@ -36,11 +38,19 @@ public sealed class MenuMode_Gacha : MenuMode
 		MenuController.GetSceneCamera(modeScene).enabled = true;
 		MenuController.SetUIRootCamera(modeScene);
 
+		// A gacha that no shop item gives has no pull.
+		gachaItems.Clear();
 		for (int i = 0; i < gachaButtons.Count; i++)
 		{
-			PurchaseItem item = GachaItem(gachaNames[i]);
-			gachaButtons[i].SetText(string.Format("{0}", item.CanBuyWithGold ? item.DiscountGoldCost : (item.CanBuyWithCash ? item.DiscountCashCost : item.DiscountTokenCost)));
-			gachaButtons[i].InstallEventHandlers();
+			List<PurchaseItem> items = MonoSingletonAuto<MetaPurchaseManager>.Instance.GetPurchaseItemsByCardID(gachaNames[i]);
+			PurchaseItem item = (items != null) ? items[0] : null;
+			gachaItems.Add(item);
+			gachaButtons[i].SetVisibility((item != null) ? UIElement.VisibilityType.Visible : UIElement.VisibilityType.Collapsed);
+			if (item != null)
+			{
+				gachaButtons[i].SetText(string.Format("{0}", item.CanBuyWithGold ? item.DiscountGoldCost : (item.CanBuyWithCash ? item.DiscountCashCost : item.DiscountTokenCost)));
+				gachaButtons[i].InstallEventHandlers();
+			}
 		}
 
 		MenuController.EnableSkyboxCamera(true);
@@ -56,14 +66,8 @@ public sealed class MenuMode_Gacha : MenuMode
 		base.End(menuController, nextMode);
 	}
 
-	private static PurchaseItem GachaItem(string gachaName)
+	private void Pull(PurchaseItem item)
 	{
-		return MonoSingletonAuto<MetaPurchaseManager>.Instance.GetPurchaseItemsByCardID(gachaName)[0];
-	}
-
-	private void Pull(string gachaName)
-	{
-		PurchaseItem item = GachaItem(gachaName);
 		ServerDataManager.ServerResponseDel onPaid = delegate(bool error)
 		{
 			if (!error)
