@@ -99,7 +99,7 @@ public sealed class MenuMode_Cartel : MenuMode
 
 		uiTextBlockName.Text = (string)cartel.Name;
 		uiTextBlockMembers.Text = TextManager.Msg("CARTEL_Info_Membership").Replace("<VALUE>", cartel.NumMembers.ToString()).Replace("<MAX>", MetaConstsManager.metaConsts.cartelMaxMembers.ToString());
-		uiTextBlockAccess.TextManagerMessage = MenuMode_Helpers.GetCartelAccessibilityAsManagedText(cartel.Access);
+		uiTextBlockAccess.Text = MenuMode_Helpers.GetCartelAccessibilityAsManagedText(cartel.Access);
 		uiImageIcon.AtlasSprite = MenuMode_Helpers.GetCartelIconFromIndex(cartel.Icon);
 
 		// One row for each member, showing the member's rank.

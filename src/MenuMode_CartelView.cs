@@ -93,7 +93,7 @@ public sealed class MenuMode_CartelView : MenuMode
 
 		uiTextBlockName.Text = (string)cartel.Name;
 		uiTextBlockMembers.Text = TextManager.Msg("CARTEL_Info_Membership").Replace("<VALUE>", cartel.NumMembers.ToString()).Replace("<MAX>", MetaConstsManager.metaConsts.cartelMaxMembers.ToString());
-		uiTextBlockAccess.TextManagerMessage = MenuMode_Helpers.GetCartelAccessibilityAsManagedText(cartel.Access);
+		uiTextBlockAccess.Text = MenuMode_Helpers.GetCartelAccessibilityAsManagedText(cartel.Access);
 		uiTextBlockRequirement.Text = (MetaConstsManager.metaConsts.cartelLimitEntryByTrophy ? cartel.MinTrophies : cartel.MinLevel).ToString();
 		uiImageIcon.AtlasSprite = MenuMode_Helpers.GetCartelIconFromIndex(cartel.Icon);
 
