@@ -12,8 +12,6 @@ public sealed class MenuMode_CartelConfig : MenuMode
 	public static readonly string modeScene = "MenuScene_CartelConfig";
 
 	private UIImage uiImageIcon;
-	private string nameText = string.Empty;
-	private string mottoText = string.Empty;
 	private int icon;
 	private bool editing;
 
@@ -30,8 +28,8 @@ public sealed class MenuMode_CartelConfig : MenuMode
 
 		uiImageIcon = Helper.FindInChildren<UIImage>(goRoot, "Image: Icon");
 
-		buttonName.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Name"), uiControl => EditText(buttonName, nameText, MetaConstsManager.metaConsts.cartelMaxNameLength, text => nameText = text), XUIButton.StateType.AnimateBorderColours);
-		buttonMotto.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Motto"), uiControl => EditText(buttonMotto, mottoText, MetaConstsManager.metaConsts.cartelMaxMottoLength, text => mottoText = text), XUIButton.StateType.AnimateBorderColours);
+		buttonName.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Name"), uiControl => EditText(buttonName, MetaConstsManager.metaConsts.cartelMaxNameLength), XUIButton.StateType.AnimateBorderColours);
+		buttonMotto.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Motto"), uiControl => EditText(buttonMotto, MetaConstsManager.metaConsts.cartelMaxMottoLength), XUIButton.StateType.AnimateBorderColours);
 		buttonNextIcon.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: NextIcon"), OnClickNextIcon, XUIButton.StateType.AnimateBorderColours);
 		buttonConfirm.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Confirm"), OnClickConfirm, XUIButton.StateType.AnimateBorderColours);
 	}
@@ -47,12 +45,10 @@ public sealed class MenuMode_CartelConfig : MenuMode
 		// A player in a cartel changes its details; its name stays.
 		editing = MonoSingletonAuto<ProfileManager>.Instance.GetProfile().CartelUID.Valid();
 		MetaCartel cartel = MonoSingletonAuto<ProfileManager>.Instance.CartelData;
-		nameText = editing ? (string)cartel.Name : string.Empty;
-		mottoText = string.Empty;
 		icon = editing ? cartel.Icon : 0;
-		buttonName.SetText(nameText);
+		buttonName.SetText(editing ? (string)cartel.Name : string.Empty);
 		buttonName.SetActive(!editing);
-		buttonMotto.SetText(mottoText);
+		buttonMotto.SetText(string.Empty);
 		uiImageIcon.AtlasSprite = MenuMode_Helpers.GetCartelIconFromIndex(icon);
 
 		buttonName.InstallEventHandlers();
@@ -77,14 +73,19 @@ public sealed class MenuMode_CartelConfig : MenuMode
 		buttonConfirm.RemoveEventHandlers();
 	}
 
-	private void EditText(XUIButton button, string text, int maxLength, Action<string> onFinal)
+	/// <summary>
+	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
+	/// text back.
+	/// </summary>
+	private static void EditText(XUIButton button, int maxLength)
 	{
 		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
 		{
 			return;
 		}
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(text, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
-			button.SetText, finalText => onFinal(finalText), rejected => button.SetText(text), cancelled => button.SetText(text));
+		string before = button.GetUISystemText().Text;
+		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
+			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>
@@ -98,7 +99,9 @@ public sealed class MenuMode_CartelConfig : MenuMode
 
 	private void OnClickConfirm(UIControl uiControl)
 	{
-		if (nameText.Trim().Length == 0)
+		string nameText = buttonName.GetUISystemText().Text.Trim();
+		string mottoText = buttonMotto.GetUISystemText().Text;
+		if (nameText.Length == 0)
 		{
 			ModalDialog dialog = ModalDialog.FindDialogObject("UIRoot:Dialog");
 			if (dialog != null && dialog.SetDialogCamera(MenuController.CurrentPrimaryMenuScene()))
@@ -127,11 +130,11 @@ public sealed class MenuMode_CartelConfig : MenuMode
 		}
 		else if (consts.cartelLimitEntryByTrophy)
 		{
-			profileManager.RequestCreateCartel2(nameText.Trim(), mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerTrophy, OnResponse);
+			profileManager.RequestCreateCartel2(nameText, mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerTrophy, OnResponse);
 		}
 		else
 		{
-			profileManager.RequestCreateCartel(nameText.Trim(), mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerLevel, OnResponse);
+			profileManager.RequestCreateCartel(nameText, mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerLevel, OnResponse);
 		}
 	}
 

@@ -16,7 +16,6 @@ public sealed class MenuMode_CartelUtils : MenuMode
 
 	private UIStackPanel uiStackPanelCartels;
 	private List<CartelInfoPanel> cartelPanels = new List<CartelInfoPanel>();
-	private string searchText = string.Empty;
 
 	private XUIButton buttonSearchText = new XUIButton();
 	private XUIButton buttonSearch = new XUIButton();
@@ -30,7 +29,7 @@ public sealed class MenuMode_CartelUtils : MenuMode
 
 		uiStackPanelCartels = Helper.FindInChildren<UIStackPanel>(goRoot, "StackPanel: Cartels");
 
-		buttonSearchText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: SearchText"), OnClickSearchText, XUIButton.StateType.AnimateBorderColours);
+		buttonSearchText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: SearchText"), uiControl => EditText(buttonSearchText, MetaConstsManager.metaConsts.cartelMaxSearchLength), XUIButton.StateType.AnimateBorderColours);
 		buttonSearch.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Search"), OnClickSearch, XUIButton.StateType.AnimateBorderColours);
 		buttonCreate.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Create"), uiControl => MenuController.TransitionToMode(MenuController.MenuModes.cartelConfig), XUIButton.StateType.AnimateBorderColours);
 	}
@@ -61,14 +60,19 @@ public sealed class MenuMode_CartelUtils : MenuMode
 		buttonCreate.RemoveEventHandlers();
 	}
 
-	private void OnClickSearchText(UIControl uiControl)
+	/// <summary>
+	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
+	/// text back.
+	/// </summary>
+	private static void EditText(XUIButton button, int maxLength)
 	{
 		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
 		{
 			return;
 		}
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(searchText, true, false, MetaConstsManager.metaConsts.cartelMaxSearchLength, MetaConstsManager.metaConsts.cartelMaxSearchLength,
-			text => buttonSearchText.SetText(text), text => searchText = text, text => buttonSearchText.SetText(searchText), text => buttonSearchText.SetText(searchText));
+		string before = button.GetUISystemText().Text;
+		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
+			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>
@@ -76,14 +80,15 @@ public sealed class MenuMode_CartelUtils : MenuMode
 	/// </summary>
 	private void OnClickSearch(UIControl uiControl)
 	{
+		string searchText = buttonSearchText.GetUISystemText().Text.Trim();
 		UIHelper.ShowServerWaitDialog();
-		if (searchText.Trim().Length == 0)
+		if (searchText.Length == 0)
 		{
 			MonoSingletonAuto<ProfileManager>.Instance.RequestFindRandomCartels(numCartelsListed, OnCartelsArrived);
 		}
 		else
 		{
-			MonoSingletonAuto<ProfileManager>.Instance.RequestSearchCartel(searchText.Trim(), numCartelsListed, OnCartelsArrived);
+			MonoSingletonAuto<ProfileManager>.Instance.RequestSearchCartel(searchText, numCartelsListed, OnCartelsArrived);
 		}
 	}
 

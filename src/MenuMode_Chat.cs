@@ -12,7 +12,6 @@ public sealed class MenuMode_Chat : MenuMode
 
 	private UIStackPanel uiStackPanelMessages;
 	private bool cartelRoom;
-	private string messageText = string.Empty;
 
 	private XUIButton buttonGlobal = new XUIButton();
 	private XUIButton buttonCartel = new XUIButton();
@@ -53,7 +52,7 @@ public sealed class MenuMode_Chat : MenuMode
 
 		buttonGlobal.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Global"), uiControl => ShowRoom(false), XUIButton.StateType.AnimateBorderColours);
 		buttonCartel.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Cartel"), uiControl => ShowRoom(true), XUIButton.StateType.AnimateBorderColours);
-		buttonMessageText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: MessageText"), OnClickMessageText, XUIButton.StateType.AnimateBorderColours);
+		buttonMessageText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: MessageText"), uiControl => EditText(buttonMessageText, MetaConstsManager.metaConsts.chatMaxMessageLength), XUIButton.StateType.AnimateBorderColours);
 		buttonSend.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Send"), OnClickSend, XUIButton.StateType.AnimateBorderColours);
 	}
 
@@ -125,14 +124,19 @@ public sealed class MenuMode_Chat : MenuMode
 		MenuController.ForceUIRootUpdate(modeScene);
 	}
 
-	private void OnClickMessageText(UIControl uiControl)
+	/// <summary>
+	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
+	/// text back.
+	/// </summary>
+	private static void EditText(XUIButton button, int maxLength)
 	{
 		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
 		{
 			return;
 		}
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(messageText, true, false, MetaConstsManager.metaConsts.chatMaxMessageLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
-			buttonMessageText.SetText, text => messageText = text, text => buttonMessageText.SetText(messageText), text => buttonMessageText.SetText(messageText));
+		string before = button.GetUISystemText().Text;
+		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
+			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>
@@ -140,14 +144,14 @@ public sealed class MenuMode_Chat : MenuMode
 	/// </summary>
 	private void OnClickSend(UIControl uiControl)
 	{
+		string messageText = buttonMessageText.GetUISystemText().Text;
 		if (messageText.Trim().Length == 0)
 		{
 			return;
 		}
 
 		string[] strs = new string[] { messageText };
-		messageText = string.Empty;
-		buttonMessageText.SetText(messageText);
+		buttonMessageText.SetText(string.Empty);
 
 		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
 		UIHelper.ShowServerWaitDialog();

@@ -15,7 +15,6 @@ public sealed class MenuMode_Invite : MenuMode
 	public static readonly string modeScene = "MenuScene_Invite";
 
 	private UITextBlock uiTextBlockCode;
-	private string redeemCode = string.Empty;
 	private float spinnerTime;
 
 	private XUIButton buttonTwitter = new XUIButton();
@@ -35,7 +34,7 @@ public sealed class MenuMode_Invite : MenuMode
 		buttonTwitter.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Twitter"), OnClickTwitter, XUIButton.StateType.AnimateBorderColours);
 		buttonEmail.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Email"), uiControl => ZALVATIAEmailManager.ShowComposer(TextManager.Msg("INVITE_Send_Email_Subject"), InviteMessage()), XUIButton.StateType.AnimateBorderColours);
 		buttonSMS.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: SMS"), uiControl => EPSSMSManager.ShowComposer(InviteMessage()), XUIButton.StateType.AnimateBorderColours);
-		buttonRedeemCode.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: RedeemCode"), OnClickRedeemCode, XUIButton.StateType.AnimateBorderColours);
+		buttonRedeemCode.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: RedeemCode"), uiControl => EditText(buttonRedeemCode, MetaConstsManager.metaConsts.inviteCodeLength), XUIButton.StateType.AnimateBorderColours);
 		buttonRedeem.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Redeem"), OnClickRedeem, XUIButton.StateType.AnimateBorderColours);
 	}
 
@@ -94,14 +93,19 @@ public sealed class MenuMode_Invite : MenuMode
 		ZALVATIATwitterManager.PostMessage(InviteMessage(), MetaConstsManager.metaConsts.inviteAppLink_Android);
 	}
 
-	private void OnClickRedeemCode(UIControl uiControl)
+	/// <summary>
+	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
+	/// text back.
+	/// </summary>
+	private static void EditText(XUIButton button, int maxLength)
 	{
 		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
 		{
 			return;
 		}
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(redeemCode, false, false, MetaConstsManager.metaConsts.inviteCodeLength, MetaConstsManager.metaConsts.inviteCodeLength,
-			buttonRedeemCode.SetText, text => redeemCode = text, text => buttonRedeemCode.SetText(redeemCode), text => buttonRedeemCode.SetText(redeemCode));
+		string before = button.GetUISystemText().Text;
+		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
+			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>
@@ -111,7 +115,7 @@ public sealed class MenuMode_Invite : MenuMode
 	private void OnClickRedeem(UIControl uiControl)
 	{
 		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
-		string code = redeemCode.Trim();
+		string code = buttonRedeemCode.GetUISystemText().Text.Trim();
 		if (profileManager.GetProfile().InviteUsed || PlayerPromotionData.GetLevel() > MetaConstsManager.metaConsts.inviteRedeemByLevel
 			|| code.Length != MetaConstsManager.metaConsts.inviteCodeLength || code == profileManager.InviteID())
 		{
@@ -128,8 +132,7 @@ public sealed class MenuMode_Invite : MenuMode
 				ServerErrorHandler.ProcessServerError();
 				return;
 			}
-			redeemCode = string.Empty;
-			buttonRedeemCode.SetText(redeemCode);
+			buttonRedeemCode.SetText(string.Empty);
 			ShowDialog("INVITE_Redeem_Success");
 		});
 	}
