@@ -109,22 +109,19 @@ public sealed class MenuMode_Invite : MenuMode
 	}
 
 	/// <summary>
-	/// Redeems the friend's code: not for a player who redeemed one, is past the tweak sheet's
-	/// level, or typed a code of the wrong length or the own code.
+	/// Redeems the friend's code, once, and only up to the tweak sheet's level.
 	/// </summary>
 	private void OnClickRedeem(UIControl uiControl)
 	{
 		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
-		string code = buttonRedeemCode.GetUISystemText().Text.Trim();
-		if (profileManager.GetProfile().InviteUsed || PlayerPromotionData.GetLevel() > MetaConstsManager.metaConsts.inviteRedeemByLevel
-			|| code.Length != MetaConstsManager.metaConsts.inviteCodeLength || code == profileManager.InviteID())
+		if (profileManager.GetProfile().InviteUsed || PlayerPromotionData.GetLevel() > MetaConstsManager.metaConsts.inviteRedeemByLevel)
 		{
 			ShowDialog("INVITE_Redeem_Invalid");
 			return;
 		}
 
 		UIHelper.ShowServerWaitDialog();
-		profileManager.RequestRedeemInvite(code, delegate(bool errorOccurred)
+		profileManager.RequestRedeemInvite(buttonRedeemCode.GetUISystemText().Text.Trim(), delegate(bool errorOccurred)
 		{
 			UIHelper.DismissServerWaitDialog();
 			if (errorOccurred)
