@@ -271,6 +271,7 @@ public class ManagedMenuModeController : LogicControllerBase
 		foreach (var id in newModes)
 		{
 			managedMenuModes[id].RegisterMode(this);
+			TryAwakeMode(id);
 			
 			foreach (var groupID in groupIDs)
 			{

@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// What the menu scene would hold, made minimal for the menu tests: the menu object with its
+/// MenuController, MenuControllerScenes and one SceneGroup per menu group, the start object,
+/// the "Main UI Camera" and "SkyboxCamera" beside it, and scene roots with named elements that the screens look up.
+/// </summary>
+public static class MenuFixture
+{
+	public const float Frame = 1.0f / 30.0f;
+
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			PlayerLoop.RunFrame(Frame);
+		}
+	}
+
+	/// <summary>
+	/// Makes the menu with one SceneGroup per group id (each holding the scenes given after it, as
+	/// "Main:MenuScene_Main,MenuScene_Map") and runs the first frame, so MenuController.Start
+	/// registers the modes and enters boot.
+	/// </summary>
+	public static MenuController Start(params string[] groups)
+	{
+		MenuController controller = StartBoot(groups);
+		controller.GetCoroutineManager().StopAllCoroutines();
+		return controller;
+	}
+
+	/// <summary>As Start, leaving the boot mode's loading running.</summary>
+	public static MenuController StartBoot(params string[] groups)
+	{
+		if (MetaConstsManager.metaConsts == null)
+		{
+			MetaConstsManager.metaConsts = new MetaConsts();
+		}
+		GameObject parent = new GameObject("Menu");
+		new GameObject("Main UI Camera", typeof(Camera)).transform.parent = parent.transform;
+		new GameObject("SkyboxCamera", typeof(Camera)).transform.parent = parent.transform;
+		GameObject flow = new GameObject("GameFlowController");
+		flow.SetActive(false);
+		flow.transform.parent = parent.transform;
+		flow.AddComponent<GameFlowController>();
+		new GameObject("NGUIInputManager", typeof(NGUIInputManager)).transform.parent = parent.transform;
+		GameObject menu = new GameObject("MenuController");
+		menu.SetActive(false);
+		menu.transform.parent = parent.transform;
+		menu.AddComponent<MenuControllerScenes>();
+		foreach (string group in groups)
+		{
+			string[] parts = group.Split(':');
+			GameObject groupObject = new GameObject(parts[0] + " Group", typeof(SceneGroup));
+			groupObject.transform.parent = menu.transform;
+			groupObject.GetComponent<SceneGroup>().groupID = parts[0];
+			groupObject.GetComponent<SceneGroup>().CreateSceneList(parts.Length > 1 ? parts[1].Split(',') : new string[0]);
+		}
+		MenuController controller = menu.AddComponent<MenuController>();
+		menu.SetActive(true);
+		PlayerLoop.RunFrame(Frame);
+		return controller;
+	}
+
+	/// <summary>Loads a group's scenes and registers their modes, as boot does.</summary>
+	public static void LoadGroup(string groupID)
+	{
+		MenuController.Instance.StartCoroutine(MenuController.Instance.LoadScenesAndModes(groupID));
+		Frames(12);
+	}
+
+	/// <summary>
+	/// The overlays scene with the common elements that BindCommonUIElements looks up (a plain
+	/// top strip), loaded as the group "Common" and bound.
+	/// </summary>
+	public static GameObject Overlays()
+	{
+		GameObject root = Root("MenuScene_Overlays");
+		GameObject overlays = Add(root, "UI:Overlays");
+		foreach (string name in new[] { "UIRoot:Dialog", "UIRoot:Wait", "UIRoot:TopStrip", "UIRoot:BottomStrip", "UIRoot:TutorialDialog", "UIRoot:ToolTip" })
+		{
+			Add<UIRoot>(overlays, name);
+		}
+		Add<UIImage>(overlays, "Image:Fader");
+		LoadGroup("Common");
+		MenuController.BindCommonUIElements();
+		MenuController.HideCommonUIElements();
+		return root;
+	}
+
+	/// <summary>A scene's root object, named as the scene, as loading it would make.</summary>
+	public static GameObject Root(string scene)
+	{
+		return new GameObject(scene);
+	}
+
+	/// <summary>A child named as the code looks it up, with the component it binds.</summary>
+	public static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child.AddComponent<T>();
+	}
+
+	public static GameObject Add(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+}
