@@ -74,15 +74,15 @@ public static class MenuFixture
 	/// The overlays scene with the common elements that BindCommonUIElements looks up (a plain
 	/// top strip), loaded as the group "Common" and bound.
 	/// </summary>
-	public static GameObject Overlays()
+	public static GameObject Overlays(System.Action<GameObject> fill = null)
 	{
 		GameObject root = Root("MenuScene_Overlays");
 		GameObject overlays = Add(root, "UI:Overlays");
-		foreach (string name in new[] { "UIRoot:Dialog", "UIRoot:Wait", "UIRoot:TopStrip", "UIRoot:BottomStrip", "UIRoot:TutorialDialog", "UIRoot:ToolTip" })
+		Build(overlays, "UIRoot:Dialog", "UIRoot:Wait", "UIRoot:TopStrip", "UIRoot:BottomStrip", "UIRoot:TutorialDialog", "UIRoot:ToolTip", "Image:Fader");
+		if (fill != null)
 		{
-			Add<UIRoot>(overlays, name);
+			fill(overlays);
 		}
-		Add<UIImage>(overlays, "Image:Fader");
 		LoadGroup("Common");
 		MenuController.BindCommonUIElements();
 		MenuController.HideCommonUIElements();
@@ -101,6 +101,65 @@ public static class MenuFixture
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Makes each path of named children ("Grid: Card/Card 1") under parent, reusing those that
+	/// exist; a name's prefix gives its element type (Button, TextBlock, SystemText, Image, Grid,
+	/// Border, UIRoot), any other name is a plain object.
+	/// </summary>
+	public static void Build(GameObject parent, params string[] paths)
+	{
+		foreach (string path in paths)
+		{
+			GameObject at = parent;
+			foreach (string name in path.Split('/'))
+			{
+				Transform found = at.transform.Find(name);
+				at = found != null ? found.gameObject : Add(at, name);
+				System.Type type = ElementType(name.Split(':')[0].Trim());
+				if (type != null && at.GetComponent(type) == null)
+				{
+					at.AddComponent(type);
+				}
+			}
+		}
+	}
+
+	static System.Type ElementType(string prefix)
+	{
+		switch (prefix)
+		{
+		case "Button": return typeof(UIButton);
+		case "TextBlock": return typeof(UITextBlock);
+		case "SystemText": return typeof(UISystemText);
+		case "Image": return typeof(UIImage);
+		case "Grid": return typeof(UIGrid);
+		case "Border": return typeof(UIBorder);
+		case "UIRoot": return typeof(UIRoot);
+		default: return null;
+		}
+	}
+
+	public static T Find<T>(GameObject parent, string name) where T : Component
+	{
+		return Helper.FindInChildren<T>(parent, name);
+	}
+
+	/// <summary>A finger lifted over the button: its release handlers run, as a touch's would.</summary>
+	public static void Click(UIControl control)
+	{
+		typeof(UIControl).GetMethod("OnTouch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(control, new object[] { UIControl.StateType.Normal, true });
+	}
+
+	/// <summary>The Android back key pressed for one frame.</summary>
+	public static void Back()
+	{
+		Input.PressKey(KeyCode.Escape);
+		Frames(1);
+		Input.ReleaseKey(KeyCode.Escape);
+		Frames(1);
 	}
 
 	public static GameObject Add(GameObject parent, string name)

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>D dialogs of the menu, each in the scene where the code looks it up.</summary>
+public class MenuDialogTests : EngineReset
+{
+	// A dialog root under the overlays with its dialog component and the named children it binds.
+	static T Dialog<T>(string rootName, params string[] children) where T : ModalDialogBase
+	{
+		T dialog = null;
+		MenuFixture.Overlays(overlays =>
+		{
+			MenuFixture.Build(overlays, rootName);
+			GameObject root = MenuFixture.Find<UIRoot>(overlays, rootName).gameObject;
+			MenuFixture.Build(root, children);
+			dialog = root.AddComponent<T>();
+		});
+		return dialog;
+	}
+
+	[Fact]
+	public void D8_TooltipSitsBesideItsTargetAndTheBackKeyClosesIt()
+	{
+		MenuFixture.Start("Common:MenuScene_Overlays");
+		ModalToolTipDialog tip = Dialog<ModalToolTipDialog>("UIRoot:ToolTip", "Grid: Root", "TextBlock: Message", "Button: Close");
+		UIGrid canvas = MenuFixture.Find<UIGrid>(tip.gameObject, "Grid: Root");
+		// Two targets on a top strip seen pixel for pixel: one at the left edge, one at the right.
+		Camera camera = new GameObject("UICamera").AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = Screen.height * 0.5f;
+		camera.transform.position = new Vector3(0f, 0f, -10f);
+		UIRoot strip = new GameObject("UIRoot:TopStrip").AddComponent<UIRoot>();
+		strip.CameraUI = camera;
+		UIGrid grid = MenuFixture.Add<UIGrid>(strip.gameObject, "Grid");
+		strip.AddChild(grid);
+		UIButton left = MenuFixture.Add<UIButton>(grid.gameObject, "Button: Soft Currency");
+		UIButton right = MenuFixture.Add<UIButton>(grid.gameObject, "Button: Trophy Currency");
+		grid.AddChild(left);
+		grid.AddChild(right);
+		left.transform.position = new Vector3(10f - Screen.width * 0.5f, 0f, 0f);
+		right.transform.position = new Vector3(Screen.width * 0.5f - 10f, 0f, 0f);
+
+		ModalToolTipDialog.ShowTip(left, "Cash");
+		Assert.True(tip.Showing());
+		Assert.Equal("Cash", MenuFixture.Find<UITextBlock>(tip.gameObject, "TextBlock: Message").Text);
+		Assert.Equal(UIElement.HorizontalOffsetType.Left, canvas.HorizontalOffset);
+		MenuFixture.Back();
+		Assert.False(tip.FindDialogRoot().Modal);
+
+		ModalToolTipDialog.ShowTip(right, "Trophies");
+		Assert.Equal(UIElement.HorizontalOffsetType.Right, canvas.HorizontalOffset);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(tip.gameObject, "Button: Close"));
+		Assert.False(tip.FindDialogRoot().Modal);
+	}
+
+	[Fact]
+	public void D12_PopupMenuShowsItsOptionsAndRunsTheChosenOne()
+	{
+		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
+		ModalPopupMenuDialog popup = Dialog<ModalPopupMenuDialog>("UIRoot:PopupMenu", "Grid: Root", "SystemText: Title", "TextBlock: Footer", "Button: Close",
+			"Button: Option 1/TextBlock", "Button: Option 2/TextBlock", "Button: Option 3/TextBlock", "Button: Option 4/TextBlock", "Button: Option 5/TextBlock", "Button: Option 6/TextBlock");
+		List<string> chosen = new List<string>();
+		var options = new List<KeyValuePair<string, System.Action<UIControl>>>();
+
+		// With no option there is nothing to show.
+		popup.InvokeDialog(new Vector2(0f, 100f), "Player", options, null);
+		Assert.False(popup.FindDialogRoot().Modal);
+
+		options.Add(new KeyValuePair<string, System.Action<UIControl>>("Profile", c => chosen.Add("profile")));
+		options.Add(new KeyValuePair<string, System.Action<UIControl>>("Kick", c => chosen.Add("kick")));
+		popup.InvokeDialog(new Vector2(0f, 100f), "Player", options, null);
+		Assert.True(popup.Showing());
+		Assert.Equal("Kick", MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIButton>(popup.gameObject, "Button: Option 2").gameObject, "TextBlock").Text);
+		Assert.Equal(UIElement.VisibilityType.Collapsed, MenuFixture.Find<UIButton>(popup.gameObject, "Button: Option 3").Visibility);
+		Assert.Equal(UIElement.VisibilityType.Collapsed, MenuFixture.Find<UITextBlock>(popup.gameObject, "TextBlock: Footer").Visibility);
+		Assert.True(menu.uiCommonElements.uiElement_faderImage.gameObject.activeSelf);
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(popup.gameObject, "Button: Option 2"));
+		Assert.Equal(new[] { "kick" }, chosen);
+		Assert.False(popup.FindDialogRoot().Modal);
+		Assert.False(menu.uiCommonElements.uiElement_faderImage.gameObject.activeSelf);
+	}
+}
