@@ -45,6 +45,37 @@ public class MenuTests : EngineReset
 	}
 
 	[Fact]
+	public void B1_AScreenWithTransitionsLeavesThroughThemAndTheNextGroupLoadsFirst()
+	{
+		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays", "Options:MenuScene_Legal", "Misc:MenuScene_Options_HelpAndSupport");
+		MenuFixture.Overlays();
+		GameObject legal = MenuFixture.Root("MenuScene_Legal");
+		legal.AddComponent<MenuSceneRoot>();
+		MenuFixture.Add<ZALVATIA.TimelineController>(legal, "TransitionController");
+		MenuFixture.Build(legal, "Button: TermsOfService", "Button: PrivacyPolicy");
+		GameObject help = MenuFixture.Root("MenuScene_Options_HelpAndSupport");
+		MenuFixture.Build(help, "Button: FAQ", "Button: Forum", "Button: IssueReport");
+		MenuFixture.LoadGroup("Options");
+		MenuController.SetMode(MenuModes.noMode);
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.Frames(2);
+		Assert.True(UIManager.ProcessControlEvents);
+
+		// Leaving waits for the transition out and the next screen's group.
+		MenuController.TransitionToMode(MenuModes.optionsHelpAndSupport);
+		Assert.Equal(MenuModes.legal, MenuController.GetMode());
+		Assert.Null(menu.RawLogicMode(MenuModes.optionsHelpAndSupport));
+		MenuFixture.Frames(12);
+
+		Assert.Equal(MenuModes.optionsHelpAndSupport, MenuController.GetMode());
+		Assert.True(MonoSingleton<MenuControllerScenes>.Instance.AttachedSceneGroup("Misc").Loaded);
+		Assert.True(menu.RawLogicMode<MenuMode_Options_HelpAndSupport>().ModeAwake);
+		Assert.False(MenuFixture.Find<UIButton>(legal, "Button: TermsOfService").gameObject.activeSelf);
+		Assert.False(menu.uiCommonElements.uiElement_waitDialog.gameObject.activeSelf);
+		Assert.Equal(MenuModes.legal, MenuController.GetPreviousMode());
+	}
+
+	[Fact]
 	public void B2_BackKeyRunsTheNewestDelegateOnly()
 	{
 		MenuController menu = MenuFixture.Start();
