@@ -20,6 +20,64 @@ public class MenuDialogTests : EngineReset
 	}
 
 	[Fact]
+	public void D1_MessageDialogCallsBackThroughItsButtonsAndTheBackKey()
+	{
+		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
+		ModalDialog dialog = Dialog<ModalDialog>("UIRoot:Dialog", "TextBlock:Title", "TextBlock:Prompt", "Image: Banner", "Grid: Card/Card 1",
+			"Grid: CashForGold/TextBlock: CashForGold Value", "Button: Close", "Button: Text/TextBlock", "Button: AlternateText/TextBlock",
+			"Button: Soft Currency/TextBlock", "Button: Hard Currency/TextBlock");
+		List<string> calls = new List<string>();
+
+		ModalDialog.FindDialogObject("UIRoot:Dialog").InvokeDialogForText2Button("Sell", "Sell the plot?", "Yes", "Not yet");
+		dialog.SetActionHandler(c => calls.Add("yes"));
+		dialog.SetAction2Handler(c => calls.Add("not yet"), false);
+		Assert.True(dialog.Showing());
+		Assert.Equal("Sell the plot?", MenuFixture.Find<UITextBlock>(dialog.gameObject, "TextBlock:Prompt").Text);
+		Assert.True(menu.uiCommonElements.uiElement_faderImage.gameObject.activeSelf);
+		// The second button keeps the dialog open; the first closes it.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: AlternateText"));
+		Assert.True(dialog.FindDialogRoot().Modal);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Text"));
+		Assert.Equal(new[] { "not yet", "yes" }, calls);
+		Assert.False(dialog.FindDialogRoot().Modal);
+		Assert.False(menu.uiCommonElements.uiElement_faderImage.gameObject.activeSelf);
+
+		dialog.InvokeDialogForText("Offline", "No connection", "OK");
+		dialog.SetCloseHandler(c => calls.Add("closed"));
+		Assert.Equal(UIElement.VisibilityType.Hidden, MenuFixture.Find<UIButton>(dialog.gameObject, "Button: AlternateText").Visibility);
+		MenuFixture.Back();
+		Assert.Equal("closed", calls[2]);
+		Assert.False(dialog.FindDialogRoot().Modal);
+	}
+
+	[Fact]
+	public void D9_QuitDialogLoadsWithTheDialogsGroupAndOnlyQuitQuits()
+	{
+		MenuFixture.Start("Common:MenuScene_Overlays", "Dialogs:MenuScene_Dialogs");
+		MenuFixture.Overlays();
+		GameObject scene = MenuFixture.Root("MenuScene_Dialogs");
+		MenuFixture.Build(scene, "UIRoot:QuitDialog/Button: Close", "UIRoot:QuitDialog/Button: Quit", "UIRoot:QuitDialog/Button: No");
+		ModalQuitDialog quit = MenuFixture.Find<UIRoot>(scene, "UIRoot:QuitDialog").gameObject.AddComponent<ModalQuitDialog>();
+
+		ModalQuitDialog.InvokeAsync();
+		MenuFixture.Frames(12);
+		Assert.True(quit.Showing());
+		Assert.True(quit.FindDialogRoot().Modal);
+		MenuFixture.Back();
+		Assert.False(quit.FindDialogRoot().Modal);
+
+		ModalQuitDialog.InvokeAsync();
+		MenuFixture.Frames(12);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: No"));
+		Assert.False(quit.FindDialogRoot().Modal);
+		Assert.False(Application.quitRequested);
+		ModalQuitDialog.InvokeAsync();
+		MenuFixture.Frames(12);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Quit"));
+		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
 	public void D8_TooltipSitsBesideItsTargetAndTheBackKeyClosesIt()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays");
