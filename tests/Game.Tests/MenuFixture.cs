@@ -76,6 +76,16 @@ public static class MenuFixture
 	/// </summary>
 	public static GameObject Overlays(System.Action<GameObject> fill = null)
 	{
+		GameObject root = OverlaysScene(fill);
+		LoadGroup("Common");
+		MenuController.BindCommonUIElements();
+		MenuController.HideCommonUIElements();
+		return root;
+	}
+
+	/// <summary>The overlays scene's root with its common elements, and what fill adds under "UI:Overlays".</summary>
+	public static GameObject OverlaysScene(System.Action<GameObject> fill = null)
+	{
 		GameObject root = Root("MenuScene_Overlays");
 		GameObject overlays = Add(root, "UI:Overlays");
 		Build(overlays, "UIRoot:Dialog", "UIRoot:Wait", "UIRoot:TopStrip", "UIRoot:BottomStrip", "UIRoot:TutorialDialog", "UIRoot:ToolTip", "Image:Fader");
@@ -83,9 +93,6 @@ public static class MenuFixture
 		{
 			fill(overlays);
 		}
-		LoadGroup("Common");
-		MenuController.BindCommonUIElements();
-		MenuController.HideCommonUIElements();
 		return root;
 	}
 
@@ -106,7 +113,7 @@ public static class MenuFixture
 	/// <summary>
 	/// Makes each path of named children ("Grid: Card/Card 1") under parent, reusing those that
 	/// exist; a name's prefix gives its element type (Button, TextBlock, SystemText, Image, Grid,
-	/// Border, UIRoot), any other name is a plain object.
+	/// Border, UIRoot, FullScreenButton), any other name is a plain object.
 	/// </summary>
 	public static void Build(GameObject parent, params string[] paths)
 	{
@@ -116,11 +123,18 @@ public static class MenuFixture
 			foreach (string name in path.Split('/'))
 			{
 				Transform found = at.transform.Find(name);
+				UIElement parentElement = at.GetComponent<UIElement>();
 				at = found != null ? found.gameObject : Add(at, name);
 				System.Type type = ElementType(name.Split(':')[0].Trim());
 				if (type != null && at.GetComponent(type) == null)
 				{
 					at.AddComponent(type);
+					// As the scene would hold it: a panel lists its children, a decorator its first.
+					UIDecorator decorator = parentElement as UIDecorator;
+					if (parentElement != null && (decorator == null || decorator.Child == null))
+					{
+						parentElement.AddChild(at.GetComponent<UIElement>());
+					}
 				}
 			}
 		}
@@ -131,6 +145,7 @@ public static class MenuFixture
 		switch (prefix)
 		{
 		case "Button": return typeof(UIButton);
+		case "FullScreenButton": return typeof(UIButton);
 		case "TextBlock": return typeof(UITextBlock);
 		case "SystemText": return typeof(UISystemText);
 		case "Image": return typeof(UIImage);
