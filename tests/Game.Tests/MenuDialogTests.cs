@@ -23,7 +23,7 @@ public class MenuDialogTests : EngineReset
 	public void D1_MessageDialogCallsBackThroughItsButtonsAndTheBackKey()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
-		ModalDialog dialog = Dialog<ModalDialog>("UIRoot:Dialog", "TextBlock:Title", "TextBlock:Prompt", "Image: Banner", "Grid: Card/Card 1",
+		ModalDialog dialog = Dialog<ModalDialog>("UIRoot:Dialog", "TextBlock:Title", "TextBlock:Prompt", "Image: Banner", "Grid: Card/Card 1/Button: Card",
 			"Grid: CashForGold/TextBlock: CashForGold Value", "Button: Close", "Button: Text/TextBlock", "Button: AlternateText/TextBlock",
 			"Button: Soft Currency/TextBlock", "Button: Hard Currency/TextBlock");
 		List<string> calls = new List<string>();
@@ -73,8 +73,15 @@ public class MenuDialogTests : EngineReset
 		Assert.False(Application.quitRequested);
 		ModalQuitDialog.InvokeAsync();
 		MenuFixture.Frames(12);
-		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Quit"));
-		Assert.True(Application.quitRequested);
+		try
+		{
+			MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Quit"));
+			Assert.True(Application.quitRequested);
+		}
+		finally
+		{
+			MenuFixture.ClearQuit();
+		}
 	}
 
 	[Fact]

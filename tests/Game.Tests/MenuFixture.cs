@@ -88,7 +88,7 @@ public static class MenuFixture
 	{
 		GameObject root = Root("MenuScene_Overlays");
 		GameObject overlays = Add(root, "UI:Overlays");
-		Build(overlays, "UIRoot:Dialog", "UIRoot:Wait", "UIRoot:TopStrip", "UIRoot:BottomStrip", "UIRoot:TutorialDialog", "UIRoot:ToolTip", "Image:Fader");
+		Build(overlays, "UIRoot:Dialog", "UIRoot:Wait", "UIRoot:TopStrip", "UIRoot:BottomStrip/Grid: Ribbon", "UIRoot:TutorialDialog", "UIRoot:ToolTip", "Image:Fader");
 		if (fill != null)
 		{
 			fill(overlays);
@@ -113,7 +113,7 @@ public static class MenuFixture
 	/// <summary>
 	/// Makes each path of named children ("Grid: Card/Card 1") under parent, reusing those that
 	/// exist; a name's prefix gives its element type (Button, TextBlock, SystemText, Image, Grid,
-	/// Border, UIRoot, FullScreenButton), any other name is a plain object.
+	/// Border, UIRoot, WrapPanel, FullScreenButton), any other name is a plain object.
 	/// </summary>
 	public static void Build(GameObject parent, params string[] paths)
 	{
@@ -150,6 +150,7 @@ public static class MenuFixture
 		case "SystemText": return typeof(UISystemText);
 		case "Image": return typeof(UIImage);
 		case "Grid": return typeof(UIGrid);
+		case "WrapPanel": return typeof(UIWrapPanel);
 		case "Border": return typeof(UIBorder);
 		case "UIRoot": return typeof(UIRoot);
 		default: return null;
@@ -166,6 +167,25 @@ public static class MenuFixture
 	{
 		typeof(UIControl).GetMethod("OnTouch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
 			.Invoke(control, new object[] { UIControl.StateType.Normal, true });
+	}
+
+	/// <summary>
+	/// Application.Quit tells every live auto singleton that the application ends, after which none
+	/// is made again in this process; a test that quits clears that for the tests after it.
+	/// </summary>
+	public static void ClearQuit()
+	{
+		foreach (System.Type type in typeof(MenuController).Assembly.GetTypes())
+		{
+			for (System.Type t = type.BaseType; t != null; t = t.BaseType)
+			{
+				if (t.IsGenericType && !t.ContainsGenericParameters && t.GetGenericTypeDefinition() == typeof(MonoSingletonAuto<>))
+				{
+					t.GetField("applicationQuit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+					break;
+				}
+			}
+		}
 	}
 
 	/// <summary>The Android back key pressed for one frame.</summary>
