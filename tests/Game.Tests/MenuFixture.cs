@@ -1,0 +1,206 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// What the menu scene would hold, made minimal for the menu tests: the menu object with its
+/// MenuController, MenuControllerScenes and one SceneGroup per menu group, the start object,
+/// the "Main UI Camera" and "SkyboxCamera" beside it, and scene roots with named elements that the screens look up.
+/// </summary>
+public static class MenuFixture
+{
+	public const float Frame = 1.0f / 30.0f;
+
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			PlayerLoop.RunFrame(Frame);
+		}
+	}
+
+	/// <summary>
+	/// Makes the menu with one SceneGroup per group id (each holding the scenes given after it, as
+	/// "Main:MenuScene_Main,MenuScene_Map") and runs the first frame, so MenuController.Start
+	/// registers the modes and enters boot.
+	/// </summary>
+	public static MenuController Start(params string[] groups)
+	{
+		MenuController controller = StartBoot(groups);
+		controller.GetCoroutineManager().StopAllCoroutines();
+		return controller;
+	}
+
+	/// <summary>As Start, leaving the boot mode's loading running.</summary>
+	public static MenuController StartBoot(params string[] groups)
+	{
+		if (MetaConstsManager.metaConsts == null)
+		{
+			MetaConstsManager.metaConsts = new MetaConsts();
+		}
+		GameObject parent = new GameObject("Menu");
+		new GameObject("Main UI Camera", typeof(Camera)).transform.parent = parent.transform;
+		new GameObject("SkyboxCamera", typeof(Camera)).transform.parent = parent.transform;
+		GameObject flow = new GameObject("GameFlowController");
+		flow.SetActive(false);
+		flow.transform.parent = parent.transform;
+		flow.AddComponent<GameFlowController>();
+		new GameObject("NGUIInputManager", typeof(NGUIInputManager)).transform.parent = parent.transform;
+		GameObject menu = new GameObject("MenuController");
+		menu.SetActive(false);
+		menu.transform.parent = parent.transform;
+		menu.AddComponent<MenuControllerScenes>();
+		foreach (string group in groups)
+		{
+			string[] parts = group.Split(':');
+			GameObject groupObject = new GameObject(parts[0] + " Group", typeof(SceneGroup));
+			groupObject.transform.parent = menu.transform;
+			groupObject.GetComponent<SceneGroup>().groupID = parts[0];
+			groupObject.GetComponent<SceneGroup>().CreateSceneList(parts.Length > 1 ? parts[1].Split(',') : new string[0]);
+		}
+		MenuController controller = menu.AddComponent<MenuController>();
+		menu.SetActive(true);
+		PlayerLoop.RunFrame(Frame);
+		return controller;
+	}
+
+	/// <summary>Loads a group's scenes and registers their modes, as boot does.</summary>
+	public static void LoadGroup(string groupID)
+	{
+		MenuController.Instance.StartCoroutine(MenuController.Instance.LoadScenesAndModes(groupID));
+		Frames(12);
+	}
+
+	/// <summary>
+	/// The overlays scene with the common elements that BindCommonUIElements looks up (a plain
+	/// top strip), loaded as the group "Common" and bound.
+	/// </summary>
+	public static GameObject Overlays(System.Action<GameObject> fill = null)
+	{
+		GameObject root = OverlaysScene(fill);
+		LoadGroup("Common");
+		MenuController.BindCommonUIElements();
+		MenuController.HideCommonUIElements();
+		return root;
+	}
+
+	/// <summary>The overlays scene's root with its common elements, and what fill adds under "UI:Overlays".</summary>
+	public static GameObject OverlaysScene(System.Action<GameObject> fill = null)
+	{
+		GameObject root = Root("MenuScene_Overlays");
+		GameObject overlays = Add(root, "UI:Overlays");
+		Build(overlays, "UIRoot:Dialog", "UIRoot:Wait", "UIRoot:TopStrip", "UIRoot:BottomStrip/Grid: Ribbon", "UIRoot:TutorialDialog", "UIRoot:ToolTip", "Image:Fader");
+		if (fill != null)
+		{
+			fill(overlays);
+		}
+		return root;
+	}
+
+	/// <summary>A scene's root object, named as the scene, as loading it would make.</summary>
+	public static GameObject Root(string scene)
+	{
+		return new GameObject(scene);
+	}
+
+	/// <summary>A child named as the code looks it up, with the component it binds.</summary>
+	public static T Add<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Makes each path of named children ("Grid: Card/Card 1") under parent, reusing those that
+	/// exist; a name's prefix gives its element type (Button, TextBlock, SystemText, Image, Grid,
+	/// Border, UIRoot, WrapPanel, FullScreenButton), any other name is a plain object.
+	/// </summary>
+	public static void Build(GameObject parent, params string[] paths)
+	{
+		foreach (string path in paths)
+		{
+			GameObject at = parent;
+			foreach (string name in path.Split('/'))
+			{
+				Transform found = at.transform.Find(name);
+				UIElement parentElement = at.GetComponent<UIElement>();
+				at = found != null ? found.gameObject : Add(at, name);
+				System.Type type = ElementType(name.Split(':')[0].Trim());
+				if (type != null && at.GetComponent(type) == null)
+				{
+					at.AddComponent(type);
+					// As the scene would hold it: a panel lists its children, a decorator its first.
+					UIDecorator decorator = parentElement as UIDecorator;
+					if (parentElement != null && (decorator == null || decorator.Child == null))
+					{
+						parentElement.AddChild(at.GetComponent<UIElement>());
+					}
+				}
+			}
+		}
+	}
+
+	static System.Type ElementType(string prefix)
+	{
+		switch (prefix)
+		{
+		case "Button": return typeof(UIButton);
+		case "FullScreenButton": return typeof(UIButton);
+		case "TextBlock": return typeof(UITextBlock);
+		case "SystemText": return typeof(UISystemText);
+		case "Image": return typeof(UIImage);
+		case "Grid": return typeof(UIGrid);
+		case "WrapPanel": return typeof(UIWrapPanel);
+		case "Border": return typeof(UIBorder);
+		case "UIRoot": return typeof(UIRoot);
+		default: return null;
+		}
+	}
+
+	public static T Find<T>(GameObject parent, string name) where T : Component
+	{
+		return Helper.FindInChildren<T>(parent, name);
+	}
+
+	/// <summary>A finger lifted over the button: its release handlers run, as a touch's would.</summary>
+	public static void Click(UIControl control)
+	{
+		typeof(UIControl).GetMethod("OnTouch", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(control, new object[] { UIControl.StateType.Normal, true });
+	}
+
+	/// <summary>
+	/// Application.Quit tells every live auto singleton that the application ends, after which none
+	/// is made again in this process; a test that quits clears that for the tests after it.
+	/// </summary>
+	public static void ClearQuit()
+	{
+		foreach (System.Type type in typeof(MenuController).Assembly.GetTypes())
+		{
+			for (System.Type t = type.BaseType; t != null; t = t.BaseType)
+			{
+				if (t.IsGenericType && !t.ContainsGenericParameters && t.GetGenericTypeDefinition() == typeof(MonoSingletonAuto<>))
+				{
+					t.GetField("applicationQuit", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+					break;
+				}
+			}
+		}
+	}
+
+	/// <summary>The Android back key pressed for one frame.</summary>
+	public static void Back()
+	{
+		Input.PressKey(KeyCode.Escape);
+		Frames(1);
+		Input.ReleaseKey(KeyCode.Escape);
+		Frames(1);
+	}
+
+	public static GameObject Add(GameObject parent, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+}
