@@ -150,7 +150,7 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 
 	public int NumMissions
 	{
-		get { throw new NotImplementedException(); }
+		get { return MissionTable().Count; }
 	}
 
 	public static float UpdateLevelTimer()
@@ -219,19 +219,50 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 		UpdateAudioState(GameMusicOn, GameSfxOn);
 	}
 
+	/// <summary>The mission of the missions table with this UID; null when the table has none.</summary>
 	public MissionData Mission(string missionUID)
 	{
-		throw new NotImplementedException();
+		MetaNewMission mission = MissionTable().Find(x => x.UID == missionUID);
+		return (mission == null) ? null : MakeMissionData(mission);
 	}
 
 	public MissionData Mission(int index)
 	{
-		throw new NotImplementedException();
+		List<MetaNewMission> missions = MissionTable();
+		return (index < 0 || index >= missions.Count) ? null : MakeMissionData(missions[index]);
 	}
 
+	/// <summary>True when a mission of the table is running now.</summary>
 	public bool MissionsAvailable()
 	{
-		throw new NotImplementedException();
+		return MissionTable().Exists(x => MakeMissionData(x).Active());
+	}
+
+	// The missions that RequestGetAvailableMissions built from the missions table.
+	private List<MetaNewMission> MissionTable()
+	{
+		List<MetaNewMission> missions = MonoSingletonAuto<ProfileManager>.Instance.Missions;
+		return (missions == null) ? new List<MetaNewMission>() : missions;
+	}
+
+	private MissionData MakeMissionData(MetaNewMission mission)
+	{
+		MissionData data = new MissionData();
+		data.uid = mission.UID;
+		data.name = mission.Name;
+		data.levelName = mission.LevelName;
+		data.location = mission.Location;
+		data.description = mission.Description;
+		data.missionType = mission.MissionType;
+		data.targetValue = mission.TargetValue;
+		data.timeLimit = mission.TimeLimit;
+		data.boss = mission.Boss;
+		data.displayType = mission.Cartel ? MissionData.DisplayType.Cartel : MissionData.DisplayType.Normal;
+		data.entryRequirementsGoldCost = mission.EntryGoldCost;
+		data.startTime = mission.StartTime;
+		data.endTime = mission.EndTime;
+		data.enemyProfile = mission.EnemyProfile;
+		return data;
 	}
 
 	public MissionStats LocalMissionStats()
@@ -303,7 +334,7 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 
 	/// <summary>
 	/// Makes the mission instance that the level plays (its details from the mission shown in the
-	/// menus when it is this one) and clears the level's counters.
+	/// menus when it is this one, else from the missions table) and clears the level's counters.
 	/// </summary>
 	internal void StartMission(string missionUID, bool isPVP, MetaID opponentID)
 	{
@@ -314,8 +345,8 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 		instance.pvpOpponentID = opponentID;
 		TutorialEventManager.TutorialData tutorial = MonoSingletonAuto<TutorialEventManager>.Instance.GetActive("firstPlay");
 		instance.tutorialMission = tutorial != null && tutorial.data != null && tutorial.data.Length > 0 && tutorial.data[0] == missionUID;
-		MissionData data = ActiveUIMissionData;
-		if (data != null && data.UID() == missionUID)
+		MissionData data = (ActiveUIMissionData != null && ActiveUIMissionData.UID() == missionUID) ? ActiveUIMissionData : Mission(missionUID);
+		if (data != null)
 		{
 			instance.missionDescription = data.description;
 			instance.missionDifficulty = data.difficulty;
@@ -330,7 +361,7 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 				GameFlowController.LevelToLoad = data.levelName;
 			}
 		}
-		float target = (data != null && data.UID() == missionUID) ? data.targetValue : 0.0f;
+		float target = (data != null) ? data.targetValue : 0.0f;
 		MaxCoverTimeAllowed = (instance.missionType == MetaMissionType.CoverPointTimeLimit) ? target : 0.0f;
 		MaxCiviliansKillsAllowed = (instance.missionType == MetaMissionType.CollateralDamage) ? (int)target : 0;
 		MinPropertyDamageValue = (instance.missionType == MetaMissionType.Destruction || instance.missionType == MetaMissionType.RaidBossDestruction || instance.missionType == MetaMissionType.CartelRaidBossDestruction) ? (int)target : 0;
