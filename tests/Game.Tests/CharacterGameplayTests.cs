@@ -1,0 +1,96 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Gameplay jobs run through the level's pools, scenes, assets and camera, in a level the test makes.</summary>
+public class CharacterGameplayTests : EngineReset
+{
+	const float Frame = 0.05f;
+
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			PlayerLoop.RunFrame(Frame);
+		}
+	}
+
+	const string EnemyData = "{\"enemyDefinitions\":[{\"friendlyID\":\"grunt\",\"skinGroup\":\"Grunt\",\"damageReceiveString\":\"BASE%50\"}],"
+		+ "\"enemySkinGroups\":[{\"groupKey\":\"Grunt\",\"assetPaths\":[\"Enemies/Grunt.prefab\"]}],"
+		+ "\"enemyDeckSets\":[{\"deckSetID\":\"grunt\",\"decks\":[\"enemy:grunt|H:80|FRQ:1|AI:hit death\"]}]}";
+
+	// The enemy body that the skin group's asset bundle would hold: an animator and a body collider (layer 9).
+	static GameObject GruntAsset()
+	{
+		GameObject body = new GameObject("Grunt");
+		body.AddComponent<Animator>();
+		GameObject bone = new GameObject("Body");
+		bone.transform.parent = body.transform;
+		bone.transform.localPosition = new Vector3(0f, 1f, 0f);
+		bone.layer = 9;
+		bone.AddComponent<BoxCollider>();
+		bone.AddComponent<CharacterBoneCollider>();
+		AssetRef asset = AssetManager.LoadAsset("Enemies/Grunt.prefab");
+		typeof(AssetRef).GetProperty("Asset").SetValue(asset, body);
+		body.SetActive(false);
+		return body;
+	}
+
+	static void Level()
+	{
+		GameObject level = new GameObject("Level");
+		new GameObject("AIBrainManager").transform.parent = level.transform;
+		level.transform.Find("AIBrainManager").gameObject.AddComponent<AIBrainManager>();
+		GameObject alerts = new GameObject("AIAlertManager");
+		alerts.transform.parent = level.transform;
+		alerts.AddComponent<AIAlertManager>();
+	}
+
+	static bool Shoot(Vector3 from, Vector3 direction, float damage)
+	{
+		RaycastHit hit;
+		if (!Physics.Raycast(from, direction, out hit, 100f, 1 << 9))
+		{
+			return false;
+		}
+		DamageHandler attack = new DamageHandler();
+		attack.ParseAttacker("BASE=" + damage, null);
+		hit.collider.gameObject.SendMessage("Hit", new HitInfo { attackDamageHandler = attack, hitPoint = hit.point, receivingCollider = hit.collider }, SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
+
+	[Fact]
+	public void F11_ASpawnPointSpawnsFromItsDeckRespawnsAfterADeathAndAnUnknownDeckNothing()
+	{
+		Level();
+		Assert.True(EnemyManager.Instance.LoadEnemyData(EnemyData));
+		GameObject asset = GruntAsset();
+		GameObject spawnObject = new GameObject("Spawn");
+		spawnObject.transform.position = new Vector3(0f, 0f, 10f);
+		EnemyBrainSpawn spawn = spawnObject.AddComponent<EnemyBrainSpawn>();
+		spawn.useAIBrain = true;
+		spawn.spawnTime = 0.1f;
+		spawn.respawnTime = 0.2f;
+		spawn.respawnCount = 2f;
+		EnemyBrainSpawn nowhere = new GameObject("Spawn 2").AddComponent<EnemyBrainSpawn>();
+		nowhere.enemyDeck = "nowhere";
+		Run(4);
+
+		EnemyBaseController first = spawn.enemyController;
+		Assert.NotNull(first);
+		Assert.NotSame(asset, first.gameObject);
+		Assert.Equal(new Vector3(0f, 0f, 10f), first.transform.position);
+		Assert.Equal(80f, first.GetHealth());
+		Assert.Equal("hit death", first.aiBrain.behaviour);
+		Assert.Null(nowhere.enemy);
+
+		Assert.True(Shoot(new Vector3(0f, 1f, 0f), Vector3.forward, 100f));
+		Assert.Equal(30f, first.GetHealth());
+		Shoot(new Vector3(0f, 1f, 0f), Vector3.forward, 100f);
+		Assert.True(first.IsDead());
+		Run(100);
+		Assert.NotNull(spawn.enemyController);
+		Assert.True(first == null);
+		Assert.Equal(0f, spawn.respawnCount);
+	}
+}
