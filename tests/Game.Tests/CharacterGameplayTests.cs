@@ -93,4 +93,38 @@ public class CharacterGameplayTests : EngineReset
 		Assert.True(first == null);
 		Assert.Equal(0f, spawn.respawnCount);
 	}
+
+	[Fact]
+	public void F16_F19_AHeliSpawnSeatsItsEnemyInTheHeliZoomsTheCameraOnItAndItsDeathAdvancesTheStage()
+	{
+		Level();
+		EnemyManager.Instance.LoadEnemyData(EnemyData);
+		GruntAsset();
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		HelicopterBoss heli = new GameObject("Heli").AddComponent<HelicopterBoss>();
+		heli.transform.position = new Vector3(0f, 5f, 20f);
+		GameObject seat = new GameObject("Seat");
+		seat.transform.parent = heli.transform;
+		seat.transform.localPosition = new Vector3(2f, 0f, 0f);
+		EnemyHeliSpawn spawn = new GameObject("HeliSpawn").AddComponent<EnemyHeliSpawn>();
+		spawn.transform.parent = seat.transform;
+		spawn.transform.localPosition = Vector3.zero;
+		Run(1);
+
+		Transform gunner = spawn.enemy;
+		Assert.Same(seat.transform, gunner.parent);
+		Assert.Equal(new Vector3(2f, 5f, 20f), gunner.position);
+		Assert.False(gunner.GetComponent<Animator>().applyRootMotion);
+		Run(10);
+		Assert.True(camera.transform.forward.z > 0.5f && camera.transform.forward.y > 0.1f);
+		Run(1);
+		Assert.Same(gunner, spawn.enemy);
+
+		spawn.enemyController.healthComponent.SetDamage(1000f);
+		Assert.Equal(1, heli.stage);
+		Run(60);
+		Assert.Equal(Vector3.forward, camera.transform.forward);
+	}
 }
