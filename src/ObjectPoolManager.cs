@@ -61,6 +61,8 @@ public class ObjectPoolManager
 	/// <summary>
 	/// A pooled prefab gives an available instance of its pool (a new one when none is free) and
 	/// tells its IPoolRecycleable components PoolObject_Start; any other prefab is instantiated.
+	/// The instance is live either way: the callers that pass active false (projectiles, hit
+	/// effects, explosions, alerters) use it running.
 	/// </summary>
 	public GameObject Instantiate(GameObject prefab, Vector3 position, Quaternion rotation, GameObject parent, bool active)
 	{
@@ -89,7 +91,7 @@ public class ObjectPoolManager
 		{
 			instance.transform.parent = parent.transform;
 		}
-		instance.SetActive(active);
+		instance.SetActive(true);
 		return instance;
 	}
 

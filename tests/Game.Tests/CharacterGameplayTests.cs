@@ -44,6 +44,7 @@ public class CharacterGameplayTests : EngineReset
 		GameObject alerts = new GameObject("AIAlertManager");
 		alerts.transform.parent = level.transform;
 		alerts.AddComponent<AIAlertManager>();
+		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
 	}
 
 	static bool Shoot(Vector3 from, Vector3 direction, float damage)
@@ -126,5 +127,65 @@ public class CharacterGameplayTests : EngineReset
 		Assert.Equal(1, heli.stage);
 		Run(60);
 		Assert.Equal(Vector3.forward, camera.transform.forward);
+	}
+
+	// The weapon data: one automatic base card whose craft parts give damage, clip, rate, bullet speed and lifetime.
+	static WeaponDatabase.WeaponInstance AutomaticInstance()
+	{
+		WeaponDatabase.LoadBaseCards("[{\"externalID\":3003,\"friendlyID\":\"weaponAutomatic\",\"type\":\"Automatic\",\"initialCraftParts\":[\"craftAutoBarrel\",\"craftAutoMagazine\"]}]");
+		WeaponDatabase.LoadCraftParts("[{\"friendlyID\":\"craftAutoBarrel\",\"damageString\":\"BASE=25 speed=100 life=0.3\"},{\"friendlyID\":\"craftAutoMagazine\",\"damageString\":\"clip=5 reload=1 rof=4\"}]");
+		return WeaponDatabase.CreateWeaponInstance(1103);
+	}
+
+	// A weapon as WeaponManager binds one, with the projectile set of the level's weapon resources.
+	static WeaponProjectile Gun(Weapon.OwnerType owner, Vector3 position, out GameObject bullet)
+	{
+		bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
+		bullet.SetActive(false);
+		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
+		set.playerHumanProjectiles.normalProjectile = bullet;
+		set.enemyProjectiles.normalProjectile = bullet;
+		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
+		GameObject weaponObject = new GameObject("Weapon");
+		weaponObject.transform.position = position;
+		WeaponProjectile weapon = weaponObject.AddComponent<WeaponProjectile>();
+		weapon.weaponTipLocator = weaponObject.transform;
+		weapon.doMuzzleFlash = false;
+		weapon.ownerType = owner;
+		weapon.BindWeaponDB(AutomaticInstance());
+		weapon.RegisterWeapon(weaponObject);
+		return weapon;
+	}
+
+	[Fact]
+	public void F10_AFiredProjectileFliesHitsTheEnemyInLineWithTheWeaponsDamageAndExpiresAfterItsLifetime()
+	{
+		Level();
+		EnemyManager.Instance.LoadEnemyData(EnemyData);
+		GruntAsset();
+		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
+		spawn.transform.position = new Vector3(0f, 0f, 20f);
+		EnemyBrainSpawn aside = new GameObject("Spawn 2").AddComponent<EnemyBrainSpawn>();
+		aside.transform.position = new Vector3(5f, 0f, 20f);
+		GameObject bullet;
+		WeaponProjectile gun = Gun(Weapon.OwnerType.PlayerHuman, new Vector3(0f, 1f, 0f), out bullet);
+		// the damage handler of the weapon's own stats, as MetaWeaponManager gives a player weapon with no parts
+		gun.attackDamageHandler = new DamageHandler();
+		gun.attackDamageHandler.ParseAttacker(string.Empty, gun.WeaponDBInstance);
+		Run(3);
+		Assert.Equal(80f, spawn.enemyController.GetHealth());
+
+		Assert.True(gun.FireMultiple(new Vector3(0f, 1f, 20f), 1));
+		Run(10);
+		Assert.Equal(80f - 25f * 0.5f, spawn.enemyController.GetHealth());
+		Assert.Equal(80f, aside.enemyController.GetHealth());
+		Assert.Equal(4, gun.GetCurrentClipAmmo());
+
+		spawn.transform.position = new Vector3(0f, 0f, 40f);
+		spawn.enemy.position = new Vector3(0f, 0f, 40f);
+		gun.FireMultiple(new Vector3(0f, 1f, 40f), 1);
+		Run(20);
+		Assert.Equal(80f - 25f * 0.5f, spawn.enemyController.GetHealth());
+		Assert.Empty(Object.FindObjectsOfType<Projectile>());
 	}
 }
