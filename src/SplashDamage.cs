@@ -30,8 +30,8 @@ public class SplashDamage : MonoBehaviour
 		this.targetType = targetType;
 	}
 
-	/// <summary>Once set, hits every target marker of the target types in reach: full damage
-	/// within radius, falling to none at radiusOuter.</summary>
+	/// <summary>Once set, hits every target marker of the target types in reach: full damage (the
+	/// attack handler's where the thrower gave one) within radius, falling to none at radiusOuter.</summary>
 	private void Update()
 	{
 		if (!pending)
@@ -39,6 +39,7 @@ public class SplashDamage : MonoBehaviour
 			return;
 		}
 		pending = false;
+		float fullDamage = attackHandler != null ? attackHandler.GetResolvedDamage() : damage;
 		foreach (TargetMarker marker in TargetMarkerManager.GetTargetMarkerList(targetType))
 		{
 			float distance = (marker.transform.position - transform.position).magnitude;
@@ -56,7 +57,7 @@ public class SplashDamage : MonoBehaviour
 			hitInfo.damageType = HitInfo.DamageType.Explosion;
 			hitInfo.weaponType = weaponSourceType;
 			hitInfo.ownerWeaponID = ownerWeaponID;
-			hitInfo.SetDamage(damage * scale);
+			hitInfo.SetDamage(fullDamage * scale);
 			CharController character = marker.GetComponent<CharController>();
 			if (character != null)
 			{

@@ -138,9 +138,8 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	// A weapon as WeaponManager binds one, with the projectile set of the level's weapon resources.
-	static WeaponProjectile Gun(Weapon.OwnerType owner, Vector3 position, out GameObject bullet)
+	static WeaponProjectile Gun(Weapon.OwnerType owner, Vector3 position, GameObject bullet)
 	{
-		bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
 		bullet.SetActive(false);
 		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
 		set.playerHumanProjectiles.normalProjectile = bullet;
@@ -167,8 +166,7 @@ public class CharacterGameplayTests : EngineReset
 		spawn.transform.position = new Vector3(0f, 0f, 20f);
 		EnemyBrainSpawn aside = new GameObject("Spawn 2").AddComponent<EnemyBrainSpawn>();
 		aside.transform.position = new Vector3(5f, 0f, 20f);
-		GameObject bullet;
-		WeaponProjectile gun = Gun(Weapon.OwnerType.PlayerHuman, new Vector3(0f, 1f, 0f), out bullet);
+		WeaponProjectile gun = Gun(Weapon.OwnerType.PlayerHuman, new Vector3(0f, 1f, 0f), new GameObject("Bullet", typeof(PoolObject), typeof(Projectile)));
 		// the damage handler of the weapon's own stats, as MetaWeaponManager gives a player weapon with no parts
 		gun.attackDamageHandler = new DamageHandler();
 		gun.attackDamageHandler.ParseAttacker(string.Empty, gun.WeaponDBInstance);
@@ -187,5 +185,38 @@ public class CharacterGameplayTests : EngineReset
 		Run(20);
 		Assert.Equal(80f - 25f * 0.5f, spawn.enemyController.GetHealth());
 		Assert.Empty(Object.FindObjectsOfType<Projectile>());
+	}
+
+	[Fact]
+	public void F7_AThrownGrenadeExplodesAfterItsFuseAndItsSplashHurtsTheEnemiesInReachWithTheWeaponsDamage()
+	{
+		Level();
+		EnemyManager.Instance.LoadEnemyData(EnemyData);
+		GruntAsset();
+		EnemyBrainSpawn near = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
+		near.transform.position = new Vector3(0f, 0f, 2f);
+		EnemyBrainSpawn far = new GameObject("Spawn 2").AddComponent<EnemyBrainSpawn>();
+		far.transform.position = new Vector3(0f, 0f, 12f);
+		GameObject explosion = new GameObject("Explosion", typeof(SplashDamage));
+		explosion.SetActive(false);
+		GameObject grenade = new GameObject("Grenade", typeof(Rigidbody), typeof(PoolObject), typeof(WeaponThrown));
+		WeaponThrown thrown = grenade.GetComponent<WeaponThrown>();
+		thrown.hitEffectExplosion = explosion;
+		thrown.splashRadius = 3f;
+		thrown.splashRadiusOuter = 5f;
+		thrown.lifetime = 0.5f;
+		WeaponProjectile launcher = Gun(Weapon.OwnerType.PlayerHuman, new Vector3(0f, 1f, 0f), grenade);
+		launcher.attackDamageHandler = new DamageHandler();
+		launcher.attackDamageHandler.ParseAttacker(string.Empty, launcher.WeaponDBInstance);
+		Run(3);
+
+		Assert.True(launcher.FireMultiple(new Vector3(0f, 0f, 2f), 1));
+		Run(5);
+		Assert.Equal(80f, near.enemyController.GetHealth());
+		Run(10);
+		// the splash reaches the character itself, past its body's armour (BASE%50)
+		Assert.Equal(80f - 25f, near.enemyController.GetHealth());
+		Assert.Equal(80f, far.enemyController.GetHealth());
+		Assert.Empty(Object.FindObjectsOfType<WeaponThrown>());
 	}
 }
