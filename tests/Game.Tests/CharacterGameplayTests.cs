@@ -219,4 +219,39 @@ public class CharacterGameplayTests : EngineReset
 		Assert.Equal(80f, far.enemyController.GetHealth());
 		Assert.Empty(Object.FindObjectsOfType<WeaponThrown>());
 	}
+
+	[Fact]
+	public void F19_ASplineCameraTriggerMovesTheCameraAlongItsPointsToTheEndCameraAndAShakeShakesItThenSettles()
+	{
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>().fieldOfView = 60f;
+		GameObject end = new GameObject("EndCamera");
+		end.transform.position = new Vector3(10f, 0f, 0f);
+		end.AddComponent<Camera>().fieldOfView = 40f;
+		end.GetComponent<Camera>().enabled = false;
+		CameraTriggerSpline trigger = new GameObject("CameraTrigger").AddComponent<CameraTriggerSpline>();
+		trigger.splineToCoverPointInfo = new SplineToCoverPointInfo { endCamera = end.GetComponent<Camera>(), runningTime = 1f };
+		trigger.points.Add(new Vector3(0f, 0f, 0f));
+		trigger.points.Add(new Vector3(5f, 0f, 5f));
+		trigger.points.Add(new Vector3(10f, 0f, 0f));
+		Run(1);
+
+		trigger.MoveToCoverPoint();
+		Assert.Equal(CameraManager.CameraMode.MoveToCoverPoint, CameraManager.GetCameraMode());
+		Run(10);
+		Assert.True(main.transform.position.z > 1f);
+		Run(12);
+		Assert.Equal(CameraManager.CameraMode.AtCoverPoint, CameraManager.GetCameraMode());
+		Assert.True((main.transform.position - new Vector3(10f, 0f, 0f)).magnitude < 0.01f);
+		Assert.Equal(40f, main.GetComponent<Camera>().fieldOfView, 3);
+
+		ShakeCamera shake = new GameObject("Explosion").AddComponent<ShakeCamera>();
+		shake.duration = 0.5f;
+		shake.magnitude = 1f;
+		Run(2);
+		Assert.True((main.transform.position - new Vector3(10f, 0f, 0f)).magnitude > 0.001f);
+		Run(20);
+		Assert.True((main.transform.position - new Vector3(10f, 0f, 0f)).magnitude < 0.01f);
+	}
 }
