@@ -254,4 +254,38 @@ public class CharacterGameplayTests : EngineReset
 		Run(20);
 		Assert.True((main.transform.position - new Vector3(10f, 0f, 0f)).magnitude < 0.01f);
 	}
+
+	[Fact]
+	public void F23_ABossWithTheBossBarBrainShowsTheRaidBossBarThatFollowsItsHealthAndHidesAtItsDeath()
+	{
+		Level();
+		GameObject hud = new GameObject("HUD", typeof(HUDManager));
+		GameObject bossBar = new GameObject("HUD_BossDamage");
+		bossBar.transform.parent = hud.transform;
+		HUD_HealthBarRaidBoss bar = bossBar.AddComponent<HUD_HealthBarRaidBoss>();
+		Run(1);
+		HUDManager.AddHUDElement(bossBar);
+		Assert.False(bar.IsShowing);
+
+		EnemyManager.Instance.LoadEnemyData(EnemyData);
+		GameObject asset = GruntAsset();
+		GameObject healthBar = new GameObject("HealthBar", typeof(MeshRenderer), typeof(EnemyHealthBar));
+		healthBar.transform.parent = asset.transform;
+		healthBar.GetComponent<MeshRenderer>().material = new Material((Shader)null);
+		asset.AddComponent<Health>().EnemyHealthBar = healthBar.GetComponent<EnemyHealthBar>();
+		EnemyBrainSpawn spawn = new GameObject("BossSpawn").AddComponent<EnemyBrainSpawn>();
+		spawn.transform.position = new Vector3(0f, 0f, 10f);
+		spawn.isBoss = true;
+		spawn.useAIBrain = true;
+		spawn.aiActions = "hit death bosshealthbar";
+		Run(6);
+
+		Assert.True(bar.IsShowing);
+		Assert.Equal(80f, HUD_HealthBarRaidBoss.MaxHealth());
+		Shoot(new Vector3(0f, 1f, 0f), Vector3.forward, 40f);
+		Assert.Equal(60f, HUD_HealthBarRaidBoss.Health());
+		Assert.Equal(0.75f, bar.NormalisedValue);
+		Shoot(new Vector3(0f, 1f, 0f), Vector3.forward, 200f);
+		Assert.False(bar.IsShowing);
+	}
 }
