@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>H4 debug flags, H8 dumps, and the utilities whose code is all in the first commit: I5, I9, I13, I16, I17.</summary>
+/// <summary>H4 debug flags, H8 dumps, and the utilities whose code is all in the first commit: I5, I9, I13, I14, I16, I17.</summary>
 public class StartUtilityTests : EngineReset
 {
 	const float Frame = 1.0f / 30.0f;
@@ -179,5 +179,24 @@ public class StartUtilityTests : EngineReset
 			System.Console.SetOut(saved);
 		}
 		Assert.Equal("Load Level : FrontEnd" + Environment.NewLine, output.ToString());
+	}
+
+	[Fact]
+	public void I14_CompositerBlendsEachLayerAtItsOffsetWithItsHueShift()
+	{
+		Texture2D grey = new Texture2D(2, 1);
+		grey.SetPixels(new[] { new Color(0.5f, 0.5f, 0.5f, 1f), new Color(0.5f, 0.5f, 0.5f, 1f) });
+		Texture2D red = new Texture2D(1, 1);
+		red.SetPixels(new[] { new Color(1f, 0f, 0f, 1f) });
+		TextureComposite composite = new TextureComposite();
+		composite.textureLayers.Add(new TextureLayer { texture = grey });
+		composite.textureLayers.Add(new TextureLayer { texture = red, offset = new Vector2(1, 0), hue = 120f, blendMode = TextureLayer.BlendMode.Multiply });
+		TextureCompositer compositer = new GameObject("Compositer").AddComponent<TextureCompositer>();
+
+		Color[] output = compositer.Composite(composite).GetPixels();
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), output[0]);
+		// red turned green by the hue shift, multiplied into the grey under it
+		Assert.Equal(new Color(0f, 0.5f, 0f, 1f), output[1]);
+		Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1f), grey.GetPixels()[1]);
 	}
 }

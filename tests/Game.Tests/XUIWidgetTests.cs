@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -48,5 +49,33 @@ public class XUIWidgetTests : EngineReset
 		circle.SetValue(500f);
 		circle.Update();
 		Assert.Equal(1f, value.FillAmount, 4);
+	}
+
+	[Fact]
+	public void CardPopulatedFromACardShowsItsNameAndRarity()
+	{
+		CardDefinitionManager cdm = CardDefinitionManager.Instance;
+		cdm.LoadData();
+		CardCatalogueTests.Feed("HeistCommodityCards.JSON", data =>
+		{
+			cdm.RegisterCardDefinitions(ZalleLix.ToObject<List<CommodityCardDefinition>>(data).Cast<CardDefinition>(), typeof(CommodityCardDefinition), typeof(CommodityCard));
+			return true;
+		});
+		// The card prefab's text blocks, named as Bind finds them
+		GameObject cardObject = new GameObject("Card");
+		UITextBlock name = new GameObject("TextBlock: Name").AddComponent<UITextBlock>();
+		name.transform.parent = cardObject.transform;
+		UITextBlock rarity = new GameObject("TextBlock: Rarity").AddComponent<UITextBlock>();
+		rarity.transform.parent = cardObject.transform;
+		XUICard card = new XUICard();
+		card.SetAutoLoadMaterial(false);
+		card.Bind(cardObject, true);
+
+		card.Populate("commodityVIPToken");
+		Assert.Equal("Commodity vip token", name.Text);
+		Assert.Equal("Rare", rarity.Text);
+		card.Populate("commodityGold");
+		Assert.Equal("Commodity gold", name.Text);
+		Assert.Equal("Common", rarity.Text);
 	}
 }

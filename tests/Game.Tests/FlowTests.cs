@@ -1,0 +1,236 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The flow stages of GameFlow and PauseManager, each run over frames from its own entry, with the
+/// game server stand-in in-process where the stage logs in.
+/// </summary>
+public class FlowTests : EngineReset, IDisposable
+{
+	const float Frame = 1.0f / 30.0f;
+	Server server;
+
+	public FlowTests()
+	{
+		PlayerPrefs.DeleteAll();
+		GameFlowController.ForceRestart = false;
+		// The package asset list is read once per process; a test's own list (or none) is read anew.
+		typeof(AssetManager).GetField("packageAssetList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	public void Dispose()
+	{
+		if (server != null)
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+	}
+
+	void StartServer()
+	{
+		server = new Server(Server.FindDataFolder());
+		server.Start(0);
+		ServerDataManager.ServerURL = server.Url;
+		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+	}
+
+	static void RunUntil(Func<bool> done, Action eachFrame = null)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(30);
+		while (!done())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			Assert.Empty(PlayerLoop.LoggedExceptions);
+			if (eachFrame != null)
+			{
+				eachFrame();
+			}
+			PlayerLoop.RunFrame(Frame);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	// What the first scene holds: GameFlowController (its Awake runs Core.Init) with its boot camera.
+	// Disabled, its Start does not run the whole shell: each test runs its stage from its own entry.
+	static GameFlowController MakeStartObject()
+	{
+		typeof(Core).GetField("coreInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		GameObject start = new GameObject("GameFlowController");
+		start.SetActive(false);
+		GameObject bootCamera = new GameObject("Boot Camera", typeof(Camera));
+		bootCamera.transform.parent = start.transform;
+		GameFlowController flow = start.AddComponent<GameFlowController>();
+		flow.bootCamera = bootCamera.GetComponent<Camera>();
+		flow.enabled = false;
+		start.SetActive(true);
+		return flow;
+	}
+
+	// Runs a flow stage from its entry on the GameFlowController; the flag is set when it has ended.
+	static Func<bool> RunStage(GameFlowController flow, IEnumerator stage, string name)
+	{
+		bool ended = false;
+		flow.StartCoroutine(Stage(flow, stage, name, () => ended = true));
+		return () => ended;
+	}
+
+	static IEnumerator Stage(GameFlowController flow, IEnumerator stage, string name, Action ended)
+	{
+		yield return flow.StartFlowStage(stage, name);
+		ended();
+	}
+
+	static T Child<T>(GameObject parent, string name) where T : Component
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child.AddComponent<T>();
+	}
+
+	// What the "SplashScreen" scene holds: the splash with its elements named as its fields, the
+	// logo timeline (the fader), and the "uiCamera".
+	static SplashScreen MakeSplashScreen()
+	{
+		new GameObject("uiCamera", typeof(Camera));
+		GameObject root = new GameObject("SplashScreen");
+		Child<UIImage>(root, "uiImage_blackImage").gameObject.SetActive(false);
+		Child<UIGrid>(root, "uiElement_consoleDebug");
+		Child<UIGrid>(root, "uiElement_consoleTime");
+		UIGrid panel = Child<UIGrid>(root, "Grid: Spinner");
+		Child<UIGrid>(panel.gameObject, "uiGrid_spinnerBG");
+		Child<UITextBlock>(panel.gameObject, "TextBlock: Legal");
+		Child<UITextBlock>(root, "uiTextBlock_debugBootError");
+		UIGrid bar = Child<UIGrid>(root, "uiGrid_progressBar");
+		Child<UIGrid>(bar.gameObject, "uiGrid_valueScalar");
+		Child<UITextBlock>(bar.gameObject, "uiTextBlock_progressText");
+		ZALVATIA.TimelineController logo = Child<ZALVATIA.TimelineController>(root, "ZALVATIALogo");
+		logo.endTime = 2.0f;
+		Child<ZALVATIA.TimelineRange>(logo.gameObject, "ZALVATIALogo");
+		return root.AddComponent<SplashScreen>();
+	}
+
+	static GameObject Find(GameObject root, string name)
+	{
+		return Helper.FindInChildren<UIElement>(root, name).gameObject;
+	}
+
+	[Fact]
+	public void A3_SplashFadesInThenFillsItsProgressBarAsTheServerDataLoads()
+	{
+		StartServer();
+		MakeStartObject();
+		SplashScreen splash = MakeSplashScreen();
+		GameObject bar = Find(splash.gameObject, "uiGrid_progressBar");
+		PlayerLoop.RunFrame(Frame);
+		splash.SetProgressBarStage(SplashScreen.ProgressStage.serverData);
+		GameFlowController.OnBeginLoadServerData();
+		ProfileManager pm = ProfileManager.Instance;
+		pm.ForceRestart();
+		pm.StartCoroutine(pm.WaitForInit());
+
+		// The bar waits for the logo fader (1.78 s of its timeline).
+		for (int i = 0; i < 50; i++)
+		{
+			PlayerLoop.RunFrame(Frame);
+		}
+		Assert.False(splash.FaderComplete());
+		Assert.False(bar.activeSelf);
+		RunUntil(() => splash.FaderComplete());
+		PlayerLoop.RunFrame(Frame);
+		Assert.True(bar.activeSelf);
+		Assert.Equal("loading data - please wait", Find(splash.gameObject, "uiTextBlock_progressText").GetComponent<UITextBlock>().Text);
+		Assert.True(splash.ProgressBarBusy());
+
+		RunUntil(() => !splash.ProgressBarBusy());
+		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
+		Assert.True(SplashScreen.FinalStage);
+		splash.ShowProgressBar(false);
+		Assert.False(bar.activeSelf);
+	}
+
+	[Fact]
+	public void A7_ContentUpdateInstallsThePackageFilesOrQuitsWhenOneIsMissing()
+	{
+		string root = Path.Combine(Path.GetTempPath(), "FlowTests-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(root, "Resources"));
+		Directory.CreateDirectory(Path.Combine(root, "bundles"));
+		File.WriteAllText(Path.Combine(root, "Resources", "AssetList.json"),
+			"{\"dataVersion\":1,\"assetInfo\":[{\"bundlePath\":\"bundles/levels\",\"sourcePath\":\"Assets/Levels/Bank.prefab\"," +
+			"\"destinationPath\":\"Levels/Bank.txt\",\"guid\":\"6b2e\",\"dependencyBundles\":[],\"localAsset\":true}]}");
+		File.WriteAllText(Path.Combine(root, "bundles", "levels"), "levels");
+		string installed = Path.Combine(Application.persistentDataPath, "bundles", "levels");
+		if (File.Exists(installed))
+		{
+			File.Delete(installed);
+		}
+		// The game text is read from the shipped Resources before they point at the test's package.
+		TextManager.Languages();
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", Path.Combine(root, "Resources"));
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", root);
+		try
+		{
+			GameFlowController flow = MakeStartObject();
+			SplashScreen splash = MakeSplashScreen();
+			PlayerLoop.RunFrame(Frame);
+			MethodInfo updateContent = typeof(GameFlow).GetMethod("UpdateContent", BindingFlags.NonPublic | BindingFlags.Static);
+
+			Func<bool> ended = RunStage(flow, (IEnumerator)updateContent.Invoke(null, null), "UpdateContent");
+			RunUntil(ended);
+			Assert.Equal("levels", File.ReadAllText(installed));
+			Assert.Equal("Updating content", Find(splash.gameObject, "uiTextBlock_progressText").GetComponent<UITextBlock>().Text);
+			Assert.False(Application.quitRequested);
+
+			// A package file that does not ship: the install error is shown and the app quits.
+			File.Delete(installed);
+			File.Delete(Path.Combine(root, "bundles", "levels"));
+			ended = RunStage(flow, (IEnumerator)updateContent.Invoke(null, null), "UpdateContent");
+			RunUntil(ended);
+			Assert.True(Application.quitRequested);
+			Assert.False(File.Exists(installed));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+			Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
+			Directory.Delete(root, true);
+		}
+	}
+
+	[Fact]
+	public void A15_SuspendPausesAPlayingLevelAndResumeLeavesItToThePlayer()
+	{
+		// A level as LevelFlowTests makes it, brought to playing.
+		MetaConstsManager.metaConsts = new MetaConsts();
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		new GameObject("HUD_Pause").AddComponent<HUD_ElementBase>();
+		GameObject level = new GameObject("Level");
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
+		PlayerLoop.RunFrame(Frame);
+		PlayerLoop.RunFrame(Frame);
+		LevelController.SetMode(LevelController.Mode.playing);
+		PauseManager pause = PauseManager.Instance;
+		PlayerLoop.RunFrame(Frame);
+		Assert.False(pause.GamePaused);
+
+		pause.gameObject.SendMessage("OnApplicationPause", true);
+		PlayerLoop.RunFrame(Frame);
+		Assert.True(pause.GamePaused);
+		Assert.Equal(0.0f, Time.timeScale);
+
+		// Back from the suspend (not from an error dialog) the game stays paused until the player unpauses.
+		pause.gameObject.SendMessage("OnApplicationPause", false);
+		PlayerLoop.RunFrame(Frame);
+		Assert.True(pause.GamePaused);
+		LevelController.UnpauseGame();
+		PlayerLoop.RunFrame(Frame);
+		Assert.False(pause.GamePaused);
+		Assert.Equal(1.0f, Time.timeScale);
+	}
+}
