@@ -19,7 +19,8 @@ public class ActivityIndicatorView
 	{
 		if(JavaClass != null)
 		{
-			startActivityIndicator(sx, sy, 0, 1.0f);
+			// Where the native plugin is not built in, there is no indicator to show.
+			try { startActivityIndicator(sx, sy, 0, 1.0f); } catch (System.DllNotFoundException) { }
 		}
 
     }
@@ -28,7 +29,7 @@ public class ActivityIndicatorView
 	{
 		if(JavaClass != null)
 		{
-			stopActivityIndicator();
+			try { stopActivityIndicator(); } catch (System.DllNotFoundException) { }
 		}
     }
   

@@ -233,4 +233,31 @@ public class FlowTests : EngineReset, IDisposable
 		Assert.False(pause.GamePaused);
 		Assert.Equal(1.0f, Time.timeScale);
 	}
+
+
+	[Fact]
+	public void A8_BootLogsInThenStartsUpAndLeavesTheSplash()
+	{
+		StartServer();
+		GameFlowController flow = MakeStartObject();
+		// The first scene's "Global Scenes" group; the splash objects appear when the engine loads their scene.
+		new GameObject("Global Scenes", typeof(SceneGroup)).GetComponent<SceneGroup>().CreateSceneList(new[] { "GlobalUI" });
+		SplashScreen splash = null;
+
+		Func<bool> ended = RunStage(flow, GameFlow.Boot(), "Boot");
+		RunUntil(ended, () =>
+		{
+			if (splash == null && Application.loadedLevelName == "SplashScreen")
+			{
+				splash = MakeSplashScreen();
+			}
+		});
+		Assert.Equal(ProfileManager.LogInStatus.Ended, ProfileManager.Instance.logInStatus);
+		Assert.False(GameFlowController.ForceRestart);
+		Assert.False(flow.bootCamera.gameObject.activeSelf);
+		Assert.Equal(MetaConstsManager.metaConsts.uiSpinnerVisDelay, MenuController.SpinnerVisDelay);
+		// The splash was shown and is gone again.
+		Assert.Equal(1, flow.FlowStageCount("Boot"));
+		Assert.True(splash == null && ReferenceEquals(splash, null) == false);
+	}
 }
