@@ -115,6 +115,41 @@ public class FlowTests : EngineReset, IDisposable
 		return root.AddComponent<SplashScreen>();
 	}
 
+	// What the "LoadingScreen" scene holds: the loading screen with its elements under a UI root.
+	static LoadingScreen MakeLoadingScreen()
+	{
+		GameObject root = new GameObject("LoadingScreen");
+		GameObject ui = Child<UIRoot>(root, "UIRoot").gameObject;
+		foreach (string name in new[] { "uiBorder_versionNumber", "uiGrid_hints", "uiElement_consoleDebug", "uiElement_consoleTime", "uiGrid_spinnerNoHint" })
+		{
+			Child<UIGrid>(ui, name);
+		}
+		Child<UITextBlock>(ui, "uiTextBlock_versionNumber");
+		Child<UITextBlock>(ui, "uiTextBlock_hints");
+		Child<UIImage>(ui, "uiImage_loadingScreen");
+		Child<UIImage>(ui, "uiImage_skillIcon");
+		return root.AddComponent<LoadingScreen>();
+	}
+
+	// Plays the scenes' part while a level loads: the loading screen appears when the engine loads
+	// its scene, and the level's scenes report ready (OnSceneReady) once their group has loaded.
+	static Action LevelScenes(string levelName, Action<LoadingScreen> shown)
+	{
+		bool ready = false;
+		return () =>
+		{
+			if (Application.loadedLevelName == "LoadingScreen" && !MonoSingleton<LoadingScreen>.ValidInstance(true))
+			{
+				shown(MakeLoadingScreen());
+			}
+			if (!ready && LevelData.Instance.GetSceneGroup(levelName).Loaded)
+			{
+				ready = true;
+				EventManager.BroadcastEvent("OnSceneReady");
+			}
+		};
+	}
+
 	static GameObject Find(GameObject root, string name)
 	{
 		return Helper.FindInChildren<UIElement>(root, name).gameObject;
@@ -259,5 +294,67 @@ public class FlowTests : EngineReset, IDisposable
 		// The splash was shown and is gone again.
 		Assert.Equal(1, flow.FlowStageCount("Boot"));
 		Assert.True(splash == null && ReferenceEquals(splash, null) == false);
+	}
+
+	[Fact]
+	public void A11_LoadLevelShowsTheLoadingScreenUntilTheLevelScenesAreReady()
+	{
+		GameFlowController flow = MakeStartObject();
+		new GameObject("LevelData").AddComponent<LevelData>();
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		// The server's constants, without loading-screen art.
+		MetaConstsManager.metaConsts = new MetaConsts { loadingScreens = new string[0] };
+		LoadingScreen loading = null;
+		bool finalised = false;
+		EventManager.AddListener("OnLevelLoadFinalised", (obj, args) => finalised = true);
+
+		Func<bool> ended = RunStage(flow, GameFlow.LoadLevel("BankJob"), "LoadLevel");
+		RunUntil(ended, LevelScenes("BankJob", x => loading = x));
+		SceneGroup bank = LevelData.Instance.GetSceneGroup("BankJob");
+		Assert.True(bank.Loaded);
+		Assert.Equal(new[] { "Level_Bank", "Level_Bank_Lighting" }, bank.sceneList);
+		Assert.True(loading == null && !ReferenceEquals(loading, null));
+		Assert.Equal(300, Shader.globalMaximumLOD);
+		Assert.True(finalised);
+
+		// The same level again: already loaded, nothing is loaded, and it is finalised again.
+		finalised = false;
+		ended = RunStage(flow, GameFlow.LoadLevel("BankJob"), "LoadLevel");
+		PlayerLoop.RunFrame(Frame);
+		Assert.True(ended());
+		Assert.True(finalised);
+		Assert.False(MonoSingleton<LoadingScreen>.ValidInstance(true));
+	}
+
+	[Fact]
+	public void A12_LevelStageWaitsWhileTheLevelRunsThenUnloadsIt()
+	{
+		GameFlowController flow = MakeStartObject();
+		new GameObject("LevelData").AddComponent<LevelData>();
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		// The level's controller, as LevelFlowTests makes it: it runs until the level exits.
+		MetaConstsManager.metaConsts = new MetaConsts { loadingScreens = new string[0] };
+		GameFlowController.LevelToLoad = null;
+		GameObject level = new GameObject("Level");
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
+		GameFlowController.LevelToLoad = "BankJob";
+
+		Func<bool> ended = RunStage(flow, GameFlow.RunLevel(true), "MainGame");
+		SceneGroup bank = LevelData.Instance.GetSceneGroup("BankJob");
+		RunUntil(() => bank.Loaded && !MonoSingleton<LoadingScreen>.ValidInstance(true), LevelScenes("BankJob", x => { }));
+		for (int i = 0; i < 30; i++)
+		{
+			PlayerLoop.RunFrame(Frame);
+		}
+		Assert.False(ended());
+		Assert.True(bank.Loaded);
+		// No ad is ever available: the stage stops asking once the level has loaded.
+		Assert.Null(ZALVATIAAdManager.OnInterstitialAvailable);
+
+		LevelController.SetComplete();
+		RunUntil(ended);
+		Assert.False(bank.Loaded);
+		Assert.Equal(1, flow.FlowStageCount("MainGame"));
 	}
 }
