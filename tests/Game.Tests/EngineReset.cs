@@ -6,5 +6,7 @@ public abstract class EngineReset
 	protected EngineReset()
 	{
 		PlayerLoop.Reset();
+		// an earlier test's Application.Quit leaves the auto singletons refusing to be made again
+		MenuFixture.ClearQuit();
 	}
 }
