@@ -149,7 +149,7 @@ namespace GameServer
 				Cartels.Remove((string)cartel.Data.InternalID);
 			}
 			c.Player.Rank = MetaCartelRank.Unknown;
-			c.Player.Profile.CartelUID = null;
+			c.Player.Profile.CartelUID = new MetaID(string.Empty);
 			SendProfile(c);
 			SendCartel(c, null);
 		}
@@ -220,7 +220,7 @@ namespace GameServer
 			{
 				cartel.Members.Remove(member.ID);
 				member.Rank = MetaCartelRank.Unknown;
-				member.Profile.CartelUID = null;
+				member.Profile.CartelUID = new MetaID(string.Empty);
 			}
 			else
 			{

@@ -35,6 +35,7 @@ namespace GameServer
 			p.Profile.Name = (MetaUTF8String)c.Request.Str(1);
 			p.Profile.FirstLogin = Now();
 			p.Profile.InviteID = NewID("I");
+			p.Profile.CartelUID = new MetaID(string.Empty);		// in no cartel: an empty id, as the client checks it with Valid()
 			p.Profile.Health = Tweak.playerBaseHealth;
 			p.Profile.LastHealthUpdate = Now();
 			p.Profile.ConsumedOffers = new string[0];

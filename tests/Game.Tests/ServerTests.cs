@@ -209,7 +209,7 @@ public class ServerTests : EngineReset, IDisposable
 
 		Assert.False(Send(pm.RequestLeaveCartel));
 		Assert.Null(pm.CartelData);
-		Assert.Null(pm.GetProfile().CartelUID);
+		Assert.False(pm.GetProfile().CartelUID.Valid());
 	}
 
 	[Fact]
