@@ -335,13 +335,8 @@ public class MetaJobsTests : EngineReset, IDisposable
 	{
 		LogIn();
 		// the menu, whose wait spinner shows while the server pre-validates
-		GameObject menu = new GameObject("MenuController");
-		menu.SetActive(false);
-		menu.AddComponent<MenuControllerScenes>();
-		MenuController controller = menu.AddComponent<MenuController>();
-		controller.uiCommonElements = new UIElementContainer();
-		controller.uiCommonElements.uiElement_waitDialog = new GameObject("UIRoot:Wait").AddComponent<UIRoot>();
-		menu.SetActive(true);
+		MenuFixture.Start("Common:MenuScene_Overlays");
+		MenuFixture.Overlays();
 		PurchaseManager store = StartStore("gold_small", "gold_large");
 		Assert.Equal(1, store.GetCacheItem("gold_small").priceTier);
 		Assert.Equal(2, store.GetCacheItem("gold_large").priceTier);
@@ -526,6 +521,38 @@ public class MetaJobsTests : EngineReset, IDisposable
 		// the profile going away closes its session and writes it; no later counting
 		analytics.PlayerProfileChanging();
 		Assert.Equal(6, analytics.sessionSequenceLifetime);
+	}
+
+	[Fact]
+	public void G29_SaveYourProfileIsAskedInTheMainMenuAfterAChosenLevelUpOrAPurchase()
+	{
+		LogIn();
+		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
+		ModalDialog dialog = null;
+		MenuFixture.Overlays(overlays =>
+		{
+			MenuFixture.Build(overlays, "UIRoot:Dialog");
+			GameObject root = MenuFixture.Find<UIRoot>(overlays, "UIRoot:Dialog").gameObject;
+			MenuFixture.Build(root, "TextBlock:Title", "TextBlock:Prompt", "Image: Banner", "Grid: Card/Card 1/Button: Card", "Grid: CashForGold/TextBlock: CashForGold Value",
+				"Button: Close", "Button: Text/TextBlock", "Button: AlternateText/TextBlock", "Button: Soft Currency/TextBlock", "Button: Hard Currency/TextBlock");
+			dialog = root.AddComponent<ModalDialog>();
+		});
+		MenuController.SetMode(MenuController.MenuModes.mainMenu);
+		new GameObject("ProfileSavedChecker").AddComponent<ProfileSavedChecker>();
+		float delay = MetaConstsManager.metaConsts.savePopupMainMenuDelay;
+
+		// level 2 is not one the tweak sheet asks at, level 3 is a promotion level (its own screen): no prompt
+		EventManager.BroadcastEvent("OnLevelUp", null, new LevelUpEventArgs { Level = 2, TargetLevel = 3 });
+		MenuFixture.Frames((int)(delay * 30) + 10);
+		Assert.False(dialog.Showing());
+
+		// level 6 is: after the main menu's delay the unsecured profile is asked to be saved
+		EventManager.BroadcastEvent("OnLevelUp", null, new LevelUpEventArgs { Level = 6, TargetLevel = 6 });
+		MenuFixture.Frames((int)(delay * 30) - 10);
+		Assert.False(dialog.Showing());
+		MenuFixture.Frames(20);
+		Assert.True(dialog.Showing());
+		Assert.Equal(TextManager.Msg("SAVEPOPUP_Body_Android"), MenuFixture.Find<UITextBlock>(dialog.gameObject, "TextBlock:Prompt").Text);
 	}
 
 	[Fact]
