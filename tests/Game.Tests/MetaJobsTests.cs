@@ -166,6 +166,36 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void G6_ACraftPartIsFittedOnlyToAWeaponOfItsOwnType()
+	{
+		LogIn();
+		Give("PistolBase");
+		Give("craftPistolBarrel");
+		Give("craftShotgunBarrel");
+		CardDefinitionManager definitions = MonoSingletonAuto<CardDefinitionManager>.Instance;
+		MetaCard pistol = pm.GetCards().Single(c => c.ExternalID == definitions.FriendlyIDToExternalID("PistolBase"));
+		MetaCard barrel = pm.GetCards().Single(c => c.ExternalID == definitions.FriendlyIDToExternalID("craftPistolBarrel"));
+		WeaponManager.CraftingEditor editor = WeaponManager.GetCraftingEditor();
+		editor.InitFromCard(pistol, pm.GetCards());
+		Assert.Equal("Pistol", editor.editingWeaponType);
+		Assert.Equal("Body", editor.editingPartType);
+		WeaponManager.CraftingWeapon weapon = editor.EditingWeapon();
+
+		// a shotgun barrel does not fit the pistol: nothing is sent
+		bool? error = null;
+		weapon.CommitToProfile(pistol.InternalID, definitions.FriendlyIDToExternalID("craftShotgunBarrel"), e => { error = e; return true; });
+		PlayerLoop.RunFrame(0.02f);
+		Assert.Null(error);
+
+		// the pistol barrel is fitted and saved with the weapon on the server
+		weapon.CommitToProfile(pistol.InternalID, barrel.ExternalID, e => { error = e; return true; });
+		RunUntil(() => error.HasValue);
+		Assert.False(error.Value);
+		Assert.Contains((string)barrel.InternalID, pm.FindCard(pistol.InternalID).Data);
+		Assert.Contains((string)barrel.InternalID, Me().Cards.Single(c => c.InternalID == pistol.InternalID).Data);
+	}
+
+	[Fact]
 	public void G8_AbilityCardsAreEquippedOnceEachAndDeEquipped()
 	{
 		LogIn();
