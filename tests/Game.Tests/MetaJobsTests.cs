@@ -367,13 +367,16 @@ public class MetaJobsTests : EngineReset, IDisposable
 		// the menu, whose wait spinner shows while the server pre-validates
 		MenuFixture.Start("Common:MenuScene_Overlays");
 		MenuFixture.Overlays();
+		List<PurchaseManager.PurchaseErrorCodes> results = new List<PurchaseManager.PurchaseErrorCodes>();
+		// before the store has its items: refused at once
+		MonoSingletonAuto<PurchaseManager>.Instance.RequestPurchase(new PurchaseManager.IapItem { productId = "gold_small" }, false, (code, text) => results.Add(code));
+		Assert.Equal(new[] { PurchaseManager.PurchaseErrorCodes.Cache }, results);
+		results.Clear();
+
 		PurchaseManager store = StartStore("gold_small", "gold_large");
 		Assert.Equal(1, store.GetCacheItem("gold_small").priceTier);
 		Assert.Equal(2, store.GetCacheItem("gold_large").priceTier);
 		int gold0 = pm.Gold();
-		List<PurchaseManager.PurchaseErrorCodes> results = new List<PurchaseManager.PurchaseErrorCodes>();
-		FlurryAnalytics.Instance().loggedEvents.Clear();
-
 		store.PrepareToPurchase(0);
 		store.RequestPurchase(store.GetCacheItem("gold_large"), false, (code, text) => results.Add(code));
 		RunUntil(() => results.Count > 0);
