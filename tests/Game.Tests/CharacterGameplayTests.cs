@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -287,5 +288,29 @@ public class CharacterGameplayTests : EngineReset
 		Assert.Equal(0.75f, bar.NormalisedValue);
 		Shoot(new Vector3(0f, 1f, 0f), Vector3.forward, 200f);
 		Assert.False(bar.IsShowing);
+	}
+
+	[Fact]
+	public void F24_AnEnemyTargetReticleStaysWhileItsEnemyLivesAndGoesBackToItsPoolAtItsDeath()
+	{
+		Level();
+		EnemyManager.Instance.LoadEnemyData(EnemyData);
+		GruntAsset();
+		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
+		spawn.transform.position = new Vector3(0f, 0f, 10f);
+		GameObject reticlePrefab = new GameObject("EnemyTarget", typeof(PoolObject), typeof(HUD_3DEnemyTarget));
+		reticlePrefab.SetActive(false);
+		Run(4);
+		GameObject reticle = SceneManager.ObjectPools.Instantiate(reticlePrefab, Vector3.zero, Quaternion.identity);
+		reticle.GetComponent<HUD_3DEnemyTarget>().ownerEnemy = spawn.enemy.gameObject;
+		Run(5);
+		Assert.True(reticle.activeSelf);
+		Assert.Same(spawn.enemyController.GetComponent<TargetMarker>(), TargetMarkerManager.GetTargetMarkerList(TargetMarker.TargetType.Enemy).Single());
+
+		Shoot(new Vector3(0f, 1f, 0f), Vector3.forward, 500f);
+		Assert.Equal(TargetMarkerManager.TargetMarkerState.Inactive, TargetMarkerManager.GetTargetMarkerState(spawn.enemyController.GetComponent<TargetMarker>()));
+		Run(1);
+		Assert.False(reticle.activeSelf);
+		Assert.True(reticle.GetComponent<PoolObject>().IsAvailable);
 	}
 }
