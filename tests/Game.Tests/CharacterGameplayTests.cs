@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -130,11 +131,12 @@ public class CharacterGameplayTests : EngineReset
 		Assert.Equal(Vector3.forward, camera.transform.forward);
 	}
 
-	// The weapon data: one automatic base card whose craft parts give damage, clip, rate, bullet speed and lifetime.
+	// The automatic weapon of the weapon card data files: BASE=8 speed=100 life=1 clip=30 rof=10.
 	static WeaponDatabase.WeaponInstance AutomaticInstance()
 	{
-		WeaponDatabase.LoadBaseCards("[{\"externalID\":3003,\"friendlyID\":\"weaponAutomatic\",\"type\":\"Automatic\",\"initialCraftParts\":[\"craftAutoBarrel\",\"craftAutoMagazine\"]}]");
-		WeaponDatabase.LoadCraftParts("[{\"friendlyID\":\"craftAutoBarrel\",\"damageString\":\"BASE=25 speed=100 life=0.3\"},{\"friendlyID\":\"craftAutoMagazine\",\"damageString\":\"clip=5 reload=1 rof=4\"}]");
+		string data = GameServer.Server.FindDataFolder();
+		Assert.True(WeaponDatabase.LoadBaseCards(File.ReadAllText(Path.Combine(data, "HeistWeaponBaseCards.JSON"))));
+		Assert.True(WeaponDatabase.LoadCraftParts(File.ReadAllText(Path.Combine(data, "HeistWeaponCraftPartCards.JSON"))));
 		return WeaponDatabase.CreateWeaponInstance(1103);
 	}
 
@@ -176,15 +178,15 @@ public class CharacterGameplayTests : EngineReset
 
 		Assert.True(gun.FireMultiple(new Vector3(0f, 1f, 20f), 1));
 		Run(10);
-		Assert.Equal(80f - 25f * 0.5f, spawn.enemyController.GetHealth());
+		Assert.Equal(80f - 8f * 0.5f, spawn.enemyController.GetHealth());
 		Assert.Equal(80f, aside.enemyController.GetHealth());
-		Assert.Equal(4, gun.GetCurrentClipAmmo());
+		Assert.Equal(29, gun.GetCurrentClipAmmo());
 
-		spawn.transform.position = new Vector3(0f, 0f, 40f);
-		spawn.enemy.position = new Vector3(0f, 0f, 40f);
-		gun.FireMultiple(new Vector3(0f, 1f, 40f), 1);
-		Run(20);
-		Assert.Equal(80f - 25f * 0.5f, spawn.enemyController.GetHealth());
+		spawn.transform.position = new Vector3(0f, 0f, 120f);
+		spawn.enemy.position = new Vector3(0f, 0f, 120f);
+		gun.FireMultiple(new Vector3(0f, 1f, 120f), 1);
+		Run(30);
+		Assert.Equal(80f - 8f * 0.5f, spawn.enemyController.GetHealth());
 		Assert.Empty(Object.FindObjectsOfType<Projectile>());
 	}
 
@@ -216,7 +218,7 @@ public class CharacterGameplayTests : EngineReset
 		Assert.Equal(80f, near.enemyController.GetHealth());
 		Run(10);
 		// the splash reaches the character itself, past its body's armour (BASE%50)
-		Assert.Equal(80f - 25f, near.enemyController.GetHealth());
+		Assert.Equal(80f - 8f, near.enemyController.GetHealth());
 		Assert.Equal(80f, far.enemyController.GetHealth());
 		Assert.Empty(Object.FindObjectsOfType<WeaponThrown>());
 	}
