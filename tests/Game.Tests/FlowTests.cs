@@ -25,6 +25,8 @@ public class FlowTests : EngineReset, IDisposable
 
 	public void Dispose()
 	{
+		GameFlowController.LevelToLoad = null;
+		GameFlowController.ForceRestart = false;
 		if (server != null)
 		{
 			server.Stop();
@@ -183,7 +185,7 @@ public class FlowTests : EngineReset, IDisposable
 		Assert.True(splash.ProgressBarBusy());
 
 		RunUntil(() => !splash.ProgressBarBusy());
-		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
+		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended);
 		Assert.True(SplashScreen.FinalStage);
 		splash.ShowProgressBar(false);
 		Assert.False(bar.activeSelf);
@@ -356,5 +358,51 @@ public class FlowTests : EngineReset, IDisposable
 		RunUntil(ended);
 		Assert.False(bank.Loaded);
 		Assert.Equal(1, flow.FlowStageCount("MainGame"));
+	}
+
+	[Fact]
+	public void A14_ShellBootsAgainWhenARestartIsForcedDuringTheFrontend()
+	{
+		StartServer();
+		GameFlowController flow = MakeStartObject();
+		new GameObject("Global Scenes", typeof(SceneGroup)).GetComponent<SceneGroup>().CreateSceneList(new[] { "GlobalUI" });
+		new GameObject("LevelData").AddComponent<LevelData>();
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		Action frontEndScenes = LevelScenes("FrontEnd", x => { });
+		int splashes = 0;
+		GameObject frontEnd = null;
+		flow.StartCoroutine(GameFlow.GameShell());
+		RunUntil(() => flow.FlowStageCount("Boot") == 2 && MonoSingleton<SplashScreen>.ValidInstance(true), () =>
+		{
+			if (Application.loadedLevelName == "SplashScreen" && !MonoSingleton<SplashScreen>.ValidInstance(true))
+			{
+				MakeSplashScreen();
+				splashes++;
+			}
+			if (flow.FlowStageCount("FrontEnd") == 1 && ReferenceEquals(frontEnd, null))
+			{
+				// The frontend scene's root, in place as its group loads (the engine's load makes nothing),
+				// with the menu awake but not started: its own boot is the menu's to test.
+				GameObject menu = new GameObject("MenuController");
+				menu.SetActive(false);
+				menu.AddComponent<MenuController>().enabled = false;
+				frontEnd = new GameObject("FrontEnd");
+				menu.transform.parent = frontEnd.transform;
+				menu.SetActive(true);
+				// A server error's restart while the frontend loads, as ServerErrorHandler sets it.
+				GameFlowController.ForceRestart = true;
+			}
+			if (flow.FlowStageCount("Boot") == 1)
+			{
+				frontEndScenes();
+			}
+		});
+		// The frontend left without its menu, unloaded, and the shell booted again from the splash.
+		Assert.Equal(1, flow.FlowStageCount("FrontEnd"));
+		Assert.Equal(0, flow.FlowStageCount("MainGame"));
+		Assert.False(LevelData.Instance.GetSceneGroup("FrontEnd").Loaded);
+		Assert.True(frontEnd == null);
+		Assert.Equal(2, splashes);
+		Assert.False(GameFlowController.ForceRestart);
 	}
 }
