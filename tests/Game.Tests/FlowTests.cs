@@ -20,13 +20,24 @@ public class FlowTests : EngineReset, IDisposable
 		PlayerPrefs.DeleteAll();
 		GameFlowController.ForceRestart = false;
 		// The package asset list is read once per process; a test's own list (or none) is read anew.
-		typeof(AssetManager).GetField("packageAssetList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		SetStatic(typeof(AssetManager), "packageAssetList", null);
 	}
 
+	static void SetStatic(Type type, string field, object value)
+	{
+		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+	}
+
+	// What a boot sets once per process (as in the app's one run) is set back for the other tests.
 	public void Dispose()
 	{
 		GameFlowController.LevelToLoad = null;
 		GameFlowController.ForceRestart = false;
+		MenuController.SpinnerVisDelay = 2.0f;
+		SetStatic(typeof(AssetManager), "packageAssetList", null);
+		SetStatic(typeof(GlobalSceneData), "globalScenes", null);
+		SetStatic(typeof(GlobalSceneData), "globalScenesReady", false);
+		SetStatic(typeof(ZALVATIAGameThrive), "initialised", false);
 		if (server != null)
 		{
 			server.Stop();
@@ -404,5 +415,50 @@ public class FlowTests : EngineReset, IDisposable
 		Assert.True(frontEnd == null);
 		Assert.Equal(2, splashes);
 		Assert.False(GameFlowController.ForceRestart);
+	}
+
+
+	[Fact]
+	public void A10_A13_FrontendLoadsRunsTheMenuAndIsUnloadedWhenTheMenuIsLeft()
+	{
+		GameFlowController flow = MakeStartObject();
+		new GameObject("LevelData").AddComponent<LevelData>();
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		MetaConstsManager.metaConsts = new MetaConsts { loadingScreens = new string[0] };
+		// The frontend scene's root with the menu, in place as its group loads (the engine's load makes nothing).
+		GameObject frontEnd = new GameObject("FrontEnd");
+		GameObject menu = new GameObject("MenuController");
+		menu.transform.parent = frontEnd.transform;
+		menu.AddComponent<MenuController>();
+		bool bootStopped = false;
+		Action frontEndScenes = LevelScenes("FrontEnd", x => { });
+
+		Func<bool> ended = RunStage(flow, GameFlow.RunFrontend(), "FrontEnd");
+		RunUntil(() => MenuController.MenuRunning && LevelData.Instance.GetSceneGroup("FrontEnd").Loaded && !MonoSingleton<LoadingScreen>.ValidInstance(true), () =>
+		{
+			// The menu starts in boot; its loading needs the server and the menu screens' scenes, so it
+			// is dropped with the menu's coroutine proxy, and its end (OnSceneReady) is played by LevelScenes.
+			if (!bootStopped && MenuController.GetMode() == MenuController.MenuModes.boot)
+			{
+				UnityEngine.Object.DestroyImmediate(MenuController.Instance.GetCoroutineManager().gameObject);
+				bootStopped = true;
+			}
+			frontEndScenes();
+		});
+		Assert.True(menu.activeSelf);
+		// The menu came up in its boot mode, which picks the first screen itself (no initial mode set here).
+		Assert.Equal(MenuController.MenuModes.boot, MenuController.GetMode());
+		Assert.Equal(1000, Shader.globalMaximumLOD);
+		for (int i = 0; i < 10; i++)
+		{
+			PlayerLoop.RunFrame(Frame);
+		}
+		Assert.False(ended());
+
+		// A13: the menu is left (as its exit mode does when a job starts): the frontend unloads.
+		MenuController.Activate(false);
+		RunUntil(ended);
+		Assert.False(LevelData.Instance.GetSceneGroup("FrontEnd").Loaded);
+		Assert.True(frontEnd == null);
 	}
 }
