@@ -238,11 +238,15 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 		return MissionTable().Exists(x => MakeMissionData(x).Active());
 	}
 
-	// The missions that RequestGetAvailableMissions built from the missions table.
+	// The missions that RequestGetAvailableMissions built from the missions table; built here when
+	// a mission is asked for before the menus have listed them (the first-play tutorial at boot).
 	private List<MetaNewMission> MissionTable()
 	{
-		List<MetaNewMission> missions = MonoSingletonAuto<ProfileManager>.Instance.Missions;
-		return (missions == null) ? new List<MetaNewMission>() : missions;
+		if (MonoSingletonAuto<ProfileManager>.Instance.Missions == null)
+		{
+			MetaMissionsGlobalManager.BuildData();
+		}
+		return MonoSingletonAuto<ProfileManager>.Instance.Missions;
 	}
 
 	private MissionData MakeMissionData(MetaNewMission mission)

@@ -1,11 +1,286 @@
+using System;
 using System.Collections.Generic;
+using GameServer;
 using UnityEngine;
 using Xunit;
 using ZALVATIA;
 
-/// <summary>Level flow, second part: HUD timeline ranges, level exit, mission choice to results.</summary>
-public class LevelFlowTests2 : EngineReset
+/// <summary>
+/// Level flow, second part: a mission chosen from MissionManager's list, entered through the game
+/// server stand-in (started in-process with the data/ folder) and played to its results; the
+/// level's end modes; HUD timeline ranges.
+/// </summary>
+public class LevelFlowTests2 : EngineReset, IDisposable
 {
+	Server server;
+	string dataCopy;
+	MissionData mission;
+	CoverPoint cover;
+
+	public void Dispose()
+	{
+		if (server != null)
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+		if (dataCopy != null)
+		{
+			System.IO.Directory.Delete(dataCopy, true);
+		}
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(20);
+		while (!done())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			PlayerLoop.RunFrame(0.05f);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	// Runs one request over frames; true when it failed.
+	static bool Send(Action<ServerDataManager.ServerResponseDel> request)
+	{
+		bool? error = null;
+		request(delegate(bool err) { error = err; });
+		RunUntil(() => error.HasValue);
+		return error.Value;
+	}
+
+	ProfileManager LogIn(string dataFolder = null)
+	{
+		PlayerPrefs.DeleteAll();
+		GameFlowController.ForceRestart = false;
+		server = new Server(dataFolder ?? Server.FindDataFolder());
+		server.Start(0);
+		ServerDataManager.ServerURL = server.Url;
+		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+		ProfileManager pm = ProfileManager.Instance;
+		pm.ForceRestart();
+		pm.StartCoroutine(pm.WaitForInit());
+		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
+		// Boot's profile validation, which makes the player's craft characters.
+		bool validated = false;
+		pm.StartCoroutine(Run(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async(), () => validated = true));
+		RunUntil(() => validated);
+		return pm;
+	}
+
+	// What the game's scenes hold around a level: the flow controller (its shell not started), the
+	// level list, the HUD with the mission reminder, skill button and mission-complete sequence, and
+	// the loading screen (its UI not made, so it stays inactive).
+	static void MakeGameScenes()
+	{
+		GameObject flow = new GameObject("GameFlowController");
+		flow.AddComponent<GameFlowController>().enabled = false;
+		new GameObject("LevelData").AddComponent<LevelData>();
+		HUDManager hud = new GameObject("HUDManager").AddComponent<HUDManager>();
+		new GameObject("HUD_TextPrompt_MissionReminder").AddComponent<HUD_3DTextBase>();
+		HUDManager.AddHUDElement(GameObject.Find("HUD_TextPrompt_MissionReminder"));
+		new GameObject("HUD_SkillButton").AddComponent<HUD_3DSkillButton>().transform.parent = hud.transform;
+		new GameObject("HUD_MissionComplete").AddComponent<HUD_3DMissionComplete>();
+		GameObject loading = new GameObject("LoadingScreen");
+		loading.SetActive(false);
+		new GameObject("LoadingScreenUI").AddComponent<LoadingScreen>().transform.parent = loading.transform;
+	}
+
+	// The level scene's root as loading it would make it: the LevelController with its
+	// ActionController and a cover point whose action scene needs its two elements.
+	static CoverPoint MakeLevelScene(string rootName)
+	{
+		GameObject level = new GameObject(rootName);
+		GameObject cover = new GameObject("CoverPoint0");
+		cover.transform.parent = level.transform;
+		CoverPoint coverPoint = cover.AddComponent<CoverPoint>();
+		GameObject scene = new GameObject("ActionScene0");
+		scene.transform.parent = cover.transform;
+		scene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 2;
+		coverPoint.actionScene = scene;
+		for (int e = 0; e < 2; e++)
+		{
+			GameObject spawn = new GameObject("EnemySpawn" + e);
+			spawn.transform.parent = scene.transform;
+			spawn.AddComponent<ActionElement>();
+		}
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
+		return coverPoint;
+	}
+
+	// Enters the mission through the server and runs GameFlow.RunLevel until the level plays.
+	void EnterAndPlay(MissionData chosen)
+	{
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		mission = chosen;
+		Assert.False(Send(mission.EnumerateStages));
+		MissionManager.ActiveUIMissionData = mission;
+		Assert.False(Send(d => missions.RequestEnterMission(mission.UID(), mission.SelectedStage(), d)));
+		Assert.False(Send(d => missions.RequestProceedMission(mission.UID(), mission.SelectedStage(), false, 0, d)));
+		Assert.Equal(mission.UID(), MissionManager.ActiveMissionInstance.missionUID);
+		Assert.Equal("BankJob", GameFlowController.LevelToLoad);
+
+		MakeGameScenes();
+		MonoSingleton<GameFlowController>.Instance.StartCoroutine(GameFlow.RunLevel(false));
+		LoadUntilPlaying();
+	}
+
+	// The level's scenes load (the test makes the root they hold), loading, the mission intro: its
+	// reminder shows the mission's description until a tap.
+	void LoadUntilPlaying()
+	{
+		RunUntil(() => Application.loadedLevelName == "Level_Bank");
+		cover = MakeLevelScene("Level_Bank");
+		RunUntil(() => HUDManager.isShowing("HUD_TextPrompt_MissionReminder"));
+		Assert.Equal(MissionManager.ActiveMissionInstance.missionDescription, HUDManager.GetHUDElementComponent<HUD_3DTextBase>("HUD_TextPrompt_MissionReminder").textString);
+		Assert.False(LevelController.IsLevelPlaying());
+		Input.PressMouseButton(0);
+		RunUntil(() => LevelController.IsLevelPlaying());
+		Input.ReleaseMouseButton(0);
+		Assert.True(LevelController.LevelAwake);
+	}
+
+	// The exit mode fades out and turns the level's children off. (It then stops at
+	// ActivityIndicatorView's native plugin, which is not on this machine, so RunLevel never ends.)
+	void RunUntilExitTurnsTheLevelOff()
+	{
+		RunUntil(() => LevelController.IsLevelExiting() && !cover.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AMissionChosenFromTheListIsEnteredPlayedAndItsResultsGoBackToTheServer()
+	{
+		ProfileManager pm = LogIn();
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		Assert.False(Send(missions.EnumerateAvailableMissions));
+		Assert.Equal(2, missions.NumMissions);
+		Assert.True(missions.MissionsAvailable());
+		Assert.Null(missions.Mission("noSuchMission"));
+		EnterAndPlay(missions.Mission(missions.Mission(0).UID()));
+
+		// Playing: the player's start activates the first cover point; its elements complete it.
+		CoverPointManager.Instance.ActivateCoverPoint(CoverPointManager.Instance.InitialCoverPoint());
+		ActionElement.OnElementComplete(cover.actionScene.transform.GetChild(0).gameObject);
+		ActionElement.OnElementComplete(cover.actionScene.transform.GetChild(1).gameObject);
+		RunUntil(() => LevelController.IsLevelExiting());
+		Assert.Equal(LevelController.LevelExitReason.missionComplete, missions.ExitReason);
+
+		// Results: the end of the stage goes to the server; the sequence ends, the level exits.
+		RunUntil(() => pm.LastStageStats != null);
+		MonoSingleton<HUD_3DMissionComplete>.Instance.SequenceComplete = true;
+		RunUntilExitTurnsTheLevelOff();
+		Assert.Equal(1, pm.LastStageStats.Won);
+		Assert.Equal(1, pm.LastStageStats.Completed);
+		Assert.Equal(1, missions.LocalMissionStats().TotalWins(mission.UID()));
+		Assert.False(Send(pm.RequestPendingStageResults));
+		Assert.Equal(mission.UID() + ":0", pm.StageResults[0].UID);
+	}
+
+	[Fact]
+	public void TheSquadsDeathEndsTheMissionAsLostAndALaterEndChangesNothing()
+	{
+		ProfileManager pm = LogIn();
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		Assert.False(Send(missions.EnumerateAvailableMissions));
+		EnterAndPlay(missions.Mission(0));
+
+		LevelController.EndLevel(LevelController.LevelExitReason.missionFail_squadDead);
+		PlayerLoop.RunFrame(0.05f);
+		LevelController.EndLevel(LevelController.LevelExitReason.missionComplete);
+		Assert.Equal(LevelController.LevelExitReason.missionFail_squadDead, missions.ExitReason);
+		RunUntil(() => pm.LastStageStats != null);
+		Assert.True(cover.gameObject.activeSelf);
+		MonoSingleton<HUD_3DMissionComplete>.Instance.SequenceComplete = true;
+		RunUntilExitTurnsTheLevelOff();
+		Assert.Equal(0, pm.LastStageStats.Won);
+		Assert.Equal(1, pm.LastStageStats.Played);
+		Assert.Equal(1, missions.LocalMissionStats().TotalPlays(mission.UID()));
+		Assert.Equal(0, missions.LocalMissionStats().TotalWins(mission.UID()));
+	}
+
+	[Fact]
+	public void QuittingTheMissionExitsTheLevelWithoutTheResultsSequence()
+	{
+		ProfileManager pm = LogIn();
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		Assert.False(Send(missions.EnumerateAvailableMissions));
+		EnterAndPlay(missions.Mission(0));
+
+		LevelController.QuitGame();
+		RunUntilExitTurnsTheLevelOff();
+		Assert.Equal(LevelController.LevelExitReason.none, missions.ExitReason);
+		RunUntil(() => pm.LastStageStats != null);
+		Assert.Equal(0, pm.LastStageStats.Won);
+		Assert.False(MonoSingleton<HUD_3DMissionComplete>.Instance.SequenceComplete);
+	}
+
+	[Fact]
+	public void WhileTheFirstPlayTutorialIsPendingBootPlaysItsMissionAsATutorial()
+	{
+		// The server's data with a pending first-play tutorial whose mission is mission01.
+		dataCopy = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LevelFlowTests2-" + Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(dataCopy);
+		foreach (string file in System.IO.Directory.GetFiles(Server.FindDataFolder()))
+		{
+			System.IO.File.Copy(file, System.IO.Path.Combine(dataCopy, System.IO.Path.GetFileName(file)));
+		}
+		string tutorialFile = System.IO.Path.Combine(dataCopy, "HeistTutorialData.JSON");
+		string table = System.IO.File.ReadAllText(tutorialFile).Trim();
+		System.IO.File.WriteAllText(tutorialFile, "[{\"friendlyID\":\"firstPlay\",\"profileID\":\"T0\",\"onBoardingSet\":[0],\"criteria\":[],\"data\":[\"mission01\"]}," + table.Substring(1));
+		LogIn(dataCopy);
+		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
+		MakeGameScenes();
+		// The end of Boot runs PlayTutorial; the test runs it the same way.
+		System.Collections.IEnumerator playTutorial = (System.Collections.IEnumerator)typeof(GameFlow).GetMethod("PlayTutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+		MonoSingleton<GameFlowController>.Instance.StartCoroutine(playTutorial);
+		LoadUntilPlaying();
+		Assert.True(MissionManager.ActiveMissionInstance.IsTutorialMission());
+		Assert.Equal(tutorials.GetActive("firstPlay").data[0], MissionManager.ActiveMissionInstance.missionUID);
+		Assert.Equal("BankJob", GameFlowController.LevelToLoad);
+	}
+
+	[Fact]
+	public void TheLevelTimerCountsDownTheMissionsTimeLimitAndStopsAtZero()
+	{
+		LogIn();
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		Assert.False(Send(missions.EnumerateAvailableMissions));
+		MissionData timed = missions.Mission("mission02");
+		Assert.False(Send(d => missions.RequestProceedMission(timed.UID(), 0, false, 0, d)));
+		Assert.True(MissionManager.ActiveMissionInstance.MissionHasTimer());
+
+		// The timer HUD as Player.InitialiseHUDs starts it for a mission with a time limit.
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		GameObject timer = new GameObject("HUD_Timer");
+		HUD_LevelTimer levelTimer = timer.AddComponent<HUD_LevelTimer>();
+		GameObject text = new GameObject("Text:Timer");
+		text.transform.parent = timer.transform;
+		TextMesh mesh = text.AddComponent<TextMesh>();
+		text.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
+		HUDManager.AddHUDElement(timer);
+		PlayerLoop.RunFrame(0.0f);
+		HUDManager.Show("HUD_Timer", true);
+		levelTimer.SetCountdownActive(true);
+
+		PlayerLoop.RunFrame(1.5f);
+		Assert.Equal(65.0f, timed.timeLimit);
+		Assert.Equal("1:03", mesh.text);
+		for (int i = 0; i < 100 && levelTimer.IsShowing; i++)
+		{
+			PlayerLoop.RunFrame(1.0f);
+		}
+		Assert.Equal("0:00", mesh.text);
+		Assert.False(levelTimer.IsShowing);
+	}
+
+	static IEnumerator<object> Run(System.Collections.IEnumerator routine, Action done)
+	{
+		yield return routine;
+		done();
+	}
 	static void AddRange(TimelineController timeline, string name, float start, float end)
 	{
 		TimelineRange range = new GameObject(name).AddComponent<TimelineRange>();
