@@ -276,6 +276,24 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.False(levelTimer.IsShowing);
 	}
 
+	[Fact]
+	public void TheGunFreeDebugOptionHidesAWeaponsMeshesOnceItIsOn()
+	{
+		HUD_DebugOptions options = new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
+		GameObject gun = new GameObject("Weapon_Pistol");
+		gun.AddComponent<WeaponProjectile>();
+		GameObject barrel = new GameObject("Barrel");
+		barrel.transform.parent = gun.transform;
+		MeshRenderer mesh = barrel.AddComponent<MeshRenderer>();
+		PlayerLoop.RunFrame(0.05f);
+		PlayerLoop.RunFrame(0.05f);
+		Assert.True(mesh.enabled);
+
+		options.debugGunFree = true;
+		PlayerLoop.RunFrame(0.05f);
+		Assert.False(mesh.enabled);
+	}
+
 	static IEnumerator<object> Run(System.Collections.IEnumerator routine, Action done)
 	{
 		yield return routine;
