@@ -7,8 +7,9 @@ using ZALVATIA;
 
 /// <summary>
 /// Level flow, second part: a mission chosen from MissionManager's list, entered through the game
-/// server stand-in (started in-process with the data/ folder) and played to its results; the
-/// level's end modes; HUD timeline ranges.
+/// server stand-in (started in-process with the data/ folder), loaded by GameFlow.RunLevel and
+/// played to its results; lost and quit; the first-play tutorial; the level timer; the gun-free
+/// cheat; HUD timeline ranges.
 /// </summary>
 public class LevelFlowTests2 : EngineReset, IDisposable
 {
