@@ -1000,7 +1000,7 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
         foreach (int weaponID in uniqueWeaponIDS)
         {
             var weaponDBItem = WeaponDatabase.GetWeaponByID(weaponID);
-            if (weaponDBItem == null) continue; // SCRATCH
+            if (weaponDBItem == null) continue;
             var enumVal = (WeaponResourceHolder.ProjectileSetTypes)Enum.Parse(typeof(WeaponResourceHolder.ProjectileSetTypes), weaponDBItem.projectileSet, true);
             var projSetPrefab = WeaponResourceHolder.ProjectileSetPrefabs(enumVal);
 
