@@ -66,6 +66,11 @@ public static class MapPlotBuildings
 		});
 	}
 
+	public static List<Info> GetAll()
+	{
+		return buildings;
+	}
+
 	public static Info GetFromExternalID(int externalID)
 	{
 		return buildings.Find(x => x.externalID == externalID);

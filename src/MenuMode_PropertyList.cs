@@ -1,7 +1,8 @@
 /*
  * Property list screen (mode propertyList) of one map state, entered through Show when the player
- * taps an empty plot: every blueprint (property card), one row each with the number the player
- * owns; tapping an owned one builds it on the plot and returns to the map.
+ * taps an empty plot: the buildings a blueprint builds (first level, the mansion aside), one row
+ * each with its build time; tapping one builds it on the plot and returns to the map. A building
+ * whose level the mansion has not reached is refused.
  */
 using System;
 using System.Collections.Generic;
@@ -14,8 +15,8 @@ public sealed class MenuMode_PropertyList : MenuMode
 	private static int plotStateIndex;
 
 	private UITextBlock uiTextBlockState;
-	private UIStackPanel uiStackPanelBlueprints;
-	private List<XUIButton> blueprintButtons = new List<XUIButton>();
+	private UIStackPanel uiStackPanelBuildings;
+	private List<XUIButton> buildingButtons = new List<XUIButton>();
 
 	public static void Show(int stateIndex)
 	{
@@ -30,7 +31,7 @@ public sealed class MenuMode_PropertyList : MenuMode
 		GameObject goRoot = MenuController.GetSceneRootNode(modeScene);
 
 		uiTextBlockState = Helper.FindInChildren<UITextBlock>(goRoot, "TextBlock: State");
-		uiStackPanelBlueprints = Helper.FindInChildren<UIStackPanel>(goRoot, "StackPanel: Blueprints");
+		uiStackPanelBuildings = Helper.FindInChildren<UIStackPanel>(goRoot, "StackPanel: Buildings");
 	}
 
 	public override void Begin(MenuController menuController, int prevMode)
@@ -43,19 +44,23 @@ public sealed class MenuMode_PropertyList : MenuMode
 
 		uiTextBlockState.Text = MapPlotData.GetLocalisedName(plotStateIndex);
 
-		uiStackPanelBlueprints.DestroyChildElements();
-		blueprintButtons.Clear();
-		foreach (PropertyCardDefinition blueprint in MonoSingletonAuto<CardDefinitionManager>.Instance.CardDefinitions<PropertyCardDefinition>())
+		uiStackPanelBuildings.DestroyChildElements();
+		buildingButtons.Clear();
+		foreach (MapPlotBuildings.Info info in MapPlotBuildings.GetAll())
 		{
-			PropertyCardDefinition rowBlueprint = blueprint;
+			if (info.level != 1 || info.bType == PlayerMapManager.mansionBuildingType)
+			{
+				continue;
+			}
+			MapPlotBuildings.Info rowInfo = info;
 			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabMapResourcePropertyInfoItem) as GameObject;
-			uiStackPanelBlueprints.AddChild(goItem.GetComponent<UIElement>());
-			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Name").Text = MonoSingletonAuto<CardDefinitionManager>.Instance.CardTitleText(blueprint.friendlyID);
-			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Owned").Text = NumberOwned(blueprint).ToString();
+			uiStackPanelBuildings.AddChild(goItem.GetComponent<UIElement>());
+			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Name").Text = MonoSingletonAuto<CardDefinitionManager>.Instance.CardTitleText(info.neededCard);
+			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: BuildTime").Text = MenuMode_Helpers.FormatTime(info.GetAdjustedBuildTime());
 
-			XUIButton button = new XUIButton(goItem.GetComponent<UIButton>(), uiControl => OnClickBlueprint(rowBlueprint), XUIButton.StateType.AnimateBorderColours);
+			XUIButton button = new XUIButton(goItem.GetComponent<UIButton>(), uiControl => OnClickBuilding(rowInfo), XUIButton.StateType.AnimateBorderColours);
 			button.InstallEventHandlers();
-			blueprintButtons.Add(button);
+			buildingButtons.Add(button);
 		}
 
 		ModalTopStripDialog.ShowBackButton(null, true);
@@ -69,36 +74,31 @@ public sealed class MenuMode_PropertyList : MenuMode
 		ModalTopStripDialog.HideBackButton();
 		ModalBottomStripDialog.Enable();
 
-		foreach (XUIButton button in blueprintButtons)
+		foreach (XUIButton button in buildingButtons)
 		{
 			button.RemoveEventHandlers();
 		}
 	}
 
-	private static int NumberOwned(PropertyCardDefinition blueprint)
-	{
-		return MonoSingletonAuto<ProfileManager>.Instance.GetCards().FindAll(card => card.ExternalID == blueprint.externalID).Count;
-	}
-
 	/// <summary>
-	/// Builds the blueprint on the plot; a blueprint the player does not own is refused.
+	/// Builds on the plot; a building above the mansion's level is refused, as its upgrades are.
 	/// </summary>
-	private void OnClickBlueprint(PropertyCardDefinition blueprint)
+	private void OnClickBuilding(MapPlotBuildings.Info info)
 	{
-		if (NumberOwned(blueprint) == 0)
+		if (PlayerMapManager.GetMansionLevel() < info.minLevel)
 		{
 			ModalDialog dialog = ModalDialog.FindDialogObject("UIRoot:Dialog");
 			if (dialog != null && dialog.SetDialogCamera(MenuController.CurrentPrimaryMenuScene()))
 			{
 				dialog.SetActionHandler(null, true);
 				dialog.SetCloseHandler(null, true);
-				dialog.InvokeDialogForText(TextManager.Msg("PROPERTY_NotOwned_Title"), TextManager.Msg("PROPERTY_NotOwned_Desc"), TextManager.Msg("PROPERTY_NotOwned_Action"));
+				dialog.InvokeDialogForText(TextManager.Msg("MAP_BuildDenied_Title"), TextManager.Msg("MAP_BuildDenied_Desc").Replace("<VALUE>", info.minLevel.ToString()), TextManager.Msg("MAP_BuildDenied_Action"));
 			}
 			return;
 		}
 
 		UIHelper.ShowServerWaitDialog();
-		MonoSingletonAuto<ProfileManager>.Instance.RequestPlotBuild(plotStateIndex, blueprint.externalID, false, delegate(bool errorOccurred)
+		MonoSingletonAuto<ProfileManager>.Instance.RequestPlotBuild(plotStateIndex, info.externalID, false, delegate(bool errorOccurred)
 		{
 			UIHelper.DismissServerWaitDialog();
 			if (errorOccurred)
