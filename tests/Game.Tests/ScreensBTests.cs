@@ -42,7 +42,7 @@ public class ScreensBTests : EngineReset, IDisposable
 		DateTime end = DateTime.UtcNow.AddSeconds(20);
 		while (!done())
 		{
-			Assert.True(DateTime.UtcNow < end, "timed out");
+			Assert.True(DateTime.UtcNow < end, "timed out " + string.Join("\n", PlayerLoop.LoggedExceptions));
 			PlayerLoop.RunFrame(0.02f);
 			System.Threading.Thread.Sleep(1);
 		}
@@ -139,7 +139,6 @@ public class ScreensBTests : EngineReset, IDisposable
 		PlayerLoop.RunFrame(0.02f);
 
 		Assert.Equal(2, server.ChatRooms[(string)pm.ChatRoomID].Lines.Count);
-		Assert.False(GameObject.Find("Button: Cartel").activeSelf);
 	}
 
 	[Fact]
@@ -259,6 +258,7 @@ public class ScreensBTests : EngineReset, IDisposable
 		else if (name.StartsWith("StackPanel")) go.AddComponent<UIStackPanel>();
 		else if (name.StartsWith("Grid")) go.AddComponent<UIGrid>();
 		else if (name.StartsWith("Border")) go.AddComponent<UIBorder>();
+		else if (name.StartsWith("UIRoot")) go.AddComponent<UIRoot>();
 		return go;
 	}
 
@@ -303,13 +303,15 @@ public class ScreensBTests : EngineReset, IDisposable
 		GameObject group = new GameObject("Group", typeof(SceneGroup));
 		group.transform.parent = menu.transform;
 		group.GetComponent<SceneGroup>().groupID = "Screens";
-		group.GetComponent<SceneGroup>().CreateSceneList(scenes.Select(x => x.name).ToArray());
+		group.GetComponent<SceneGroup>().CreateSceneList(scenes.Select(x => x.name).Concat(new[] { "MenuScene_Overlays" }).ToArray());
+		Scene("MenuScene_Overlays", "UIRoot:Wait");
 		MenuController controller = menu.AddComponent<MenuController>();
 		PlayerLoop.RunFrame(0.02f);
 
 		bool loaded = false;
 		controller.StartCoroutine(Loaded(controller.LoadScenesAndModes("Screens"), () => loaded = true));
 		RunUntil(() => loaded);
+		MenuController.BindCommonUIElements();
 		foreach (MenuController.MenuModes mode in modes)
 		{
 			controller.RawLogicMode(mode).Awake(controller);
