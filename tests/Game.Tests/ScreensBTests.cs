@@ -86,6 +86,7 @@ public class ScreensBTests : EngineReset, IDisposable
 			cartel.Data.InternalID = "K-" + name;
 			cartel.Data.Name = new MetaUTF8String(name);
 			cartel.Data.MinLevel = (name == "Elite") ? 99 : 0;
+			cartel.Data.HaloCartel = new ServerTime(DateTime.UtcNow);
 			cartel.Members.Add(other.ID);
 			server.Cartels[(string)cartel.Data.InternalID] = cartel;
 		}
@@ -109,14 +110,14 @@ public class ScreensBTests : EngineReset, IDisposable
 		Assert.Equal("Elite", Text("TextBlock: Name"));
 		Tap("Button: Join");
 		PlayerLoop.RunFrame(0.02f);
-		Assert.Empty(server.Cartels["K-Elite"].Members.Where(m => m == Me().ID));
+		Assert.DoesNotContain(Me().ID, server.Cartels["K-Elite"].Members);
 
 		MenuMode_CartelView.ShowWithCartel("K-Open");
 		RunUntil(() => Text("TextBlock: Name") == "Open");
 		Tap("Button: Join");
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.cartel);
 		Assert.Equal((MetaID)"K-Open", pm.GetProfile().CartelUID);
-		Assert.Equal(2, Rows("StackPanel: Members").Count);
+		Assert.Equal(2, Helper.FindInChildren<UIStackPanel>(GameObject.Find(MenuMode_Cartel.modeScene), "StackPanel: Members").Children.Count);
 	}
 
 	[Fact]
@@ -157,17 +158,19 @@ public class ScreensBTests : EngineReset, IDisposable
 		RunUntil(() => pm.GetProfile().InviteUsed);
 
 		// a second code is not sent: the server would answer it with an error
+		ServerDataManager.ServerErrorType before = ServerDataManager.Instance.GetErrorType();
 		Type("Button: RedeemCode", "I-friend");
 		Tap("Button: Redeem");
-		PlayerLoop.RunFrame(0.02f);
-		Assert.Equal(ServerDataManager.ServerErrorType.Success, ServerDataManager.Instance.GetErrorType());
+		RunUntil(() => ServerDataManager.Instance.GetErrorType() != before || Time.frameCount > 200);
+		Assert.Equal(before, ServerDataManager.Instance.GetErrorType());
 	}
 
 	[Fact]
 	public void C7_PropertyList_RefusesABuildingAboveTheMansionLevel_BuildsAnother_DetailsUpgradeTheMansion()
 	{
-		Me().Plots.Add(new MetaPlot { ID = 1, ExternalID = 30001 });
-		Me().Plots.Add(new MetaPlot { ID = 2 });
+		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
+		Me().Plots.Add(new MetaPlot { ID = 1, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
+		Me().Plots.Add(new MetaPlot { ID = 2, TimeStartedUpgrade = past, TimeTillUpgrade = past });
 		Assert.False(Send(pm.RequestPlotGetAll));
 		UIPrefabContainer prefabs = new UIPrefabContainer();
 		prefabs.prefabMapResourcePropertyInfoItem = Prefab("TextBlock: Name", "TextBlock: BuildTime");
