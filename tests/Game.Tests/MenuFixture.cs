@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// What the menu scene would hold, made minimal for the menu tests: the menu object with its
 /// MenuController, MenuControllerScenes and one SceneGroup per menu group, the start object,
-/// the "Main UI Camera" and "SkyboxCamera" beside it, and scene roots with named elements that the screens look up.
+/// the UI, skybox and map cameras beside it, and scene roots with named elements that the screens look up.
 /// </summary>
 public static class MenuFixture
 {
@@ -40,6 +40,7 @@ public static class MenuFixture
 		GameObject parent = new GameObject("Menu");
 		new GameObject("Main UI Camera", typeof(Camera)).transform.parent = parent.transform;
 		new GameObject("SkyboxCamera", typeof(Camera)).transform.parent = parent.transform;
+		new GameObject("MapCameraUI3D", typeof(Camera)).transform.parent = parent.transform;
 		GameObject flow = new GameObject("GameFlowController");
 		flow.SetActive(false);
 		flow.transform.parent = parent.transform;
