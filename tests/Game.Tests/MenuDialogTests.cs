@@ -23,9 +23,8 @@ public class MenuDialogTests : EngineReset
 	public void D1_MessageDialogCallsBackThroughItsButtonsAndTheBackKey()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
-		ModalDialog dialog = Dialog<ModalDialog>("UIRoot:Dialog", "TextBlock:Title", "TextBlock:Prompt", "Image: Banner", "Grid: Card/Card 1/Button: Card",
-			"Grid: CashForGold/TextBlock: CashForGold Value", "Button: Close", "Button: Text/TextBlock", "Button: AlternateText/TextBlock",
-			"Button: Soft Currency/TextBlock", "Button: Hard Currency/TextBlock");
+		ModalDialog dialog = null;
+		MenuFixture.Overlays(overlays => dialog = MenuFixture.MessageDialog(overlays));
 		List<string> calls = new List<string>();
 
 		ModalDialog.FindDialogObject("UIRoot:Dialog").InvokeDialogForText2Button("Sell", "Sell the plot?", "Yes", "Not yet");

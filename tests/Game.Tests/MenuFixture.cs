@@ -97,6 +97,15 @@ public static class MenuFixture
 		return root;
 	}
 
+	/// <summary>The overlays' message dialog with the parts it binds.</summary>
+	public static ModalDialog MessageDialog(GameObject overlays)
+	{
+		GameObject root = Find<UIRoot>(overlays, "UIRoot:Dialog").gameObject;
+		Build(root, "TextBlock:Title", "TextBlock:Prompt", "Image: Banner", "Grid: Card/Card 1/Button: Card", "Grid: CashForGold/TextBlock: CashForGold Value",
+			"Button: Close", "Button: Text/TextBlock", "Button: AlternateText/TextBlock", "Button: Soft Currency/TextBlock", "Button: Hard Currency/TextBlock");
+		return root.AddComponent<ModalDialog>();
+	}
+
 	/// <summary>A scene's root object, named as the scene, as loading it would make.</summary>
 	public static GameObject Root(string scene)
 	{
