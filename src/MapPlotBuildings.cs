@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using LitJson;
 
 /// <summary>
 /// The building table: one Info per building level, found by the building's external id.
@@ -14,6 +16,7 @@ public static class MapPlotBuildings
 			Gacha,
 		}
 
+		public int externalID;
 		public string friendlyID;
 		public string bType;
 		public int level;
@@ -25,28 +28,46 @@ public static class MapPlotBuildings
 		public BuffManager.Buffs buffType;
 		public float buffValue;
 		public int storedCash;
+		public string benefit;
+		public int buildTime;
+		public int incomeTime;
 
 		public BenefitType GetBenefitType()
 		{
-			throw new NotImplementedException();
+			return (BenefitType)Enum.Parse(typeof(BenefitType), benefit);
 		}
 
 		/// <summary>
-		/// The build time after the player's reductions.
+		/// The build time after the player's reductions: the business attribute, remapped, is the
+		/// percentage taken off buildTime.
 		/// </summary>
 		public TimeSpan GetAdjustedBuildTime()
 		{
-			throw new NotImplementedException();
+			int reduction = MonoSingletonAuto<ProfileManager>.Instance.AttributeBusinessRemapValue();
+			return TimeSpan.FromSeconds(buildTime * (100 - reduction) / 100.0);
 		}
 	}
 
+	static List<Info> buildings = new List<Info>();
+
 	public static void LoadData()
 	{
-		throw new NotImplementedException();
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("MapPlotBuildings.JSON", (data) =>
+		{
+			try
+			{
+				buildings = JsonMapper.ToObject<List<Info>>(data);
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+			return true;
+		});
 	}
 
 	public static Info GetFromExternalID(int externalID)
 	{
-		throw new NotImplementedException();
+		return buildings.Find(x => x.externalID == externalID);
 	}
 }
