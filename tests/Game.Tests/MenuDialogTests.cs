@@ -72,15 +72,8 @@ public class MenuDialogTests : EngineReset
 		Assert.False(Application.quitRequested);
 		ModalQuitDialog.InvokeAsync();
 		MenuFixture.Frames(12);
-		try
-		{
-			MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Quit"));
-			Assert.True(Application.quitRequested);
-		}
-		finally
-		{
-			MenuFixture.ClearQuit();
-		}
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Quit"));
+		Assert.True(Application.quitRequested);
 	}
 
 	[Fact]

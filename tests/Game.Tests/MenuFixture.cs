@@ -181,7 +181,7 @@ public static class MenuFixture
 
 	/// <summary>
 	/// Application.Quit tells every live auto singleton that the application ends, after which none
-	/// is made again in this process; a test that quits clears that for the tests after it.
+	/// is made again in this process; each test clears that for itself (EngineReset).
 	/// </summary>
 	public static void ClearQuit()
 	{
@@ -212,5 +212,87 @@ public static class MenuFixture
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child;
+	}
+
+	/// <summary>
+	/// The game server stand-in started in-process on a free port with the repository's data/
+	/// folder, and the player logged in to it as the boot flow does, with the tutorial status read.
+	/// Dispose stops it.
+	/// </summary>
+	public sealed class Server : System.IDisposable
+	{
+		public readonly GameServer.Server server;
+
+		public Server()
+		{
+			PlayerPrefs.DeleteAll();
+			GameFlowController.ForceRestart = false;
+			server = new GameServer.Server(GameServer.Server.FindDataFolder());
+			server.Start(0);
+			ServerDataManager.ServerURL = server.Url;
+			if (MonoSingleton<ZALVATIAUnitySocialHelper>.Instance == null)
+			{
+				new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+			}
+			ProfileManager pm = ProfileManager.Instance;
+			pm.ForceRestart();
+			pm.StartCoroutine(pm.WaitForInit());
+			RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+			// The tweak file of data/ holds no rank colours, which the rank bars read: one per rank here.
+			if (MetaConstsManager.metaConsts.rankColours == null)
+			{
+				MetaConstsManager.metaConsts.rankColours = new[] { 255, 255, 255, 255, 200, 0, 255, 80, 0 };
+			}
+			// The server stand-in sends no cartel id at all (null) for a player without a cartel,
+			// where the game asks CartelUID.Valid() of every profile: the player founds one.
+			Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d));
+			Send(d => pm.RequestCreateCartel("Crew", "motto", 2, (MetaCartel.Accessibility)0, 1, d));
+			bool read = false;
+			pm.StartCoroutine(Read(() => read = true));
+			RunUntil(() => read);
+		}
+
+		// What the boot flow does after the log-in: the character cards checked, the tutorial status read.
+		static System.Collections.IEnumerator Read(System.Action done)
+		{
+			yield return MonoSingletonAuto<CharacterManager>.Instance.StartCoroutine(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async());
+			yield return MonoSingletonAuto<TutorialEventManager>.Instance.StartCoroutine(MonoSingletonAuto<TutorialEventManager>.Instance.ReadStatus_Async());
+			done();
+		}
+
+		/// <summary>The logged-in player as the server keeps it.</summary>
+		public GameServer.Player Me
+		{
+			get { return server.Players[(string)ProfileManager.Instance.GetUID()]; }
+		}
+
+		/// <summary>Runs a request over frames; true when it failed.</summary>
+		public static bool Send(System.Action<ServerDataManager.ServerResponseDel> request)
+		{
+			bool? error = null;
+			request(delegate(bool err) { error = err; });
+			RunUntil(() => error.HasValue);
+			return error.Value;
+		}
+
+		public void Dispose()
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+	}
+
+	public static void RunUntil(System.Func<bool> done)
+	{
+		System.DateTime end = System.DateTime.UtcNow.AddSeconds(20);
+		while (!done())
+		{
+			if (System.DateTime.UtcNow > end)
+			{
+				throw new System.TimeoutException();
+			}
+			PlayerLoop.RunFrame(0.02f);
+			System.Threading.Thread.Sleep(1);
+		}
 	}
 }

@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using MenuModes = MenuController.MenuModes;
+
+/// <summary>
+/// B2/B3 the top strip over a screen, D6/D7 its health and rank dialogs, C25 no mode: the player
+/// logged in to the game server stand-in.
+/// </summary>
+public class MenuTopStripTests : EngineReset, IDisposable
+{
+	readonly MenuFixture.Server server;
+
+	public MenuTopStripTests()
+	{
+		server = new MenuFixture.Server();
+	}
+
+	public void Dispose()
+	{
+		server.Dispose();
+	}
+
+	// The overlays with the top strip and its named parts, the legal and help screens in two groups.
+	static ModalTopStripDialog Strip(Action<GameObject> fill = null)
+	{
+		MenuFixture.Start("Common:MenuScene_Overlays", "Options:MenuScene_Legal", "Misc:MenuScene_Options_HelpAndSupport");
+		ModalTopStripDialog strip = null;
+		MenuFixture.Overlays(overlays =>
+		{
+			GameObject root = MenuFixture.Find<UIRoot>(overlays, "UIRoot:TopStrip").gameObject;
+			MenuFixture.Build(root, "Image: Health Bar", "TextBlock: Level Index", "Image: Level Bar", "Image: Soft Currency", "Image: Hard Currency",
+				"Image: Token Currency", "Image: Trophy Currency", "TextBlock: Soft Currency", "TextBlock: Hard Currency", "TextBlock: Token Currency",
+				"TextBlock: Trophy Currency", "Grid: Soft Currency Progress/Value/Border", "Grid: TokensAndTrophies", "Button: Back", "Button: Buy Hard Currency",
+				"Button: Chat", "Button: Hard Currency", "Button: Health", "Button: Level", "Button: Soft Currency", "Button: Token Currency",
+				"Button: Trophy Currency", "Grid: Chat NIcon");
+			foreach (string currency in new[] { "Hard", "Soft", "Token", "Trophy" })
+			{
+				MenuFixture.Find<UIButton>(root, "Button: " + currency + " Currency").gameObject.AddComponent<ZALVATIA.TimelineController>();
+			}
+			strip = root.AddComponent<ModalTopStripDialog>();
+			if (fill != null)
+			{
+				fill(overlays);
+			}
+		});
+		MenuFixture.Build(MenuFixture.Root("MenuScene_Legal"), "Button: TermsOfService", "Button: PrivacyPolicy");
+		MenuFixture.Build(MenuFixture.Root("MenuScene_Options_HelpAndSupport"), "Button: FAQ", "Button: Forum", "Button: IssueReport");
+		MenuFixture.LoadGroup("Options");
+		MenuFixture.LoadGroup("Misc");
+		MenuController.SetMode(MenuModes.noMode);
+		ModalTopStripDialog.Enable();
+		return strip;
+	}
+
+	static string Text(Component strip, string name)
+	{
+		return MenuFixture.Find<UITextBlock>(strip.gameObject, name).Text;
+	}
+
+	[Fact]
+	public void B3_TopStripShowsTheCurrenciesRankAndHealthAndCountsUpToNewGold()
+	{
+		ProfileManager pm = ProfileManager.Instance;
+		ModalTopStripDialog strip = Strip();
+		MenuController.TransitionToMode(MenuModes.legal);
+		// The strip counts from what it showed last, in this process, to the player's values.
+		MenuFixture.Frames(120);
+
+		Assert.Equal(pm.Cash().ToString(), Text(strip, "TextBlock: Soft Currency"));
+		Assert.Equal(pm.Gold().ToString(), Text(strip, "TextBlock: Hard Currency"));
+		Assert.Equal(PlayerPromotionData.GetLevel().ToString(), Text(strip, "TextBlock: Level Index"));
+		Assert.Equal(MenuMode_Helpers.GetNormalisedHealth(), MenuFixture.Find<UIImage>(strip.gameObject, "Image: Health Bar").FillAmount, 3);
+
+		int gold = pm.Gold();
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:40", d)));
+		MenuFixture.Frames(2);
+		Assert.NotEqual((gold + 40).ToString(), Text(strip, "TextBlock: Hard Currency"));
+		MenuFixture.Frames(120);
+		Assert.Equal((gold + 40).ToString(), Text(strip, "TextBlock: Hard Currency"));
+	}
+
+	[Fact]
+	public void B2_WithNoDelegateTheBackKeyPressesTheTopStripsBack()
+	{
+		Strip();
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuController.TransitionToMode(MenuModes.optionsHelpAndSupport);
+		MenuFixture.Frames(2);
+
+		MenuFixture.Back();
+
+		Assert.Equal(MenuModes.legal, MenuController.GetMode());
+	}
+
+	[Fact]
+	public void C25_NoModeHidesTheStripAndItsBackDoesNothing()
+	{
+		ModalTopStripDialog strip = Strip();
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuController.SetMode(MenuModes.noMode);
+		MenuFixture.Frames(2);
+
+		MenuFixture.Back();
+
+		Assert.Equal(MenuModes.noMode, MenuController.GetMode());
+	}
+
+	[Fact]
+	public void D7_RankButtonOpensTheRankDialogAndTheStripsBackClosesIt()
+	{
+		ModalLevelDialog level = null;
+		ModalTopStripDialog strip = Strip(overlays =>
+		{
+			GameObject root = MenuFixture.Add<UIRoot>(overlays, "UI").gameObject;
+			MenuFixture.Build(root, "Image: Level", "Image:Markings1", "Image: Next Rank Up", "Image: Next Reward", "TextBlock: Level", "TextBlock: Next Level Up",
+				"TextBlock: Next Rank Up", "TextBlock: Next Reward", "TextBlock: Rank", "Grid:Markings1");
+			level = root.AddComponent<ModalLevelDialog>();
+			root.SetActive(false);
+		});
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.Frames(2);
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(strip.gameObject, "Button: Level"));
+		Assert.True(level.Showing());
+		int currentLevel = PlayerPromotionData.GetLevel();
+		Assert.Equal(currentLevel.ToString(), Text(level, "TextBlock: Level"));
+		Assert.Equal(PlayerPromotionData.GetNextPromotionLevel(currentLevel).ToString(), Text(level, "TextBlock: Next Reward"));
+		MenuFixture.Click(MenuFixture.Find<UIButton>(strip.gameObject, "Button: Back"));
+
+		Assert.False(level.FindDialogRoot().Modal);
+		Assert.Equal(MenuModes.legal, MenuController.GetMode());
+	}
+
+	[Fact]
+	public void D6_HealthDialogPricesTheRecoveryAndBuysNothingWithoutTheGold()
+	{
+		ProfileManager pm = ProfileManager.Instance;
+		server.Me.Profile.Health = pm.AttributeHealthRemapValue() * 0.5f;
+		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
+		ModalHealthDialog health = null;
+		ModalTopStripDialog strip = Strip(overlays =>
+		{
+			GameObject root = MenuFixture.Add<UIRoot>(overlays, "UI").gameObject;
+			MenuFixture.Build(root, "Image: Health", "TextBlock: Health", "TextBlock: Level Up Recovery", "TextBlock: Level Up Recovery Prompt",
+				"Grid: Recovery/TextBlock: Recovery Time", "Grid: Recovery/Border:BG", "Grid: Recovery/Border:Dark", "Grid:Markings1/Image",
+				"Grid: Level Up Recovery Details", "Button: Instant Recovery/TextBlock", "Button: Token Recovery/TextBlock");
+			health = root.AddComponent<ModalHealthDialog>();
+			root.SetActive(false);
+		});
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.Frames(2);
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(strip.gameObject, "Button: Health"));
+		MenuFixture.Frames(2);
+		Assert.True(health.Showing());
+		UIButton instant = MenuFixture.Find<UIButton>(health.gameObject, "Button: Instant Recovery");
+		int cost = int.Parse(MenuFixture.Find<UITextBlock>(instant.gameObject, "TextBlock").Text);
+		Assert.True(cost > 0);
+		// A new player has less gold than that: nothing is bought.
+		Assert.True(pm.Gold() < cost);
+		MenuFixture.Click(instant);
+		MenuFixture.Frames(5);
+		Assert.Equal(0, MenuMode_Helpers.cachedPurchaseCost_GoldSpent);
+		Assert.True(pm.Health() < pm.AttributeHealthRemapValue());
+		Assert.Equal(server.Me.Profile.Health, pm.GetProfile().Health);
+	}
+
+	[Fact]
+	public void D3_VIPDialogTicksTheLevelsWithCartelAccessAndOpensOnce()
+	{
+		ModalVIPDialog vip = null;
+		Strip(overlays =>
+		{
+			GameObject root = MenuFixture.Add<UIRoot>(overlays, "UIVIP").gameObject;
+			MenuFixture.Build(root, "Button: BottomBanner");
+			foreach (string perk in new[] { "Platinum Mission", "PVP Consumables", "Health Restore", "Free Reshuffles", "VIP Mission" })
+			{
+				for (int level = 1; level <= 5; level++)
+				{
+					MenuFixture.Build(root, "Grid: " + perk + "/Image: L" + level, "Grid: " + perk + "/TextBlock: L" + level);
+				}
+			}
+			foreach (string medal in new[] { "Pewter", "Copper", "Silver", "Gold", "Platinum" })
+			{
+				MenuFixture.Build(root, "Image:" + medal, "TextBlock:" + medal, "Grid:" + medal + "ON");
+				MenuFixture.Find<UIGrid>(root, "Grid:" + medal + "ON").gameObject.AddComponent<ZALVATIA.TimelineController>();
+			}
+			UIGrid bar = MenuFixture.Add<UIGrid>(root, "ValueScaler");
+			bar.ColumnDefinitions = new List<UIGridColumn> { new UIGridColumn(), new UIGridColumn() };
+			vip = root.AddComponent<ModalVIPDialog>();
+			root.SetActive(false);
+		});
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.Frames(2);
+
+		Assert.Same(vip, ModalVIPDialog.Invoke());
+		Assert.Null(ModalVIPDialog.Invoke());
+		Assert.True(ModalVIPDialog.isActive());
+		// VIP levels 1 and 2 of the data give cartel access; level 1 is the first column.
+		GameObject platinum = MenuFixture.Find<UIGrid>(vip.gameObject, "Grid: Platinum Mission").gameObject;
+		Assert.Equal("Tick", MenuFixture.Find<UIImage>(platinum, "Image: L1").AtlasSprite);
+		Assert.Equal("Tick", MenuFixture.Find<UIImage>(platinum, "Image: L2").AtlasSprite);
+		MenuFixture.Back();
+		Assert.False(vip.FindDialogRoot().Modal);
+	}
+
+	[Fact]
+	public void D2_GoldShopShowsItsTiersAndABoughtTierEndsUnpaid()
+	{
+		// The store agent that the first scene holds, with two gold tiers; the purchase manager reads it at its start.
+		UnityEngine.Object.DestroyImmediate(MonoSingletonAuto<PurchaseManager>.Instance.gameObject);
+		SmartIAPAgent agent = new GameObject("SmartIAPAgent").AddComponent<SmartIAPAgent>();
+		agent.consumableProductSkus = new[] { "gold_small", "gold_large" };
+		agent.nonconsumableProductSkus = new string[0];
+		agent.subscriptionProductSkus = new string[0];
+		agent.samsungSkusMap = new string[0];
+		MonoSingletonAuto<PurchaseManager>.Instance.StartReceiptQueues();
+		ModalShopDialog shop = null;
+		ModalDialog dialog = null;
+		ModalTopStripDialog strip = Strip(overlays =>
+		{
+			GameObject root = MenuFixture.Add<UIRoot>(overlays, "UIRoot:ShopDialog").gameObject;
+			foreach (string sku in agent.consumableProductSkus)
+			{
+				MenuFixture.Build(root, "Button: " + sku + "/TextBlock:GoldAmount", "Button: " + sku + "/TextBlock:CrossedGoldAmount", "Button: " + sku + "/Grid:CrossedPrice");
+			}
+			shop = root.AddComponent<ModalShopDialog>();
+			dialog = MenuFixture.MessageDialog(overlays);
+		});
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.Frames(30);
+		int gold = ProfileManager.Instance.Gold();
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(strip.gameObject, "Button: Buy Hard Currency"));
+		MenuFixture.Frames(5);
+		Assert.True(shop.FindDialogRoot().Modal);
+		Assert.Equal("1000", MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIButton>(shop.gameObject, "Button: gold_large").gameObject, "TextBlock:GoldAmount").Text);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(shop.gameObject, "Button: gold_small"));
+		MenuFixture.Frames(5);
+
+		// The store's items never came (nothing asks the store stand-in for them): the tier ends in
+		// the shop's error, unpaid, and the shop stays open under it.
+		Assert.True(dialog.FindDialogRoot().Modal);
+		Assert.Equal(TextManager.Msg("SHOP_Error_Prompt_Populate").Replace("(<VALUE>)", string.Empty), MenuFixture.Find<UITextBlock>(dialog.gameObject, "TextBlock:Prompt").Text);
+		Assert.True(shop.FindDialogRoot().Modal);
+		Assert.Equal(gold, ProfileManager.Instance.Gold());
+	}
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using MenuModes = MenuController.MenuModes;
+
+/// <summary>G31 tutorial dialogs and G32 tutorial arrows and gating, for a new player on the server stand-in.</summary>
+public class MenuTutorialTests : EngineReset, IDisposable
+{
+	readonly MenuFixture.Server server;
+
+	public MenuTutorialTests()
+	{
+		server = new MenuFixture.Server();
+	}
+
+	public void Dispose()
+	{
+		server.Dispose();
+	}
+
+	// The overlays' tutorial dialog with the parts it binds.
+	static TutorialDialog Dialog()
+	{
+		TutorialDialog dialog = null;
+		MenuFixture.Overlays(overlays =>
+		{
+			GameObject root = MenuFixture.Find<UIRoot>(overlays, "UIRoot:TutorialDialog").gameObject;
+			MenuFixture.Build(root, "Grid:Root", "TextBlock: Prompt", "Grid: Button", "Grid:Input/TextBlock: Desc", "Grid:Input/Button: Action",
+				"Grid:Input/Button: Text/SystemText", "Grid:Input/TextBlock", "Button:Dialog", "FullScreenButton", "Button:Yes/TextBlock", "Button:No/TextBlock",
+				"Grid:SpeechButtons");
+			MenuFixture.Add<ZALVATIA.TimelineController>(root, "Timeline Controller");
+			dialog = root.AddComponent<TutorialDialog>();
+		});
+		return dialog;
+	}
+
+	[Fact]
+	public void G31_TutorialStepsOpenTheDialogAndTheTapLeadsToTheNextStep()
+	{
+		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
+		TutorialDialog dialog = Dialog();
+		UIButton tap = MenuFixture.Find<UIButton>(dialog.gameObject, "Button:Dialog");
+
+		TutorialDialog.DoFirstCardShuffle_JobBoostersIntro();
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.FirstCardShuffle_PickBoostersIntro, UITutorialArrowHelpers.tutorialType);
+		Assert.True(TutorialDialog.IsActive());
+		MenuFixture.Frames(70);
+		MenuFixture.Click(tap);
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.FirstCardShuffle_PickBoosters, UITutorialArrowHelpers.tutorialType);
+		MenuFixture.Frames(40);
+		Assert.False(TutorialDialog.IsActive());
+
+		// The first job's intro ends by opening the bottom strip.
+		TutorialDialog.DoSelectHomeState_SelectJobIntro();
+		MenuFixture.Frames(70);
+		Assert.False(menu.uiCommonElements.uiElement_bottomStrip.gameObject.activeSelf);
+		MenuFixture.Click(tap);
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.SelectHomeState_SelectJob, UITutorialArrowHelpers.tutorialType);
+		Assert.True(menu.uiCommonElements.uiElement_bottomStrip.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void G31_ASelectionDialogAnswersOnceYesOrNo()
+	{
+		MenuFixture.Start("Common:MenuScene_Overlays");
+		TutorialDialog dialog = Dialog();
+		List<string> answers = new List<string>();
+
+		TutorialDialog.OpenTutorialSelectionDialog("TUTORIALDIALOG_Test", () => answers.Add("yes"), () => answers.Add("no"), null);
+		MenuFixture.Frames(70);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button:Yes"));
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button:No"));
+
+		Assert.Equal(new[] { "yes" }, answers);
+	}
+
+	[Fact]
+	public void G32_ArrowGoesWithTheScreenAndTheTutorialPointsAtTheJobs()
+	{
+		MenuController menu = MenuFixture.Start();
+		UIButton jobs = new GameObject("Button: Job List").AddComponent<UIButton>();
+		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
+
+		// A new player's first tutorial points the bottom strip at the job list, at its home state.
+		Assert.True(tutorials.IsActive("selectHomeState"));
+		Assert.Equal(MenuModes.jobListV2, UITutorialArrowHelpers.GetFocusOn_BottomStripMode());
+		Assert.Equal("HomeState", UITutorialArrowHelpers.GetFocusOn_Jobs_Play());
+		UITutorialArrow.Track(jobs, UITutorialArrow.Position.Above, UITutorialArrow.ZTrack.Relative, 10);
+		Assert.True(UITutorialArrow.IsActive());
+		MenuController.SetMode(MenuModes.noMode);
+		Assert.False(UITutorialArrow.IsActive());
+
+		// Done, the status goes to the server and the strip points at nothing.
+		tutorials.Consume("selectHomeState");
+		MenuFixture.RunUntil(() => server.Me.ClientData != null && server.Me.ClientData.Length > 0);
+		Assert.False(tutorials.IsActive("selectHomeState"));
+		Assert.Equal(MenuModes.noMode, UITutorialArrowHelpers.GetFocusOn_BottomStripMode());
+		Assert.Null(UITutorialArrowHelpers.GetFocusOn_Jobs_Play());
+	}
+}
