@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using MenuModes = MenuController.MenuModes;
 
-/// <summary>C22 options, C23 game settings, C24 language, with the game's data from the server stand-in.</summary>
+/// <summary>C22 options, C23 game settings, C24 language and B4 the ribbon tabs, with the game's data from the server stand-in.</summary>
 public class MenuOptionsTests : EngineReset, IDisposable
 {
 	readonly MenuFixture.Server server;
@@ -127,5 +127,40 @@ public class MenuOptionsTests : EngineReset, IDisposable
 
 		Assert.Equal(MenuModes.options, MenuController.GetMode());
 		Assert.False(GameFlowController.ForceRestart);
+	}
+
+	[Fact]
+	public void B4_ARibbonTabClearsTheHistoryOpensItsScreenAndIsHighlighted()
+	{
+		string[] tabs = { "Cartel", "Gacha", "Home", "Job List", "Options", "Profile", "Wardrobe", "Weapons", "Invite", "CardCollection", "VIP", "Leaderboards" };
+		GameObject ribbon = null;
+		Options("Common:MenuScene_Overlays");
+		MenuFixture.Overlays(overlays =>
+		{
+			ribbon = MenuFixture.Find<UIRoot>(overlays, "UIRoot:BottomStrip").gameObject;
+			MenuFixture.Add<UIScrollViewer>(ribbon, "ScrollViewer");
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				MenuFixture.Build(ribbon, "Button: " + tabs[i] + "/Border: Line", "Grid: NIcon " + i);
+			}
+			ribbon.AddComponent<ModalBottomStripDialog>();
+		});
+		Show(MenuModes.legal);
+		ModalBottomStripDialog.Enable();
+		UIButton options = MenuFixture.Find<UIButton>(ribbon, "Button: Options");
+
+		// No screen, no tab.
+		MenuController.SetMode(MenuModes.noMode);
+		MenuFixture.Click(options);
+		MenuFixture.Frames(2);
+		Assert.Equal(MenuModes.noMode, MenuController.GetMode());
+
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.Click(options);
+		MenuFixture.Frames(2);
+		Assert.Equal(MenuModes.options, MenuController.GetMode());
+		Assert.False(MenuController.GetHasPreviousMode(MenuModes.legal));
+		Assert.True(MenuFixture.Find<UIBorder>(options.gameObject, "Border: Line").gameObject.activeSelf);
+		Assert.False(MenuFixture.Find<UIBorder>(MenuFixture.Find<UIButton>(ribbon, "Button: Weapons").gameObject, "Border: Line").gameObject.activeSelf);
 	}
 }
