@@ -25,13 +25,26 @@ public static class MenuFixture
 	/// </summary>
 	public static MenuController Start(params string[] groups)
 	{
-		MenuController controller = StartBoot(groups);
-		controller.GetCoroutineManager().StopAllCoroutines();
-		return controller;
+		return StartBoot(true, groups);
 	}
 
-	/// <summary>As Start, leaving the boot mode's loading running.</summary>
+	// Stops the boot mode's loading in the first frame's Update, before it asks the server anything.
+	sealed class BootStopper : MonoBehaviour
+	{
+		void Update()
+		{
+			MenuController.Instance.GetCoroutineManager().StopAllCoroutines();
+			Destroy(this);
+		}
+	}
+
+	/// <summary>As Start, leaving the boot mode's loading running unless stopBoot.</summary>
 	public static MenuController StartBoot(params string[] groups)
+	{
+		return StartBoot(false, groups);
+	}
+
+	static MenuController StartBoot(bool stopBoot, string[] groups)
 	{
 		if (MetaConstsManager.metaConsts == null)
 		{
@@ -59,6 +72,10 @@ public static class MenuFixture
 			groupObject.GetComponent<SceneGroup>().CreateSceneList(parts.Length > 1 ? parts[1].Split(',') : new string[0]);
 		}
 		MenuController controller = menu.AddComponent<MenuController>();
+		if (stopBoot)
+		{
+			parent.AddComponent<BootStopper>();
+		}
 		menu.SetActive(true);
 		PlayerLoop.RunFrame(Frame);
 		return controller;
