@@ -103,6 +103,8 @@ public class MenuTests : EngineReset
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
 		MenuFixture.Overlays();
 		GameObject wait = menu.uiCommonElements.uiElement_waitDialog.gameObject;
+		// The boot flow sets the delay from the tweak file; here two seconds.
+		MenuController.SpinnerVisDelay = 2.0f;
 
 		UIHelper.ShowServerWaitDialog();
 		MenuFixture.Frames(45);
