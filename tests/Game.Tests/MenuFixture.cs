@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// What the menu scene would hold, made minimal for the menu tests: the menu object with its
 /// MenuController, MenuControllerScenes and one SceneGroup per menu group, the start object,
-/// the "Main UI Camera" and "SkyboxCamera" beside it, and scene roots with named elements that the screens look up.
+/// the UI, skybox and map cameras beside it, and scene roots with named elements that the screens look up.
 /// </summary>
 public static class MenuFixture
 {
@@ -25,13 +25,26 @@ public static class MenuFixture
 	/// </summary>
 	public static MenuController Start(params string[] groups)
 	{
-		MenuController controller = StartBoot(groups);
-		controller.GetCoroutineManager().StopAllCoroutines();
-		return controller;
+		return StartBoot(true, groups);
 	}
 
-	/// <summary>As Start, leaving the boot mode's loading running.</summary>
+	// Stops the boot mode's loading in the first frame's Update, before it asks the server anything.
+	sealed class BootStopper : MonoBehaviour
+	{
+		void Update()
+		{
+			MenuController.Instance.GetCoroutineManager().StopAllCoroutines();
+			Destroy(this);
+		}
+	}
+
+	/// <summary>As Start, leaving the boot mode's loading running unless stopBoot.</summary>
 	public static MenuController StartBoot(params string[] groups)
+	{
+		return StartBoot(false, groups);
+	}
+
+	static MenuController StartBoot(bool stopBoot, string[] groups)
 	{
 		if (MetaConstsManager.metaConsts == null)
 		{
@@ -40,6 +53,7 @@ public static class MenuFixture
 		GameObject parent = new GameObject("Menu");
 		new GameObject("Main UI Camera", typeof(Camera)).transform.parent = parent.transform;
 		new GameObject("SkyboxCamera", typeof(Camera)).transform.parent = parent.transform;
+		new GameObject("MapCameraUI3D", typeof(Camera)).transform.parent = parent.transform;
 		GameObject flow = new GameObject("GameFlowController");
 		flow.SetActive(false);
 		flow.transform.parent = parent.transform;
@@ -58,6 +72,10 @@ public static class MenuFixture
 			groupObject.GetComponent<SceneGroup>().CreateSceneList(parts.Length > 1 ? parts[1].Split(',') : new string[0]);
 		}
 		MenuController controller = menu.AddComponent<MenuController>();
+		if (stopBoot)
+		{
+			parent.AddComponent<BootStopper>();
+		}
 		menu.SetActive(true);
 		PlayerLoop.RunFrame(Frame);
 		return controller;
@@ -94,6 +112,15 @@ public static class MenuFixture
 			fill(overlays);
 		}
 		return root;
+	}
+
+	/// <summary>The overlays' message dialog with the parts it binds.</summary>
+	public static ModalDialog MessageDialog(GameObject overlays)
+	{
+		GameObject root = Find<UIRoot>(overlays, "UIRoot:Dialog").gameObject;
+		Build(root, "TextBlock:Title", "TextBlock:Prompt", "Image: Banner", "Grid: Card/Card 1/Button: Card", "Grid: CashForGold/TextBlock: CashForGold Value",
+			"Button: Close", "Button: Text/TextBlock", "Button: AlternateText/TextBlock", "Button: Soft Currency/TextBlock", "Button: Hard Currency/TextBlock");
+		return root.AddComponent<ModalDialog>();
 	}
 
 	/// <summary>A scene's root object, named as the scene, as loading it would make.</summary>
@@ -171,7 +198,7 @@ public static class MenuFixture
 
 	/// <summary>
 	/// Application.Quit tells every live auto singleton that the application ends, after which none
-	/// is made again in this process; a test that quits clears that for the tests after it.
+	/// is made again in this process; each test clears that for itself (EngineReset).
 	/// </summary>
 	public static void ClearQuit()
 	{
@@ -202,5 +229,87 @@ public static class MenuFixture
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child;
+	}
+
+	/// <summary>
+	/// The game server stand-in started in-process on a free port with the repository's data/
+	/// folder, and the player logged in to it as the boot flow does, with the tutorial status read.
+	/// Dispose stops it.
+	/// </summary>
+	public sealed class Server : System.IDisposable
+	{
+		public readonly GameServer.Server server;
+
+		public Server()
+		{
+			PlayerPrefs.DeleteAll();
+			GameFlowController.ForceRestart = false;
+			server = new GameServer.Server(GameServer.Server.FindDataFolder());
+			server.Start(0);
+			ServerDataManager.ServerURL = server.Url;
+			if (MonoSingleton<ZALVATIAUnitySocialHelper>.Instance == null)
+			{
+				new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+			}
+			ProfileManager pm = ProfileManager.Instance;
+			pm.ForceRestart();
+			pm.StartCoroutine(pm.WaitForInit());
+			RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+			// The tweak file of data/ holds no rank colours, which the rank bars read: one per rank here.
+			if (MetaConstsManager.metaConsts.rankColours == null)
+			{
+				MetaConstsManager.metaConsts.rankColours = new[] { 255, 255, 255, 255, 200, 0, 255, 80, 0 };
+			}
+			// The server stand-in sends no cartel id at all (null) for a player without a cartel,
+			// where the game asks CartelUID.Valid() of every profile: the player founds one.
+			Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d));
+			Send(d => pm.RequestCreateCartel("Crew", "motto", 2, (MetaCartel.Accessibility)0, 1, d));
+			bool read = false;
+			pm.StartCoroutine(Read(() => read = true));
+			RunUntil(() => read);
+		}
+
+		// What the boot flow does after the log-in: the character cards checked, the tutorial status read.
+		static System.Collections.IEnumerator Read(System.Action done)
+		{
+			yield return MonoSingletonAuto<CharacterManager>.Instance.StartCoroutine(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async());
+			yield return MonoSingletonAuto<TutorialEventManager>.Instance.StartCoroutine(MonoSingletonAuto<TutorialEventManager>.Instance.ReadStatus_Async());
+			done();
+		}
+
+		/// <summary>The logged-in player as the server keeps it.</summary>
+		public GameServer.Player Me
+		{
+			get { return server.Players[(string)ProfileManager.Instance.GetUID()]; }
+		}
+
+		/// <summary>Runs a request over frames; true when it failed.</summary>
+		public static bool Send(System.Action<ServerDataManager.ServerResponseDel> request)
+		{
+			bool? error = null;
+			request(delegate(bool err) { error = err; });
+			RunUntil(() => error.HasValue);
+			return error.Value;
+		}
+
+		public void Dispose()
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+	}
+
+	public static void RunUntil(System.Func<bool> done)
+	{
+		System.DateTime end = System.DateTime.UtcNow.AddSeconds(20);
+		while (!done())
+		{
+			if (System.DateTime.UtcNow > end)
+			{
+				throw new System.TimeoutException();
+			}
+			PlayerLoop.RunFrame(0.02f);
+			System.Threading.Thread.Sleep(1);
+		}
 	}
 }
