@@ -238,13 +238,11 @@ public class MenuTopStripTests : EngineReset, IDisposable
 		Assert.True(shop.FindDialogRoot().Modal);
 		Assert.Equal("1000", MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIButton>(shop.gameObject, "Button: gold_large").gameObject, "TextBlock:GoldAmount").Text);
 		MenuFixture.Click(MenuFixture.Find<UIButton>(shop.gameObject, "Button: gold_small"));
-		MenuFixture.Frames(5);
 
-		// The store's items never came (nothing asks the store stand-in for them): the tier ends in
-		// the shop's error, unpaid, and the shop stays open under it.
-		Assert.True(dialog.FindDialogRoot().Modal);
-		Assert.Equal(TextManager.Msg("SHOP_Error_Prompt_Populate").Replace("(<VALUE>)", string.Empty), MenuFixture.Find<UITextBlock>(dialog.gameObject, "TextBlock:Prompt").Text);
-		Assert.True(shop.FindDialogRoot().Modal);
+		// The server pre-validates the tier, then the billing stand-in sells nothing: the purchase
+		// fails, the shop closes and no gold is given.
+		MenuFixture.RunUntil(() => !shop.FindDialogRoot().Modal);
+		Assert.False(dialog.FindDialogRoot().Modal);
 		Assert.Equal(gold, ProfileManager.Instance.Gold());
 	}
 }
