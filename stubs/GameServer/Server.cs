@@ -100,8 +100,16 @@ namespace GameServer
 				}
 				catch (Exception e)
 				{
-					context.Response.StatusCode = 500;
-					Write(context, e.Message);
+					try
+					{
+						context.Response.StatusCode = 500;
+						Write(context, e.Message);
+					}
+					catch (Exception)
+					{
+						// stopped while answering: the response is gone with the listener
+						return;
+					}
 				}
 			}
 		}
