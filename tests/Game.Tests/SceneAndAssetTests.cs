@@ -176,6 +176,8 @@ public class SceneAndAssetTests : EngineReset
 		cameraObject.tag = "MainCamera";
 		cameraObject.transform.position = new Vector3(0, 2, -5);
 		MonoSingletonAuto<CameraManager>.Instance.GetCameraPosition();
+		// the shake's offsets are random: a fixed seed keeps the comparison of the halves repeatable
+		typeof(ZALVATIA.Utils).GetField("randomGenerator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new System.Random(1));
 		CameraManager.SetShake(1.0f, 1.0f);
 
 		float firstHalf = 0.0f;
