@@ -8,6 +8,8 @@ using UnityEngine;
 
 public sealed class MenuMode_Cinema : MenuMode
 {
+	public static readonly string modeScene = "MenuScene_Cinema";
+
 	private int cameFromMode;
 
 	public override void Begin(MenuController menuController, int prevMode)
@@ -37,5 +39,10 @@ public sealed class MenuMode_Cinema : MenuMode
 		}
 		MenuController.TransitionToPreviousMode();
 		return adShown;
+	}
+
+	protected override string[] DoEnumerateScenes()
+	{
+		return new string[] { modeScene };
 	}
 }
