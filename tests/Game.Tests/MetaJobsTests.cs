@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GameServer;
 using LitJson;
 using UnityEngine;
@@ -15,6 +17,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 {
 	readonly Server server;
 	ProfileManager pm;
+	string resources;
 
 	public MetaJobsTests()
 	{
@@ -29,6 +32,11 @@ public class MetaJobsTests : EngineReset, IDisposable
 	{
 		server.Stop();
 		ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+		if (resources != null)
+		{
+			Directory.Delete(resources, true);
+		}
 	}
 
 	static void RunUntil(Func<bool> done)
@@ -193,6 +201,52 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.False(error.Value);
 		Assert.Contains((string)barrel.InternalID, pm.FindCard(pistol.InternalID).Data);
 		Assert.Contains((string)barrel.InternalID, Me().Cards.Single(c => c.InternalID == pistol.InternalID).Data);
+	}
+
+	[Fact]
+	public void G7_WardrobePartsStepRoundTheirSlotAndRefreshFromTheProfile()
+	{
+		// the part prefabs ship beside the game's resources, blank; the second torso's art is missing
+		string data = Server.FindDataFolder();
+		resources = Path.Combine(Path.GetTempPath(), "MetaJobs-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in Directory.GetFiles(Path.Combine(data, "Resources"), "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(resources, Path.GetRelativePath(Path.Combine(data, "Resources"), file));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		foreach (Match prefab in Regex.Matches(File.ReadAllText(Path.Combine(data, "CharacterPartCards.JSON")), "\"prefabPath\": \"([^\"]+)\""))
+		{
+			string path = Path.Combine(resources, prefab.Groups[1].Value + ".prefab");
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			if (prefab.Groups[1].Value != "Characters/Male/Torso2")
+			{
+				File.WriteAllText(path, string.Empty);
+			}
+		}
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
+		LogIn();
+		Run(pm, CharacterManager.Instance.ValidateCards_Async());
+		CardDefinitionManager definitions = MonoSingletonAuto<CardDefinitionManager>.Instance;
+		CharacterManager.CraftCharacter male = PlayerManager.Instance.CraftingCharacter(CraftCharacterContext.Player, "Male");
+		int head1 = definitions.FriendlyIDToExternalID("partMaleHead1");
+		int head2 = definitions.FriendlyIDToExternalID("partMaleHead2");
+		Assert.Equal(head1, male.EquippedPartExternalID("Head"));
+
+		// two heads: next, next wraps round, previous wraps back
+		Assert.Equal(head2, male.SelectNextPart("Head"));
+		Assert.Equal(head1, male.SelectNextPart("Head"));
+		Assert.Equal(head2, male.SelectPreviousPart("Head"));
+		// the torso without its art is not offered: next stays on the first
+		int torso1 = definitions.FriendlyIDToExternalID("partMaleTorso1");
+		Assert.Equal(torso1, male.SelectNextPart("Torso"));
+		// a female head is not put on the male
+		male.UpdateFromParts(new[] { definitions.FriendlyIDToExternalID("partFemaleHead1") });
+		Assert.Equal(head2, male.EquippedPartExternalID("Head"));
+
+		// the refresh puts back what the profile holds
+		PlayerManager.Instance.UpdateAllCraftPlayersFromProfile();
+		Assert.Equal(head1, male.EquippedPartExternalID("Head"));
 	}
 
 	[Fact]

@@ -166,6 +166,36 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void G28_Invite_SendsTheCodeByEmail_AndBySMSOnlyWhereTheComposerIsAvailable()
+	{
+		Menu(new UIPrefabContainer(), new[] { MenuController.MenuModes.invite }, Scene(MenuMode_Invite.modeScene, "TextBlock: Code", "Button: Twitter", "Button: Email", "Button: SMS", "Button: RedeemCode", "Button: Redeem"));
+		GameObject sms = GameObject.Find("Button: SMS");
+		EtceteraAndroid.smsBody = null;
+
+		// no SMS composer on the device: its button is hidden; email carries the code
+		MenuController.TransitionToMode(MenuController.MenuModes.invite);
+		Assert.False(sms.activeSelf);
+		Tap("Button: Email");
+		Assert.Equal("Send email subject", EtceteraAndroid.emailSubject);
+		Assert.Equal("Send message " + pm.InviteID() + " " + MetaConstsManager.metaConsts.inviteAppLink_Android, EtceteraAndroid.emailText);
+		Assert.Null(EtceteraAndroid.smsBody);
+
+		// with one, the screen shows the button again and the SMS carries the same text
+		EtceteraAndroid.smsComposerAvailable = true;
+		try
+		{
+			MenuController.TransitionToMode(MenuController.MenuModes.invite);
+			Assert.True(sms.activeSelf);
+			Tap(sms.GetComponent<UIButton>());
+			Assert.Equal(EtceteraAndroid.emailText, EtceteraAndroid.smsBody);
+		}
+		finally
+		{
+			EtceteraAndroid.smsComposerAvailable = false;
+		}
+	}
+
+	[Fact]
 	public void C7_PropertyList_RefusesABuildingAboveTheMansionLevel_BuildsAnother_DetailsUpgradeTheMansion()
 	{
 		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));

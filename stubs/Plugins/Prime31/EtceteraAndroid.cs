@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 Etcetera Android plugin: scheduled local notifications are kept (none is ever
-// delivered); no SMS composer is available and no composer is shown.
+// delivered); no SMS composer is available unless a test says so; no composer is shown, the last one's text is kept.
 using System.Collections.Generic;
 
 public static class EtceteraAndroid
@@ -31,16 +31,23 @@ public static class EtceteraAndroid
 		scheduledNotifications.Remove(requestCode);
 	}
 
+	public static bool smsComposerAvailable = false;
+	public static string smsBody, emailToAddress, emailSubject, emailText;
+
 	public static bool isSMSComposerAvailable()
 	{
-		return false;
+		return smsComposerAvailable;
 	}
 
 	public static void showSMSComposer(string body)
 	{
+		smsBody = body;
 	}
 
 	public static void showEmailComposer(string toAddress, string subject, string text, bool isHTML)
 	{
+		emailToAddress = toAddress;
+		emailSubject = subject;
+		emailText = text;
 	}
 }
