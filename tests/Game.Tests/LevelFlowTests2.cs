@@ -113,7 +113,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 	}
 
 	// Enters the mission through the server and runs GameFlow.RunLevel until the level plays.
-	void EnterAndPlay(MissionData chosen)
+	void EnterAndPlay(MissionData chosen, Action levelDone = null)
 	{
 		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
 		mission = chosen;
@@ -125,7 +125,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.Equal("BankJob", GameFlowController.LevelToLoad);
 
 		MakeGameScenes();
-		MonoSingleton<GameFlowController>.Instance.StartCoroutine(GameFlow.RunLevel(false));
+		MonoSingleton<GameFlowController>.Instance.StartCoroutine(Run(GameFlow.RunLevel(false), levelDone ?? delegate { }));
 		LoadUntilPlaying();
 	}
 
@@ -144,8 +144,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.True(LevelController.LevelAwake);
 	}
 
-	// The exit mode fades out and turns the level's children off. (It then stops at
-	// ActivityIndicatorView's native plugin, which is not on this machine, so RunLevel never ends.)
+	// The exit mode fades out and turns the level's children off.
 	void RunUntilExitTurnsTheLevelOff()
 	{
 		RunUntil(() => LevelController.IsLevelExiting() && !cover.gameObject.activeSelf);
@@ -216,6 +215,22 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		RunUntil(() => pm.LastStageStats != null);
 		Assert.Equal(0, pm.LastStageStats.Won);
 		Assert.False(MonoSingleton<HUD_3DMissionComplete>.Instance.SequenceComplete);
+	}
+
+	[Fact]
+	public void TheExitedLevelUnloadsItsScenesAndRunLevelReturns()
+	{
+		LogIn();
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		Assert.False(Send(missions.EnumerateAvailableMissions));
+		bool returned = false;
+		EnterAndPlay(missions.Mission(0), () => returned = true);
+
+		LevelController.QuitGame();
+		RunUntil(() => returned);
+		Assert.False(LevelController.LevelRunning);
+		Assert.Null(GameObject.Find("Level_Bank"));
+		Assert.NotEqual("Level_Bank", Application.loadedLevelName);
 	}
 
 	[Fact]
