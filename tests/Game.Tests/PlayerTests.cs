@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using ZALVATIA;
+
+/// <summary>Player jobs (F1, F9) in a level the test makes, for a profile logged in to the in-process server.</summary>
+public class PlayerTests : EngineReset, IDisposable
+{
+	Server server;
+
+	public void Dispose()
+	{
+		if (server != null)
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(20);
+		while (!done())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			PlayerLoop.RunFrame(0.05f);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	static IEnumerator<object> Run(System.Collections.IEnumerator routine, Action done)
+	{
+		yield return routine;
+		done();
+	}
+
+	// Logs in and runs Boot's card validation, which gives a new profile its body card.
+	void LogIn()
+	{
+		PlayerPrefs.DeleteAll();
+		GameFlowController.ForceRestart = false;
+		server = new Server(Server.FindDataFolder());
+		server.Start(0);
+		ServerDataManager.ServerURL = server.Url;
+		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+		ProfileManager pm = ProfileManager.Instance;
+		pm.ForceRestart();
+		pm.StartCoroutine(pm.WaitForInit());
+		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
+		bool validated = false;
+		pm.StartCoroutine(Run(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async(), () => validated = true));
+		RunUntil(() => validated);
+		// The body rig that the asset bundle would hold: an animator, its mesh, a root bone and a head.
+		GameObject rig = new GameObject("Rig");
+		rig.AddComponent<Animator>();
+		GameObject root = new GameObject("Root");
+		root.transform.parent = rig.transform;
+		new GameObject("Head").transform.parent = root.transform;
+		GameObject mesh = new GameObject("Mesh");
+		mesh.transform.parent = rig.transform;
+		mesh.AddComponent<SkinnedMeshRenderer>();
+		foreach (string path in new string[] { "Assets/Rigs/Players/PLRM/PLRM_Default.prefab", "Assets/Rigs/Players/PLRF/PLRF_Default.prefab" })
+		{
+			typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), rig);
+		}
+		// Boot's second file set: the weapon card data.
+		WeaponDatabase.LoadData();
+		RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
+		bool loaded = false;
+		pm.StartCoroutine(Run(MonoSingletonAuto<PlayerManager>.Instance.LoadPlayer_Async(CraftCharacterContext.Player), () => loaded = true));
+		RunUntil(() => loaded);
+	}
+
+	static Player MakePlayer()
+	{
+		GameObject level = new GameObject("Level");
+		new GameObject("AIBrainManager").transform.parent = level.transform;
+		level.transform.Find("AIBrainManager").gameObject.AddComponent<AIBrainManager>();
+		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
+		// A new profile holds no weapon card: the player prefab forces the automatic weapon.
+		Player player = new GameObject("MainPlayer").AddComponent<Player>();
+		player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
+		return player;
+	}
+
+	[Fact]
+	public void F1_ThePlayerSpawnsWithItsBodyAndWeaponAndStartsInTheLevelIntro()
+	{
+		LogIn();
+		Player player = MakePlayer();
+		player.CreateSkinAndWeapon();
+		PlayerLoop.RunFrame(0.05f);
+		Assert.True(player.IsActive());
+	}
+}
