@@ -74,25 +74,54 @@ public class PlayerTests : EngineReset, IDisposable
 		RunUntil(() => loaded);
 	}
 
+	// The level as its scene holds it: the HUD manager, the main camera, the level root with its
+	// controllers, the AI brain manager and one cover point with its action scene.
 	static Player MakePlayer()
 	{
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
 		GameObject level = new GameObject("Level");
 		new GameObject("AIBrainManager").transform.parent = level.transform;
 		level.transform.Find("AIBrainManager").gameObject.AddComponent<AIBrainManager>();
 		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
+		GameObject cover = new GameObject("CoverPoint0");
+		cover.transform.parent = level.transform;
+		GameObject scene = new GameObject("ActionScene0");
+		scene.transform.parent = cover.transform;
+		scene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 1;
+		cover.AddComponent<CoverPoint>().actionScene = scene;
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
 		// A new profile holds no weapon card: the player prefab forces the automatic weapon.
-		Player player = new GameObject("MainPlayer").AddComponent<Player>();
+		GameObject main = new GameObject("MainPlayer");
+		main.AddComponent<Health>();
+		Player player = main.AddComponent<Player>();
 		player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
 		return player;
 	}
 
 	[Fact]
-	public void F1_ThePlayerSpawnsWithItsBodyAndWeaponAndStartsInTheLevelIntro()
+	public void F1_ThePlayerSpawnsWithItsBodyAndWeaponWaitsInTheIntroAndStartsWithTheProfilesHealthAndAFullClip()
 	{
 		LogIn();
 		Player player = MakePlayer();
 		player.CreateSkinAndWeapon();
 		PlayerLoop.RunFrame(0.05f);
 		Assert.True(player.IsActive());
+		Assert.NotNull(player.transform.Find("Rig(Clone)"));
+		Assert.Equal(1103, player.scriptWeapon[0].WeaponDBInstance.externalID);
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Equal((int)Player.PlayerMode.LevelIntro, player.logicController.GetLogicMode());
+
+		LevelController.AwakeLevel();
+		PlayerLoop.RunFrame(0.05f);
+		PlayerLoop.RunFrame(0.05f);
+		// The start sets up health and ammo, then walks into the level's first cover point.
+		Assert.Equal((int)Player.PlayerMode.LevelEnterCover, player.logicController.GetLogicMode());
+		ProfileManager pm = ProfileManager.Instance;
+		Assert.Equal(pm.Health(), player.GetHealth(), 3);
+		Assert.Equal(player.scriptWeapon[0].WeaponDBInstance.clipCapacity, player.scriptWeapon[0].GetCurrentClipAmmo());
 	}
 }
