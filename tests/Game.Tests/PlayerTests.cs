@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using ZALVATIA;
 
-/// <summary>Player jobs (F1, F9) in a level the test makes, for a profile logged in to the in-process server.</summary>
+/// <summary>Player jobs (F1, F9 in part) in a level the test makes, for a profile logged in to the in-process server.</summary>
 public class PlayerTests : EngineReset, IDisposable
 {
 	Server server;
@@ -123,5 +123,37 @@ public class PlayerTests : EngineReset, IDisposable
 		ProfileManager pm = ProfileManager.Instance;
 		Assert.Equal(pm.Health(), player.GetHealth(), 3);
 		Assert.Equal(player.scriptWeapon[0].WeaponDBInstance.clipCapacity, player.scriptWeapon[0].GetCurrentClipAmmo());
+	}
+
+	// An enemy's blow as AIAction_Melee or a projectile hands it to the main player's Hit.
+	static HitInfo Blow(Player player, HitInfo.DamageType type, float damage)
+	{
+		DamageHandler attack = new DamageHandler();
+		attack.ParseAttacker("BASE=" + damage, null);
+		HitInfo hit = new HitInfo { ignoreHit = false, attackDamageHandler = attack, damageType = type, receiverDamageHandler = player.damageHandlerRef, hitPoint = player.GetHeadPos() };
+		player.Hit(hit);
+		return hit;
+	}
+
+	[Fact]
+	public void F9_InCoverAShotMissesAndAMeleeBlowHurtsThroughTheArmour()
+	{
+		LogIn();
+		Player player = MakePlayer();
+		player.CreateSkinAndWeapon();
+		PlayerLoop.RunFrame(0.05f);
+		LevelController.AwakeLevel();
+		PlayerLoop.RunFrame(0.05f);
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Equal(EnemyManager.GetMainPlayer(), player);
+		float full = player.GetHealth();
+
+		Assert.True(Blow(player, HitInfo.DamageType.HeadShot, 30f).ignoreHit);
+		Assert.Equal(full, player.GetHealth());
+
+		Assert.False(Blow(player, HitInfo.DamageType.Melee, 30f).ignoreHit);
+		float hurt = player.GetHealth();
+		Assert.True(hurt < full && hurt > full - 30f);	// the player's soft armour takes part of the blow
+		Assert.False(player.IsDead());
 	}
 }
