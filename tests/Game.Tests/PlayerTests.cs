@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using ZALVATIA;
+
+/// <summary>Player jobs (F1, F9 in part) in a level the test makes, for a profile logged in to the in-process server.</summary>
+public class PlayerTests : EngineReset, IDisposable
+{
+	Server server;
+
+	public void Dispose()
+	{
+		if (server != null)
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(20);
+		while (!done())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			PlayerLoop.RunFrame(0.05f);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	static IEnumerator<object> Run(System.Collections.IEnumerator routine, Action done)
+	{
+		yield return routine;
+		done();
+	}
+
+	// Logs in and runs Boot's card validation, which gives a new profile its body card.
+	void LogIn()
+	{
+		PlayerPrefs.DeleteAll();
+		GameFlowController.ForceRestart = false;
+		server = new Server(Server.FindDataFolder());
+		server.Start(0);
+		ServerDataManager.ServerURL = server.Url;
+		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+		ProfileManager pm = ProfileManager.Instance;
+		pm.ForceRestart();
+		pm.StartCoroutine(pm.WaitForInit());
+		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
+		bool validated = false;
+		pm.StartCoroutine(Run(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async(), () => validated = true));
+		RunUntil(() => validated);
+		// The body rig that the asset bundle would hold: an animator, its mesh, a root bone and a head.
+		GameObject rig = new GameObject("Rig");
+		rig.AddComponent<Animator>();
+		GameObject root = new GameObject("Root");
+		root.transform.parent = rig.transform;
+		new GameObject("Head").transform.parent = root.transform;
+		GameObject mesh = new GameObject("Mesh");
+		mesh.transform.parent = rig.transform;
+		mesh.AddComponent<SkinnedMeshRenderer>();
+		foreach (string path in new string[] { "Assets/Rigs/Players/PLRM/PLRM_Default.prefab", "Assets/Rigs/Players/PLRF/PLRF_Default.prefab" })
+		{
+			typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), rig);
+		}
+		// Boot's second file set: the weapon card data.
+		WeaponDatabase.LoadData();
+		RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
+		bool loaded = false;
+		pm.StartCoroutine(Run(MonoSingletonAuto<PlayerManager>.Instance.LoadPlayer_Async(CraftCharacterContext.Player), () => loaded = true));
+		RunUntil(() => loaded);
+	}
+
+	// The level as its scene holds it: the HUD manager, the main camera, the level root with its
+	// controllers, the AI brain manager and one cover point with its action scene.
+	static Player MakePlayer()
+	{
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		GameObject level = new GameObject("Level");
+		new GameObject("AIBrainManager").transform.parent = level.transform;
+		level.transform.Find("AIBrainManager").gameObject.AddComponent<AIBrainManager>();
+		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
+		GameObject cover = new GameObject("CoverPoint0");
+		cover.transform.parent = level.transform;
+		GameObject scene = new GameObject("ActionScene0");
+		scene.transform.parent = cover.transform;
+		scene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 1;
+		cover.AddComponent<CoverPoint>().actionScene = scene;
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
+		// A new profile holds no weapon card: the player prefab forces the automatic weapon.
+		GameObject main = new GameObject("MainPlayer");
+		main.AddComponent<Health>();
+		Player player = main.AddComponent<Player>();
+		player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
+		return player;
+	}
+
+	[Fact]
+	public void F1_ThePlayerSpawnsWithItsBodyAndWeaponWaitsInTheIntroAndStartsWithTheProfilesHealthAndAFullClip()
+	{
+		LogIn();
+		Player player = MakePlayer();
+		player.CreateSkinAndWeapon();
+		PlayerLoop.RunFrame(0.05f);
+		Assert.True(player.IsActive());
+		Assert.NotNull(player.transform.Find("Rig(Clone)"));
+		Assert.Equal(1103, player.scriptWeapon[0].WeaponDBInstance.externalID);
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Equal((int)Player.PlayerMode.LevelIntro, player.logicController.GetLogicMode());
+
+		LevelController.AwakeLevel();
+		PlayerLoop.RunFrame(0.05f);
+		PlayerLoop.RunFrame(0.05f);
+		// The start sets up health and ammo, then walks into the level's first cover point.
+		Assert.Equal((int)Player.PlayerMode.LevelEnterCover, player.logicController.GetLogicMode());
+		ProfileManager pm = ProfileManager.Instance;
+		Assert.Equal(pm.Health(), player.GetHealth(), 3);
+		Assert.Equal(player.scriptWeapon[0].WeaponDBInstance.clipCapacity, player.scriptWeapon[0].GetCurrentClipAmmo());
+	}
+
+	// An enemy's blow as AIAction_Melee or a projectile hands it to the main player's Hit.
+	static HitInfo Blow(Player player, HitInfo.DamageType type, float damage)
+	{
+		DamageHandler attack = new DamageHandler();
+		attack.ParseAttacker("BASE=" + damage, null);
+		HitInfo hit = new HitInfo { ignoreHit = false, attackDamageHandler = attack, damageType = type, receiverDamageHandler = player.damageHandlerRef, hitPoint = player.GetHeadPos() };
+		player.Hit(hit);
+		return hit;
+	}
+
+	[Fact]
+	public void F9_InCoverAShotMissesAndAMeleeBlowHurtsThroughTheArmour()
+	{
+		LogIn();
+		Player player = MakePlayer();
+		player.CreateSkinAndWeapon();
+		PlayerLoop.RunFrame(0.05f);
+		LevelController.AwakeLevel();
+		PlayerLoop.RunFrame(0.05f);
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Equal(EnemyManager.GetMainPlayer(), player);
+		float full = player.GetHealth();
+
+		Assert.True(Blow(player, HitInfo.DamageType.HeadShot, 30f).ignoreHit);
+		Assert.Equal(full, player.GetHealth());
+
+		Assert.False(Blow(player, HitInfo.DamageType.Melee, 30f).ignoreHit);
+		float hurt = player.GetHealth();
+		Assert.True(hurt < full && hurt > full - 30f);	// the player's soft armour takes part of the blow
+		Assert.False(player.IsDead());
+	}
+}
