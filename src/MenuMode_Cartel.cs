@@ -25,6 +25,15 @@ public sealed class MenuMode_Cartel : MenuMode
 	/// </summary>
 	public static void ShowWithCartel(MetaID cartelID)
 	{
+		ShowCartelInMode(cartelID, MenuController.MenuModes.cartel);
+	}
+
+	/// <summary>
+	/// Fetches a cartel's details and members, then opens the given cartel screen with them; the
+	/// other cartel's view opens the same way.
+	/// </summary>
+	public static void ShowCartelInMode(MetaID cartelID, MenuController.MenuModes mode)
+	{
 		UIHelper.ShowServerWaitDialog();
 		MonoSingletonAuto<ProfileManager>.Instance.RequestCartelData(cartelID, delegate(bool errorOccurred)
 		{
@@ -42,7 +51,7 @@ public sealed class MenuMode_Cartel : MenuMode
 					ServerErrorHandler.ProcessServerError();
 					return;
 				}
-				MenuController.TransitionToMode(MenuController.MenuModes.cartel, cartelID);
+				MenuController.TransitionToMode(mode, cartelID);
 			});
 		});
 	}
@@ -97,6 +106,17 @@ public sealed class MenuMode_Cartel : MenuMode
 		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
 		MetaCartel cartel = profileManager.CartelData;
 
+		PopulateDetails(cartel, uiTextBlockName, uiTextBlockMembers, uiTextBlockAccess, uiImageIcon, uiStackPanelMembers);
+
+		buttonEdit.SetActive(GetPermits(profileManager.CartelMember.Rank)[(int)MetaCartelPermitIndex.ChangeCartelDescription]);
+	}
+
+	/// <summary>
+	/// The cartel's name, membership, access and icon, and one row for each member showing the
+	/// member's rank; the other cartel's view shows the same.
+	/// </summary>
+	public static void PopulateDetails(MetaCartel cartel, UITextBlock uiTextBlockName, UITextBlock uiTextBlockMembers, UITextBlock uiTextBlockAccess, UIImage uiImageIcon, UIStackPanel uiStackPanelMembers)
+	{
 		uiTextBlockName.Text = (string)cartel.Name;
 		uiTextBlockMembers.Text = TextManager.Msg("CARTEL_Info_Membership").Replace("<VALUE>", cartel.NumMembers.ToString()).Replace("<MAX>", MetaConstsManager.metaConsts.cartelMaxMembers.ToString());
 		uiTextBlockAccess.Text = MenuMode_Helpers.GetCartelAccessibilityAsManagedText(cartel.Access);
@@ -104,14 +124,12 @@ public sealed class MenuMode_Cartel : MenuMode
 
 		// One row for each member, showing the member's rank.
 		uiStackPanelMembers.DestroyChildElements();
-		foreach (MetaCartelMember member in profileManager.CartelMembers)
+		foreach (MetaCartelMember member in MonoSingletonAuto<ProfileManager>.Instance.CartelMembers)
 		{
 			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabCartelPlayerItem) as GameObject;
 			uiStackPanelMembers.AddChild(goItem.GetComponent<UIElement>());
 			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Info").Text = TextManager.Msg("CARTEL_Rank_" + member.Rank);
 		}
-
-		buttonEdit.SetActive(GetPermits(profileManager.CartelMember.Rank)[(int)MetaCartelPermitIndex.ChangeCartelDescription]);
 	}
 
 	private static bool[] GetPermits(MetaCartelRank rank)

@@ -24,26 +24,7 @@ public sealed class MenuMode_CartelView : MenuMode
 	/// </summary>
 	public static void ShowWithCartel(MetaID cartelID)
 	{
-		UIHelper.ShowServerWaitDialog();
-		MonoSingletonAuto<ProfileManager>.Instance.RequestCartelData(cartelID, delegate(bool errorOccurred)
-		{
-			if (errorOccurred)
-			{
-				UIHelper.DismissServerWaitDialog();
-				ServerErrorHandler.ProcessServerError();
-				return;
-			}
-			MonoSingletonAuto<ProfileManager>.Instance.RequestCartelMembers(cartelID, delegate(bool membersError)
-			{
-				UIHelper.DismissServerWaitDialog();
-				if (membersError)
-				{
-					ServerErrorHandler.ProcessServerError();
-					return;
-				}
-				MenuController.TransitionToMode(MenuController.MenuModes.cartelView, cartelID);
-			});
-		});
+		MenuMode_Cartel.ShowCartelInMode(cartelID, MenuController.MenuModes.cartelView);
 	}
 
 	public override void Awake(MenuController menuController)
@@ -91,20 +72,8 @@ public sealed class MenuMode_CartelView : MenuMode
 		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
 		MetaCartel cartel = profileManager.CartelData;
 
-		uiTextBlockName.Text = (string)cartel.Name;
-		uiTextBlockMembers.Text = TextManager.Msg("CARTEL_Info_Membership").Replace("<VALUE>", cartel.NumMembers.ToString()).Replace("<MAX>", MetaConstsManager.metaConsts.cartelMaxMembers.ToString());
-		uiTextBlockAccess.Text = MenuMode_Helpers.GetCartelAccessibilityAsManagedText(cartel.Access);
+		MenuMode_Cartel.PopulateDetails(cartel, uiTextBlockName, uiTextBlockMembers, uiTextBlockAccess, uiImageIcon, uiStackPanelMembers);
 		uiTextBlockRequirement.Text = (MetaConstsManager.metaConsts.cartelLimitEntryByTrophy ? cartel.MinTrophies : cartel.MinLevel).ToString();
-		uiImageIcon.AtlasSprite = MenuMode_Helpers.GetCartelIconFromIndex(cartel.Icon);
-
-		// One row for each member, showing the member's rank.
-		uiStackPanelMembers.DestroyChildElements();
-		foreach (MetaCartelMember member in profileManager.CartelMembers)
-		{
-			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabCartelPlayerItem) as GameObject;
-			uiStackPanelMembers.AddChild(goItem.GetComponent<UIElement>());
-			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Info").Text = TextManager.Msg("CARTEL_Rank_" + member.Rank);
-		}
 
 		buttonJoin.SetActive(!profileManager.GetProfile().CartelUID.Valid());
 	}
