@@ -247,14 +247,7 @@ public static class MenuFixture
 			server = new GameServer.Server(GameServer.Server.FindDataFolder());
 			server.Start(0);
 			ServerDataManager.ServerURL = server.Url;
-			if (MonoSingleton<ZALVATIAUnitySocialHelper>.Instance == null)
-			{
-				new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
-			}
-			ProfileManager pm = ProfileManager.Instance;
-			pm.ForceRestart();
-			pm.StartCoroutine(pm.WaitForInit());
-			RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+			ProfileManager pm = LogIn();
 			// The tweak file of data/ holds no rank colours, which the rank bars read: one per rank here.
 			if (MetaConstsManager.metaConsts.rankColours == null)
 			{
@@ -297,6 +290,21 @@ public static class MenuFixture
 			server.Stop();
 			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
 		}
+	}
+
+	/// <summary>The player logged in to the server at ServerDataManager.ServerURL as the boot flow does.</summary>
+	public static ProfileManager LogIn()
+	{
+		if (MonoSingleton<ZALVATIAUnitySocialHelper>.Instance == null)
+		{
+			new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+		}
+		ProfileManager pm = ProfileManager.Instance;
+		pm.ForceRestart();
+		pm.StartCoroutine(pm.WaitForInit());
+		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
+		Xunit.Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
+		return pm;
 	}
 
 	public static void RunUntil(System.Func<bool> done)

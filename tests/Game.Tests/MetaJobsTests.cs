@@ -39,37 +39,9 @@ public class MetaJobsTests : EngineReset, IDisposable
 		}
 	}
 
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(20);
-		while (!done())
-		{
-			Assert.True(DateTime.UtcNow < end, "timed out");
-			PlayerLoop.RunFrame(0.02f);
-			System.Threading.Thread.Sleep(1);
-		}
-	}
-
 	void LogIn()
 	{
-		if (MonoSingleton<ZALVATIAUnitySocialHelper>.Instance == null)
-		{
-			new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
-		}
-		pm = ProfileManager.Instance;
-		pm.ForceRestart();
-		pm.StartCoroutine(pm.WaitForInit());
-		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
-		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
-	}
-
-	// runs one request over frames; true when it failed
-	static bool Send(Action<ServerDataManager.ServerResponseDel> request)
-	{
-		bool? error = null;
-		request(delegate(bool err) { error = err; });
-		RunUntil(() => error.HasValue);
-		return error.Value;
+		pm = MenuFixture.LogIn();
 	}
 
 	// runs a coroutine of the game on a host to its end
@@ -77,7 +49,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	{
 		bool done = false;
 		host.StartCoroutine(Wrap(routine, () => done = true));
-		RunUntil(() => done);
+		MenuFixture.RunUntil(() => done);
 	}
 
 	static IEnumerator Wrap(IEnumerator routine, Action onEnd)
@@ -93,7 +65,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 
 	void Give(string reward)
 	{
-		Assert.False(Send(d => pm.DebugRequestAddReward(reward, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward(reward, d)));
 	}
 
 	// the store as the scene holds it: the billing agent with its products, the receipt queue running
@@ -102,7 +74,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		new GameObject("SmartIAPAgent").AddComponent<SmartIAPAgent>().consumableProductSkus = skus;
 		PurchaseManager store = MonoSingletonAuto<PurchaseManager>.Instance;
 		store.StartReceiptQueues();
-		RunUntil(() => store.ProcessingReceipts);
+		MenuFixture.RunUntil(() => store.ProcessingReceipts);
 		return store;
 	}
 
@@ -197,7 +169,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 
 		// the pistol barrel is fitted and saved with the weapon on the server
 		weapon.CommitToProfile(pistol.InternalID, barrel.ExternalID, e => { error = e; return true; });
-		RunUntil(() => error.HasValue);
+		MenuFixture.RunUntil(() => error.HasValue);
 		Assert.False(error.Value);
 		Assert.Contains((string)barrel.InternalID, pm.FindCard(pistol.InternalID).Data);
 		Assert.Contains((string)barrel.InternalID, Me().Cards.Single(c => c.InternalID == pistol.InternalID).Data);
@@ -294,7 +266,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 
 		// the top strip rolls over while the last rewarded XP is on a lower level; the server's check ends it
 		Assert.True(PlayerPromotionData.GetLevel(pm.GetProfile().LastXPReward) < PlayerPromotionData.GetLevel());
-		Assert.False(Send(pm.RequestCheckXPReward));
+		Assert.False(MenuFixture.Server.Send(pm.RequestCheckXPReward));
 		Assert.Equal(3, PlayerPromotionData.GetLevel(pm.GetProfile().LastXPReward));
 
 		// past the last level of the table: the last level, full, nothing more to earn
@@ -320,7 +292,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.False(daily.IsActive());
 		Assert.Equal(pm.GetProfile().FirstLogin.Time().AddHours(MetaConstsManager.metaConsts.dailyLoginMinHours), daily.GetOpenTime());
 		Me().Profile.FirstLogin = new ServerTime(DateTime.UtcNow.AddHours(-MetaConstsManager.metaConsts.dailyLoginMinHours - 1));
-		Assert.False(Send(pm.RequestProfile));
+		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.True(daily.IsActive());
 
 		// the four coming days, a day apart; past the table's last day that day goes on
@@ -333,7 +305,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		int cash0 = pm.Cash();
 		bool? error = null;
 		daily.RequestEndMakeItRain(0, 80, 0, e => error = e);
-		RunUntil(() => error.HasValue);
+		MenuFixture.RunUntil(() => error.HasValue);
 		Assert.False(error.Value);
 		Assert.Equal(cash0 + 80, pm.Cash());
 		Assert.Equal("0|80|0|100", PlayerPrefsHelper.ReadString("dlMIRRes_D0", string.Empty));
@@ -346,12 +318,12 @@ public class MetaJobsTests : EngineReset, IDisposable
 		LogIn();
 		ConstantRewardManager rewards = MonoSingletonAuto<ConstantRewardManager>.Instance;
 		// a new profile's rewards are due from its creation
-		RunUntil(() => rewards.RewardAvailable(0) && rewards.RewardAvailable(1));
+		MenuFixture.RunUntil(() => rewards.RewardAvailable(0) && rewards.RewardAvailable(1));
 		int cash0 = pm.Cash();
 
 		bool? error = null;
 		rewards.ClaimActiveReward(0, e => error = e);
-		RunUntil(() => error.HasValue);
+		MenuFixture.RunUntil(() => error.HasValue);
 		Assert.False(error.Value);
 		Assert.Equal(cash0 + 250, pm.Cash());
 		Assert.Equal(25, pm.XP());
@@ -371,12 +343,12 @@ public class MetaJobsTests : EngineReset, IDisposable
 		// the constant slot takes the second row, then has none left
 		error = null;
 		rewards.ClaimActiveReward(1, e => error = e);
-		RunUntil(() => error.HasValue);
+		MenuFixture.RunUntil(() => error.HasValue);
 		Assert.Equal(cash0 + 500, pm.Cash());
 		error = null;
 		Me().Profile.ConstantRewardTime = Server.Now();
 		Me().Profile.ConstantRewardIndex = 2;
-		Assert.False(Send(pm.RequestProfile));
+		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.False(rewards.RewardValid(1));
 		Assert.False(rewards.RewardAvailable(1));
 	}
@@ -409,7 +381,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.Equal("healthpack", offers.OfferIAP("offer2"));
 		Assert.Equal(2, offers.OfferItemCount("offer2", "commodityToken:5"));
 		// consumed on the server: not offered again
-		Assert.False(Send(d => pm.RequestConsumeOffer("offer2", d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestConsumeOffer("offer2", d)));
 		offers.OnTriggerPointEvent(OfferManager.triggerPointEventID_FailMission);
 		Assert.Equal(string.Empty, offers.ProcessTriggerPoint(mainMenu));
 	}
@@ -433,9 +405,9 @@ public class MetaJobsTests : EngineReset, IDisposable
 		int gold0 = pm.Gold();
 		store.PrepareToPurchase(0);
 		store.RequestPurchase(store.GetCacheItem("gold_large"), false, (code, text) => results.Add(code));
-		RunUntil(() => results.Count > 0);
+		MenuFixture.RunUntil(() => results.Count > 0);
 		store.RequestPurchase(store.GetCacheItem("gold_small"), false, (code, text) => results.Add(code));
-		RunUntil(() => results.Count > 1);
+		MenuFixture.RunUntil(() => results.Count > 1);
 
 		// the billing stand-in sells nothing: each purchase fails after the server's pre-validation, no gold is given
 		Assert.Equal(new[] { PurchaseManager.PurchaseErrorCodes.Failed, PurchaseManager.PurchaseErrorCodes.Failed }, results);
@@ -461,7 +433,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		bool? error = null;
 		MenuMode_Helpers.AttemptPurchaseWithCash(barrel.CashCost, e => error = e, false);
 		Assert.False(error.Value);
-		Assert.False(Send(d => pm.RequestPurchaseItem(barrel.id, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPurchaseItem(barrel.id, d)));
 		Assert.Equal(cash0 - barrel.CashCost, pm.Cash());
 		Assert.Single(pm.GetCards(), c => c.ExternalID == MonoSingletonAuto<CardDefinitionManager>.Instance.FriendlyIDToExternalID("craftPistolBarrel"));
 
@@ -479,7 +451,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		error = null;
 		MenuMode_Helpers.AttemptPurchaseWithGold(stock.GoldCost, e => error = e);
 		Assert.False(error.Value);
-		Assert.False(Send(d => pm.RequestPurchaseItem(stock.id, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPurchaseItem(stock.id, d)));
 		Assert.Equal(gold0 - stock.GoldCost, pm.Gold());
 	}
 
@@ -494,7 +466,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.Null(pm.CartelData);
 
 		Give("commodityCash:" + MetaConstsManager.metaConsts.cartelCostToCreate);
-		Assert.False(Send(d => pm.RequestCreateCartel("Crew", "motto", 2, (MetaCartel.Accessibility)0, 3, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestCreateCartel("Crew", "motto", 2, (MetaCartel.Accessibility)0, 3, d)));
 		MetaCartel onServer = server.Cartels[(string)pm.GetProfile().CartelUID].Data;
 		onServer.MinLevel = 4;
 		onServer.MinTrophies = 20;
@@ -599,7 +571,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.Equal(6, analytics.sessionSequenceLifetime);
 
 		// the periodic write sends the changed values to the server
-		RunUntil(() =>
+		MenuFixture.RunUntil(() =>
 		{
 			PlayerLoop.RunFrame(5f);
 			return Array.IndexOf(Me().AnalyticData, "v0") == 0 && Me().AnalyticData[1] == "6";
@@ -664,7 +636,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		// consumed: written to the server with the others
 		tutorials.Consume("selectHomeState");
 		tutorials.Consume("noSuchTutorial");
-		RunUntil(() => Me().ClientData.Contains("T1:1"));
+		MenuFixture.RunUntil(() => Me().ClientData.Contains("T1:1"));
 		Assert.Contains("T2:1", Me().ClientData);
 		Assert.Contains("T3:0", Me().ClientData);
 		Assert.False(tutorials.IsActive("selectHomeState"));

@@ -29,37 +29,9 @@ public class ServerTests : EngineReset, IDisposable
 		ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
 	}
 
-	static void RunUntil(Func<bool> done)
-	{
-		DateTime end = DateTime.UtcNow.AddSeconds(20);
-		while (!done())
-		{
-			Assert.True(DateTime.UtcNow < end, "timed out");
-			PlayerLoop.RunFrame(0.02f);
-			System.Threading.Thread.Sleep(1);
-		}
-	}
-
 	void LogIn()
 	{
-		if (MonoSingleton<ZALVATIAUnitySocialHelper>.Instance == null)
-		{
-			new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
-		}
-		pm = ProfileManager.Instance;
-		pm.ForceRestart();
-		pm.StartCoroutine(pm.WaitForInit());
-		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
-		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
-	}
-
-	// runs one request over frames; true when it failed
-	static bool Send(Action<ServerDataManager.ServerResponseDel> request)
-	{
-		bool? error = null;
-		request(delegate(bool err) { error = err; });
-		RunUntil(() => error.HasValue);
-		return error.Value;
+		pm = MenuFixture.LogIn();
 	}
 
 	Account Me()
@@ -88,7 +60,7 @@ public class ServerTests : EngineReset, IDisposable
 		server.Stop();
 		pm = ProfileManager.Instance;
 		pm.ClearCards();
-		Assert.True(Send(pm.RequestProfile));
+		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.Equal(ServerDataManager.ServerErrorType.NetworkError, ServerDataManager.Instance.GetErrorType());
 
 		Assert.True(ServerErrorHandler.ProcessServerError());
@@ -97,7 +69,7 @@ public class ServerTests : EngineReset, IDisposable
 		// with the retry handler registered the request is held; the dialog's first button (restart) fails it
 		GameFlowController.PendingRestart = false;
 		ServerErrorHandler.RegisterServerRetryHandler();
-		Assert.True(Send(pm.RequestProfile));
+		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.True(GameFlowController.PendingRestart);
 		Assert.False(ServerDataManager.Instance.FailLastRequest());
 	}
@@ -106,17 +78,17 @@ public class ServerTests : EngineReset, IDisposable
 	public void G1_Plots_UnlockFirstFreeThenNextForItsCash()
 	{
 		LogIn();
-		Assert.False(Send(d => pm.RequestPlotUnlockFirst(1, d)));
-		Assert.True(Send(d => pm.RequestPlotUnlock(1, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPlotUnlockFirst(1, d)));
+		Assert.True(MenuFixture.Server.Send(d => pm.RequestPlotUnlock(1, d)));
 		int cost = MetaConstsManager.metaConsts.nextPlotUnlockCost;
-		Assert.True(Send(d => pm.RequestPlotUnlock(2, d)));
-		Assert.False(Send(d => pm.DebugRequestAddReward("18001:" + (cost + 5), d)));
-		Assert.False(Send(d => pm.RequestPlotUnlock(2, d)));
+		Assert.True(MenuFixture.Server.Send(d => pm.RequestPlotUnlock(2, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + (cost + 5), d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPlotUnlock(2, d)));
 		Assert.Equal(new int[] { 1, 2 }, pm.Plots.Select(p => p.ID).OrderBy(i => i).ToArray());
 		Assert.Equal(5, pm.Cash());
 
 		pm.Plots.Clear();
-		Assert.False(Send(pm.RequestPlotGetAll));
+		Assert.False(MenuFixture.Server.Send(pm.RequestPlotGetAll));
 		Assert.Equal(2, pm.Plots.Count);
 	}
 
@@ -124,14 +96,14 @@ public class ServerTests : EngineReset, IDisposable
 	public void G1_CardsAndAbilities_SpendAttributePointsAndUseAWeapon()
 	{
 		LogIn();
-		Assert.False(Send(d => pm.DebugRequestAddReward("18003:3", d)));
-		Assert.False(Send(d => pm.RequestSpendAttribute(2, 18004, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18003:3", d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestSpendAttribute(2, 18004, d)));
 		Assert.Equal(1, pm.AttributeAny());
 		Assert.Equal(2, pm.AttributeAttack());
-		Assert.True(Send(d => pm.RequestSpendAttribute(2, 18005, d)));
+		Assert.True(MenuFixture.Server.Send(d => pm.RequestSpendAttribute(2, 18005, d)));
 
 		MetaCard card = pm.GetCards()[0];
-		Assert.False(Send(d => pm.RequestUseWeapon(card.InternalID, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestUseWeapon(card.InternalID, d)));
 		Assert.Equal(card.InternalID, pm.GetWeapon());
 	}
 
@@ -145,18 +117,18 @@ public class ServerTests : EngineReset, IDisposable
 		chest.ActiveTime = Server.Now();
 		chest.Rewards = new string[] { "18001:40" };
 		Me().Chests.Add(chest);
-		Assert.False(Send(pm.RequestChestGetAll));
+		Assert.False(MenuFixture.Server.Send(pm.RequestChestGetAll));
 		Assert.Single(pm.Chests);
 		int cash0 = pm.Cash();
-		Assert.False(Send(d => pm.RequestChestCollect(7, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestChestCollect(7, d)));
 		Assert.Empty(pm.Chests);
 		Assert.Equal(cash0 + 40, pm.Cash());
 
-		Assert.False(Send(d => pm.DebugRequestAddPost(false, "t", "b", string.Empty, new string[0], false, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddPost(false, "t", "b", string.Empty, new string[0], false, d)));
 		MetaMessage post = pm.GetMessages().Single();
-		Assert.False(Send(d => pm.RequestReadPost(new MetaID[] { post.InternalID }, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestReadPost(new MetaID[] { post.InternalID }, d)));
 		Assert.NotNull(post.OpenedDate);
-		Assert.False(Send(d => pm.RequestDismissPost(new MetaID[] { post.InternalID }, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestDismissPost(new MetaID[] { post.InternalID }, d)));
 		Assert.Empty(pm.GetMessages());
 		Assert.Empty(Me().Posts);
 	}
@@ -165,17 +137,17 @@ public class ServerTests : EngineReset, IDisposable
 	public void G1_StagePlayAndResults_EndStagePaysAndLeavesResultsToClose()
 	{
 		LogIn();
-		Assert.True(Send(d => pm.RequestEndStage(true, 10, 30, 0, 0, new string[0], d)));
-		Assert.False(Send(d => pm.RequestPlayStage("M1", 0, d)));
+		Assert.True(MenuFixture.Server.Send(d => pm.RequestEndStage(true, 10, 30, 0, 0, new string[0], d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPlayStage("M1", 0, d)));
 		Assert.True(pm.ProceedPlayStage.GoodToGo);
 		int cash0 = pm.Cash();
-		Assert.False(Send(d => pm.RequestEndStage(true, 10, 30, 0, 0, new string[0], d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestEndStage(true, 10, 30, 0, 0, new string[0], d)));
 		Assert.Equal(1, pm.LastStageStats.Won);
 		Assert.Equal(cash0 + 30, pm.Cash());
 
-		Assert.False(Send(pm.RequestPendingStageResults));
+		Assert.False(MenuFixture.Server.Send(pm.RequestPendingStageResults));
 		string uid = pm.StageResults.Single().UID;
-		Assert.False(Send(d => pm.RequestCloseStageResults(uid, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestCloseStageResults(uid, d)));
 		Assert.Empty(pm.StageResults);
 	}
 
@@ -183,13 +155,13 @@ public class ServerTests : EngineReset, IDisposable
 	public void G1_Purchases_CashForGoldByTheTableAndNoStoreReceiptIsValid()
 	{
 		LogIn();
-		Assert.True(Send(d => pm.RequestPurchaseValidateGoogle("sig", "msg", "offer", d)));
+		Assert.True(MenuFixture.Server.Send(d => pm.RequestPurchaseValidateGoogle("sig", "msg", "offer", d)));
 		int[] table = MetaConstsManager.metaConsts.cashToGold;
 		int cash = (table[0] + table[2]) / 2;
 		int cash0 = pm.Cash();
-		Assert.False(Send(d => pm.DebugRequestAddReward("18000:" + table[3], d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:" + table[3], d)));
 		int gold0 = pm.Gold();
-		Assert.False(Send(d => pm.RequestCashForGold(cash, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestCashForGold(cash, d)));
 		Assert.Equal(cash0 + cash, pm.Cash());
 		Assert.Equal(gold0 - MetaConstsManager.CashToGold(cash), pm.Gold());
 	}
@@ -198,16 +170,16 @@ public class ServerTests : EngineReset, IDisposable
 	public void G1_Cartel_CreateAsLeaderThenLeave()
 	{
 		LogIn();
-		Assert.False(Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d)));
-		Assert.False(Send(d => pm.RequestCreateCartel("Crew & Co", "motto", 2, (MetaCartel.Accessibility)0, 1, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestCreateCartel("Crew & Co", "motto", 2, (MetaCartel.Accessibility)0, 1, d)));
 		Assert.Equal("Crew & Co", pm.CartelData.Name.text);
 		Assert.Equal(pm.CartelData.InternalID, pm.GetProfile().CartelUID);
-		Assert.False(Send(pm.RequestCartelMember));
+		Assert.False(MenuFixture.Server.Send(pm.RequestCartelMember));
 		Assert.Equal(MetaCartelRank.Leader, pm.CartelMember.Rank);
-		Assert.False(Send(d => pm.RequestSearchCartel("crew", 5, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestSearchCartel("crew", 5, d)));
 		Assert.Single(pm.GetCartelOverviews());
 
-		Assert.False(Send(pm.RequestLeaveCartel));
+		Assert.False(MenuFixture.Server.Send(pm.RequestLeaveCartel));
 		Assert.Null(pm.CartelData);
 		Assert.False(pm.GetProfile().CartelUID.Valid());
 	}
@@ -216,15 +188,15 @@ public class ServerTests : EngineReset, IDisposable
 	public void G1_Chat_PutInTheGlobalRoomAndGetItBack()
 	{
 		LogIn();
-		Assert.False(Send(pm.RequestFindChatRoom));
+		Assert.False(MenuFixture.Server.Send(pm.RequestFindChatRoom));
 		Assert.True(pm.ChatRoomID.Valid());
-		Assert.False(Send(d => pm.RequestChatPut(pm.ChatRoomID, "hello", d)));
-		Assert.False(Send(d => pm.RequestChatPut(pm.ChatRoomID, "again", d)));
-		Assert.False(Send(d => pm.RequestChatGetN(pm.ChatRoomID, 1, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestChatPut(pm.ChatRoomID, "hello", d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestChatPut(pm.ChatRoomID, "again", d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestChatGetN(pm.ChatRoomID, 1, d)));
 		Assert.Single(pm.ChatMessages);
 		Assert.Equal(new string[] { "again" }, server.ChatRooms[(string)pm.ChatRoomID].Lines[1].Texts.Select(t => ((MetaUTF8String)t).text));
 		// the chat cache takes the hash of the room's state
-		Assert.False(Send(d => pm.RequestChatGetAll(pm.ChatRoomID, 5, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestChatGetAll(pm.ChatRoomID, 5, d)));
 		Assert.Equal("2", pm.globalChat.chatHash);
 	}
 
@@ -237,21 +209,21 @@ public class ServerTests : EngineReset, IDisposable
 		other.Profile.Name = new MetaUTF8String("Rival");
 		other.Cards.Add(new MetaCard { ExternalID = Server.Cash, InternalID = "C-other", Data = new string[] { "100" } });
 		server.Players[other.ID] = other;
-		Assert.False(Send(pm.RequestPvPHeartBeat));
+		Assert.False(MenuFixture.Server.Send(pm.RequestPvPHeartBeat));
 		MetaPvPBase target = pm.PvpBases.Single();
 		Assert.Equal("Rival", target.Name.text);
-		Assert.False(Send(d => pm.RequestPvPAttack(target.InternalID, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPvPAttack(target.InternalID, d)));
 		int cash0 = pm.Cash();
-		Assert.False(Send(d => pm.RequestPvPAttackEnd(true, 1, 0, 0, new string[0], d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPvPAttackEnd(true, 1, 0, 0, new string[0], d)));
 		Assert.Equal(cash0 + 10, pm.Cash());
 		Assert.Equal(MetaPvPBaseState.Destroyed, pm.PvpBases.Single().State);
 		Assert.True(other.BattleLog.Single().Defeated);
 
 		int days = MetaConstsManager.metaConsts.pvpShieldDays[0];
 		int price = int.Parse(MetaConstsManager.metaConsts.pvpShieldCosts[0].Split(':')[1]);
-		Assert.False(Send(d => pm.DebugRequestAddReward("18000:" + price, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:" + price, d)));
 		int gold0 = pm.Gold();
-		Assert.False(Send(d => pm.RequestPvPBuyShield(days, d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPvPBuyShield(days, d)));
 		Assert.True(pm.PvpData.ShieldTime.Time() > DateTime.UtcNow.AddDays(days).AddMinutes(-1));
 		Assert.Equal(gold0 - price, pm.Gold());
 	}
@@ -265,12 +237,12 @@ public class ServerTests : EngineReset, IDisposable
 		other.Profile.Name = new MetaUTF8String("Rival");
 		other.Cards.Add(new MetaCard { ExternalID = Server.XP, InternalID = "C-other", Data = new string[] { "100" } });
 		server.Players[other.ID] = other;
-		Assert.False(Send(pm.RequestPersonalLB));
+		Assert.False(MenuFixture.Server.Send(pm.RequestPersonalLB));
 		Assert.Equal("Rival", pm.LBPersonal.Top50[0].Name.text);
 		Assert.Equal(1, pm.LBPersonal.OurPosition);
-		Assert.False(Send(pm.RequestPersonalLeague));
+		Assert.False(MenuFixture.Server.Send(pm.RequestPersonalLeague));
 		Assert.Equal(2, pm.LeaguePersonal.Members.Count);
-		Assert.False(Send(pm.RequestCartelLB));
+		Assert.False(MenuFixture.Server.Send(pm.RequestCartelLB));
 		Assert.Empty(pm.LBCartel.Top50);
 	}
 
@@ -278,7 +250,7 @@ public class ServerTests : EngineReset, IDisposable
 	public void G1_Profile_RenameAndPeekAnother()
 	{
 		LogIn();
-		Assert.False(Send(d => pm.RequestProfileRename("Big Boss", d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestProfileRename("Big Boss", d)));
 		Assert.Equal("Big Boss", pm.GetName());
 		Assert.Equal("Big Boss", Me().Profile.Name.text);
 
@@ -286,7 +258,7 @@ public class ServerTests : EngineReset, IDisposable
 		other.ID = "P-other";
 		other.Profile.Name = new MetaUTF8String("Rival");
 		server.Players[other.ID] = other;
-		Assert.False(Send(d => pm.RequestPeekProfile("P-other", d)));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestPeekProfile("P-other", d)));
 		Assert.Equal("Rival", pm.ProfilePeek.Name.text);
 	}
 }
