@@ -28,8 +28,8 @@ public sealed class MenuMode_CartelConfig : MenuMode
 
 		uiImageIcon = Helper.FindInChildren<UIImage>(goRoot, "Image: Icon");
 
-		buttonName.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Name"), uiControl => EditText(buttonName, MetaConstsManager.metaConsts.cartelMaxNameLength), XUIButton.StateType.AnimateBorderColours);
-		buttonMotto.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Motto"), uiControl => EditText(buttonMotto, MetaConstsManager.metaConsts.cartelMaxMottoLength), XUIButton.StateType.AnimateBorderColours);
+		buttonName.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Name"), uiControl => MenuMode_Helpers.EditText(buttonName, MetaConstsManager.metaConsts.cartelMaxNameLength), XUIButton.StateType.AnimateBorderColours);
+		buttonMotto.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Motto"), uiControl => MenuMode_Helpers.EditText(buttonMotto, MetaConstsManager.metaConsts.cartelMaxMottoLength), XUIButton.StateType.AnimateBorderColours);
 		buttonNextIcon.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: NextIcon"), OnClickNextIcon, XUIButton.StateType.AnimateBorderColours);
 		buttonConfirm.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Confirm"), OnClickConfirm, XUIButton.StateType.AnimateBorderColours);
 	}
@@ -71,21 +71,6 @@ public sealed class MenuMode_CartelConfig : MenuMode
 		buttonMotto.RemoveEventHandlers();
 		buttonNextIcon.RemoveEventHandlers();
 		buttonConfirm.RemoveEventHandlers();
-	}
-
-	/// <summary>
-	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
-	/// text back.
-	/// </summary>
-	private static void EditText(XUIButton button, int maxLength)
-	{
-		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
-		{
-			return;
-		}
-		string before = button.GetUISystemText().Text;
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
-			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>

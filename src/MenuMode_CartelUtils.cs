@@ -29,7 +29,7 @@ public sealed class MenuMode_CartelUtils : MenuMode
 
 		uiStackPanelCartels = Helper.FindInChildren<UIStackPanel>(goRoot, "StackPanel: Cartels");
 
-		buttonSearchText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: SearchText"), uiControl => EditText(buttonSearchText, MetaConstsManager.metaConsts.cartelMaxSearchLength), XUIButton.StateType.AnimateBorderColours);
+		buttonSearchText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: SearchText"), uiControl => MenuMode_Helpers.EditText(buttonSearchText, MetaConstsManager.metaConsts.cartelMaxSearchLength), XUIButton.StateType.AnimateBorderColours);
 		buttonSearch.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Search"), OnClickSearch, XUIButton.StateType.AnimateBorderColours);
 		buttonCreate.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Create"), uiControl => MenuController.TransitionToMode(MenuController.MenuModes.cartelConfig), XUIButton.StateType.AnimateBorderColours);
 	}
@@ -58,21 +58,6 @@ public sealed class MenuMode_CartelUtils : MenuMode
 		buttonSearchText.RemoveEventHandlers();
 		buttonSearch.RemoveEventHandlers();
 		buttonCreate.RemoveEventHandlers();
-	}
-
-	/// <summary>
-	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
-	/// text back.
-	/// </summary>
-	private static void EditText(XUIButton button, int maxLength)
-	{
-		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
-		{
-			return;
-		}
-		string before = button.GetUISystemText().Text;
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
-			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>

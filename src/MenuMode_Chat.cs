@@ -52,7 +52,7 @@ public sealed class MenuMode_Chat : MenuMode
 
 		buttonGlobal.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Global"), uiControl => ShowRoom(false), XUIButton.StateType.AnimateBorderColours);
 		buttonCartel.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Cartel"), uiControl => ShowRoom(true), XUIButton.StateType.AnimateBorderColours);
-		buttonMessageText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: MessageText"), uiControl => EditText(buttonMessageText, MetaConstsManager.metaConsts.chatMaxMessageLength), XUIButton.StateType.AnimateBorderColours);
+		buttonMessageText.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: MessageText"), uiControl => MenuMode_Helpers.EditText(buttonMessageText, MetaConstsManager.metaConsts.chatMaxMessageLength), XUIButton.StateType.AnimateBorderColours);
 		buttonSend.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Send"), OnClickSend, XUIButton.StateType.AnimateBorderColours);
 	}
 
@@ -122,21 +122,6 @@ public sealed class MenuMode_Chat : MenuMode
 			uiStackPanelMessages.AddChild(goItem.GetComponent<UIElement>());
 		}
 		MenuController.ForceUIRootUpdate(modeScene);
-	}
-
-	/// <summary>
-	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
-	/// text back.
-	/// </summary>
-	private static void EditText(XUIButton button, int maxLength)
-	{
-		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
-		{
-			return;
-		}
-		string before = button.GetUISystemText().Text;
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
-			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>

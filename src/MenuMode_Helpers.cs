@@ -286,4 +286,19 @@ public static class MenuMode_Helpers
 		MonoSingleton<MenuController>.Instance.RawLogicMode<MenuMode_JobCards>().SetMissionData(missionData, false, false, opponentID, null);
 		MenuController.TransitionToMode(MenuController.MenuModes.jobCards);
 	}
+
+	/// <summary>
+	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
+	/// text back.
+	/// </summary>
+	public static void EditText(XUIButton button, int maxLength)
+	{
+		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
+		{
+			return;
+		}
+		string before = button.GetUISystemText().Text;
+		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
+			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
+	}
 }

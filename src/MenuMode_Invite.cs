@@ -34,7 +34,7 @@ public sealed class MenuMode_Invite : MenuMode
 		buttonTwitter.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Twitter"), OnClickTwitter, XUIButton.StateType.AnimateBorderColours);
 		buttonEmail.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Email"), uiControl => ZALVATIAEmailManager.ShowComposer(TextManager.Msg("INVITE_Send_Email_Subject"), InviteMessage()), XUIButton.StateType.AnimateBorderColours);
 		buttonSMS.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: SMS"), uiControl => EPSSMSManager.ShowComposer(InviteMessage()), XUIButton.StateType.AnimateBorderColours);
-		buttonRedeemCode.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: RedeemCode"), uiControl => EditText(buttonRedeemCode, MetaConstsManager.metaConsts.inviteCodeLength), XUIButton.StateType.AnimateBorderColours);
+		buttonRedeemCode.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: RedeemCode"), uiControl => MenuMode_Helpers.EditText(buttonRedeemCode, MetaConstsManager.metaConsts.inviteCodeLength), XUIButton.StateType.AnimateBorderColours);
 		buttonRedeem.Bind(Helper.FindInChildren<UIButton>(goRoot, "Button: Redeem"), OnClickRedeem, XUIButton.StateType.AnimateBorderColours);
 	}
 
@@ -91,21 +91,6 @@ public sealed class MenuMode_Invite : MenuMode
 		spinnerTime = Time.realtimeSinceStartup;
 		dismissInviteSpinnerOnTimeout = true;
 		ZALVATIATwitterManager.PostMessage(InviteMessage(), MetaConstsManager.metaConsts.inviteAppLink_Android);
-	}
-
-	/// <summary>
-	/// The on-screen keyboard edits the button's text; a rejected or cancelled edit puts the old
-	/// text back.
-	/// </summary>
-	private static void EditText(XUIButton button, int maxLength)
-	{
-		if (MonoSingletonAuto<OSKHelper>.Instance.GetIsActive())
-		{
-			return;
-		}
-		string before = button.GetUISystemText().Text;
-		MonoSingletonAuto<OSKHelper>.Instance.BeginEdit(before, true, false, maxLength, MetaConstsManager.metaConsts.languageTextEntryMaxWordLength,
-			button.SetText, button.SetText, text => button.SetText(before), text => button.SetText(before));
 	}
 
 	/// <summary>
