@@ -687,7 +687,19 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
     string GetLastGamePoints()
     {
         stringBuf.Length = 0;
-
+        // The ring buffer from its oldest slot to the newest, comma-separated; unused slots are skipped.
+        for(int i = 0; i < NumGamePoints; i++)
+        {
+            string gp = gpQueue[(gpQueueInd + i) % NumGamePoints];
+            if(!string.IsNullOrEmpty(gp))
+            {
+                if(stringBuf.Length != 0)
+                {
+                    stringBuf.Append(',');
+                }
+                stringBuf.Append(gp);
+            }
+        }
         return stringBuf.ToString();
     }
     #endregion

@@ -43,7 +43,8 @@ public class AnalyticsTests : EngineReset
 			FlurryAnalytics.Instance().loggedEvents.Clear();
 			try
 			{
-				// the menu's mode is the game point; a store purchase asked before the store has its items is refused
+				// the menu's modes are the game points, the newest last; a store purchase asked before the store has its items is refused
+				MenuController.SetMode(MenuController.MenuModes.noMode);
 				MenuController.SetMode(MenuController.MenuModes.mainMenu);
 				MonoSingletonAuto<PurchaseManager>.Instance.RequestPurchase(new PurchaseManager.IapItem { productId = "gold_small" }, false, (code, text) => { });
 				Dictionary<string, string> iap = Sent("iap_action");
@@ -61,7 +62,9 @@ public class AnalyticsTests : EngineReset
 				// the app paused: the session's end carries the game point; the tweak sheet inhibits store events from the next session
 				MetaConstsManager.metaConsts.eventInhibitMask = 1L << (int)AnalyticsDataManager.EventMask.IapAction;
 				analytics.gameObject.SendMessage("OnApplicationPause", true);
-				Assert.Equal("uiMode_mainMenu", Sent("player_finishes_session")["last_ui_point"]);
+				Dictionary<string, string> end = Sent("player_finishes_session");
+				Assert.Equal("uiMode_mainMenu", end["last_ui_point"]);
+				Assert.EndsWith("uiMode_noMode,uiMode_mainMenu", end["previous_ui_points"]);
 				MenuFixture.Frames(1);
 				FlurryAnalytics.Instance().loggedEvents.Clear();
 				MonoSingletonAuto<PurchaseManager>.Instance.RequestPurchase(new PurchaseManager.IapItem { productId = "gold_small" }, false, (code, text) => { });
