@@ -4,18 +4,20 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A level's assets (F26): the mission's enemy profile decides which enemy skins and enemy weapons
-/// the level's loading mode loads and its exit mode frees. The in-level cheats (H7).
+/// A level's assets (F26): the mission's enemy profile (HeistMissions.JSON) decides which enemy skins the
+/// level's loading mode loads and its exit mode frees. The in-level debug cheats (H7) in a played level.
 /// </summary>
 public class LevelAssetTests : EngineReset
 {
-	// LevelFlowTests2.EnterAndPlay, minimal: the mission entered and proceeded through the server,
-	// what the game's scenes hold around a level, GameFlow.RunLevel run until the level plays.
-	static void EnterAndPlay(MissionData mission, Action levelDone)
+	// LevelFlowTests2.EnterAndPlay, minimal: the mission entered and proceeded through the server, what the
+	// game's scenes hold around a level, GameFlow.RunLevel run until the level plays; fill adds what the level
+	// scene's root holds besides its controllers.
+	static void EnterAndPlay(string missionUID, Action levelDone, Action<GameObject> fill = null)
 	{
 		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
-		Assert.False(MenuFixture.Server.Send(d => missions.RequestEnterMission(mission.UID(), 0, d)));
-		Assert.False(MenuFixture.Server.Send(d => missions.RequestProceedMission(mission.UID(), 0, false, 0, d)));
+		Assert.False(MenuFixture.Server.Send(missions.EnumerateAvailableMissions));
+		Assert.False(MenuFixture.Server.Send(d => missions.RequestEnterMission(missionUID, 0, d)));
+		Assert.False(MenuFixture.Server.Send(d => missions.RequestProceedMission(missionUID, 0, false, 0, d)));
 		new GameObject("GameFlowController").AddComponent<GameFlowController>().enabled = false;
 		new GameObject("LevelData").AddComponent<LevelData>();
 		HUDManager hud = new GameObject("HUDManager").AddComponent<HUDManager>();
@@ -28,6 +30,10 @@ public class LevelAssetTests : EngineReset
 		GameObject level = new GameObject("Level_Bank");
 		level.AddComponent<ActionController>();
 		level.AddComponent<LevelController>();
+		if (fill != null)
+		{
+			fill(level);
+		}
 		MenuFixture.RunUntil(() => LevelController.IsLevelPlaying());
 	}
 
@@ -38,21 +44,114 @@ public class LevelAssetTests : EngineReset
 	}
 
 	[Fact]
-	public void F26_TheMissionsEnemySkinsAndWeaponsLoadWithTheLevelAndAreFreedWhenItExits()
+	public void F26_TheMissionsEnemySkinsLoadWithTheLevelAndAreFreedWhenItExits()
 	{
 		using (new MenuFixture.Server())
 		{
-			MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
-			Assert.False(MenuFixture.Server.Send(missions.EnumerateAvailableMissions));
 			string[] assets = { "Enemies/Grunt", "Enemies/Heavy" };
 			Assert.All(assets, a => Assert.Null(AssetManager.FindAsset(a)));
 			bool returned = false;
-			EnterAndPlay(missions.Mission("mission01"), () => returned = true);
+			EnterAndPlay("mission02", () => returned = true);
 			Assert.All(assets, a => Assert.True(AssetManager.FindAsset(a).Loaded));
 
 			LevelController.QuitGame();
 			MenuFixture.RunUntil(() => returned);
 			Assert.All(assets, a => Assert.Null(AssetManager.FindAsset(a)));
+		}
+	}
+
+	// The main player in the level's first cover: its body rig and the weapon data as Boot loads them, the
+	// debug options, camera and bullets that the other scenes hold; the level root holds the AI managers, the
+	// cover point and the player, which the level's loading gives its body and weapon.
+	static Player PlayerInCover()
+	{
+		GameObject rig = new GameObject("Rig", typeof(Animator));
+		GameObject root = MenuFixture.Add(rig, "Root");
+		MenuFixture.Add(root, "Head").transform.localPosition = new Vector3(0f, 1.6f, 0f);
+		MenuFixture.Add(root, "L_Foot");
+		MenuFixture.Add<SkinnedMeshRenderer>(rig, "Mesh");
+		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRM/PLRM_Default.prefab"), rig);
+		WeaponDatabase.LoadData();
+		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
+		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
+		GameObject camera = new GameObject("Main Camera", typeof(Camera));
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0f, 1f, -2f);
+		GameObject bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
+		bullet.SetActive(false);
+		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
+		set.playerHumanProjectiles.normalProjectile = bullet;
+		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
+		Player player = null;
+		EnterAndPlay("mission01", delegate { }, level =>
+		{
+			MenuFixture.Add(level, "AIBrainManager").AddComponent<AIBrainManager>();
+			MenuFixture.Add(level, "AIAlertManager").AddComponent<AIAlertManager>();
+			CoverPoint cover = MenuFixture.Add<CoverPoint>(level, "CoverPoint0");
+			MenuFixture.Add<CoverPointPositioner>(cover.gameObject, "Positioner").coverAnimType = 0;
+			cover.actionScene = MenuFixture.Add(cover.gameObject, "ActionScene0");
+			cover.actionScene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 1;
+			player = MenuFixture.Add<Player>(level, "MainPlayer");
+			player.gameObject.AddComponent<Health>();
+			player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
+		});
+		// A new profile holds no weapon card: the forced weapon gets the barrel with the tip its shots leave
+		// from; the cover animations play out as the animator controller would play them.
+		GameObject barrel = new GameObject("Barrel");
+		MenuFixture.Add(barrel, "locator_WeaponTip");
+		player.scriptWeapon[0].GetComponent<MetaWeaponRoot>().ComposeWeapon(new[] { barrel });
+		MenuFixture.Frames(2);
+		Assert.Equal((int)Player.PlayerMode.LevelEnterCover, player.logicController.GetLogicMode());
+		player.anim.Play(Player.START);
+		MenuFixture.Frames(1);
+		player.anim.Play(Player.Idle);
+		MenuFixture.Frames(2);
+		Assert.Equal((int)Player.PlayerMode.Idle, player.logicController.GetLogicMode());
+		return player;
+	}
+
+	// An enemy as a level holds one: health and a body collider (layer 9) that takes damage.
+	static Health Enemy(Vector3 position)
+	{
+		GameObject go = new GameObject("Grunt", typeof(Animator));
+		go.transform.position = position;
+		Health health = go.AddComponent<Health>();
+		health.SetFullHealth(100f, 100f);
+		GameObject body = MenuFixture.Add(go, "Body");
+		body.transform.localPosition = new Vector3(0f, 1f, 0f);
+		body.layer = 9;
+		body.AddComponent<BoxCollider>();
+		body.AddComponent<DamageHandlerCarrier>().damageHandler = new DamageHandler { damageString = "BASE%100" };
+		body.AddComponent<CharacterBoneCollider>();
+		EnemyBaseController enemy = go.AddComponent<EnemyBaseController>();
+		enemy.healthComponent = health;
+		enemy.anim = go.GetComponent<Animator>();
+		return health;
+	}
+
+	// The debug options object of the scene sets the forced aim: the point that the right button fixes is
+	// where the player's shots go while the touch aims elsewhere (without it, they go where the touch is).
+	[Fact]
+	public void H7_WithTheForcedAimCheatTheShotsStayOnThePointTheRightButtonFixedWhereverTheTouchMoves()
+	{
+		using (new MenuFixture.Server())
+		{
+			Player player = PlayerInCover();
+			Health enemy = Enemy(new Vector3(0f, 0f, 10f));
+			HUD_DebugOptions.Instance.forceAimMode = true;
+			Vector3 centre = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+			Input.SetMousePosition(centre);
+			Input.PressMouseButton(0);
+			Input.PressMouseButton(1);
+			MenuFixture.Frames(3);
+			Input.ReleaseMouseButton(1);
+			Input.SetMousePosition(centre + new Vector3(Screen.width / 3, 0f, 0f));
+			MenuFixture.Frames(5);
+			float health = enemy.health;
+			MenuFixture.Frames(10);
+			Input.ReleaseMouseButton(0);
+			MenuFixture.Frames(5);
+			Assert.True(enemy.health < health);
 		}
 	}
 }
