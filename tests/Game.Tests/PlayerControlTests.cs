@@ -1,0 +1,152 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Player control jobs (F2 aim and shoot, F3 frenzy and autoplay, F4 cover) and the enemy's fire and cover
+/// actions (F15), with the player rig loaded as PlayerTests loads it, in a level the test makes.</summary>
+public class PlayerControlTests : EngineReset, IDisposable
+{
+	MenuFixture.Server server;
+
+	public void Dispose()
+	{
+		if (server != null)
+		{
+			server.Dispose();
+		}
+	}
+
+	static System.Collections.Generic.IEnumerator<object> Run(System.Collections.IEnumerator routine, Action done)
+	{
+		yield return routine;
+		done();
+	}
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			PlayerLoop.RunFrame(0.05f);
+		}
+	}
+
+	// Logs in, enters a mission, loads the player's body rig and weapon data as Boot does, then makes the level: the HUD with its skill
+	// button, the main camera behind the cover, the level root with the AI managers and the cover points (each with a
+	// positioner and an action scene) and the main player forced to the automatic weapon, with the bullet of its
+	// projectile set.
+	Player Level(int coverPoints)
+	{
+		server = new MenuFixture.Server();
+		// a level is played in a mission entered through the server
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		Assert.False(MenuFixture.Server.Send(missions.EnumerateAvailableMissions));
+		MissionData mission = missions.Mission(0);
+		Assert.False(MenuFixture.Server.Send(mission.EnumerateStages));
+		Assert.False(MenuFixture.Server.Send(d => missions.RequestEnterMission(mission.UID(), mission.SelectedStage(), d)));
+		Assert.False(MenuFixture.Server.Send(d => missions.RequestProceedMission(mission.UID(), mission.SelectedStage(), false, 0, d)));
+		GameObject rig = new GameObject("Rig", typeof(Animator));
+		GameObject root = MenuFixture.Add(rig, "Root");
+		MenuFixture.Add(root, "Head").transform.localPosition = new Vector3(0f, 1.6f, 0f);
+		MenuFixture.Add(root, "L_Foot");
+		MenuFixture.Add<SkinnedMeshRenderer>(rig, "Mesh");
+		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRM/PLRM_Default.prefab"), rig);
+		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRF/PLRF_Default.prefab"), rig);
+		WeaponDatabase.LoadData();
+		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
+		bool loaded = false;
+		ProfileManager.Instance.StartCoroutine(Run(MonoSingletonAuto<PlayerManager>.Instance.LoadPlayer_Async(CraftCharacterContext.Player), () => loaded = true));
+		MenuFixture.RunUntil(() => loaded);
+
+		HUDManager hud = new GameObject("HUDManager").AddComponent<HUDManager>();
+		new GameObject("HUD_SkillButton", typeof(HUD_3DSkillButton)).transform.parent = hud.transform;
+		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
+		GameObject camera = new GameObject("Main Camera", typeof(Camera));
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0f, 1f, -2f);
+		GameObject bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
+		bullet.SetActive(false);
+		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
+		set.playerHumanProjectiles.normalProjectile = bullet;
+		set.enemyProjectiles.normalProjectile = bullet;
+		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
+
+		GameObject level = new GameObject("Level");
+		MenuFixture.Add(level, "AIBrainManager").AddComponent<AIBrainManager>();
+		MenuFixture.Add(level, "AIAlertManager").AddComponent<AIAlertManager>();
+		for (int i = 0; i < coverPoints; i++)
+		{
+			CoverPoint cover = MenuFixture.Add<CoverPoint>(level, "CoverPoint" + i);
+			cover.transform.position = new Vector3(0f, 0f, 5f * i);
+			MenuFixture.Add<CoverPointPositioner>(cover.gameObject, "Positioner").coverAnimType = 0;
+			cover.actionScene = MenuFixture.Add(cover.gameObject, "ActionScene" + i);
+			cover.actionScene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 1;
+		}
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
+		Player player = new GameObject("MainPlayer", typeof(Health)).AddComponent<Player>();
+		player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
+		return player;
+	}
+
+	// The level starts and the player walks into its first cover; the cover animations play out as the animator
+	// controller would play them, and the player waits in cover.
+	static void StartInCover(Player player)
+	{
+		Frames(1);
+		// a new profile holds no weapon card, so the forced weapon has no parts: it gets the barrel with the tip the
+		// shots leave from, as a crafted weapon is composed
+		GameObject barrel = new GameObject("Barrel");
+		MenuFixture.Add(barrel, "locator_WeaponTip");
+		player.scriptWeapon[0].GetComponent<MetaWeaponRoot>().ComposeWeapon(new[] { barrel });
+		LevelController.AwakeLevel();
+		Frames(2);
+		Assert.Equal((int)Player.PlayerMode.LevelEnterCover, player.logicController.GetLogicMode());
+		player.anim.Play(Player.START);
+		Frames(1);
+		player.anim.Play(Player.Idle);
+		Frames(2);
+		Assert.Equal((int)Player.PlayerMode.Idle, player.logicController.GetLogicMode());
+	}
+
+	// An enemy as a level holds one: health and a body collider (layer 9) with its damage receiver.
+	static EnemyBaseController Enemy(string name, Vector3 position)
+	{
+		GameObject go = new GameObject(name, typeof(Animator));
+		go.transform.position = position;
+		Health health = go.AddComponent<Health>();
+		health.SetFullHealth(100f, 100f);
+		GameObject body = MenuFixture.Add(go, "Body");
+		body.transform.localPosition = new Vector3(0f, 1f, 0f);
+		body.layer = 9;
+		body.AddComponent<BoxCollider>();
+		body.AddComponent<DamageHandlerCarrier>().damageHandler = new DamageHandler { damageString = "BASE%100" };
+		body.AddComponent<CharacterBoneCollider>();
+		EnemyBaseController enemy = go.AddComponent<EnemyBaseController>();
+		enemy.healthComponent = health;
+		enemy.anim = go.GetComponent<Animator>();
+		return enemy;
+	}
+
+	[Fact]
+	public void F2_ATouchOnTheEnemyAimsAndFiresAtItAndTheEnemyOutOfLineIsMissed()
+	{
+		Player player = Level(1);
+		EnemyBaseController inLine = Enemy("Grunt", new Vector3(0f, 0f, 10f));
+		EnemyBaseController outOfLine = Enemy("Grunt 2", new Vector3(6f, 0f, 10f));
+		StartInCover(player);
+		Frames(10);
+		int clip = player.scriptWeapon[0].GetCurrentClipAmmo();
+
+		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+		Input.PressMouseButton(0);
+		Frames(3);
+		Assert.Equal((int)Player.PlayerMode.Aiming, player.logicController.GetLogicMode());
+		Frames(10);
+		Input.ReleaseMouseButton(0);
+		Frames(10);
+
+		Assert.True(player.scriptWeapon[0].GetCurrentClipAmmo() < clip);
+		Assert.True(inLine.GetHealth() < 100f);
+		Assert.Equal(100f, outOfLine.GetHealth());
+	}
+}
