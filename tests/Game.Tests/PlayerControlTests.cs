@@ -121,6 +121,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 		body.AddComponent<BoxCollider>();
 		body.AddComponent<DamageHandlerCarrier>().damageHandler = new DamageHandler { damageString = "BASE%100" };
 		body.AddComponent<CharacterBoneCollider>();
+		MenuFixture.Add(go, "Head").transform.localPosition = new Vector3(0f, 1.4f, 0f);
 		EnemyBaseController enemy = go.AddComponent<EnemyBaseController>();
 		enemy.healthComponent = health;
 		enemy.anim = go.GetComponent<Animator>();
@@ -148,5 +149,41 @@ public class PlayerControlTests : EngineReset, IDisposable
 		Assert.True(player.scriptWeapon[0].GetCurrentClipAmmo() < clip);
 		Assert.True(inLine.GetHealth() < 100f);
 		Assert.Equal(100f, outOfLine.GetHealth());
+	}
+
+	[Fact]
+	public void F3_ATouchOnTheFrenzyButtonLetsThePlayerFireOnItsOwnAtTheEnemyAndATouchElsewhereTakesControlBack()
+	{
+		Player player = Level(1);
+		EnemyBaseController enemy = Enemy("Grunt", new Vector3(3f, 0f, 10f));
+		// the frenzy button of the skill button, seen by the HUD camera
+		Camera hudCamera = new GameObject("3DHUDCamera", typeof(Camera)).GetComponent<Camera>();
+		hudCamera.transform.position = new Vector3(0f, 50f, 0f);
+		HUD_PressHandlingSimple button = MenuFixture.Add<HUD_PressHandlingSimple>(GameObject.Find("HUD_SkillButton"), "FrenzyButton");
+		button.pressExtentsObject = MenuFixture.Add<MeshFilter>(button.gameObject, "Extents").gameObject;
+		button.pressExtentsObject.AddComponent<MeshRenderer>();
+		button.pressExtentsObject.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) } };
+		button.transform.position = new Vector3(2f, 49f, 5f);
+		StartInCover(player);
+		Frames(10);
+		int clip = player.scriptWeapon[0].GetCurrentClipAmmo();
+
+		Input.SetMousePosition(hudCamera.WorldToScreenPoint(button.transform.position));
+		Input.PressMouseButton(0);
+		Frames(1);
+		Input.ReleaseMouseButton(0);
+		Input.SetMousePosition(Vector3.zero);
+		Frames(1);
+		Assert.Same(player.playerBrain_UserAutomated, player.playerBrain_Active);
+		Frames(40);
+		Assert.True(player.scriptWeapon[0].GetCurrentClipAmmo() < clip);
+		Assert.True(enemy.GetHealth() < 100f);
+
+		Input.PressMouseButton(0);
+		Frames(1);
+		Assert.Same(player.playerBrain_User, player.playerBrain_Active);
+		Input.ReleaseMouseButton(0);
+		Frames(1);
+		Assert.Same(player.playerBrain_UserAutomated, player.playerBrain_Active);
 	}
 }
