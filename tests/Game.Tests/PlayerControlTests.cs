@@ -76,10 +76,12 @@ public class PlayerControlTests : EngineReset, IDisposable
 		for (int i = 0; i < coverPoints; i++)
 		{
 			CoverPoint cover = MenuFixture.Add<CoverPoint>(level, "CoverPoint" + i);
-			cover.transform.position = new Vector3(0f, 0f, 5f * i);
 			MenuFixture.Add<CoverPointPositioner>(cover.gameObject, "Positioner").coverAnimType = 0;
 			cover.actionScene = MenuFixture.Add(cover.gameObject, "ActionScene" + i);
 			cover.actionScene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 1;
+			MenuFixture.Add<ActionElement>(cover.actionScene, "EnemySpawn");
+			cover.actionScene.SetActive(i == 0);
+			cover.transform.position = new Vector3(0f, 0f, 5f * i);
 		}
 		level.AddComponent<ActionController>();
 		level.AddComponent<LevelController>();
@@ -88,8 +90,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 		return player;
 	}
 
-	// The level starts and the player walks into its first cover; the cover animations play out as the animator
-	// controller would play them, and the player waits in cover.
+	// The level starts and the player walks into its first cover.
 	static void StartInCover(Player player)
 	{
 		Frames(1);
@@ -100,6 +101,12 @@ public class PlayerControlTests : EngineReset, IDisposable
 		player.scriptWeapon[0].GetComponent<MetaWeaponRoot>().ComposeWeapon(new[] { barrel });
 		LevelController.AwakeLevel();
 		Frames(2);
+		EnterCover(player);
+	}
+
+	// The cover enter animations play out as the animator controller would play them; the player waits in cover.
+	static void EnterCover(Player player)
+	{
 		Assert.Equal((int)Player.PlayerMode.LevelEnterCover, player.logicController.GetLogicMode());
 		player.anim.Play(Player.START);
 		Frames(1);
@@ -185,5 +192,42 @@ public class PlayerControlTests : EngineReset, IDisposable
 		Input.ReleaseMouseButton(0);
 		Frames(1);
 		Assert.Same(player.playerBrain_UserAutomated, player.playerBrain_Active);
+	}
+
+	[Fact]
+	public void F4_ThePlayerStandsOutOfCoverOnATouchDucksBackOnReleaseAndMovesToTheNextCoverWhenTheSceneCompletes()
+	{
+		Player player = Level(2);
+		StartInCover(player);
+		CoverPoint first = LevelController.Instance.transform.Find("CoverPoint0").GetComponent<CoverPoint>();
+		CoverPoint second = LevelController.Instance.transform.Find("CoverPoint1").GetComponent<CoverPoint>();
+		Assert.Same(first, player.currentCoverPoint);
+		Assert.Equal(Vector3.zero, player.transform.position);
+		Frames(10);
+
+		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+		Input.PressMouseButton(0);
+		Frames(3);
+		Assert.Equal((int)Player.PlayerMode.Aiming, player.logicController.GetLogicMode());
+		Assert.True(player.anim.GetBool("CoverStand"));
+		Input.ReleaseMouseButton(0);
+		Frames(3);
+		Assert.Equal((int)Player.PlayerMode.Idle, player.logicController.GetLogicMode());
+		Assert.False(player.anim.GetBool("CoverStand"));
+
+		// the level has loaded and plays; the first scene's element completes
+		LevelController.EnableChildren(true);
+		LevelController.SetMode(LevelController.Mode.playing);
+		Frames(1);
+		ActionElement.OnElementComplete(first.actionScene.transform.Find("EnemySpawn").gameObject);
+		Frames(1);
+		Assert.Equal((int)Player.PlayerMode.SelectingNextCover, player.logicController.GetLogicMode());
+		Frames(1);
+		Assert.Same(second, player.currentCoverPoint);
+		Assert.Same(second, MissionManager.ActiveCoverPoint);
+		Assert.True(second.actionScene.activeSelf);
+		Assert.False(first.actionScene.activeSelf);
+		Assert.Equal(new Vector3(0f, 0f, 5f), player.transform.position);
+		EnterCover(player);
 	}
 }
