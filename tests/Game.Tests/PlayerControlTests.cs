@@ -30,8 +30,8 @@ public class PlayerControlTests : EngineReset, IDisposable
 		}
 	}
 
-	// Logs in, enters a mission, loads the player's body rig and weapon data as Boot does, then makes the level: the HUD with its skill
-	// button, the main camera behind the cover, the level root with the AI managers and the cover points (each with a
+	// Logs in, enters a mission, loads the player's body rig, the weapon and enemy data as Boot does, then makes the level: the HUD with its skill
+	// button, the main camera behind the cover, the level root with the AI managers (alerts raised from the alerter prefab) and the cover points (each with a
 	// positioner and an action scene) and the main player forced to the automatic weapon, with the bullet of its
 	// projectile set.
 	Player Level(int coverPoints)
@@ -52,7 +52,8 @@ public class PlayerControlTests : EngineReset, IDisposable
 		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRM/PLRM_Default.prefab"), rig);
 		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRF/PLRF_Default.prefab"), rig);
 		WeaponDatabase.LoadData();
-		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
+		EnemyManager.Instance.LoadData();
+		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null && EnemyManager.Instance.EnemyDeck("grunt") != null);
 		bool loaded = false;
 		ProfileManager.Instance.StartCoroutine(Run(MonoSingletonAuto<PlayerManager>.Instance.LoadPlayer_Async(CraftCharacterContext.Player), () => loaded = true));
 		MenuFixture.RunUntil(() => loaded);
@@ -72,7 +73,11 @@ public class PlayerControlTests : EngineReset, IDisposable
 
 		GameObject level = new GameObject("Level");
 		MenuFixture.Add(level, "AIBrainManager").AddComponent<AIBrainManager>();
-		MenuFixture.Add(level, "AIAlertManager").AddComponent<AIAlertManager>();
+		GameObject alerter = new GameObject("Alerter");
+		alerter.SetActive(false);
+		alerter.AddComponent<PoolObject>();
+		alerter.AddComponent<AIAlerter>();
+		MenuFixture.Add(level, "AIAlertManager").AddComponent<AIAlertManager>().alerterPrefab = alerter;
 		for (int i = 0; i < coverPoints; i++)
 		{
 			CoverPoint cover = MenuFixture.Add<CoverPoint>(level, "CoverPoint" + i);
@@ -94,14 +99,22 @@ public class PlayerControlTests : EngineReset, IDisposable
 	static void StartInCover(Player player)
 	{
 		Frames(1);
-		// a new profile holds no weapon card, so the forced weapon has no parts: it gets the barrel with the tip the
-		// shots leave from, as a crafted weapon is composed
-		GameObject barrel = new GameObject("Barrel");
-		MenuFixture.Add(barrel, "locator_WeaponTip");
-		player.scriptWeapon[0].GetComponent<MetaWeaponRoot>().ComposeWeapon(new[] { barrel });
+		Barrel(player.scriptWeapon[0]);
 		LevelController.AwakeLevel();
 		Frames(2);
 		EnterCover(player);
+		// the level has loaded and plays
+		LevelController.EnableChildren(true);
+		LevelController.SetMode(LevelController.Mode.playing);
+	}
+
+	// A new profile holds no weapon card, so a crafted weapon has no parts: it gets the barrel with the tip its shots
+	// leave from, as a crafted weapon is composed.
+	static void Barrel(WeaponProjectile weapon)
+	{
+		GameObject barrel = new GameObject("Barrel");
+		MenuFixture.Add(barrel, "locator_WeaponTip");
+		weapon.GetComponent<MetaWeaponRoot>().ComposeWeapon(new[] { barrel });
 	}
 
 	// The cover enter animations play out as the animator controller would play them; the player waits in cover.
@@ -215,10 +228,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 		Assert.Equal((int)Player.PlayerMode.Idle, player.logicController.GetLogicMode());
 		Assert.False(player.anim.GetBool("CoverStand"));
 
-		// the level has loaded and plays; the first scene's element completes
-		LevelController.EnableChildren(true);
-		LevelController.SetMode(LevelController.Mode.playing);
-		Frames(1);
+		// the first scene's element completes
 		ActionElement.OnElementComplete(first.actionScene.transform.Find("EnemySpawn").gameObject);
 		Frames(1);
 		Assert.Equal((int)Player.PlayerMode.SelectingNextCover, player.logicController.GetLogicMode());
@@ -229,5 +239,33 @@ public class PlayerControlTests : EngineReset, IDisposable
 		Assert.False(first.actionScene.activeSelf);
 		Assert.Equal(new Vector3(0f, 0f, 5f), player.transform.position);
 		EnterCover(player);
+	}
+
+	[Fact]
+	public void F15_AnEnemyAlertedByThePlayersShotsFiresAtThePlayerStandingOutOfCover()
+	{
+		Player player = Level(1);
+		EnemyBaseController enemy = Enemy("Grunt", new Vector3(3f, 0f, 10f));
+		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
+		spawn.spawnTime = 1000f;
+		spawn.useAIBrain = true;
+		spawn.aiActions = "fire:accuracyOffset=0";
+		StartInCover(player);
+		// the scene playing, its spawn sets the enemy up from its card (a pistol shot of 20 beats the player's armour of 10)
+		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard("enemy:grunt|H:100|DPS:60"));
+		Barrel(enemy.weaponProjectile[0]);
+		Frames(10);
+		float full = player.GetHealth();
+
+		// the player stands out of cover and fires at nothing
+		Input.SetMousePosition(new Vector3(10f, Screen.height / 2, 0f));
+		Input.PressMouseButton(0);
+		Frames(5);
+		Assert.True(enemy.anim.GetBool(AIAction_Fire.animID_Aim));
+		// the enemy's animator goes into its fire state as it aims
+		enemy.anim.Play(AIAction_Fire.animState_Fire);
+		Frames(80);
+		Assert.True(player.GetHealth() < full);
+		Assert.Equal(100f, enemy.GetHealth());
 	}
 }
