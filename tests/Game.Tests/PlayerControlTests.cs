@@ -268,4 +268,42 @@ public class PlayerControlTests : EngineReset, IDisposable
 		Assert.True(player.GetHealth() < full);
 		Assert.Equal(100f, enemy.GetHealth());
 	}
+
+	[Fact]
+	public void F15_AnEnemyHoldsItsFireUntilItReachesItsCoverPointThenFiresCrouchedFromIt()
+	{
+		Player player = Level(1);
+		EnemyBaseController enemy = Enemy("Grunt", Vector3.zero);
+		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
+		spawn.spawnTime = 1000f;
+		spawn.useAIBrain = true;
+		spawn.aiActions = "moveto patrol:deleteAtEnd=false fire:crouchFire=1:fireStandCheck=true";
+		// its way in, and the cover point it takes
+		spawn.positionPoints.Add(new GameObject("Entry").transform);
+		spawn.positionPoints[0].position = new Vector3(3f, 0f, 16f);
+		spawn.positionPoints.Add(new GameObject("Cover").transform);
+		spawn.positionPoints[1].position = new Vector3(3f, 0f, 10f);
+		StartInCover(player);
+		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard("enemy:grunt|H:100|DPS:60"));
+		Barrel(enemy.weaponProjectile[0]);
+		Frames(10);
+		Assert.Equal(new Vector3(3f, 0f, 16f), enemy.transform.position);
+		int clip = enemy.weaponProjectile[0].GetCurrentClipAmmo();
+
+		// alerted by the player's shots, it aims while still on its way
+		Input.SetMousePosition(new Vector3(10f, Screen.height / 2, 0f));
+		Input.PressMouseButton(0);
+		Frames(5);
+		enemy.anim.Play(AIAction_Fire.animState_Fire);
+		Frames(20);
+		Assert.Equal((int)AIAction_MoveTo.MovementMode.Walk, enemy.anim.GetInteger(AIAction_MoveTo.animID_MoveMode));
+		Assert.Equal(clip, enemy.weaponProjectile[0].GetCurrentClipAmmo());
+
+		// its walk brings it to the cover point
+		enemy.transform.position = new Vector3(3f, 0f, 10.5f);
+		Frames(20);
+		Assert.Equal((int)AIAction_MoveTo.MovementMode.Idle, enemy.anim.GetInteger(AIAction_MoveTo.animID_MoveMode));
+		Assert.True(enemy.anim.GetFloat(AIAction_Fire.animID_CrouchFire) > 0.9f);
+		Assert.True(enemy.weaponProjectile[0].GetCurrentClipAmmo() < clip);
+	}
 }
