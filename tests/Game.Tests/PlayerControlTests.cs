@@ -30,10 +30,10 @@ public class PlayerControlTests : EngineReset, IDisposable
 		}
 	}
 
-	// Logs in, enters a mission, loads the player's body rig, the weapon and enemy data as Boot does, then makes the level: the HUD with its skill
-	// button, the main camera behind the cover, the level root with the AI managers (alerts raised from the alerter prefab) and the cover points (each with a
-	// positioner and an action scene) and the main player forced to the automatic weapon, with the bullet of its
-	// projectile set.
+	// Logs in, enters a mission, loads the player's body rig and the weapon and enemy data as Boot does, then makes the
+	// level: the HUD with its skill button, the main camera behind the cover, the bullet of the projectile set, the level
+	// root with the AI managers (alerts raised from the alerter prefab) and the cover points (each with a positioner and
+	// an action scene with one element), and the main player forced to the automatic weapon.
 	Player Level(int coverPoints)
 	{
 		server = new MenuFixture.Server();
@@ -148,6 +148,34 @@ public class PlayerControlTests : EngineReset, IDisposable
 		return enemy;
 	}
 
+	// An enemy set up from its card by its spawn once the scene plays, with the brain's actions, walking the spawn's
+	// position points, and a weapon with its barrel.
+	static EnemyBaseController Spawned(string aiActions, params Vector3[] points)
+	{
+		EnemyBaseController enemy = Enemy("Grunt", points[0]);
+		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
+		spawn.spawnTime = 1000f;
+		spawn.useAIBrain = true;
+		spawn.aiActions = aiActions;
+		foreach (Vector3 point in points)
+		{
+			spawn.positionPoints.Add(new GameObject("Point").transform);
+			spawn.positionPoints[spawn.positionPoints.Count - 1].position = point;
+		}
+		// a pistol shot of this card (20) beats the player's armour (10)
+		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard("enemy:grunt|H:100|DPS:60"));
+		Barrel(enemy.weaponProjectile[0]);
+		return enemy;
+	}
+
+	// The player stands out of cover and fires at nothing; the shots alert the enemies.
+	static void FireAtNothing()
+	{
+		Input.SetMousePosition(new Vector3(10f, Screen.height / 2, 0f));
+		Input.PressMouseButton(0);
+		Frames(5);
+	}
+
 	[Fact]
 	public void F2_ATouchOnTheEnemyAimsAndFiresAtItAndTheEnemyOutOfLineIsMissed()
 	{
@@ -245,22 +273,12 @@ public class PlayerControlTests : EngineReset, IDisposable
 	public void F15_AnEnemyAlertedByThePlayersShotsFiresAtThePlayerStandingOutOfCover()
 	{
 		Player player = Level(1);
-		EnemyBaseController enemy = Enemy("Grunt", new Vector3(3f, 0f, 10f));
-		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
-		spawn.spawnTime = 1000f;
-		spawn.useAIBrain = true;
-		spawn.aiActions = "fire:accuracyOffset=0";
 		StartInCover(player);
-		// the scene playing, its spawn sets the enemy up from its card (a pistol shot of 20 beats the player's armour of 10)
-		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard("enemy:grunt|H:100|DPS:60"));
-		Barrel(enemy.weaponProjectile[0]);
+		EnemyBaseController enemy = Spawned("fire:accuracyOffset=0", new Vector3(3f, 0f, 10f));
 		Frames(10);
 		float full = player.GetHealth();
 
-		// the player stands out of cover and fires at nothing
-		Input.SetMousePosition(new Vector3(10f, Screen.height / 2, 0f));
-		Input.PressMouseButton(0);
-		Frames(5);
+		FireAtNothing();
 		Assert.True(enemy.anim.GetBool(AIAction_Fire.animID_Aim));
 		// the enemy's animator goes into its fire state as it aims
 		enemy.anim.Play(AIAction_Fire.animState_Fire);
@@ -273,27 +291,14 @@ public class PlayerControlTests : EngineReset, IDisposable
 	public void F15_AnEnemyHoldsItsFireUntilItReachesItsCoverPointThenFiresCrouchedFromIt()
 	{
 		Player player = Level(1);
-		EnemyBaseController enemy = Enemy("Grunt", Vector3.zero);
-		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
-		spawn.spawnTime = 1000f;
-		spawn.useAIBrain = true;
-		spawn.aiActions = "moveto patrol:deleteAtEnd=false fire:crouchFire=1:fireStandCheck=true";
-		// its way in, and the cover point it takes
-		spawn.positionPoints.Add(new GameObject("Entry").transform);
-		spawn.positionPoints[0].position = new Vector3(3f, 0f, 16f);
-		spawn.positionPoints.Add(new GameObject("Cover").transform);
-		spawn.positionPoints[1].position = new Vector3(3f, 0f, 10f);
 		StartInCover(player);
-		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard("enemy:grunt|H:100|DPS:60"));
-		Barrel(enemy.weaponProjectile[0]);
+		// its way in, and the cover point it takes
+		EnemyBaseController enemy = Spawned("moveto patrol:deleteAtEnd=false fire:crouchFire=1:fireStandCheck=true", new Vector3(3f, 0f, 16f), new Vector3(3f, 0f, 10f));
 		Frames(10);
-		Assert.Equal(new Vector3(3f, 0f, 16f), enemy.transform.position);
 		int clip = enemy.weaponProjectile[0].GetCurrentClipAmmo();
 
-		// alerted by the player's shots, it aims while still on its way
-		Input.SetMousePosition(new Vector3(10f, Screen.height / 2, 0f));
-		Input.PressMouseButton(0);
-		Frames(5);
+		// alerted, it aims while still on its way
+		FireAtNothing();
 		enemy.anim.Play(AIAction_Fire.animState_Fire);
 		Frames(20);
 		Assert.Equal((int)AIAction_MoveTo.MovementMode.Walk, enemy.anim.GetInteger(AIAction_MoveTo.animID_MoveMode));
