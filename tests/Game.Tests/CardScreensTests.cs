@@ -57,11 +57,135 @@ public class CardScreensTests : EngineReset, IDisposable
 		return signedIn;
 	}
 
-	// The menu with the overlays (the top strip with its content) and the Main group of the given scenes.
-	static void Menu(string scenes)
+	// The menu with the overlays (the top strip with its content, the bottom strip's Weapons and Card Collection tabs,
+	// the full card dialog) and the Main group of the given scenes and the legal screen (where a tab is pressed); the card prefabs among the menu's assets.
+	static GameObject Menu(string scenes)
 	{
-		MenuFixture.Start("Common:MenuScene_Overlays", "Main:" + scenes);
-		MenuFixture.Overlays(overlays => MenuFixture.Build(overlays, "UIRoot:TopStrip/Grid"));
+		MenuFixture.Start("Common:MenuScene_Overlays", "Main:MenuScene_Legal," + scenes);
+		MenuFixture.Build(MenuFixture.Root("MenuScene_Legal"), "Button: TermsOfService", "Button: PrivacyPolicy");
+		UIPrefabContainer prefabs = new GameObject("Assets", typeof(MenuControllerAssets)).GetComponent<MenuControllerAssets>().uiPrefabs = new UIPrefabContainer();
+		prefabs.prefabSmallRewardCard = Card("UI Small Card");
+		prefabs.prefabRewardCard = Card("UI Reward Card");
+		prefabs.prefabRewardCardJigsaw = Card("UI Reward Card Jigsaw");
+		prefabs.prefabMysteryCard = new GameObject("UI Mystery Card", typeof(UIGrid));
+		return MenuFixture.Overlays(overlays =>
+		{
+			MenuFixture.Build(overlays, "UIRoot:TopStrip/Grid", "UIRoot:FullCardDialog/Grid: Dialog/Button: Close");
+			GameObject ribbon = MenuFixture.Find<UIRoot>(overlays, "UIRoot:BottomStrip").gameObject;
+			MenuFixture.Add<UIScrollViewer>(ribbon, "ScrollViewer");
+			string[] tabs = { "Cartel", "Gacha", "Home", "Job List", "Options", "Profile", "Wardrobe", "Weapons", "Invite", "CardCollection", "VIP", "Leaderboards" };
+			for (int i = 0; i < tabs.Length; i++)
+			{
+				MenuFixture.Build(ribbon, "Button: " + tabs[i] + "/Border: Line", "Grid: NIcon " + i);
+			}
+			ribbon.AddComponent<ModalBottomStripDialog>();
+			GameObject dialog = MenuFixture.Find<UIGrid>(overlays, "Grid: Dialog").gameObject;
+			Element<UIGrid>(dialog, "CardHolder");
+			Timeline(dialog, "Timeline Controller", "Timeline Range", "Event: End");
+			dialog.transform.parent.gameObject.AddComponent<ModalFullCardDialog>();
+		});
+	}
+
+	// A card prefab: a button with the card's name and bottom text and the progress of its jigsaw pieces.
+	static GameObject Card(string name)
+	{
+		GameObject card = new GameObject(name, typeof(UIButton));
+		MenuFixture.Build(card, "TextBlock: Name", "TextBlock: Bottom", "Grid: Progress");
+		return card;
+	}
+
+	// A UI element named as the screen looks it up, laid out in its parent element.
+	static T Element<T>(GameObject parent, string name) where T : UIElement
+	{
+		T element = MenuFixture.Add<T>(parent, name);
+		parent.GetComponent<UIElement>().AddChild(element);
+		return element;
+	}
+
+	static void Give(params string[] cards)
+	{
+		Assert.False(MenuFixture.Server.Send(d => ProfileManager.Instance.DebugRequestAddReward(cards, d)));
+	}
+
+	// The bottom strip's tab pressed over a screen (the legal one).
+	static void Tab(GameObject overlays, string tab)
+	{
+		MenuFixture.LoadGroup("Main");
+		MenuController.SetMode(MenuModes.noMode);
+		MenuController.TransitionToMode(MenuModes.legal);
+		ModalBottomStripDialog.Enable();
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: " + tab));
+		MenuFixture.Frames(20);
+	}
+
+	static string Title(string friendlyID)
+	{
+		return CardDefinitionManager.Instance.CardTitleText(friendlyID);
+	}
+
+	// The names on the cards in a page of the collection (empty for a mystery card).
+	static string[] Names(GameObject collection, string page)
+	{
+		List<string> names = new List<string>();
+		foreach (Transform card in MenuFixture.Find<UIGrid>(MenuFixture.Find<UIGrid>(collection, page).gameObject, "Grid: Cards").transform)
+		{
+			UITextBlock name = MenuFixture.Find<UITextBlock>(card.gameObject, "TextBlock: Name");
+			names.Add(name == null ? string.Empty : name.Text);
+		}
+		return names.ToArray();
+	}
+
+	static readonly string[] Tabs = { "Loot_Guns", "Loot_Explosives", "Associates", "Blueprints", "Loot_Blades", "Loot_Gold", "Loot_Valuables", "Loot_Vehicles", "Loot_Zodiac", "Loot_LuckyCharms" };
+
+	// The card collection's scene: the overall progress, the tab buttons and one page per tab in a scroller a page wide,
+	// opened from the bottom strip's tab.
+	static GameObject Collection()
+	{
+		GameObject overlays = Menu(MenuMode_CardCollection.modeScene);
+		GameObject scene = MenuFixture.Root(MenuMode_CardCollection.modeScene);
+		MenuFixture.Build(scene, "UIRoot:Collection/Grid: Main Root/TextBlock: Overall");
+		GameObject main = MenuFixture.Find<UIGrid>(scene, "Grid: Main Root").gameObject;
+		Element<UIGrid>(main, "Progress: Overall");
+		GameObject buttons = Element<UIStackPanel>(Element<UIScrollViewer>(main, "ScrollViewer: Tab Buttons").gameObject, "StackPanel").gameObject;
+		UIScrollViewer content = Element<UIScrollViewer>(main, "ScrollViewer: Tab Content");
+		content.Width = 100;
+		GameObject pages = Element<UIStackPanel>(content.gameObject, "StackPanel").gameObject;
+		foreach (string tab in Tabs)
+		{
+			MenuFixture.Build(buttons, "Button: " + tab);
+			MenuFixture.Build(pages, "Grid: " + tab + "/Image: Progress", "Grid: " + tab + "/TextBlock: Progress", "Grid: " + tab + "/TextBlock: Collection",
+				"Grid: " + tab + "/TextBlock: Complete", "Grid: " + tab + "/Border:Complete");
+			GameObject page = MenuFixture.Find<UIGrid>(pages, "Grid: " + tab).gameObject;
+			Element<UIGrid>(Element<UIScrollViewer>(page, "ScrollViewer").gameObject, "Grid: Cards");
+		}
+		Tab(overlays, "CardCollection");
+		MenuFixture.Frames(20);
+		return scene;
+	}
+
+	[Fact]
+	public void C18_CollectionShowsEachTabsOwnedAndMysteryCardsAndTheOverallProgress()
+	{
+		Give("abilityArmour_1", "accessMexico", "blueprintSafeHouse");
+		GameObject collection = Collection();
+
+		Assert.Equal(MenuModes.cardCollection, MenuController.GetMode());
+		Assert.Equal(154, MenuFixture.Find<UIGrid>(collection, "Grid: Main Root").Margin.bottom);
+		// Seven kinds of card (the filtered-out shotgun ability aside), three of them owned.
+		Assert.Equal("Overall progress 42", MenuFixture.Find<UITextBlock>(collection, "TextBlock: Overall").Text);
+		// The first tab's page: the damage ability, not owned, is a mystery card.
+		Assert.Equal(new[] { string.Empty }, Names(collection, "Grid: Loot_Guns"));
+		Assert.Empty(Names(collection, "Grid: Blueprints"));
+
+		// The blueprints tab scrolls to its page, whose cards come rarest first.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(collection, "Button: Blueprints"));
+		MenuFixture.Frames(60);
+		Assert.Equal(new[] { Title("blueprintSafeHouse"), string.Empty, string.Empty }, Names(collection, "Grid: Blueprints"));
+		Assert.Equal("Cross", MenuFixture.Find<UIImage>(MenuFixture.Find<UIGrid>(collection, "Grid: Blueprints").gameObject, "Image: Progress").AtlasSprite);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(collection, "Button: Loot_Valuables"));
+		MenuFixture.Frames(60);
+		Assert.Equal(new[] { Title("abilityArmour_1") }, Names(collection, "Grid: Loot_Valuables"));
+		Assert.Equal("Tick", MenuFixture.Find<UIImage>(MenuFixture.Find<UIGrid>(collection, "Grid: Loot_Valuables").gameObject, "Image: Progress").AtlasSprite);
 	}
 
 	// A timeline under parent with a range over its one second and an event at the range's end, as a timeline prefab holds them.
