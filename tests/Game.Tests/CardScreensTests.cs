@@ -248,4 +248,39 @@ public class CardScreensTests : EngineReset, IDisposable
 		Assert.Equal(MenuModes.rewards, MenuController.GetMode());
 		Assert.Equal(3, signedIn.reported.Count);
 	}
+
+	[Fact]
+	public void D11_ACollectionCardOpensBigInTheFullCardDialogAndAJigsawPieceShowsItsRequirement()
+	{
+		Give("blueprintSafeHouse");
+		GameObject collection = Collection();
+		ModalFullCardDialog dialog = Resources.FindObjectsOfTypeAll<ModalFullCardDialog>()[0];
+		GameObject holder = MenuFixture.Find<UIGrid>(dialog.gameObject, "CardHolder").gameObject;
+		MenuFixture.Click(MenuFixture.Find<UIButton>(collection, "Button: Blueprints"));
+		MenuFixture.Frames(60);
+
+		// The owned card pressed: the big card shows it once its image is loaded, the dialog's timeline playing.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(MenuFixture.Find<UIGrid>(collection, "Grid: Blueprints").gameObject, "UI Small Card(Clone)"));
+		Assert.True(dialog.FindDialogRoot().Modal);
+		MenuFixture.Frames(5);
+		Assert.True(holder.activeSelf);
+		Assert.Equal(Title("blueprintSafeHouse"), MenuFixture.Find<UITextBlock>(holder, "TextBlock: Name").Text);
+		Assert.Equal("Timeline Range", MenuFixture.Find<TimelineController>(dialog.gameObject, "Timeline Controller").ActiveRange.identifier);
+		MenuFixture.Back();
+		Assert.False(dialog.FindDialogRoot().Modal);
+		Assert.Equal(0, holder.transform.childCount);
+
+		// A rifle jigsaw piece with its requirement: the jigsaw card says what it is needed for, without the progress.
+		dialog.InvokeDialog("jigsawRifle", 2, true);
+		MenuFixture.Frames(5);
+		Assert.Equal("UI Reward Card Jigsaw(Clone)", holder.transform.GetChild(0).name);
+		Assert.Equal("Jigsaw requirement " + TextManager.Msg("WEAP_Name_Rifle"), MenuFixture.Find<UITextBlock>(holder, "TextBlock: Bottom").Text);
+		Assert.Equal(UIElement.VisibilityType.Collapsed, MenuFixture.Find<UIGrid>(holder, "Grid: Progress").Visibility);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Close"));
+		Assert.False(dialog.FindDialogRoot().Modal);
+
+		// A card that no definition has opens nothing.
+		dialog.InvokeDialog("noSuchCard");
+		Assert.False(dialog.FindDialogRoot().Modal);
+	}
 }
