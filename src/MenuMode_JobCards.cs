@@ -210,7 +210,7 @@ public sealed class MenuMode_JobCards : MenuMode
 			FocusOnCenterCard();
 			playRangeIn = true;
 
-			if (prevMode == (int)MenuController.MenuModes.mainMenu ||
+			if (prevMode == (int)MenuController.MenuModes.mainMenu || prevMode == (int)MenuController.MenuModes.jobs ||
 				(missionData.UID() == MetaConstsManager.metaConsts.pvpMissionUIDs[0] &&
 					(missionData.SelectedStage() == 1 ||
 						missionData.SelectedStage() == 2)))

@@ -48,7 +48,8 @@ namespace GameServer
 		}
 
 		// MIDs: the ability cards to change. The n-th shuffle of a stage costs n times costToShuffleAbilities
-		// gold; the answer is as many of the player's ability cards (external ids 10000-11999), drawn at random.
+		// gold; the answer is the stage's hand with each changed card replaced by another of the player's ability
+		// cards (external ids 10000-11999) drawn at random, while there are others.
 		void AbilityRandomShuffle(Call c)
 		{
 			int cost = (c.Player.Shuffles + 1) * Tweak.costToShuffleAbilities;
@@ -59,9 +60,16 @@ namespace GameServer
 			c.Player.Shuffles++;
 			AddCommodity(c, Gold, -cost);
 			Random random = new Random();
-			List<MetaID> drawn = c.Player.Cards.Where(x => x.ExternalID >= 10000 && x.ExternalID <= 11999)
-				.OrderBy(x => random.Next()).Take(c.Request.MIDs.Length).Select(x => x.InternalID).ToList();
-			c.Data(CardMessageResponseID.ResponseRandomAbilities, drawn);
+			Queue<MetaID> others = new Queue<MetaID>(c.Player.Cards.Where(x => x.ExternalID >= 10000 && x.ExternalID <= 11999 && !c.Player.Hand.Contains(x.InternalID))
+				.OrderBy(x => random.Next()).Select(x => x.InternalID));
+			for (int i = 0; i < c.Player.Hand.Count; i++)
+			{
+				if (c.Request.MIDs.Contains((string)c.Player.Hand[i]) && others.Count > 0)
+				{
+					c.Player.Hand[i] = others.Dequeue();
+				}
+			}
+			c.Data(CardMessageResponseID.ResponseRandomAbilities, c.Player.Hand);
 		}
 	}
 }

@@ -34,7 +34,8 @@ namespace GameServer
 			c.Player.Damage = 0;
 			// the stage deals three of the player's ability cards (external ids 10000-11999) for its job cards
 			Random random = new Random();
-			c.Data(CardMessageResponseID.ResponseRandomAbilities, c.Player.Cards.Where(x => x.ExternalID >= 10000 && x.ExternalID <= 11999).OrderBy(x => random.Next()).Take(3).Select(x => x.InternalID).ToList());
+			c.Player.Hand = c.Player.Cards.Where(x => x.ExternalID >= 10000 && x.ExternalID <= 11999).OrderBy(x => random.Next()).Take(3).Select(x => x.InternalID).ToList();
+			c.Data(CardMessageResponseID.ResponseRandomAbilities, c.Player.Hand);
 			MetaProceedPlayStage proceed = new MetaProceedPlayStage();
 			proceed.ShuffleCost = 1;
 			proceed.GoodToGo = true;

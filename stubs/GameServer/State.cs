@@ -33,6 +33,7 @@ namespace GameServer
 		public string PlayingStage;
 		public int Damage;
 		public int Shuffles;
+		public List<MetaID> Hand = new List<MetaID>();
 		public List<MetaPvPBase> Bases = new List<MetaPvPBase>();
 		public int AttackingBase;
 	}

@@ -283,4 +283,128 @@ public class CardScreensTests : EngineReset, IDisposable
 		dialog.InvokeDialog("noSuchCard");
 		Assert.False(dialog.FindDialogRoot().Modal);
 	}
+
+	// The job cards' scene: the card timeline (its out range, then its in range) with its three thread cards, three slots
+	// each with a card that a tap from the card camera hits and a lock icon, the reshuffle and play buttons.
+	static GameObject JobCardsScene()
+	{
+		GameObject scene = MenuFixture.Root(MenuMode_JobCards.modeScene);
+		TimelineController timeline = Timeline(scene, "CardTimelineController", "Range: Out", "Event: OutEnd");
+		timeline.endTime = 3f;
+		TimelineRange rangeIn = MenuFixture.Add<TimelineRange>(timeline.gameObject, "Range: In");
+		rangeIn.startTime = 2f;
+		rangeIn.endTime = 3f;
+		MenuFixture.Add<TimelineEvent>(timeline.gameObject, "Event: InEnd").time = 3f;
+		UIStackPanel layout = MenuFixture.Add<UIStackPanel>(scene, "StackPanel: Layout");
+		for (int i = 0; i < 3; i++)
+		{
+			MenuFixture.Add<HUD_OffsetController>(timeline.gameObject, "Card " + i);
+			UIGrid slot = Element<UIGrid>(layout.gameObject, "Area: Slot " + i);
+			UIButton card = Element<UIButton>(slot.gameObject, "UI Reward Card");
+			MenuFixture.Build(card.gameObject, "TextBlock: Name");
+			card.gameObject.AddComponent<BoxCollider>();
+			MenuFixture.Add(slot.gameObject, "Lock Icon");
+		}
+		MenuFixture.Add<UIScrollViewer>(scene, "ScrollViewer");
+		MenuFixture.Add<Camera>(scene, "CardCamera").transform.localPosition = new Vector3(0f, 0f, -100f);
+		MenuFixture.Build(scene, "UIRoot:JobCards/Grid/Button: Reshuffle/TextBlock", "UIRoot:JobCards/Grid/Button: Reshuffle/Image", "UIRoot:JobCards/Grid/Button: Play");
+		return scene;
+	}
+
+	// A finger put down and lifted on the card in the slot, where the card camera sees it. The slots are where the in
+	// range of the scene's card timeline brings them, side by side.
+	static void Tap(GameObject scene, int slot)
+	{
+		for (int i = 0; i < 3; i++)
+		{
+			MenuFixture.Find<UIGrid>(scene, "Area: Slot " + i).Offset = new Vector2(i * 200f - 200f, 0f);
+		}
+		MenuFixture.Frames(1);
+		Input.SetMousePosition(MenuFixture.Find<Camera>(scene, "CardCamera").WorldToScreenPoint(MenuFixture.Find<UIGrid>(scene, "Area: Slot " + slot).transform.position));
+		Input.PressMouseButton(0);
+		MenuFixture.Frames(1);
+		Input.ReleaseMouseButton(0);
+		MenuFixture.Frames(1);
+	}
+
+	static string[] SlotNames(GameObject scene)
+	{
+		List<string> names = new List<string>();
+		for (int i = 0; i < 3; i++)
+		{
+			names.Add(MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIGrid>(scene, "Area: Slot " + i).gameObject, "TextBlock: Name").Text);
+		}
+		return names.ToArray();
+	}
+
+	static string[] Titles(IEnumerable<MetaID> cards)
+	{
+		List<string> titles = new List<string>();
+		foreach (MetaID card in cards)
+		{
+			titles.Add(Title(CardDefinitionManager.Instance.InternalIDToFriendlyID(card)));
+		}
+		return titles.ToArray();
+	}
+
+	[Fact]
+	public void C13_JobCardsShowTheDealtCardsATapLocksOneAReshuffleBuysTheOthersOnceAndPlayStartsTheMission()
+	{
+		Give("abilityArmour_1", "abilityArmour_1", "abilityArmour_2", "abilityDamage_1", "abilityDamage_1", "abilityShotgun_1", "18000:10");
+		Menu("MenuScene_Jobs,MenuScene_JobCards");
+		GameObject jobs = MenuFixture.Root(MenuMode_Jobs.modeScene);
+		MenuFixture.Build(jobs, "TextBlock: Name", "TextBlock: Stage", "Button: Play");
+		GameObject scene = JobCardsScene();
+		UITextBlock cost = MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIButton>(scene, "Button: Reshuffle").gameObject, "TextBlock");
+		MenuFixture.LoadGroup("Main");
+		MenuController.SetMode(MenuModes.noMode);
+		ProfileManager pm = ProfileManager.Instance;
+		// The game's HUD, loaded under the menu: the skill button with the three skill cards that the equipped cards go to.
+		GameObject hud = new GameObject("HUDManager");
+		new GameObject("HUD_SkillButton").AddComponent<HUD_3DSkillButton>().transform.parent = hud.transform;
+		for (int i = 0; i < 3; i++)
+		{
+			HUD_SkillActive skill = MenuFixture.Add<HUD_SkillActive>(hud, "HUD_SkillActive");
+			skill.timelineHandler = MenuFixture.Add<TimelineController>(skill.gameObject, "Timeline");
+			skill.Initialise(i);
+		}
+
+		// The jobs screen's Play enters the stage: the job cards show the three cards it dealt, the reshuffle priced by it.
+		MenuController.Instance.RawLogicMode<MenuMode_Jobs>().SetMissionData(new MissionData { uid = "mission01", name = "Bank job" });
+		MenuController.TransitionToMode(MenuModes.jobs);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(jobs, "Button: Play"));
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.jobCards);
+		MenuFixture.Frames(40);
+		List<MetaID> dealt = new List<MetaID>(pm.RandomAbilities);
+		Assert.Equal(Titles(dealt), SlotNames(scene));
+		Assert.Equal("10", cost.Text);
+
+		// A tap locks the first card; the reshuffle pays its gold and changes the other two.
+		Tap(scene, 0);
+		Assert.True(MenuFixture.Find<Transform>(scene, "Lock Icon").gameObject.activeSelf);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Reshuffle"));
+		MenuFixture.RunUntil(() => pm.RandomAbilities[1] != dealt[1]);
+		MenuFixture.Frames(40);
+		List<MetaID> hand = new List<MetaID>(pm.RandomAbilities);
+		Assert.Equal(dealt[0], hand[0]);
+		Assert.NotEqual(dealt[2], hand[2]);
+		Assert.Equal(Titles(hand), SlotNames(scene));
+		Assert.Equal(0, pm.Gold());
+		Assert.Equal("20", cost.Text);
+
+		// Without the gold for the next one the server is not asked.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Reshuffle"));
+		MenuFixture.Frames(60);
+		Assert.Equal(1, server.Me.Shuffles);
+		Assert.Equal(hand, pm.RandomAbilities);
+
+		// Play: the hand is registered with the locked card, the mission started and the menu exits to the level.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Play"));
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.exit);
+		Assert.Equal("mission01", MissionManager.ActiveMissionInstance.missionUID);
+		Assert.Equal(hand.ConvertAll(id => (string)id), new List<MetaCard>(MetaAbilityManager.Instance.EquippedAbilityCards()).ConvertAll(card => (string)card.internalID));
+		// The hand's cards of the locked card's kind count as locked.
+		List<string> kinds = hand.ConvertAll(id => CardDefinitionManager.Instance.InternalIDToFriendlyID(id));
+		Assert.Equal(kinds.FindAll(kind => kind == kinds[0]), MetaAbilityManager.Instance.LockedAbilityFriendlyIDs());
+	}
 }
