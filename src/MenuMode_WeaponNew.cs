@@ -925,11 +925,11 @@ public sealed class MenuMode_WeaponNew : MenuMode
 						buttonTrigger.EnableButton();
 					}
 				};
-				if (purchase[0].CanBuyWithGold)
+				if (currentAction == ActionMode.BuyGold)
 				{
 					MenuMode_Helpers.AttemptPurchaseWithGold(purchase[0].DiscountGoldCost, serverResponseDel, null);
 				}
-				else if (purchase[0].CanBuyWithCash)
+				else if (currentAction == ActionMode.BuyCash)
 				{
 					MenuMode_Helpers.AttemptPurchaseWithCash(purchase[0].DiscountCashCost, serverResponseDel);
 				}

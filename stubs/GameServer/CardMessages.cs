@@ -33,18 +33,26 @@ namespace GameServer
 			c.Data(CardMessageResponseID.ResponseCard, body);
 		}
 
-		// MIDs: the weapon card, then its crafted parts (Data[1], comma separated)
+		// MIDs: the weapon card, then crafted parts to put on it; Data holds the weapon's part ids, one per part type
 		void UseCraft(Call c)
 		{
 			MetaCard weapon = FindCard(c.Player, c.Request.MID(0));
-			List<string> data = (weapon.Data ?? new string[0]).ToList();
-			while (data.Count < 2)
+			List<string> parts = (weapon.Data ?? new string[0]).ToList();
+			foreach (string part in c.Request.MIDs.Skip(1))
 			{
-				data.Add(string.Empty);
+				string type = PartType(c.Player, part);
+				parts.RemoveAll(p => PartType(c.Player, p) == type);
+				parts.Add(part);
 			}
-			data[1] = string.Join(",", c.Request.MIDs.Skip(1));
-			weapon.Data = data.ToArray();
+			weapon.Data = parts.ToArray();
 			c.Data(CardMessageResponseID.ResponseCard, weapon);
+		}
+
+		// The partType of a craft part card's data row.
+		string PartType(Player p, string internalID)
+		{
+			int externalID = FindCard(p, internalID).ExternalID;
+			return (string)RowOf("friendlyID", FriendlyIDs.First(f => f.Value == externalID).Key)["partType"];
 		}
 
 		// MIDs: the ability cards to change. The n-th shuffle of a stage costs n times costToShuffleAbilities

@@ -14,6 +14,7 @@ public class CardScreensTests : EngineReset, IDisposable
 {
 	readonly MenuFixture.Server server;
 	readonly ISocialPlatform social = Social.Active;
+	string resources;
 
 	public CardScreensTests()
 	{
@@ -23,6 +24,11 @@ public class CardScreensTests : EngineReset, IDisposable
 	public void Dispose()
 	{
 		Social.Active = social;
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+		if (resources != null)
+		{
+			System.IO.Directory.Delete(resources, true);
+		}
 		server.Dispose();
 	}
 
@@ -406,5 +412,130 @@ public class CardScreensTests : EngineReset, IDisposable
 		// The hand's cards of the locked card's kind count as locked.
 		List<string> kinds = hand.ConvertAll(id => CardDefinitionManager.Instance.InternalIDToFriendlyID(id));
 		Assert.Equal(kinds.FindAll(kind => kind == kinds[0]), MetaAbilityManager.Instance.LockedAbilityFriendlyIDs());
+	}
+
+	// The weapon screen's scene: the part buttons, the details panel with its action button (a border per action), the
+	// name panel, the part progress and the equip timeline; the weapon stages with a camera per part and the craft camera.
+	static GameObject WeaponScene()
+	{
+		GameObject scene = MenuFixture.Root(MenuMode_WeaponNew.modeScene);
+		List<string> paths = new List<string> { "Grid: PartIcons", "Grid:Progress", "TextBlock: EquippedName", "Grid: WeaponName/Button: Next2", "Grid: WeaponName/Button: Previous2",
+			"Grid: WeaponName/Image: Next", "Grid: WeaponName/Image: Prev", "Grid: WeaponName/TextBlock: Title", "Grid: WeaponName/TextBlock: Description", "Grid: WeaponName/Image: Rarity" };
+		foreach (string part in new[] { "Body", "Clip", "Special", "Trigger", "Style" })
+		{
+			paths.Add("Button: " + part + "/TextBlock");
+		}
+		foreach (string element in new[] { "Button: Previous", "Button: Next", "TextBlock: ClipSize", "TextBlock: Damage", "TextBlock: Reload", "TextBlock: ROF", "TextBlock: Locked1",
+			"Grid: Locked", "Grid: Details", "TextBlock: CashCost", "TextBlock: GoldCost", "TextBlock: TokenCost" })
+		{
+			paths.Add("Grid: WeaponDetails/" + element);
+		}
+		foreach (string action in new[] { "Edit", "EditDisabled", "Equip", "Equipped", "Gold", "Cash", "Token", "SoldOut", "Owned" })
+		{
+			paths.Add("Grid: WeaponDetails/Button: Action/Border: " + action);
+		}
+		MenuFixture.Build(scene, "UIRoot:Weapon/Grid: WeaponScreen");
+		MenuFixture.Build(MenuFixture.Find<UIGrid>(scene, "Grid: WeaponScreen").gameObject, paths.ToArray());
+		MenuFixture.Find<UIGrid>(scene, "Grid:Progress").ColumnDefinitions = new List<UIGridColumn> { new UIGridColumn(), new UIGridColumn(), new UIGridColumn() };
+		MenuFixture.Add<TimelineController>(scene, "Timeline Controller Weapon Equip");
+		GameObject view = MenuFixture.Add(scene, "CraftWeaponView");
+		MenuFixture.Add<Camera>(view, "CraftWeaponCamera");
+		foreach (string weapon in new[] { "Rifle", "Pistol", "Shotgun", "Automatic" })
+		{
+			MenuFixture.Build(view, "CraftWeaponCameras/" + weapon + "/Whole", "CraftWeaponCameras/" + weapon + "/Body", "CraftWeaponCameras/" + weapon + "/Barrel",
+				"CraftWeaponCameras/" + weapon + "/Feed", "CraftWeaponCameras/" + weapon + "/Accessory", "CraftWeaponCameras/" + weapon + "/Skin");
+		}
+		return scene;
+	}
+
+	// The game's resources with the weapon part prefabs that the craft part cards name.
+	void WeaponPrefabs()
+	{
+		string data = GameServer.Server.FindDataFolder();
+		resources = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "CardScreens-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(data, "Resources")))
+		{
+			System.IO.Directory.CreateDirectory(resources);
+			System.IO.File.Copy(file, System.IO.Path.Combine(resources, System.IO.Path.GetFileName(file)));
+		}
+		foreach (System.Text.RegularExpressions.Match prefab in System.Text.RegularExpressions.Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(data, "HeistWeaponCraftPartCards.JSON")), "\"prefabPath\": \"([^\"]+)\""))
+		{
+			string path = System.IO.Path.Combine(resources, prefab.Groups[1].Value + ".prefab");
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+			System.IO.File.WriteAllText(path, string.Empty);
+		}
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
+	}
+
+	static string Text(GameObject scene, string name)
+	{
+		return MenuFixture.Find<UITextBlock>(scene, name).Text;
+	}
+
+	static bool Shown(GameObject scene, string border)
+	{
+		return MenuFixture.Find<UIBorder>(scene, border).Visibility == UIElement.VisibilityType.Visible;
+	}
+
+	// A button of the weapon screen pressed, and the weapon model made again where that needs it.
+	static void Press(GameObject scene, string button)
+	{
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, button));
+		MenuFixture.RunUntil(() => !WeaponManager.GetCraftingEditor().Busy());
+	}
+
+	[Fact]
+	public void C14_WeaponsTabStepsWeaponsAndPartsBuysAPartWithCashOnceThereIsCashAndLeavesWithTheShownWeaponInUse()
+	{
+		WeaponPrefabs();
+		Give("PistolBase", "ShotgunBase", "jigsawPistol", "jigsawShotgun", "craftPistolStock", "craftPistolMagazine", "craftPistolSight", "craftPistolSkin");
+		ProfileManager pm = ProfileManager.Instance;
+		MetaCard pistol = Array.Find(pm.WeaponBaseCards(), card => card.externalID == CardDefinitionManager.Instance.FriendlyIDToExternalID("PistolBase"));
+		Assert.False(MenuFixture.Server.Send(d => pm.RequestUseWeapon(pistol.internalID, d)));
+		GameObject overlays = Menu(MenuMode_WeaponNew.modeScene);
+		GameObject scene = WeaponScene();
+		Tab(overlays, "Weapons");
+
+		// The player's pistol, common; next shows the shotgun, previous the pistol again.
+		Assert.Equal(MenuModes.weapon, MenuController.GetMode());
+		Assert.Equal(TextManager.Msg("WEAP_Name_Pistol"), Text(scene, "TextBlock: Title"));
+		Assert.Equal("Rarity_Common", MenuFixture.Find<UIImage>(scene, "Image: Rarity").AtlasSprite);
+		Assert.True(Shown(scene, "Border: Edit"));
+		Press(scene, "Button: Next2");
+		Assert.Equal(TextManager.Msg("WEAP_Name_Shotgun"), Text(scene, "TextBlock: Title"));
+		Press(scene, "Button: Previous2");
+		Assert.Equal(TextManager.Msg("WEAP_Name_Pistol"), Text(scene, "TextBlock: Title"));
+
+		// Edit: the owned body is on; the barrel tab shows the barrel for sale for cash, the next (rare) barrel locked
+		// until the pistol has two more jigsaw pieces.
+		Press(scene, "Button: Action");
+		Assert.True(Shown(scene, "Border: Equipped"));
+		Press(scene, "Button: Trigger");
+		Assert.True(Shown(scene, "Border: Cash"));
+		Assert.Equal("500", Text(scene, "TextBlock: CashCost"));
+		Press(scene, "Button: Next2");
+		Assert.True(Shown(scene, "Border: EditDisabled"));
+		Assert.Equal("More jigsaws num parts 2 Pistol", Text(scene, "TextBlock: Locked1"));
+		Press(scene, "Button: Previous2");
+
+		// Without the cash (or gold for it) nothing is bought; with it the barrel is bought and put on the pistol.
+		Press(scene, "Button: Action");
+		Assert.Null(pm.FindCard(CardDefinitionManager.Instance.FriendlyIDToExternalID("craftPistolBarrel")));
+		Give("18001:500");
+		Press(scene, "Button: Action");
+		MenuFixture.RunUntil(() => Shown(scene, "Border: Equipped"));
+		Assert.Equal(0, pm.Cash());
+		MetaCard barrel = pm.FindCard(CardDefinitionManager.Instance.FriendlyIDToExternalID("craftPistolBarrel"));
+		Assert.Contains((string)barrel.internalID, string.Join(",", server.Me.Cards.Find(card => card.InternalID == pistol.internalID).Data));
+
+		// Opened again it shows the weapons; leaving it on the shotgun puts the shotgun in use.
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Weapons"));
+		MenuFixture.Frames(2);
+		MenuFixture.RunUntil(() => !WeaponManager.GetCraftingEditor().Busy());
+		Press(scene, "Button: Next2");
+		Assert.Equal(TextManager.Msg("WEAP_Name_Shotgun"), Text(scene, "TextBlock: Title"));
+		MenuController.TransitionToMode(MenuModes.legal);
+		MenuFixture.RunUntil(() => server.Me.Profile.WeaponInternalID == Array.Find(pm.WeaponBaseCards(), card => card.externalID == CardDefinitionManager.Instance.FriendlyIDToExternalID("ShotgunBase")).internalID);
 	}
 }
