@@ -165,7 +165,6 @@ public class CardScreensTests : EngineReset, IDisposable
 			Element<UIGrid>(Element<UIScrollViewer>(page, "ScrollViewer").gameObject, "Grid: Cards");
 		}
 		Tab(overlays, "CardCollection");
-		MenuFixture.Frames(20);
 		return scene;
 	}
 
@@ -220,7 +219,8 @@ public class CardScreensTests : EngineReset, IDisposable
 		MenuFixture.LoadGroup("Main");
 		MenuController.SetMode(MenuModes.noMode);
 
-		// A legendary rifle from the rewards: its timeline alone plays with the legendary text, both rifle achievements unlock.
+		// A legendary rifle, as the rewards screen shows it: its timeline alone plays with the legendary text, both rifle
+		// achievements unlock.
 		MenuMode_WeaponUpAnimation.weaponType = "Rifle";
 		MenuMode_WeaponUpAnimation.weaponRarity = "Legendary";
 		MenuController.TransitionToMode(MenuModes.weaponUpAnimation);
@@ -230,7 +230,7 @@ public class CardScreensTests : EngineReset, IDisposable
 		Assert.True(MenuFixture.Find<Transform>(rifle.gameObject, "Legendary_Text").gameObject.activeSelf);
 		Assert.False(MenuFixture.Find<Transform>(rifle.gameObject, "Common_Text").gameObject.activeSelf);
 		Assert.Equal(new[] { "achievementUnlockTheRifle 100", "achievementLevelUpTheRifleToLegendary 100" }, signedIn.reported);
-		// The timeline's end goes to the rewards screen it came from.
+		// The timeline's end goes to the rewards screen (not opened from the job screens).
 		MenuFixture.Frames(40);
 		Assert.Equal(MenuModes.rewards, MenuController.GetMode());
 		Assert.Equal(string.Empty, MenuMode_WeaponUpAnimation.weaponType);
