@@ -39,11 +39,12 @@ public class ProfileScreensTests : EngineReset, IDisposable
 			overlays = o;
 			GameObject strip = MenuFixture.Find<UIRoot>(o, "UIRoot:TopStrip").gameObject;
 			MenuFixture.Build(strip, "Image: Health Bar", "TextBlock: Level Index", "Image: Level Bar", "Grid: Soft Currency Progress/Value/Border",
-				"Grid: TokensAndTrophies", "Grid: Chat NIcon", "Button: Back", "Button: Buy Hard Currency", "Button: Chat", "Button: Health", "Button: Level");
+				"Grid: TokensAndTrophies", "Button: Back", "Button: Buy Hard Currency", "Button: Chat", "Button: Health", "Button: Level");
 			foreach (string currency in new[] { "Soft", "Hard", "Token", "Trophy" })
 			{
 				MenuFixture.Build(strip, "Image: " + currency + " Currency", "TextBlock: " + currency + " Currency", "Button: " + currency + " Currency");
 			}
+			Icon(strip, "Grid: Chat NIcon");
 			strip.AddComponent<ModalTopStripDialog>();
 			MenuFixture.MessageDialog(o);
 			if (fill != null)
@@ -58,6 +59,69 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		return overlays;
 	}
 
+	// The attributes screen's scene with what it binds.
+	static GameObject AttributesScene()
+	{
+		GameObject scene = MenuFixture.Root(MenuMode_Attributes.modeScene);
+		MenuFixture.Build(scene, "Grid: Root", "TextBlock: Skill Points", "TextBlock:NumPoints", "Image: Next Milestone", "TextBlock: Next Milestone",
+			"Milestone Card 0/Button", "Milestone Card 1/Button", "Milestone Card 2/Button");
+		foreach (string attribute in Attributes)
+		{
+			MenuFixture.Build(scene, "Grid: " + attribute + "/TextBlock: Value", "Grid: " + attribute + "/TextBlock: Use", "Grid: " + attribute + "/Button: Use 1");
+		}
+		return scene;
+	}
+
+	// The bottom ribbon with its tabs, under the overlays.
+	static void Ribbon(GameObject overlays)
+	{
+		GameObject ribbon = MenuFixture.Find<UIRoot>(overlays, "UIRoot:BottomStrip").gameObject;
+		MenuFixture.Add<UIScrollViewer>(ribbon, "ScrollViewer");
+		string[] tabs = { "Cartel", "Gacha", "Home", "Job List", "Options", "Profile", "Wardrobe", "Weapons", "Invite", "CardCollection", "VIP", "Leaderboards" };
+		for (int i = 0; i < tabs.Length; i++)
+		{
+			MenuFixture.Build(ribbon, "Button: " + tabs[i] + "/Border: Line");
+			Icon(ribbon, "Grid: NIcon " + i);
+		}
+		ribbon.AddComponent<ModalBottomStripDialog>();
+	}
+
+	// A notification badge with its text and edges.
+	static void Icon(GameObject parent, string name)
+	{
+		MenuFixture.Build(parent, name + "/TextBlock", name + "/Border: Left", name + "/Border: Right");
+	}
+
+	// The assets the menu scene holds: the 3D player of the profile screens and the icon atlases.
+	static void Assets()
+	{
+		MenuControllerAssets assets = new GameObject("MenuControllerAssets").AddComponent<MenuControllerAssets>();
+		assets.uiPrefabs = new UIPrefabContainer { prefabUIPlayer = new GameObject("UI Player", typeof(UIPlayer)) };
+		assets.uiAtlases = assets.gameObject.AddComponent<UIAtlases>();
+		GameObject hud = new GameObject("HUD");
+		hud.SetActive(false);
+		hud.AddComponent<HUDManager>();
+	}
+
+	// A profile screen's scene with what the shared part binds, and the names given.
+	static GameObject ProfileScene(string name, params string[] more)
+	{
+		GameObject scene = MenuFixture.Root(name);
+		MenuFixture.Build(scene, "TextBlock: Name", "TextBlock: Rank", "Image: League", "TextBlock: AbilityCards", "TextBlock: AccessCards", "TextBlock: PropertyCards",
+			"TextBlock: AttributePoints", "TextBlock: VIPTokens", "TextBlock: Trophies", "TextBlock: HaloPersonal", "Button: CartelAction", "3DScene",
+			"Panel: Cartel/TextBlock: CartelName", "Panel: Cartel/TextBlock: CartelRank", "Panel: Cartel/Image: CartelIcon", "Panel: Cartel/Image: CartelLeague", "Panel: Cartel/TextBlock: HaloCartel");
+		foreach (string weapon in new[] { "Pistol", "Rifle", "Shotgun", "Automatic" })
+		{
+			MenuFixture.Build(scene, "TextBlock: Jigsaw" + weapon, "TextBlock: Weapon" + weapon);
+		}
+		foreach (string link in new[] { "Attributes", "CardCollection", "Income" })
+		{
+			MenuFixture.Build(scene, "Link: " + link + "/Button: " + link, "Link: " + link + "/Notification");
+		}
+		MenuFixture.Build(scene, more);
+		return scene;
+	}
+
 	static string Text(GameObject root, string name)
 	{
 		return MenuFixture.Find<UITextBlock>(root, name).Text;
@@ -67,13 +131,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	public void C16_AttributesTakeNoMorePointsThanAreFreeAndTheBackSendsEachDelta()
 	{
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward(GameServer.Server.AttributeAny + ":2", d)));
-		GameObject scene = MenuFixture.Root(MenuMode_Attributes.modeScene);
-		MenuFixture.Build(scene, "Grid: Root", "TextBlock: Skill Points", "TextBlock:NumPoints", "Image: Next Milestone", "TextBlock: Next Milestone",
-			"Milestone Card 0/Button", "Milestone Card 1/Button", "Milestone Card 2/Button");
-		foreach (string attribute in Attributes)
-		{
-			MenuFixture.Build(scene, "Grid: " + attribute + "/TextBlock: Value", "Grid: " + attribute + "/TextBlock: Use", "Grid: " + attribute + "/Button: Use 1");
-		}
+		GameObject scene = AttributesScene();
 		Screens(null, MenuMode_Attributes.modeScene);
 		int armour = pm.AttributeArmourValue();
 		int business = pm.AttributeBusinessValue();
@@ -95,5 +153,47 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		MenuFixture.Back();
 		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.legal);
 		Assert.Equal(new[] { 1, 1, 0, 0 }, new[] { pm.AttributeArmour(), pm.AttributeAttack(), pm.AttributeBusiness(), pm.AttributeAny() });
+	}
+
+	[Fact]
+	public void C19_ProfileTabShowsThePlayerAndCartelAndItsLinksOpenAttributesOrSayTheSocialServiceIsOut()
+	{
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward(GameServer.Server.AttributeAny + ":1", d)));
+		Assets();
+		List<string> buttons = new List<string>();
+		foreach (string platform in new[] { "iOS", "Android", "Amazon" })
+		{
+			buttons.AddRange(new[] { "Border: Leaderboards_" + platform + "/Button: Leaderboards_" + platform, "Border: Achievements_" + platform + "/Button: Achievements_" + platform });
+		}
+		GameObject scene = ProfileScene(MenuMode_Profile.modeScene, buttons.ToArray());
+		AttributesScene();
+		GameObject overlays = Screens(Ribbon, MenuMode_Profile.modeScene, MenuMode_Attributes.modeScene);
+		ModalBottomStripDialog.Enable();
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Profile"));
+		MenuFixture.Frames(4);
+		Assert.Equal(MenuModes.profile, MenuController.GetMode());
+		Assert.Equal(pm.GetName(), Text(scene, "TextBlock: Name"));
+		Assert.Equal(MenuMode_Helpers.GetRankName(MenuMode_Helpers.GetRank(PlayerPromotionData.GetLevel())), Text(scene, "TextBlock: Rank"));
+		Assert.True(Helper.FindInChildren(scene, "Link: Attributes").transform.Find("Notification").gameObject.activeSelf);
+		// The cartel is fetched: its panel shows it.
+		MenuFixture.RunUntil(() => Text(scene, "TextBlock: CartelName") == "Crew");
+		Assert.True(MenuFixture.Find<UITextBlock>(scene, "TextBlock: CartelName").gameObject.activeInHierarchy);
+
+		// No social account is ever signed in: the leaderboard and achievements say so.
+		ModalDialog dialog = ModalDialog.FindDialogObject("UIRoot:Dialog");
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Leaderboards_Android"));
+		MenuFixture.RunUntil(() => dialog.FindDialogRoot().Modal);
+		Assert.Equal(TextManager.Msg("LBOARD_NoGooglePlay_Body"), Text(dialog.gameObject, "TextBlock:Prompt"));
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Text"));
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Achievements_Android"));
+		MenuFixture.RunUntil(() => dialog.FindDialogRoot().Modal);
+		Assert.Equal(TextManager.Msg("ACHIEVEMENT_NoGooglePlay_Body"), Text(dialog.gameObject, "TextBlock:Prompt"));
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Text"));
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Attributes"));
+		Assert.Equal(MenuModes.attributes, MenuController.GetMode());
+		MenuFixture.Back();
+		Assert.Equal(MenuModes.profile, MenuController.GetMode());
 	}
 }
