@@ -63,8 +63,11 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	static GameObject AttributesScene()
 	{
 		GameObject scene = MenuFixture.Root(MenuMode_Attributes.modeScene);
-		MenuFixture.Build(scene, "Grid: Root", "TextBlock: Skill Points", "TextBlock:NumPoints", "Image: Next Milestone", "TextBlock: Next Milestone",
-			"Milestone Card 0/Button", "Milestone Card 1/Button", "Milestone Card 2/Button");
+		MenuFixture.Build(scene, "Grid: Root", "TextBlock: Skill Points", "TextBlock:NumPoints", "Image: Next Milestone", "TextBlock: Next Milestone");
+		for (int i = 0; i < 3; i++)
+		{
+			MenuFixture.Build(MenuFixture.Add<UIGrid>(scene, "Milestone Card " + i).gameObject, "Button: Card");
+		}
 		foreach (string attribute in Attributes)
 		{
 			MenuFixture.Build(scene, "Grid: " + attribute + "/TextBlock: Value", "Grid: " + attribute + "/TextBlock: Use", "Grid: " + attribute + "/Button: Use 1");
@@ -195,5 +198,78 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		Assert.Equal(MenuModes.attributes, MenuController.GetMode());
 		MenuFixture.Back();
 		Assert.Equal(MenuModes.profile, MenuController.GetMode());
+	}
+
+	// Another player on the server, in no cartel, with three armour points and two attack points, and
+	// the screens of another player's profile and attributes.
+	GameServer.Player Rival(out GameObject profile, out GameObject attributes)
+	{
+		GameServer.Player other = new GameServer.Player();
+		other.ID = "P-rival";
+		other.Profile.Name = new MetaUTF8String("Rival");
+		other.Profile.CartelUID = new MetaID(string.Empty);
+		other.Cards.Add(new MetaCard { ExternalID = 18005, InternalID = "C-armour", Data = new[] { "3" } });
+		other.Cards.Add(new MetaCard { ExternalID = 18004, InternalID = "C-attack", Data = new[] { "2" } });
+		server.server.Players[other.ID] = other;
+		Assets();
+		profile = ProfileScene(MenuMode_ProfileExternal.modeScene, "Image: LevelBar", "TextBlock: Level");
+		attributes = MenuFixture.Root(MenuMode_AttributesExternal.modeScene);
+		foreach (string attribute in Attributes)
+		{
+			MenuFixture.Build(attributes, "Grid: " + attribute + "/TextBlock: Value");
+		}
+		Screens(null, MenuMode_ProfileExternal.modeScene, MenuMode_AttributesExternal.modeScene);
+		return other;
+	}
+
+	[Fact]
+	public void C20_AnotherPlayersProfileIsPeekedAndInvitedToTheCartel_WithoutOneTheInviteIsNotSent()
+	{
+		GameObject scene, attributes;
+		GameServer.Player other = Rival(out scene, out attributes);
+
+		MenuMode_ProfileExternal.ShowProfileForPlayer(new MetaID(other.ID));
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+		Assert.Equal("Rival", Text(scene, "TextBlock: Name"));
+		Assert.Equal(TextManager.Msg("PROFILE_External_Attributes").Replace("<VALUE>", "5"), Text(scene, "TextBlock: AttributePoints"));
+		Assert.False(MenuFixture.Find<UITextBlock>(scene, "TextBlock: CartelName").gameObject.activeInHierarchy);
+
+		// The player's own cartel invites them: a post reaches them and the dialog says so.
+		ModalDialog dialog = ModalDialog.FindDialogObject("UIRoot:Dialog");
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: CartelAction"));
+		MenuFixture.RunUntil(() => dialog.FindDialogRoot().Modal);
+		Assert.Single(other.Posts);
+		Assert.Equal(TextManager.Msg("CHAT_PopUpMenu_InviteToJoinCartel_Prompt"), Text(dialog.gameObject, "TextBlock:Prompt"));
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Text"));
+
+		// Out of a cartel, there is none to invite them to: nothing is sent.
+		Assert.False(MenuFixture.Server.Send(pm.RequestLeaveCartel));
+		MenuController.TransitionToPreviousMode();
+		MenuMode_ProfileExternal.ShowProfileForPlayer(new MetaID(other.ID));
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: CartelAction"));
+		MenuFixture.Frames(10);
+		Assert.Single(other.Posts);
+		Assert.False(dialog.FindDialogRoot().Modal);
+	}
+
+	[Fact]
+	public void C17_AnotherPlayersAttributesShowTheBaseValuesRaisedByTheirPoints()
+	{
+		GameObject scene, attributes;
+		GameServer.Player other = Rival(out scene, out attributes);
+		MenuMode_ProfileExternal.ShowProfileForPlayer(new MetaID(other.ID));
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Attributes"));
+		Assert.Equal(MenuModes.attributesExternal, MenuController.GetMode());
+		MetaConsts consts = MetaConstsManager.metaConsts;
+		Func<string, string> value = attribute => Text(MenuFixture.Find<UIGrid>(attributes, "Grid: " + attribute).gameObject, "TextBlock: Value");
+		Assert.Equal((consts.playerBaseArmour + 3 * consts.playerArmourIncrement).ToString(), value("Armour"));
+		Assert.Equal((consts.playerBaseAttack + 2 * consts.playerAttackIncrement).ToString(), value("Attack"));
+		Assert.Equal(consts.playerBaseHealth.ToString(), value("Health"));
+		// Back peeks the profile again before showing it.
+		MenuFixture.Back();
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
 	}
 }
