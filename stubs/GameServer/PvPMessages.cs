@@ -173,8 +173,9 @@ namespace GameServer
 		MetaPersonalLBSlot Slot(Player p)
 		{
 			MetaPersonalLBSlot slot = new MetaPersonalLBSlot();
-			slot.ProfileID = p.ID;
+			slot.ProfileID = p.AnalID;		// the public id, that the client tells its own row by
 			slot.Name = p.Profile.Name;
+			slot.CartelName = new MetaUTF8String(string.Empty);
 			Cartel cartel = CartelOf(p);
 			if (cartel != null)
 			{

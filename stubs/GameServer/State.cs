@@ -160,7 +160,7 @@ namespace GameServer
 			}
 			foreach (Player p in Players.Values)
 			{
-				if (p.Session == sessionOrID || p.ID == sessionOrID)
+				if (p.Session == sessionOrID || p.ID == sessionOrID || p.AnalID == sessionOrID)
 				{
 					return p;
 				}

@@ -15,6 +15,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 
 	readonly MenuFixture.Server server;
 	readonly ProfileManager pm;
+	GameObject overlays;
 
 	public ProfileScreensTests()
 	{
@@ -99,7 +100,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	static void Assets()
 	{
 		MenuControllerAssets assets = new GameObject("MenuControllerAssets").AddComponent<MenuControllerAssets>();
-		assets.uiPrefabs = new UIPrefabContainer { prefabUIPlayer = new GameObject("UI Player", typeof(UIPlayer)) };
+		assets.uiPrefabs = new UIPrefabContainer { prefabUIPlayer = new GameObject("UI Player", typeof(Animator), typeof(UIPlayer)) };
 		assets.uiAtlases = assets.gameObject.AddComponent<UIAtlases>();
 		GameObject hud = new GameObject("HUD");
 		hud.SetActive(false);
@@ -202,12 +203,13 @@ public class ProfileScreensTests : EngineReset, IDisposable
 
 	// Another player on the server, in no cartel, with three armour points and two attack points, and
 	// the screens of another player's profile and attributes.
-	GameServer.Player Rival(out GameObject profile, out GameObject attributes)
+	GameServer.Player Rival(out GameObject profile, out GameObject attributes, params string[] more)
 	{
 		GameServer.Player other = new GameServer.Player();
 		other.ID = "P-rival";
 		other.Profile.Name = new MetaUTF8String("Rival");
 		other.Profile.CartelUID = new MetaID(string.Empty);
+		other.Profile.HaloPersonal = GameServer.Server.Now();
 		other.Cards.Add(new MetaCard { ExternalID = 18005, InternalID = "C-armour", Data = new[] { "3" } });
 		other.Cards.Add(new MetaCard { ExternalID = 18004, InternalID = "C-attack", Data = new[] { "2" } });
 		server.server.Players[other.ID] = other;
@@ -218,7 +220,9 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		{
 			MenuFixture.Build(attributes, "Grid: " + attribute + "/TextBlock: Value");
 		}
-		Screens(null, MenuMode_ProfileExternal.modeScene, MenuMode_AttributesExternal.modeScene);
+		List<string> scenes = new List<string>(more) { MenuMode_ProfileExternal.modeScene, MenuMode_AttributesExternal.modeScene };
+		overlays = Screens(Ribbon, scenes.ToArray());
+		ModalBottomStripDialog.Enable();
 		return other;
 	}
 
@@ -271,5 +275,107 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		// Back peeks the profile again before showing it.
 		MenuFixture.Back();
 		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+	}
+
+	// The leaderboards' scene: the tab buttons, and a page per tab with its list (and, for the leagues
+	// and the top cartels, their headings).
+	static GameObject LeaderboardsScene()
+	{
+		GameObject scene = MenuFixture.Root(MenuMode_Leaderboards.modeScene);
+		UIRoot root = MenuFixture.Add<UIRoot>(scene, "UIRoot");
+		MenuFixture.Build(root.gameObject, "Grid: Main Root");
+		GameObject main = MenuFixture.Find<UIGrid>(scene, "Grid: Main Root").gameObject;
+		MenuFixture.Add<UIStackPanel>(MenuFixture.Add<UIScrollViewer>(main, "ScrollViewer: Tab Buttons").gameObject, "StackPanel");
+		GameObject pages = MenuFixture.Add<UIStackPanel>(MenuFixture.Add<UIScrollViewer>(main, "ScrollViewer: Tab Content").gameObject, "Pages").gameObject;
+		string[] tabs = { "Top Cartels", "Cartel Kings", "Best Criminals", "Crime League", "Highest Rank", "Hall Of Fame" };
+		foreach (string tab in tabs)
+		{
+			MenuFixture.Build(main, "Button: " + tab);
+			MenuFixture.Build(pages, "Grid: " + tab);
+			GameObject page = MenuFixture.Find<UIGrid>(main, "Grid: " + tab).gameObject;
+			MenuFixture.Add<UIStackPanel>(MenuFixture.Add<UIScrollViewer>(page, "ScrollViewer").gameObject, "StackPanel");
+			MenuFixture.Build(page, "TextBlock: Name", "TextBlock: Time");
+		}
+		Icon(main, "Grid: Hall Of Fame NIcon");
+		for (int i = 1; i <= 3; i++)
+		{
+			MenuFixture.Build(MenuFixture.Find<UIGrid>(main, "Grid: Top Cartels").gameObject, "Grid: Reward " + i + "/Image: Reward Type", "Grid: Reward " + i + "/TextBlock: Reward Value");
+		}
+		foreach (string league in new[] { "Cartel Kings", "Crime League" })
+		{
+			GameObject page = MenuFixture.Find<UIGrid>(main, "Grid: " + league).gameObject;
+			MenuFixture.Build(page, "Grid: Available", "Grid: Disabled", "Image: Reward", "TextBlock: Reward Prompt", "TextBlock: Reward Value", "TextBlock: Disabled");
+			for (int i = 0; i < 7; i++)
+			{
+				MenuFixture.Build(page, "Image: League " + i, "Image: League Glow " + i);
+			}
+		}
+		return scene;
+	}
+
+	[Fact]
+	public void C21_LeaderboardTabsRequestTheirListsAndARowOpensThePlayersProfile()
+	{
+		GameObject profile, attributes;
+		GameObject scene = LeaderboardsScene();
+		GameServer.Player other = Rival(out profile, out attributes, MenuMode_Leaderboards.modeScene);
+		GameObject prefab = MenuFixture.Add<UIGrid>(MenuFixture.Root("Prefabs"), "Player Item").gameObject;
+		MenuFixture.Build(prefab, "Border: Bkgnd", "Border: Bkgnd Dark", "Border: Avatar Edge", "Image: Avatar", "Image: Avatar Overlay", "Image: Name Icon", "Image: Info Icon",
+			"Image: LevelBar", "TextBlock: Leaderboard", "SystemText: Name", "SystemText: Info", "TextBlock: Level", "TextBlock: Trophies", "Grid: Level", "Image: VIP", "Grid: VIP", "Button: Menu");
+		MenuController.Instance.uiPrefabs.prefabCartelPlayerItem = prefab;
+		prefab = MenuFixture.Add<UIButton>(MenuFixture.Root("Prefabs"), "Cartel Item").gameObject;
+		MenuFixture.Build(prefab, "Border: Avatar Edge", "Image: Icon", "Image: Avatar Overlay", "Image: Name Icon", "Grid:Info", "Grid:Position",
+			"SystemText: Name", "TextBlock: Type", "TextBlock: Members", "TextBlock: Position", "TextBlock: Trophies", "Image:VIP", "Image: Position Icon");
+		MenuController.Instance.uiPrefabs.prefabCartelInfoPanel = prefab;
+		other.AnalID = "A-rival";
+		other.Cards.Add(new MetaCard { ExternalID = GameServer.Server.XP, InternalID = "C-xp", Data = new[] { "500" } });
+		UIButton tab = MenuFixture.Find<UIButton>(overlays, "Button: Leaderboards");
+		MetaConsts consts = MetaConstsManager.metaConsts;
+		bool[] active = { consts.leaderboardsActive_TopCartels, consts.leaderboardsActive_CartelKings, consts.leaderboardsActive_BestCriminals,
+			consts.leaderboardsActive_CrimeLeague, consts.leaderboardsActive_HighestRank, consts.leaderboardsActive_HallOfFame };
+		try
+		{
+			// With no board turned on, the ribbon's tab opens nothing.
+			consts.leaderboardsActive_TopCartels = consts.leaderboardsActive_CartelKings = consts.leaderboardsActive_BestCriminals = false;
+			consts.leaderboardsActive_CrimeLeague = consts.leaderboardsActive_HighestRank = consts.leaderboardsActive_HallOfFame = false;
+			MenuFixture.Frames(2);
+			MenuFixture.Click(tab);
+			MenuFixture.Frames(3);
+			Assert.Equal(MenuModes.legal, MenuController.GetMode());
+		}
+		finally
+		{
+			consts.leaderboardsActive_TopCartels = active[0];
+			consts.leaderboardsActive_CartelKings = active[1];
+			consts.leaderboardsActive_BestCriminals = active[2];
+			consts.leaderboardsActive_CrimeLeague = active[3];
+			consts.leaderboardsActive_HighestRank = active[4];
+			consts.leaderboardsActive_HallOfFame = active[5];
+		}
+		MenuFixture.Frames(2);
+		MenuFixture.Click(tab);
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.leaderboards);
+
+		// The first page asks for the top cartels; each tab asks for its own list.
+		MenuFixture.RunUntil(() => pm.LBCartel != null);
+		foreach (string page in new[] { "Cartel Kings", "Crime League", "Highest Rank", "Best Criminals" })
+		{
+			MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: " + page));
+			MenuFixture.Frames(30);
+		}
+		Assert.NotNull(pm.LeagueCartel);
+		Assert.NotNull(pm.LeaguePersonal);
+		Assert.NotNull(pm.LBRank);
+		MenuFixture.RunUntil(() => pm.LBPersonal != null);
+		// Best criminals by XP: the rival first; only another player's row has its menu, which opens their profile.
+		GameObject list = MenuFixture.Find<UIGrid>(scene, "Grid: Best Criminals").gameObject;
+		MenuFixture.RunUntil(() => list.GetComponentsInChildren<UISystemText>().Length == 4);
+		UISystemText[] names = list.GetComponentsInChildren<UISystemText>();
+		Assert.Equal(new[] { "Rival", pm.GetName() }, new[] { names[0].Text, names[2].Text });
+		UIButton[] menus = list.GetComponentsInChildren<UIButton>();
+		Assert.Single(menus);
+		MenuFixture.Click(menus[0]);
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+		Assert.Equal("Rival", Text(profile, "TextBlock: Name"));
 	}
 }
