@@ -378,4 +378,68 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
 		Assert.Equal("Rival", Text(profile, "TextBlock: Name"));
 	}
+
+	// The store agent that the first scene holds, selling the given SKUs; the purchase manager reads it at its start.
+	static void Store(params string[] skus)
+	{
+		UnityEngine.Object.DestroyImmediate(MonoSingletonAuto<PurchaseManager>.Instance.gameObject);
+		SmartIAPAgent agent = new GameObject("SmartIAPAgent").AddComponent<SmartIAPAgent>();
+		agent.consumableProductSkus = skus;
+		agent.nonconsumableProductSkus = agent.subscriptionProductSkus = agent.samsungSkusMap = new string[0];
+		MonoSingletonAuto<PurchaseManager>.Instance.StartReceiptQueues();
+		MenuFixture.RunUntil(() => MonoSingletonAuto<PurchaseManager>.Instance.ProcessingReceipts);
+	}
+
+	[Fact]
+	public void D5_OfferAtItsTriggerPointShowsItsCardsItsPurchaseEndsUnpaidAndTheConfirmationOnlyCloses()
+	{
+		Store("starterpack");
+		Assets();
+		ModalOfferDialog offer = null;
+		Screens(o =>
+		{
+			GameObject root = MenuFixture.Add<UIRoot>(o, "UIRoot:OfferDialog").gameObject;
+			MenuFixture.Build(root, "Button:Action", "Button: Back");
+			MenuFixture.Build(root, "TextBlock:Title");
+			MenuFixture.Add<UIStackPanel>(MenuFixture.Add<UIScrollViewer>(root, "ScrollViewer").gameObject, "StackPanel:ListItems");
+			offer = root.AddComponent<ModalOfferDialog>();
+		});
+		GameObject item = MenuFixture.Add<UIGrid>(MenuFixture.Root("Prefabs"), "Offer Item").gameObject;
+		MenuFixture.Build(MenuFixture.Add<UIGrid>(item, "UI Small Reward Card").gameObject, "Image:Card", "TextBlock: Name");
+		MenuController.Instance.uiPrefabs.prefabOfferItemPanel = item;
+		// Boot's second file set: the offers' content.
+		MonoSingletonAuto<OfferContentManager>.Instance.LoadData2();
+		MenuFixture.RunUntil(() => MonoSingletonAuto<OfferContentManager>.Instance.GetOfferContentByFriendlyID("contentStarter") != null);
+		OfferManager offers = MonoSingletonAuto<OfferManager>.Instance;
+		offers.InitOffers();
+		offers.OnTriggerPointEvent(OfferManager.triggerPointEventID_LevelUpPlayer);
+		bool done = false;
+
+		Assert.True(MenuMode_Helpers.ProcessOfferTriggerPoint(OfferManager.triggerPointID_OnMainMenu_Begin, () => done = true));
+		MenuFixture.RunUntil(() => offer.FindDialogRoot().Modal);
+		Assert.Equal(TextManager.Msg("OFFER_Starter_Title"), Text(offer.gameObject, "TextBlock:Title"));
+		Assert.Equal(offers.OfferItemsDisplay("offer1").Length, MenuFixture.Find<UIStackPanel>(offer.gameObject, "StackPanel:ListItems").transform.childCount);
+		int gold = pm.Gold();
+
+		// Bought with the offer flag: the server pre-validates the pack, the billing stand-in sells
+		// nothing, no gold comes and the dialog stays up with the offer still posted for its receipt.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(offer.gameObject, "Button:Action"));
+		PurchaseManager store = MonoSingletonAuto<PurchaseManager>.Instance;
+		MenuFixture.RunUntil(() => UIManager.ProcessControlEvents);
+		Assert.Equal("starterpack", store.PurchaseIapId);
+		Assert.Equal(gold, pm.Gold());
+		Assert.True(offer.FindDialogRoot().Modal);
+		Assert.Equal("offer1", offers.PostedOfferUID());
+		MenuFixture.Click(MenuFixture.Find<UIButton>(offer.gameObject, "Button: Back"));
+		Assert.False(offer.FindDialogRoot().Modal);
+		MenuFixture.RunUntil(() => done);
+
+		// The confirmation variant: its action only closes it.
+		MenuMode_Helpers.PresentOfferConfirmation("offer1");
+		MenuFixture.RunUntil(() => offer.FindDialogRoot().Modal);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(offer.gameObject, "Button:Action"));
+		Assert.False(offer.FindDialogRoot().Modal);
+		Assert.False(offers.presentingOffer);
+		Assert.Equal(gold, pm.Gold());
+	}
 }
