@@ -33,7 +33,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	static GameObject Screens(Action<GameObject> fill, params string[] scenes)
 	{
 		MenuFixture.Build(MenuFixture.Root("MenuScene_Legal"), "Button: TermsOfService", "Button: PrivacyPolicy");
-		MenuFixture.Start("Common:MenuScene_Overlays", "Screens:MenuScene_Legal," + string.Join(",", scenes));
+		MenuFixture.Start("Common:MenuScene_Overlays", "Screens:MenuScene_Legal," + string.Join(",", scenes), "Dialogs");
 		GameObject overlays = null;
 		MenuFixture.Overlays(o =>
 		{
@@ -441,5 +441,54 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		Assert.False(offer.FindDialogRoot().Modal);
 		Assert.False(offers.presentingOffer);
 		Assert.Equal(gold, pm.Gold());
+	}
+
+	[Fact]
+	public void D4_ShopOpensBeatTheBankFirstAndShowMeOpensTheShopWithTheOfferedGold()
+	{
+		Store("gold_small");
+		ModalShopDialog shop = null;
+		ModalBeatTheBankDialog bank = null;
+		GameObject overlays = Screens(o =>
+		{
+			GameObject root = MenuFixture.Add<UIRoot>(o, "UIRoot:ShopDialog").gameObject;
+			MenuFixture.Build(root, "Button: gold_small/TextBlock:GoldAmount", "Button: gold_small/TextBlock:CrossedGoldAmount", "Button: gold_small/Grid:CrossedPrice");
+			shop = root.AddComponent<ModalShopDialog>();
+			root = MenuFixture.Add<UIRoot>(o, "UI").gameObject;
+			MenuFixture.Build(root, "Image:BG", "TextBlock2Desc", "Button:Action");
+			bank = root.AddComponent<ModalBeatTheBankDialog>();
+			root.SetActive(false);
+		});
+		// Without the offer the shop opens at once.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Buy Hard Currency"));
+		MenuFixture.RunUntil(() => shop.FindDialogRoot().Modal);
+		Assert.False(ModalBeatTheBankDialog.isActive());
+		MenuFixture.Back();
+		Assert.False(shop.FindDialogRoot().Modal);
+
+		// The server's experiment that offers a new player double gold in their first month.
+		LitJson.JsonData line = new LitJson.JsonData();
+		line["CID"] = (int)CardMessageResponseID.ResponseExperiment;
+		line["DataObject"] = "[{\"Name\":\"beatTheBank\",\"Id\":\"9\",\"Value\":\"minday=0|maxday=30|commodityProgression=0|xPLevel=0|offerID=12|streamID=1|goldMultiplier=2\"}]";
+		pm.HandleMessages(line);
+		MonoSingletonAuto<OfferManager>.Instance.InitOffers();
+		// The offer's art, as its asset bundle holds it.
+		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(MetaConstsManager.metaConsts.beatTheBankMaterial1), new Material((Shader)null));
+		MenuFixture.Frames(2);
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Buy Hard Currency"));
+		MenuFixture.RunUntil(() => ModalBeatTheBankDialog.isActive());
+		MenuFixture.Frames(5);
+		Assert.Equal(UIElement.VisibilityType.Visible, bank.FindDialogRoot().Visibility);
+		Assert.False(shop.FindDialogRoot().Modal);
+
+		// Show me: the shop opens with the offer's gold, the usual amount crossed out.
+		MenuFixture.Click(MenuFixture.Find<UIButton>(bank.gameObject, "Button:Action"));
+		MenuFixture.RunUntil(() => shop.FindDialogRoot().Modal);
+		Assert.False(bank.FindDialogRoot().Modal);
+		GameObject tier = MenuFixture.Find<UIButton>(shop.gameObject, "Button: gold_small").gameObject;
+		int quantity = MonoSingletonAuto<PurchaseManager>.Instance.GetCacheItem("gold_small").quantity;
+		Assert.Equal(quantity.ToString(), Text(tier, "TextBlock:CrossedGoldAmount"));
+		Assert.Equal((2 * quantity).ToString(), Text(tier, "TextBlock:GoldAmount"));
 	}
 }
