@@ -96,7 +96,8 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		MenuFixture.Build(parent, name + "/TextBlock", name + "/Border: Left", name + "/Border: Right");
 	}
 
-	// The assets the menu scene holds: the 3D player of the profile screens and the icon atlases.
+	// The assets the menu scene holds: the 3D player of the profile screens, the icon atlases and the
+	// rows and items that the lists and the offer dialog make.
 	static void Assets()
 	{
 		MenuControllerAssets assets = new GameObject("MenuControllerAssets").AddComponent<MenuControllerAssets>();
@@ -105,6 +106,16 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		GameObject hud = new GameObject("HUD");
 		hud.SetActive(false);
 		hud.AddComponent<HUDManager>();
+		GameObject prefabs = MenuFixture.Root("Prefabs");
+		assets.uiPrefabs.prefabCartelPlayerItem = MenuFixture.Add<UIGrid>(prefabs, "Player Item").gameObject;
+		MenuFixture.Build(assets.uiPrefabs.prefabCartelPlayerItem, "Border: Bkgnd", "Border: Bkgnd Dark", "Border: Avatar Edge", "Image: Avatar", "Image: Avatar Overlay",
+			"Image: Name Icon", "Image: Info Icon", "Image: LevelBar", "TextBlock: Leaderboard", "SystemText: Name", "SystemText: Info", "TextBlock: Level",
+			"TextBlock: Trophies", "Grid: Level", "Image: VIP", "Grid: VIP", "Button: Menu");
+		assets.uiPrefabs.prefabCartelInfoPanel = MenuFixture.Add<UIButton>(prefabs, "Cartel Item").gameObject;
+		MenuFixture.Build(assets.uiPrefabs.prefabCartelInfoPanel, "Border: Avatar Edge", "Image: Icon", "Image: Avatar Overlay", "Image: Name Icon", "Grid:Info",
+			"Grid:Position", "SystemText: Name", "TextBlock: Type", "TextBlock: Members", "TextBlock: Position", "TextBlock: Trophies", "Image:VIP", "Image: Position Icon");
+		assets.uiPrefabs.prefabOfferItemPanel = MenuFixture.Add<UIGrid>(prefabs, "Offer Item").gameObject;
+		MenuFixture.Build(MenuFixture.Add<UIGrid>(assets.uiPrefabs.prefabOfferItemPanel, "UI Small Reward Card").gameObject, "Image:Card", "TextBlock: Name");
 	}
 
 	// A profile screen's scene with what the shared part binds, and the names given.
@@ -171,7 +182,10 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		}
 		GameObject scene = ProfileScene(MenuMode_Profile.modeScene, buttons.ToArray());
 		AttributesScene();
-		GameObject overlays = Screens(Ribbon, MenuMode_Profile.modeScene, MenuMode_Attributes.modeScene);
+		GameObject cartel = MenuFixture.Root(MenuMode_Cartel.modeScene);
+		MenuFixture.Build(cartel, "TextBlock: Name", "TextBlock: Members", "TextBlock: Access", "Image: Icon", "Button: Chat", "Button: Edit", "Button: Leave");
+		MenuFixture.Add<UIStackPanel>(cartel, "StackPanel: Members");
+		GameObject overlays = Screens(Ribbon, MenuMode_Profile.modeScene, MenuMode_Attributes.modeScene, MenuMode_Cartel.modeScene);
 		ModalBottomStripDialog.Enable();
 
 		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Profile"));
@@ -199,6 +213,9 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		Assert.Equal(MenuModes.attributes, MenuController.GetMode());
 		MenuFixture.Back();
 		Assert.Equal(MenuModes.profile, MenuController.GetMode());
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: CartelAction"));
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.cartel);
+		Assert.Equal("Crew", Text(cartel, "TextBlock: Name"));
 	}
 
 	// Another player on the server, in no cartel, with three armour points and two attack points, and
@@ -207,6 +224,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	{
 		GameServer.Player other = new GameServer.Player();
 		other.ID = "P-rival";
+		other.AnalID = "A-rival";
 		other.Profile.Name = new MetaUTF8String("Rival");
 		other.Profile.CartelUID = new MetaID(string.Empty);
 		other.Profile.HaloPersonal = GameServer.Server.Now();
@@ -319,25 +337,14 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		GameObject profile, attributes;
 		GameObject scene = LeaderboardsScene();
 		GameServer.Player other = Rival(out profile, out attributes, MenuMode_Leaderboards.modeScene);
-		GameObject prefab = MenuFixture.Add<UIGrid>(MenuFixture.Root("Prefabs"), "Player Item").gameObject;
-		MenuFixture.Build(prefab, "Border: Bkgnd", "Border: Bkgnd Dark", "Border: Avatar Edge", "Image: Avatar", "Image: Avatar Overlay", "Image: Name Icon", "Image: Info Icon",
-			"Image: LevelBar", "TextBlock: Leaderboard", "SystemText: Name", "SystemText: Info", "TextBlock: Level", "TextBlock: Trophies", "Grid: Level", "Image: VIP", "Grid: VIP", "Button: Menu");
-		MenuController.Instance.uiPrefabs.prefabCartelPlayerItem = prefab;
-		prefab = MenuFixture.Add<UIButton>(MenuFixture.Root("Prefabs"), "Cartel Item").gameObject;
-		MenuFixture.Build(prefab, "Border: Avatar Edge", "Image: Icon", "Image: Avatar Overlay", "Image: Name Icon", "Grid:Info", "Grid:Position",
-			"SystemText: Name", "TextBlock: Type", "TextBlock: Members", "TextBlock: Position", "TextBlock: Trophies", "Image:VIP", "Image: Position Icon");
-		MenuController.Instance.uiPrefabs.prefabCartelInfoPanel = prefab;
-		other.AnalID = "A-rival";
 		other.Cards.Add(new MetaCard { ExternalID = GameServer.Server.XP, InternalID = "C-xp", Data = new[] { "500" } });
 		UIButton tab = MenuFixture.Find<UIButton>(overlays, "Button: Leaderboards");
-		MetaConsts consts = MetaConstsManager.metaConsts;
-		bool[] active = { consts.leaderboardsActive_TopCartels, consts.leaderboardsActive_CartelKings, consts.leaderboardsActive_BestCriminals,
-			consts.leaderboardsActive_CrimeLeague, consts.leaderboardsActive_HighestRank, consts.leaderboardsActive_HallOfFame };
+		System.Reflection.FieldInfo[] boards = Array.FindAll(typeof(MetaConsts).GetFields(), f => f.Name.StartsWith("leaderboardsActive_"));
+		object[] active = Array.ConvertAll(boards, f => f.GetValue(MetaConstsManager.metaConsts));
 		try
 		{
 			// With no board turned on, the ribbon's tab opens nothing.
-			consts.leaderboardsActive_TopCartels = consts.leaderboardsActive_CartelKings = consts.leaderboardsActive_BestCriminals = false;
-			consts.leaderboardsActive_CrimeLeague = consts.leaderboardsActive_HighestRank = consts.leaderboardsActive_HallOfFame = false;
+			Array.ForEach(boards, f => f.SetValue(MetaConstsManager.metaConsts, false));
 			MenuFixture.Frames(2);
 			MenuFixture.Click(tab);
 			MenuFixture.Frames(3);
@@ -345,12 +352,10 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		}
 		finally
 		{
-			consts.leaderboardsActive_TopCartels = active[0];
-			consts.leaderboardsActive_CartelKings = active[1];
-			consts.leaderboardsActive_BestCriminals = active[2];
-			consts.leaderboardsActive_CrimeLeague = active[3];
-			consts.leaderboardsActive_HighestRank = active[4];
-			consts.leaderboardsActive_HallOfFame = active[5];
+			for (int i = 0; i < boards.Length; i++)
+			{
+				boards[i].SetValue(MetaConstsManager.metaConsts, active[i]);
+			}
 		}
 		MenuFixture.Frames(2);
 		MenuFixture.Click(tab);
@@ -358,21 +363,21 @@ public class ProfileScreensTests : EngineReset, IDisposable
 
 		// The first page asks for the top cartels; each tab asks for its own list.
 		MenuFixture.RunUntil(() => pm.LBCartel != null);
-		foreach (string page in new[] { "Cartel Kings", "Crime League", "Highest Rank", "Best Criminals" })
+		Dictionary<string, Func<object>> lists = new Dictionary<string, Func<object>>
 		{
-			MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: " + page));
-			MenuFixture.Frames(30);
+			{ "Cartel Kings", () => pm.LeagueCartel }, { "Crime League", () => pm.LeaguePersonal }, { "Highest Rank", () => pm.LBRank }, { "Best Criminals", () => pm.LBPersonal }
+		};
+		foreach (KeyValuePair<string, Func<object>> list in lists)
+		{
+			MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: " + list.Key));
+			MenuFixture.RunUntil(() => list.Value() != null);
 		}
-		Assert.NotNull(pm.LeagueCartel);
-		Assert.NotNull(pm.LeaguePersonal);
-		Assert.NotNull(pm.LBRank);
-		MenuFixture.RunUntil(() => pm.LBPersonal != null);
 		// Best criminals by XP: the rival first; only another player's row has its menu, which opens their profile.
-		GameObject list = MenuFixture.Find<UIGrid>(scene, "Grid: Best Criminals").gameObject;
-		MenuFixture.RunUntil(() => list.GetComponentsInChildren<UISystemText>().Length == 4);
-		UISystemText[] names = list.GetComponentsInChildren<UISystemText>();
+		GameObject page = MenuFixture.Find<UIGrid>(scene, "Grid: Best Criminals").gameObject;
+		MenuFixture.RunUntil(() => page.GetComponentsInChildren<UISystemText>().Length == 4);
+		UISystemText[] names = page.GetComponentsInChildren<UISystemText>();
 		Assert.Equal(new[] { "Rival", pm.GetName() }, new[] { names[0].Text, names[2].Text });
-		UIButton[] menus = list.GetComponentsInChildren<UIButton>();
+		UIButton[] menus = page.GetComponentsInChildren<UIButton>();
 		Assert.Single(menus);
 		MenuFixture.Click(menus[0]);
 		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
@@ -399,14 +404,10 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		Screens(o =>
 		{
 			GameObject root = MenuFixture.Add<UIRoot>(o, "UIRoot:OfferDialog").gameObject;
-			MenuFixture.Build(root, "Button:Action", "Button: Back");
-			MenuFixture.Build(root, "TextBlock:Title");
+			MenuFixture.Build(root, "Button:Action", "Button: Back", "TextBlock:Title");
 			MenuFixture.Add<UIStackPanel>(MenuFixture.Add<UIScrollViewer>(root, "ScrollViewer").gameObject, "StackPanel:ListItems");
 			offer = root.AddComponent<ModalOfferDialog>();
 		});
-		GameObject item = MenuFixture.Add<UIGrid>(MenuFixture.Root("Prefabs"), "Offer Item").gameObject;
-		MenuFixture.Build(MenuFixture.Add<UIGrid>(item, "UI Small Reward Card").gameObject, "Image:Card", "TextBlock: Name");
-		MenuController.Instance.uiPrefabs.prefabOfferItemPanel = item;
 		// Boot's second file set: the offers' content.
 		MonoSingletonAuto<OfferContentManager>.Instance.LoadData2();
 		MenuFixture.RunUntil(() => MonoSingletonAuto<OfferContentManager>.Instance.GetOfferContentByFriendlyID("contentStarter") != null);
