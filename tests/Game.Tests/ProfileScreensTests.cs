@@ -244,14 +244,20 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		return other;
 	}
 
+	// Another player's profile opened as a leaderboard row or a PVP base does: peeked, then shown.
+	static void ShowProfile(GameServer.Player other)
+	{
+		MenuMode_ProfileExternal.ShowProfileForPlayer(new MetaID(other.ID));
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+	}
+
 	[Fact]
 	public void C20_AnotherPlayersProfileIsPeekedAndInvitedToTheCartel_WithoutOneTheInviteIsNotSent()
 	{
 		GameObject scene, attributes;
 		GameServer.Player other = Rival(out scene, out attributes);
 
-		MenuMode_ProfileExternal.ShowProfileForPlayer(new MetaID(other.ID));
-		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+		ShowProfile(other);
 		Assert.Equal("Rival", Text(scene, "TextBlock: Name"));
 		Assert.Equal(TextManager.Msg("PROFILE_External_Attributes").Replace("<VALUE>", "5"), Text(scene, "TextBlock: AttributePoints"));
 		Assert.False(MenuFixture.Find<UITextBlock>(scene, "TextBlock: CartelName").gameObject.activeInHierarchy);
@@ -267,8 +273,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 		// Out of a cartel, there is none to invite them to: nothing is sent.
 		Assert.False(MenuFixture.Server.Send(pm.RequestLeaveCartel));
 		MenuController.TransitionToPreviousMode();
-		MenuMode_ProfileExternal.ShowProfileForPlayer(new MetaID(other.ID));
-		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+		ShowProfile(other);
 		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: CartelAction"));
 		MenuFixture.Frames(10);
 		Assert.Single(other.Posts);
@@ -280,8 +285,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	{
 		GameObject scene, attributes;
 		GameServer.Player other = Rival(out scene, out attributes);
-		MenuMode_ProfileExternal.ShowProfileForPlayer(new MetaID(other.ID));
-		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.profileExternal);
+		ShowProfile(other);
 
 		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Attributes"));
 		Assert.Equal(MenuModes.attributesExternal, MenuController.GetMode());
