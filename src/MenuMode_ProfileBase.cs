@@ -99,6 +99,7 @@ public abstract class MenuMode_ProfileBase : MenuMode
 	{
 		base.Begin(menuController, prevMode);
 		goCartelPanel.SetActive(false);
+		buttonCartelAction.GetUIButton().gameObject.SetActive(false);
 		InitMenuScene(menuController);
 		AddButtonHandlers();
 	}

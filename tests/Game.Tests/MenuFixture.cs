@@ -253,7 +253,7 @@ public static class MenuFixture
 			{
 				MetaConstsManager.metaConsts.rankColours = new[] { 255, 255, 255, 255, 200, 0, 255, 80, 0 };
 			}
-			// The server stand-in sends no cartel id at all (null) for a player without a cartel,
+			// The server stand-in sends an empty cartel id for a player without a cartel,
 			// where the game asks CartelUID.Valid() of every profile: the player founds one.
 			Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d));
 			Send(d => pm.RequestCreateCartel("Crew", "motto", 2, (MetaCartel.Accessibility)0, 1, d));
