@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using ZALVATIA;
+
+/// <summary>Player jobs F5, F6, F8, F9, F27 through the player that PlayerManager loads, in a level the test makes.</summary>
+public class PlayerStateTests : EngineReset, IDisposable
+{
+	Server server;
+
+	public void Dispose()
+	{
+		Input.ReleaseMouseButton(0);
+		if (server != null)
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+	}
+
+	static void RunUntil(Func<bool> done)
+	{
+		DateTime end = DateTime.UtcNow.AddSeconds(20);
+		while (!done())
+		{
+			Assert.True(DateTime.UtcNow < end, "timed out");
+			PlayerLoop.RunFrame(0.05f);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	static void Frames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			PlayerLoop.RunFrame(0.05f);
+		}
+	}
+
+	static IEnumerator<object> Run(System.Collections.IEnumerator routine, Action done)
+	{
+		yield return routine;
+		done();
+	}
+
+	static void Await(System.Collections.IEnumerator routine)
+	{
+		bool done = false;
+		ProfileManager.Instance.StartCoroutine(Run(routine, () => done = true));
+		RunUntil(() => done);
+	}
+
+	// A profile logged in to the in-process server with its body card, the body rig that the asset
+	// bundle would hold (animator, mesh, root, head and left foot), the weapon cards, and the player loaded.
+	ProfileManager LogIn()
+	{
+		PlayerPrefs.DeleteAll();
+		GameFlowController.ForceRestart = false;
+		server = new Server(Server.FindDataFolder());
+		server.Start(0);
+		ServerDataManager.ServerURL = server.Url;
+		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
+		ProfileManager pm = ProfileManager.Instance;
+		pm.ForceRestart();
+		pm.StartCoroutine(pm.WaitForInit());
+		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended);
+		Await(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async());
+		GameObject rig = new GameObject("Rig");
+		rig.AddComponent<Animator>();
+		GameObject root = new GameObject("Root");
+		root.transform.parent = rig.transform;
+		new GameObject("Head").transform.parent = root.transform;
+		new GameObject("L_Foot").transform.parent = root.transform;
+		new GameObject("Mesh").AddComponent<SkinnedMeshRenderer>().transform.parent = rig.transform;
+		foreach (string path in new string[] { "Assets/Rigs/Players/PLRM/PLRM_Default.prefab", "Assets/Rigs/Players/PLRF/PLRF_Default.prefab" })
+		{
+			typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), rig);
+		}
+		WeaponDatabase.LoadData();
+		RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
+		Await(MonoSingletonAuto<PlayerManager>.Instance.LoadPlayer_Async(CraftCharacterContext.Player));
+		return pm;
+	}
+
+	// Enters the first mission through the server and runs the level flow. When the level scene
+	// loads, the test makes what it holds: the HUD, the main camera, the level root with its
+	// controllers, one cover point (action scene, death camera trigger) and the main player prefab
+	// with its weapon forced. A tap on the mission reminder starts play.
+	static Player Play(int weaponID)
+	{
+		bool? error = null;
+		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
+		missions.EnumerateAvailableMissions(e => error = e);
+		RunUntil(() => error.HasValue);
+		MissionData mission = missions.Mission(0);
+		MissionManager.ActiveUIMissionData = mission;
+		error = null;
+		missions.RequestEnterMission(mission.UID(), mission.SelectedStage(), e => missions.RequestProceedMission(mission.UID(), mission.SelectedStage(), false, 0, f => error = e || f));
+		RunUntil(() => error.HasValue);
+		Assert.False(error.Value);
+
+		new GameObject("GameFlowController").AddComponent<GameFlowController>().enabled = false;
+		new GameObject("LevelData").AddComponent<LevelData>();
+		HUDManager hud = new GameObject("HUDManager").AddComponent<HUDManager>();
+		new GameObject("HUD_TextPrompt_MissionReminder").AddComponent<HUD_3DTextBase>();
+		HUDManager.AddHUDElement(GameObject.Find("HUD_TextPrompt_MissionReminder"));
+		new GameObject("HUD_SkillButton").AddComponent<HUD_3DSkillButton>().transform.parent = hud.transform;
+		new GameObject("HUD_MissionComplete").AddComponent<HUD_3DMissionComplete>();
+		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
+		GameObject loading = new GameObject("LoadingScreen");
+		loading.SetActive(false);
+		new GameObject("LoadingScreenUI").AddComponent<LoadingScreen>().transform.parent = loading.transform;
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		MonoSingleton<GameFlowController>.Instance.StartCoroutine(GameFlow.RunLevel(false));
+		RunUntil(() => Application.loadedLevelName != null && Application.loadedLevelName.StartsWith("Level_"));
+
+		GameObject level = new GameObject(Application.loadedLevelName);
+		new GameObject("AIBrainManager").AddComponent<AIBrainManager>().transform.parent = level.transform;
+		CoverPoint cover = new GameObject("CoverPoint0").AddComponent<CoverPoint>();
+		cover.transform.parent = level.transform;
+		cover.actionTrigger = new CoverPoint.ActionTrigger();
+		cover.actionScene = new GameObject("ActionScene0");
+		cover.actionScene.transform.parent = cover.transform;
+		cover.actionScene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 1;
+		GameObject main = new GameObject("MainPlayer");
+		main.transform.parent = level.transform;
+		main.AddComponent<Health>();
+		Player player = main.AddComponent<Player>();
+		player.weaponForcedID = (WeaponDatabase.WeaponID)weaponID;
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
+		RunUntil(() => HUDManager.isShowing("HUD_TextPrompt_MissionReminder"));
+		Input.PressMouseButton(0);
+		RunUntil(() => LevelController.IsLevelPlaying());
+		Input.ReleaseMouseButton(0);
+		return player;
+	}
+
+	static int Mode(Player player)
+	{
+		return player.logicController.GetLogicMode();
+	}
+
+	// The animator controller's way into cover: its START state, then the cover idle.
+	static void TakeCover(Player player)
+	{
+		Animator anim = player.GetComponentInChildren<Animator>();
+		anim.Play(Player.START);
+		Frames(2);
+		anim.Play(Player.Idle);
+		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
+	}
+
+	// A touch held on the screen: the player stands out of cover and aims.
+	static void Aim(Player player)
+	{
+		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+		Input.PressMouseButton(0);
+		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Aiming);
+	}
+
+	// An enemy's bullet as its projectile resolves it: the engine's raycast onto the player's
+	// colliders (layer 8) and "Hit" sent to the collider met.
+	static HitInfo Shoot(Player player, float damage)
+	{
+		DamageHandler attack = new DamageHandler();
+		attack.ParseAttacker("BASE=" + damage, null);
+		HitInfo hitInfo = new HitInfo { attackDamageHandler = attack };
+		RaycastHit hit;
+		Vector3 target = player.GetHeadPos();
+		Assert.True(Physics.Raycast(target + new Vector3(0f, 0f, 10f), Vector3.back, out hit, 20f, 1 << 8));
+		hitInfo.hitPoint = hit.point;
+		hitInfo.receivingCollider = hit.collider;
+		hit.collider.gameObject.SendMessage("Hit", hitInfo, SendMessageOptions.DontRequireReceiver);
+		return hitInfo;
+	}
+
+	[Fact]
+	public void F9_ShotsOutOfCoverBringTheHealthDownAndAtZeroThePlayerDiesAndTheLevelIsLost()
+	{
+		ProfileManager pm = LogIn();
+		Player player = Play(1103);
+		TakeCover(player);
+		float full = player.GetHealth();
+		Assert.Equal(pm.Health(), full, 3);
+		Assert.True(Shoot(player, 30f).ignoreHit);
+		Assert.Equal(full, player.GetHealth());
+
+		Aim(player);
+		Assert.False(Shoot(player, 30f).ignoreHit);
+		float hurt = player.GetHealth();
+		Assert.True(hurt < full);
+		while (!player.IsDead())
+		{
+			Shoot(player, 30f);
+		}
+		Frames(2);
+		Assert.Equal((int)Player.PlayerMode.Dead, Mode(player));
+		Assert.Equal(LevelController.LevelExitReason.missionFail_squadDead, MonoSingletonAuto<MissionManager>.Instance.ExitReason);
+		Assert.False(LevelController.IsLevelPlaying());
+	}
+}
