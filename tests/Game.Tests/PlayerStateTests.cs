@@ -120,6 +120,12 @@ public class PlayerStateTests : EngineReset, IDisposable
 
 		GameObject level = new GameObject(Application.loadedLevelName);
 		new GameObject("AIBrainManager").AddComponent<AIBrainManager>().transform.parent = level.transform;
+		new GameObject("AIAlertManager").AddComponent<AIAlertManager>().transform.parent = level.transform;
+		GameObject bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
+		bullet.SetActive(false);
+		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
+		set.playerHumanProjectiles.normalProjectile = bullet;
+		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
 		CoverPoint cover = new GameObject("CoverPoint0").AddComponent<CoverPoint>();
 		cover.transform.parent = level.transform;
 		cover.actionTrigger = new CoverPoint.ActionTrigger();
@@ -153,6 +159,17 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Frames(2);
 		anim.Play(Player.Idle);
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
+	}
+
+	// The tip locator that the weapon's part prefabs hold (a profile without a weapon card gets the
+	// default parts, which the data here leaves out).
+	static WeaponProjectile Weapon(Player player)
+	{
+		WeaponProjectile weapon = player.scriptWeapon[0];
+		GameObject tip = new GameObject("locator_WeaponTip");
+		tip.transform.parent = weapon.transform;
+		weapon.weaponTipLocator = tip.transform;
+		return weapon;
 	}
 
 	// A touch held on the screen: the player stands out of cover and aims.
@@ -202,5 +219,28 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Assert.Equal((int)Player.PlayerMode.Dead, Mode(player));
 		Assert.Equal(LevelController.LevelExitReason.missionFail_squadDead, MonoSingletonAuto<MissionManager>.Instance.ExitReason);
 		Assert.False(LevelController.IsLevelPlaying());
+	}
+
+	[Fact]
+	public void F5_HeldFireEmptiesThePlayersClipAndTheReloadRefillsItOverTheWeaponsReloadTime()
+	{
+		LogIn();
+		Player player = Play(1103);
+		TakeCover(player);
+		WeaponProjectile weapon = Weapon(player);
+		int clip = weapon.GetClipCapacity(false, true);
+		Assert.True(clip > 0);
+		Assert.Equal(clip, weapon.GetCurrentClipAmmo());
+
+		Aim(player);
+		RunUntil(() => weapon.GetCurrentClipAmmo() == 0);
+		Input.ReleaseMouseButton(0);
+		RunUntil(() => Mode(player) == (int)Player.PlayerMode.ReloadingWeapon);
+		float start = Time.time;
+		Frames(1);
+		Assert.True(weapon.GetCurrentClipAmmo() < clip);
+		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
+		Assert.Equal(clip, weapon.GetCurrentClipAmmo());
+		Assert.InRange(Time.time - start, weapon.GetReloadTime(), weapon.GetReloadTime() + 0.25f);
 	}
 }
