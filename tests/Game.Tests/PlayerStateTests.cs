@@ -87,8 +87,9 @@ public class PlayerStateTests : EngineReset, IDisposable
 	// Enters the first mission through the server and runs the level flow. When the level scene
 	// loads, the test makes what it holds: the HUD, the main camera, the level root with its
 	// controllers, one cover point (action scene, death camera trigger) and the main player prefab
-	// with its weapon forced. A tap on the mission reminder starts play.
-	static Player Play(int weaponID)
+	// with its weapon forced (a sniper's prefab also holds the scope camera). A tap on the mission
+	// reminder starts play.
+	static Player Play(int weaponID, bool sniper = false)
 	{
 		bool? error = null;
 		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
@@ -137,6 +138,17 @@ public class PlayerStateTests : EngineReset, IDisposable
 		main.AddComponent<Health>();
 		Player player = main.AddComponent<Player>();
 		player.weaponForcedID = (WeaponDatabase.WeaponID)weaponID;
+		if (sniper)
+		{
+			GameObject scope = new GameObject("ScopeCamera");
+			scope.transform.parent = main.transform;
+			Camera lens = scope.AddComponent<Camera>();
+			lens.enabled = false;
+			ScopeCamera scopeCamera = scope.AddComponent<ScopeCamera>();
+			scopeCamera.camera = lens;
+			scopeCamera.zoomFieldOfView = 20f;
+			scopeCamera.zoomTime = 0.2f;
+		}
 		level.AddComponent<ActionController>();
 		level.AddComponent<LevelController>();
 		RunUntil(() => HUDManager.isShowing("HUD_TextPrompt_MissionReminder"));
@@ -173,11 +185,11 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	// A touch held on the screen: the player stands out of cover and aims.
-	static void Aim(Player player)
+	static void Aim(Player player, Player.PlayerMode aiming = Player.PlayerMode.Aiming)
 	{
 		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
 		Input.PressMouseButton(0);
-		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Aiming);
+		RunUntil(() => Mode(player) == (int)aiming);
 	}
 
 	// An enemy's bullet as its projectile resolves it: the engine's raycast onto the player's
@@ -242,5 +254,30 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
 		Assert.Equal(clip, weapon.GetCurrentClipAmmo());
 		Assert.InRange(Time.time - start, weapon.GetReloadTime(), weapon.GetReloadTime() + 0.25f);
+	}
+
+	[Fact]
+	public void F6_ASniperZoomsItsScopeFiresFromItAndTheExitButtonZoomsOutBackToCover()
+	{
+		LogIn();
+		Player player = Play(1101, true);
+		TakeCover(player);
+		WeaponProjectile weapon = Weapon(player);
+		ScopeCamera scope = player.GetComponentInChildren<ScopeCamera>();
+		int clip = weapon.GetCurrentClipAmmo();
+
+		Aim(player, Player.PlayerMode.AimingSniper);
+		Assert.True(scope.camera.enabled);
+		Assert.False(scope.IsReadyToFire());
+		Assert.Equal(clip, weapon.GetCurrentClipAmmo());
+		RunUntil(() => scope.IsReadyToFire());
+		Assert.Equal(20f, scope.camera.fieldOfView, 3);
+		RunUntil(() => weapon.GetCurrentClipAmmo() < clip);
+		Input.ReleaseMouseButton(0);
+
+		player.RequestExitSniperMode();
+		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
+		Assert.False(scope.InZoom());
+		Assert.False(scope.camera.enabled);
 	}
 }
