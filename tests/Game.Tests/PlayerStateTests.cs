@@ -88,8 +88,9 @@ public class PlayerStateTests : EngineReset, IDisposable
 	// loads, the test makes what it holds: the HUD, the main camera, the level root with its
 	// controllers, one cover point (action scene, death camera trigger) and the main player prefab
 	// with its weapon forced (a sniper's prefab also holds the scope camera). A tap on the mission
-	// reminder starts play.
-	static Player Play(int weaponID, bool sniper = false)
+	// reminder starts play. The menu's last step before the level (the cards chosen) comes in
+	// between.
+	static Player Play(int weaponID, bool sniper = false, Action chooseCards = null)
 	{
 		bool? error = null;
 		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
@@ -116,6 +117,10 @@ public class PlayerStateTests : EngineReset, IDisposable
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
+		if (chooseCards != null)
+		{
+			chooseCards();
+		}
 		MonoSingleton<GameFlowController>.Instance.StartCoroutine(GameFlow.RunLevel(false));
 		RunUntil(() => Application.loadedLevelName != null && Application.loadedLevelName.StartsWith("Level_"));
 
@@ -184,10 +189,10 @@ public class PlayerStateTests : EngineReset, IDisposable
 		return weapon;
 	}
 
-	// A touch held on the screen: the player stands out of cover and aims.
+	// A touch held on the screen (left of the skill card): the player stands out of cover and aims.
 	static void Aim(Player player, Player.PlayerMode aiming = Player.PlayerMode.Aiming)
 	{
-		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+		Input.SetMousePosition(new Vector3(Screen.width / 4, Screen.height / 2, 0f));
 		Input.PressMouseButton(0);
 		RunUntil(() => Mode(player) == (int)aiming);
 	}
@@ -279,5 +284,63 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
 		Assert.False(scope.InZoom());
 		Assert.False(scope.camera.enabled);
+	}
+
+	static void Send(Action<ServerDataManager.ServerResponseDel> request)
+	{
+		bool? error = null;
+		request(e => error = e);
+		RunUntil(() => error.HasValue);
+		Assert.False(error.Value);
+	}
+
+	[Fact]
+	public void F8_AnAbilityCardsSecondaryWeaponIsTakenByATapOnItsSkillCardUsedUpAndTheDefaultWeaponComesBack()
+	{
+		ProfileManager pm = LogIn();
+		Send(d => pm.DebugRequestAddReward("abilityShotgun_1", d));
+		Send(d => pm.DebugRequestAddReward("commodityGold:10", d));
+		// the job cards screen: the shuffle deals the card and going on registers it
+		Send(d => pm.RequestAbilityRandomShuffle(new MetaID[] { new MetaID(string.Empty) }, d));
+		Assert.Single(pm.RandomAbilities);
+		// the skill card slot as HUDManager_Crime makes it from its prefab, hidden until the level
+		// shows it: a touch area that the HUD camera sees
+		GameObject slot = new GameObject("HUD_Card0");
+		slot.SetActive(false);
+		Mesh quad = new Mesh();
+		quad.vertices = new Vector3[] { new Vector3(-1, -1, 10), new Vector3(1, 1, 10) };
+		slot.AddComponent<MeshFilter>().mesh = quad;
+		slot.AddComponent<MeshRenderer>();
+		slot.AddComponent<HUD_ElementBase>();
+		slot.AddComponent<HUD_PressHandlingSimple>().pressExtentsObject = slot;
+		slot.AddComponent<HUD_SkillActive>().timelineHandler = slot.AddComponent<ZALVATIA.TimelineController>();
+		new GameObject("3DHUDCamera").AddComponent<Camera>();
+		Player player = Play(1103, false, delegate
+		{
+			HUDManager.AddHUDElement(slot);
+			slot.GetComponent<HUD_SkillActive>().Initialise(0);
+			MonoSingletonAuto<MetaAbilityManager>.Instance.RegisterCards(pm.RandomAbilities, null, null);
+		});
+		TakeCover(player);
+		HUD_3DSkillButton skills = HUD_3DSkillButton.Instance;
+		int shells = WeaponDatabase.GetWeaponByID(1102).clipCapacity;
+		Assert.Equal(shells, skills.GetSkillCount(1102));
+
+		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+		Input.PressMouseButton(0);
+		Frames(1);
+		Input.ReleaseMouseButton(0);
+		Frames(2);
+		WeaponProjectile shotgun = Weapon(player);
+		Assert.Equal(1102, shotgun.WeaponDBInstance.externalID);
+		Assert.Equal(shells, shotgun.GetCurrentClipAmmo());
+
+		Aim(player);
+		RunUntil(() => skills.GetSkillCount(1102) < 0);
+		Input.ReleaseMouseButton(0);
+		Frames(2);
+		Assert.Equal(1103, player.scriptWeapon[0].WeaponDBInstance.externalID);
+		Assert.True(player.scriptWeapon[0].gameObject.activeSelf);
+		Assert.False(shotgun.gameObject.activeSelf);
 	}
 }
