@@ -221,8 +221,12 @@ public abstract class MenuMode_ProfileBase : MenuMode
 	private IEnumerator ShowCharacter_Async(CharacterManager.CraftCharacter craftCharacter, CraftCharacterContext context)
 	{
 		shownBodyType = craftCharacter.bodyType;
-		yield return MonoSingleton<MenuController>.Instance.StartCoroutine(craftCharacter.LoadAndCreateParts_Async());
-		MonoSingletonAuto<PlayerManager>.Instance.ShowCraftCharacter(context, craftCharacter.bodyType, true);
+		bool shown = false;
+		MonoSingletonAuto<PlayerManager>.Instance.LoadAndCreateCraftCharacterProps(context, MonoSingletonAuto<PlayerManager>.Instance.UIPlayerRoot(context, craftCharacter.bodyType), craftCharacter.bodyType, true, () => shown = true);
+		while (!shown)
+		{
+			yield return null;
+		}
 	}
 
 	private void ShowWeapon(CraftWeaponTypes weaponType, MetaCard weaponCard)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameServer;
 using UnityEngine;
 using Xunit;
 using ZALVATIA;
@@ -8,27 +7,20 @@ using ZALVATIA;
 /// <summary>Player jobs F5, F6, F8, F9, F27 through the player that PlayerManager loads, in a level the test makes.</summary>
 public class PlayerStateTests : EngineReset, IDisposable
 {
-	Server server;
+	MenuFixture.Server server;
 
 	public void Dispose()
 	{
 		Input.ReleaseMouseButton(0);
 		if (server != null)
 		{
-			server.Stop();
-			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+			server.Dispose();
 		}
 	}
 
 	static void RunUntil(Func<bool> done)
 	{
-		DateTime end = DateTime.UtcNow.AddSeconds(20);
-		while (!done())
-		{
-			Assert.True(DateTime.UtcNow < end, "timed out");
-			PlayerLoop.RunFrame(0.05f);
-			System.Threading.Thread.Sleep(1);
-		}
+		MenuFixture.RunUntil(done);
 	}
 
 	static void Frames(int count)
@@ -52,21 +44,15 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => done);
 	}
 
-	// A profile logged in to the in-process server with its body card, the body rig that the asset
-	// bundle would hold (animator, mesh, root, head and left foot), the weapon cards, and the player loaded.
-	ProfileManager LogIn()
+	static void Send(Action<ServerDataManager.ServerResponseDel> request)
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
-		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
-		ProfileManager pm = ProfileManager.Instance;
-		pm.ForceRestart();
-		pm.StartCoroutine(pm.WaitForInit());
-		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended);
-		Await(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async());
+		Assert.False(MenuFixture.Server.Send(request));
+	}
+
+	// What the asset bundles would hold: the body rig (animator, mesh, root, head and left foot)
+	// under both rig paths, and a mesh for each part that a new profile's body wears.
+	static void Assets()
+	{
 		GameObject rig = new GameObject("Rig");
 		rig.AddComponent<Animator>();
 		GameObject root = new GameObject("Root");
@@ -74,14 +60,31 @@ public class PlayerStateTests : EngineReset, IDisposable
 		new GameObject("Head").transform.parent = root.transform;
 		new GameObject("L_Foot").transform.parent = root.transform;
 		new GameObject("Mesh").AddComponent<SkinnedMeshRenderer>().transform.parent = rig.transform;
-		foreach (string path in new string[] { "Assets/Rigs/Players/PLRM/PLRM_Default.prefab", "Assets/Rigs/Players/PLRF/PLRF_Default.prefab" })
+		Asset("Assets/Rigs/Players/PLRM/PLRM_Default.prefab", rig);
+		Asset("Assets/Rigs/Players/PLRF/PLRF_Default.prefab", rig);
+		foreach (string part in new string[] { "Characters/Male/Head1", "Characters/Male/Torso1", "Characters/Male/Legs1" })
 		{
-			typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), rig);
+			GameObject mesh = new GameObject(part.Substring(part.LastIndexOf('/') + 1));
+			mesh.AddComponent<MeshRenderer>();
+			Asset(part, mesh);
 		}
+	}
+
+	static void Asset(string path, GameObject prefab)
+	{
+		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), prefab);
+	}
+
+	// A profile logged in to the in-process server with its cards checked, the weapon cards read
+	// and the player's body loaded, as boot does.
+	ProfileManager LogIn()
+	{
+		server = new MenuFixture.Server();
+		Assets();
 		WeaponDatabase.LoadData();
 		RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
 		Await(MonoSingletonAuto<PlayerManager>.Instance.LoadPlayer_Async(CraftCharacterContext.Player));
-		return pm;
+		return ProfileManager.Instance;
 	}
 
 	// Enters the first mission through the server and runs the level flow. When the level scene
@@ -286,14 +289,6 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Assert.False(scope.camera.enabled);
 	}
 
-	static void Send(Action<ServerDataManager.ServerResponseDel> request)
-	{
-		bool? error = null;
-		request(e => error = e);
-		RunUntil(() => error.HasValue);
-		Assert.False(error.Value);
-	}
-
 	[Fact]
 	public void F8_AnAbilityCardsSecondaryWeaponIsTakenByATapOnItsSkillCardUsedUpAndTheDefaultWeaponComesBack()
 	{
@@ -342,5 +337,43 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Assert.Equal(1103, player.scriptWeapon[0].WeaponDBInstance.externalID);
 		Assert.True(player.scriptWeapon[0].gameObject.activeSelf);
 		Assert.False(shotgun.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void F27_TheProfileScreenShowsTheProfilesBodyOnItsRigWearingItsWardrobeParts()
+	{
+		server = new MenuFixture.Server();
+		Assets();
+		MenuFixture.Start("Common:MenuScene_Overlays", "Profile:MenuScene_Profile");
+		MenuFixture.Overlays();
+		MenuFixture.Build(MenuFixture.Root("MenuScene_Profile"), "3DScene", "TextBlock: Name", "TextBlock: Rank", "Image: League", "TextBlock: AbilityCards", "TextBlock: AccessCards",
+			"TextBlock: PropertyCards", "TextBlock: AttributePoints", "TextBlock: VIPTokens", "TextBlock: Trophies", "TextBlock: HaloPersonal",
+			"TextBlock: JigsawPistol", "TextBlock: JigsawRifle", "TextBlock: JigsawShotgun", "TextBlock: JigsawAutomatic",
+			"TextBlock: WeaponPistol", "TextBlock: WeaponRifle", "TextBlock: WeaponShotgun", "TextBlock: WeaponAutomatic",
+			"Panel: Cartel/TextBlock: CartelName", "Panel: Cartel/TextBlock: CartelRank", "Panel: Cartel/Image: CartelIcon", "Panel: Cartel/Image: CartelLeague", "Panel: Cartel/TextBlock: HaloCartel",
+			"Button: CartelAction", "Link: Attributes/Button: Attributes", "Link: Attributes/Notification", "Link: CardCollection/Button: CardCollection", "Link: CardCollection/Notification",
+			"Link: Income/Button: Income", "Link: Income/Notification", "Border: Leaderboards_iOS", "Border: Achievements_Android", "Border: Leaderboards_Android",
+			"Border: Achievements_Amazon", "Border: Leaderboards_Amazon", "Button: Leaderboards_iOS", "Button: Achievements_Android", "Button: Leaderboards_Android",
+			"Button: Achievements_Amazon", "Button: Leaderboards_Amazon");
+		// the menu's UI prefab of the 3D character
+		GameObject prefab = new GameObject("UIPlayer");
+		prefab.SetActive(false);
+		prefab.AddComponent<UIPlayer>();
+		new GameObject("MenuControllerAssets").AddComponent<MenuControllerAssets>().uiPrefabs = new UIPrefabContainer { prefabUIPlayer = prefab };
+		// boot loads the rigs of the profile screen's characters
+		Await(MonoSingletonAuto<PlayerManager>.Instance.LoadCraftCharacterBase_Async(CraftCharacterContext.Profile));
+		MenuFixture.LoadGroup("Profile");
+
+		MenuController.TransitionToMode(MenuController.MenuModes.profile);
+		MenuFixture.Frames(10);
+		GameObject male = MonoSingletonAuto<PlayerManager>.Instance.UIPlayerRoot(CraftCharacterContext.Profile, "Male");
+		Assert.Same(GameObject.Find("3DScene").transform, male.transform.parent);
+		Assert.NotNull(male.GetComponentInChildren<IKProxy>());
+		foreach (string part in new string[] { "Head1", "Torso1", "Legs1" })
+		{
+			Transform worn = male.transform.Find("Z - " + part + "(Clone)");
+			Assert.NotNull(worn);
+			Assert.True(worn.GetComponent<MeshRenderer>().enabled);
+		}
 	}
 }
