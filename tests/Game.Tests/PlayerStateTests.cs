@@ -2,16 +2,17 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using ZALVATIA;
 
-/// <summary>Player jobs F5, F6, F8, F9, F27 through the player that PlayerManager loads, in a level the test makes.</summary>
+/// <summary>
+/// Player jobs F5, F6, F8, F9 through the player of a mission entered on the in-process server and
+/// played in a level the test makes, and F27 the profile screen's 3D character.
+/// </summary>
 public class PlayerStateTests : EngineReset, IDisposable
 {
 	MenuFixture.Server server;
 
 	public void Dispose()
 	{
-		Input.ReleaseMouseButton(0);
 		if (server != null)
 		{
 			server.Dispose();
@@ -21,14 +22,6 @@ public class PlayerStateTests : EngineReset, IDisposable
 	static void RunUntil(Func<bool> done)
 	{
 		MenuFixture.RunUntil(done);
-	}
-
-	static void Frames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			PlayerLoop.RunFrame(0.05f);
-		}
 	}
 
 	static IEnumerator<object> Run(System.Collections.IEnumerator routine, Action done)
@@ -176,7 +169,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	{
 		Animator anim = player.GetComponentInChildren<Animator>();
 		anim.Play(Player.START);
-		Frames(2);
+		MenuFixture.Frames(2);
 		anim.Play(Player.Idle);
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
 	}
@@ -235,7 +228,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		{
 			Shoot(player, 30f);
 		}
-		Frames(2);
+		MenuFixture.Frames(2);
 		Assert.Equal((int)Player.PlayerMode.Dead, Mode(player));
 		Assert.Equal(LevelController.LevelExitReason.missionFail_squadDead, MonoSingletonAuto<MissionManager>.Instance.ExitReason);
 		Assert.False(LevelController.IsLevelPlaying());
@@ -257,7 +250,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Input.ReleaseMouseButton(0);
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.ReloadingWeapon);
 		float start = Time.time;
-		Frames(1);
+		MenuFixture.Frames(1);
 		Assert.True(weapon.GetCurrentClipAmmo() < clip);
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
 		Assert.Equal(clip, weapon.GetCurrentClipAmmo());
@@ -316,6 +309,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 			slot.GetComponent<HUD_SkillActive>().Initialise(0);
 			MonoSingletonAuto<MetaAbilityManager>.Instance.RegisterCards(pm.RandomAbilities, null, null);
 		});
+		Assert.Equal(new[] { "abilityShotgun_1" }, MonoSingletonAuto<MetaAbilityManager>.Instance.EquippedAbilityFriendlyIDs());
 		TakeCover(player);
 		HUD_3DSkillButton skills = HUD_3DSkillButton.Instance;
 		int shells = WeaponDatabase.GetWeaponByID(1102).clipCapacity;
@@ -323,9 +317,9 @@ public class PlayerStateTests : EngineReset, IDisposable
 
 		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
 		Input.PressMouseButton(0);
-		Frames(1);
+		MenuFixture.Frames(1);
 		Input.ReleaseMouseButton(0);
-		Frames(2);
+		MenuFixture.Frames(2);
 		WeaponProjectile shotgun = Weapon(player);
 		Assert.Equal(1102, shotgun.WeaponDBInstance.externalID);
 		Assert.Equal(shells, shotgun.GetCurrentClipAmmo());
@@ -333,7 +327,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Aim(player);
 		RunUntil(() => skills.GetSkillCount(1102) < 0);
 		Input.ReleaseMouseButton(0);
-		Frames(2);
+		MenuFixture.Frames(2);
 		Assert.Equal(1103, player.scriptWeapon[0].WeaponDBInstance.externalID);
 		Assert.True(player.scriptWeapon[0].gameObject.activeSelf);
 		Assert.False(shotgun.gameObject.activeSelf);
