@@ -3840,6 +3840,9 @@ public class Player : CharController
 				UpdateAiming( (int)Player.AimingMode.AimAndFireSniper );
 				break;
 			}
+			case Player.SniperPressPos.Exit:
+				RequestExitSniperMode();
+				break;
 			case Player.SniperPressPos.Aiming:
 				UpdateAiming( (int)Player.AimingMode.AimOnly );
 				break;

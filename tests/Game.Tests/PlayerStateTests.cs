@@ -149,6 +149,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 			scopeCamera.camera = lens;
 			scopeCamera.zoomFieldOfView = 20f;
 			scopeCamera.zoomTime = 0.2f;
+			scopeCamera.autoExitTime = 1f;
 		}
 		level.AddComponent<ActionController>();
 		level.AddComponent<LevelController>();
@@ -258,7 +259,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F6_ASniperZoomsItsScopeFiresFromItAndTheExitButtonZoomsOutBackToCover()
+	public void F6_ASniperZoomsItsScopeFiresFromItAndLeavesItByItselfOnceUntouchedForItsAutoExitTime()
 	{
 		LogIn();
 		Player player = Play(1101, true);
@@ -276,7 +277,10 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => weapon.GetCurrentClipAmmo() < clip);
 		Input.ReleaseMouseButton(0);
 
-		player.RequestExitSniperMode();
+		// untouched for its auto exit time, the scope zooms out and the player goes back to cover
+		float released = Time.time;
+		RunUntil(() => !scope.IsReadyToFire());
+		Assert.InRange(Time.time - released, 1f, 1.1f);
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
 		Assert.False(scope.InZoom());
 		Assert.False(scope.camera.enabled);
