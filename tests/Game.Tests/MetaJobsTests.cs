@@ -238,6 +238,11 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.True(abilities.EquipAbilityCard(armour.InternalID));
 		Assert.Equal(new[] { "abilityArmour_1", "abilityDamage_1" }, abilities.EquippedAbilityFriendlyIDs());
 		Assert.True(abilities.AbilityCardEquipped(damage));
+		// the armour card raises the player's armour by its 5%, the damage card adds its term to the player's shots
+		Assert.Equal(10.5f, abilities.ModifyStat(10f, "PlayerArmour", false), 3);
+		WeaponProjectile gun = new GameObject("Gun").AddComponent<WeaponProjectile>();
+		gun.attackDamageHandler = new DamageHandler();
+		Assert.EndsWith(" BASE%105", abilities.ModifyPlayerDamageString("BASE=20", gun));
 
 		abilities.DeEquipAbilityCard(armour.InternalID);
 		abilities.DeEquipAbilityCard(armour.InternalID);

@@ -291,10 +291,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	{
 		ProfileManager pm = LogIn();
 		Send(d => pm.DebugRequestAddReward("abilityShotgun_1", d));
-		Send(d => pm.DebugRequestAddReward("commodityGold:10", d));
-		// the job cards screen: the shuffle deals the card and going on registers it
-		Send(d => pm.RequestAbilityRandomShuffle(new MetaID[] { new MetaID(string.Empty) }, d));
-		Assert.Single(pm.RandomAbilities);
+		// the stage played deals the card (the job cards screen's hand) and going on registers it
 		// the skill card slot as HUDManager_Crime makes it from its prefab, hidden until the level
 		// shows it: a touch area that the HUD camera sees
 		GameObject slot = new GameObject("HUD_Card0");
