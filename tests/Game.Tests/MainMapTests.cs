@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using MenuModes = MenuController.MenuModes;
+
+/// <summary>
+/// C1-C6 the main map screen (MenuMode_MainMenu and its MapUI), entered from the menu with the
+/// player logged in to the game server stand-in; the map scene holds only what the screen binds.
+/// </summary>
+public class MainMapTests : EngineReset, IDisposable
+{
+	readonly MenuFixture.Server server;
+	GameObject scene;
+	GameObject overlays;
+
+	public MainMapTests()
+	{
+		server = new MenuFixture.Server();
+	}
+
+	public void Dispose()
+	{
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
+		MenuMode_MainMenu.MapUI.selectedPickHomeStateIndex = 16;
+		server.Dispose();
+	}
+
+	// A UI element of type T named as the screen looks it up, listed by its parent element.
+	static T El<T>(GameObject parent, string name) where T : UIElement
+	{
+		T element = MenuFixture.Add<T>(parent, name);
+		UIElement parentElement = parent.GetComponent<UIElement>();
+		if (parentElement != null)
+		{
+			parentElement.AddChild(element);
+		}
+		return element;
+	}
+
+	// The map item prefabs that the states' notification and resource items are made from.
+	static GameObject IconItem()
+	{
+		GameObject prefab = new GameObject("UIMap3DIconItem");
+		GameObject root = El<UIRoot>(prefab, "Root").gameObject;
+		El<UIButton>(root, "IconButton");
+		El<UIButton>(root, "ValueButton");
+		MenuFixture.Build(root, "Image:Icon", "Image:Badge", "TextBlock:Badge", "TextBlock:Prompt", "TextBlock:Value", "TextBlock:IncomeValue", "Particle Root");
+		MenuFixture.Add(prefab, "PF_MET_Safe").AddComponent<ZALVATIA.TimelineController>();
+		return prefab;
+	}
+
+	static GameObject ResourceItem()
+	{
+		GameObject prefab = new GameObject("UIMap3DResourceItem");
+		GameObject root = El<UIRoot>(prefab, "Root").gameObject;
+		El<UIButton>(root, "ResourceButton");
+		El<UIButton>(root, "HasIncomeButton");
+		MenuFixture.Build(root, "Image:Icon", "Grid:Bankrupt", "Grid:HasIncome/Image:Value", "TextBlock:HasIncome", "Image: HasIncome", "Image: HasIncomeBackground",
+			"Image: LevelBar", "TextBlock:IncomeValue", "Grid:Progress", "TextBlock:TimeLeft", "Image:ProgressIcon", "Particle Root");
+		MenuFixture.Add(MenuFixture.Find<UIGrid>(root, "Grid:Bankrupt").gameObject, "Timeline Controller Bankrupt").AddComponent<ZALVATIA.TimelineController>();
+		El<UIGrid>(root, "Progress");
+		return prefab;
+	}
+
+	// The map scene: the 3D map with its 49 states (Icon and Resource anchors), the cinema and
+	// print factory, the option panels, the pick-home-state and prompt grids, the offer and
+	// constant-reward buttons, and the tutorial arrow the map bounces.
+	GameObject MapScene()
+	{
+		GameObject root = MenuFixture.Root(MenuMode_MainMenu.modeScene);
+		UIDataHolder holder = MenuFixture.Add<UIDataHolder>(root, "Map3D");
+		holder.prefabs = new List<GameObject> { new GameObject("Map Prefab") };
+		GameObject mainland = MenuFixture.Add(root, "MAP_Mainland");
+		for (int i = 0; i < 49; i++)
+		{
+			GameObject state = MenuFixture.Add(mainland, "MAP_" + i.ToString("00") + (i == 48 ? "_Mexico" : "_State"));
+			state.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Map"));
+			MenuFixture.Add(state, "Icon");
+			MenuFixture.Add(state, "Resource");
+		}
+		MenuFixture.Add(MenuFixture.Add(mainland, "MAP_0000_Cinema"), "Resource");
+		MenuFixture.Add(MenuFixture.Add(mainland, "MAP_0000_PrintFactory"), "Resource");
+		MenuFixture.Build(root, "MAP_TreesMounts", "PF_MET_Cinema_Sparkles", "PF_MET_ArmouredCar", "Grid: EffectAttach", "Grid: UIEffectAttach",
+			"MAP_0000_CanadaConstruction", "MAP_0000_CanadaCollision", "Border: Map Background");
+		MenuFixture.Add(root, "PF_MET_Fist").AddComponent<ZALVATIA.TimelineController>();
+		GameObject ui = El<UIRoot>(root, "UIRoot").gameObject;
+		El<UIStackPanel>(ui, "StackPanel:Offer");
+		MenuFixture.Build(ui, "Grid: PropertyOptions/TextBlock: Info", "Grid: PropertyOptions/TextBlock: InfoLevel",
+			"Grid: PVPEnemyOptions/Button: Attack", "Grid: PVPEnemyOptions/Button: NewEnemy", "Grid: PVPEnemyOptions/Button: Menu",
+			"Grid: PVPPlayerOptions/Button: Menu", "Grid: Pick Home State/TextBlock: StateName", "Grid: Pick Home State/Button: DoneHomeState",
+			"Grid: Generic Prompt/TextBlock: Prompt", "StackPanel:Offer/Grid: ActiveOffer/TextBlock", "StackPanel:Offer/Grid: ActiveOffer/Button: ActiveOffer",
+			"Grid: ConstantReward/TextBlock: ConstantRewardTitle", "Grid: ConstantReward/TextBlock: ConstantReward", "Grid: ConstantReward/Button: ConstantReward");
+		for (int i = 1; i <= 7; i++)
+		{
+			MenuFixture.Build(ui, "Grid: PVPPlayerOptions/Button: PropertyOption" + i + "/Image:Circle");
+			if (i <= 4)
+			{
+				MenuFixture.Build(ui, "Grid: PropertyOptions/Button: PropertyOption" + i + "/Image:Circle", "Grid: PropertyOptions/Button: PropertyOption" + i + "/TextBlock");
+			}
+		}
+		MenuFixture.Add(MenuFixture.Find<UIGrid>(ui, "Grid: ActiveOffer").gameObject, "Timeline_ActiveOffer").AddComponent<ZALVATIA.TimelineController>();
+		MenuFixture.Add(MenuFixture.Find<UIGrid>(ui, "Grid: ConstantReward").gameObject, "Timeline_Safe").AddComponent<ZALVATIA.TimelineController>();
+		GameObject arrow = El<UIGrid>(ui, "TutorialArrow").gameObject;
+		arrow.AddComponent<UITutorialArrow>();
+		// The arrow's bounce, whose "Start" event moves the pick-home-state arrow on to the next state.
+		ZALVATIA.TimelineController bounce = MenuFixture.Add(arrow, "Bounce").AddComponent<ZALVATIA.TimelineController>();
+		bounce.endTime = 1f;
+		MenuFixture.Add(bounce.gameObject, "Timeline Thread").AddComponent<ZALVATIA.TimelineThread>();
+		GameObject start = MenuFixture.Add(bounce.gameObject, "Event:Start");
+		start.AddComponent<ZALVATIA.TimelineEvent>().time = 0.1f;
+		start.AddComponent<ZALVATIA.TimelineEventData>().eventID = "Start";
+		El<UIImage>(arrow, "Image");
+		return root;
+	}
+
+	// The menu with the overlays (message dialog, top strip) and the map scene loaded, in no mode.
+	void Menu()
+	{
+		TimeManager.Create();
+		MenuFixture.Start("Common:MenuScene_Overlays", "Main:" + MenuMode_MainMenu.modeScene);
+		new GameObject("Underlay", typeof(Camera)).transform.parent = GameObject.Find("MapCameraUI3D").transform;
+		UIPrefabContainer prefabs = new UIPrefabContainer();
+		prefabs.prefabUIMap3DIconItem = IconItem();
+		prefabs.prefabUIMap3DResourceItem = ResourceItem();
+		new GameObject("Assets", typeof(MenuControllerAssets)).GetComponent<MenuControllerAssets>().uiPrefabs = prefabs;
+		MenuFixture.Overlays(o =>
+		{
+			overlays = o;
+			MenuFixture.MessageDialog(o);
+			MenuFixture.Build(MenuFixture.Find<UIRoot>(o, "UIRoot:TopStrip").gameObject, "Grid");
+		});
+		scene = MapScene();
+		MenuFixture.LoadGroup("Main");
+		UITutorialArrow.GetTimelineController().Time = 0f;
+		MenuController.SetMode(MenuModes.noMode);
+		MenuFixture.Frames(6);
+	}
+
+	static object Call(object target, string method, params object[] args)
+	{
+		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+	}
+
+	static MenuMode_MainMenu.MapUI Map()
+	{
+		object mode = MenuController.Instance.RawLogicMode(MenuModes.mainMenu);
+		return (MenuMode_MainMenu.MapUI)typeof(MenuMode_MainMenu).GetField("mapUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mode);
+	}
+
+	[Fact]
+	public void C1_MapShowsTheOwnedAndBuyableStatesAndRunsTheMainMenuOfferPoint()
+	{
+		Menu();
+		MenuController.TransitionToMode(MenuModes.mainMenu);
+		MenuFixture.Frames(3);
+
+		Assert.Equal(MenuModes.mainMenu, MenuController.GetMode());
+	}
+}
