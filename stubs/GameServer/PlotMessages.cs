@@ -24,7 +24,7 @@ namespace GameServer
 			c.Data(CardMessageResponseID.ResponsePlot, plot);
 		}
 
-		void UnlockPlot(Call c, int plotID, int cost)
+		void UnlockPlot(Call c, int plotID, int cost, int externalID = 0)
 		{
 			if (c.Player.Plots.Any(x => x.ID == plotID))
 			{
@@ -36,6 +36,7 @@ namespace GameServer
 			}
 			MetaPlot plot = new MetaPlot();
 			plot.ID = plotID;
+			plot.ExternalID = externalID;
 			plot.TimeStartedUpgrade = Now();
 			plot.TimeTillUpgrade = Now();
 			plot.RewardTaken = true;
@@ -48,9 +49,10 @@ namespace GameServer
 			c.Data(CardMessageResponseID.ResponsePlots, c.Player.Plots);
 		}
 
+		// the home state, with the first mansion on it
 		void PlotUnlockFirst(Call c)
 		{
-			UnlockPlot(c, c.Request.Int(0), 0);
+			UnlockPlot(c, c.Request.Int(0), 0, (int)RowOf("bType", "Mansion")["externalID"]);
 		}
 
 		void PlotUnlockMexico(Call c)

@@ -83,9 +83,10 @@ public class MainMapTests : EngineReset, IDisposable
 		MenuFixture.Add(MenuFixture.Add(mainland, "MAP_0000_Cinema"), "Resource");
 		MenuFixture.Add(MenuFixture.Add(mainland, "MAP_0000_PrintFactory"), "Resource");
 		MenuFixture.Build(root, "MAP_TreesMounts", "PF_MET_Cinema_Sparkles", "PF_MET_ArmouredCar", "Grid: EffectAttach", "Grid: UIEffectAttach",
-			"MAP_0000_CanadaConstruction", "MAP_0000_CanadaCollision", "Border: Map Background");
+			"MAP_0000_CanadaConstruction", "MAP_0000_CanadaCollision");
 		MenuFixture.Add(root, "PF_MET_Fist").AddComponent<ZALVATIA.TimelineController>();
 		GameObject ui = El<UIRoot>(root, "UIRoot").gameObject;
+		El<UIBorder>(ui, "Border: Map Background");
 		El<UIStackPanel>(ui, "StackPanel:Offer");
 		MenuFixture.Build(ui, "Grid: PropertyOptions/TextBlock: Info", "Grid: PropertyOptions/TextBlock: InfoLevel",
 			"Grid: PVPEnemyOptions/Button: Attack", "Grid: PVPEnemyOptions/Button: NewEnemy", "Grid: PVPEnemyOptions/Button: Menu",
@@ -121,6 +122,11 @@ public class MainMapTests : EngineReset, IDisposable
 		TimeManager.Create();
 		MenuFixture.Start("Common:MenuScene_Overlays", "Main:" + MenuMode_MainMenu.modeScene);
 		new GameObject("Underlay", typeof(Camera)).transform.parent = GameObject.Find("MapCameraUI3D").transform;
+		// The UI camera shows the screen pixel for pixel.
+		Camera camera = GameObject.Find("Main UI Camera").GetComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = Screen.height * 0.5f;
+		camera.transform.position = new Vector3(0f, 0f, -10f);
 		UIPrefabContainer prefabs = new UIPrefabContainer();
 		prefabs.prefabUIMap3DIconItem = IconItem();
 		prefabs.prefabUIMap3DResourceItem = ResourceItem();
@@ -147,6 +153,74 @@ public class MainMapTests : EngineReset, IDisposable
 	{
 		object mode = MenuController.Instance.RawLogicMode(MenuModes.mainMenu);
 		return (MenuMode_MainMenu.MapUI)typeof(MenuMode_MainMenu).GetField("mapUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mode);
+	}
+
+	// The fingers on the screen for one frame (the first also where the mouse is).
+	static void Fingers(params Vector2[] positions)
+	{
+		Touch[] touches = new Touch[positions.Length];
+		for (int i = 0; i < positions.Length; i++)
+		{
+			touches[i] = new Touch { fingerId = i, position = positions[i] };
+		}
+		Input.SetTouches(touches);
+		if (positions.Length > 0)
+		{
+			Input.SetMousePosition(positions[0]);
+		}
+		MenuFixture.Frames(1);
+	}
+
+	// A tap on what the map camera sees of the object, with a collider on the layer the map casts against.
+	static void Tap(GameObject target, int layer)
+	{
+		target.layer = layer;
+		BoxCollider collider = target.AddComponent<BoxCollider>();
+		Vector2 at = MenuController.GetMap3DCamera().WorldToScreenPoint(target.transform.position);
+		Fingers(at);
+		Fingers(at);
+		Fingers();
+		UnityEngine.Object.Destroy(collider);
+		MenuFixture.Frames(1);
+	}
+
+	GameObject State(int index)
+	{
+		return Helper.FindInChildren(scene, "MAP_" + index.ToString("00") + (index == 48 ? "_Mexico" : "_State"));
+	}
+
+	string Text(string name)
+	{
+		return MenuFixture.Find<UITextBlock>(scene, name).Text;
+	}
+
+	void Enter()
+	{
+		UIManager.ProcessControlEvents = true;
+		MenuController.TransitionToMode(MenuModes.mainMenu);
+		MenuFixture.Frames(3);
+	}
+
+	[Fact]
+	public void C2_FirstEntryPicksTheTappedHomeStateAndDoneMakesItTheHomeWithItsMansion()
+	{
+		Menu();
+		Enter();
+		GameObject pick = MenuFixture.Find<UIGrid>(scene, "Grid: Pick Home State").gameObject;
+		Assert.True(pick.activeSelf);
+		Assert.Equal(MapPlotData.GetLocalisedName(16), Text("TextBlock: StateName"));
+
+		Tap(State(2), 31);
+		Assert.Equal(MapPlotData.GetLocalisedName(2), Text("TextBlock: StateName"));
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseStateMapClicked, UITutorialArrowHelpers.tutorialType);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(pick, "Button: DoneHomeState"));
+		MenuFixture.RunUntil(() => PlayerMapManager.GetMapIsSetup());
+		MenuFixture.Frames(2);
+
+		Assert.Equal(2, PlayerMapManager.GetHomeStateIndex());
+		Assert.Equal(2, server.Me.Plots[0].ID);
+		Assert.False(pick.activeSelf);
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.None, UITutorialArrowHelpers.tutorialType);
 	}
 
 	[Fact]
