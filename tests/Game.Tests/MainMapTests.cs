@@ -171,11 +171,13 @@ public class MainMapTests : EngineReset, IDisposable
 		MenuFixture.Frames(1);
 	}
 
-	// A tap on what the map camera sees of the object, with a collider on the layer the map casts against.
+	// A tap on what the map camera sees of the object (once the map has come to rest), with a collider
+	// on the layer the map casts against.
 	static void Tap(GameObject target, int layer)
 	{
 		target.layer = layer;
 		BoxCollider collider = target.AddComponent<BoxCollider>();
+		MenuFixture.Frames(30);
 		Vector2 at = MenuController.GetMap3DCamera().WorldToScreenPoint(target.transform.position);
 		Fingers(at);
 		Fingers(at);
@@ -223,13 +225,58 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.Equal(UITutorialArrowHelpers.TutorialType.None, UITutorialArrowHelpers.tutorialType);
 	}
 
+	// The player's home state: plot 0 with the first mansion, as picking it gives.
+	static void Home()
+	{
+		Assert.False(MenuFixture.Server.Send(d => ProfileManager.Instance.RequestPlotUnlockFirst(0, d)));
+	}
+
+	GameObject Button(int state, string name)
+	{
+		return Helper.FindInChildren(State(state), name);
+	}
+
 	[Fact]
-	public void C1_MapShowsTheOwnedAndBuyableStatesAndRunsTheMainMenuOfferPoint()
+	public void C1_MapShowsTheHomeAndBuyableStatesRunsTheOfferPointPansZoomsAndATapOpensTheHomesPanel()
 	{
 		Menu();
-		MenuController.TransitionToMode(MenuModes.mainMenu);
-		MenuFixture.Frames(3);
+		Home();
+		OfferManager offers = MonoSingletonAuto<OfferManager>.Instance;
+		offers.InitOffers();
+		offers.OnTriggerPointEvent(OfferManager.triggerPointEventID_LevelUpPlayer);
+		Enter();
 
-		Assert.Equal(MenuModes.mainMenu, MenuController.GetMode());
+		// The offer waiting for the main menu was taken by its Begin.
+		Assert.Equal(string.Empty, offers.ProcessTriggerPoint(OfferManager.triggerPointID_OnMainMenu_Begin));
+		Assert.False(MenuFixture.Find<UIGrid>(scene, "Grid: Pick Home State").gameObject.activeSelf);
+		// The home's neighbours show their price, a far state shows nothing.
+		Assert.True(Button(2, "ValueButton").activeInHierarchy);
+		Assert.Equal(MetaConstsManager.metaConsts.nextPlotUnlockCost.ToString(), Helper.FindInChildren<UITextBlock>(State(2), "TextBlock:Value").Text);
+		Assert.False(Button(5, "ValueButton").activeInHierarchy);
+		Assert.True(Button(0, "ResourceButton").activeInHierarchy);
+
+		// One finger drags the map sideways, two fingers apart zoom in.
+		Transform camera = MenuController.GetMap3DCamera().transform;
+		Vector3 before = camera.localPosition;
+		for (int i = 0; i < 8; i++)
+		{
+			Fingers(new Vector2(640f - 40f * i, 360f));
+		}
+		Fingers();
+		MenuFixture.Frames(2);
+		Assert.True(camera.localPosition.x < before.x);
+		before = camera.localPosition;
+		for (int i = 0; i < 8; i++)
+		{
+			Fingers(new Vector2(600f - 20f * i, 360f), new Vector2(680f + 20f * i, 360f));
+		}
+		Fingers();
+		Assert.True(camera.localPosition.y < before.y);
+
+		// A tap on the home's icon opens its panel.
+		Tap(Button(0, "ResourceButton"), 14);
+		GameObject panel = MenuFixture.Find<UIGrid>(scene, "Grid: PropertyOptions").gameObject;
+		Assert.True(panel.activeSelf);
+		Assert.Contains(MapPlotData.GetLocalisedName(0), MenuFixture.Find<UITextBlock>(panel, "TextBlock: Info").Text);
 	}
 }
