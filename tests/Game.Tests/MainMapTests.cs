@@ -241,6 +241,10 @@ public class MainMapTests : EngineReset, IDisposable
 	{
 		Menu();
 		Home();
+		// The store running with the offers' products, and an offer waiting for the main menu after a level up.
+		new GameObject("SmartIAPAgent").AddComponent<SmartIAPAgent>().consumableProductSkus = new[] { "starterpack", "healthpack" };
+		MonoSingletonAuto<PurchaseManager>.Instance.StartReceiptQueues();
+		MenuFixture.RunUntil(() => MonoSingletonAuto<PurchaseManager>.Instance.ProcessingReceipts);
 		OfferManager offers = MonoSingletonAuto<OfferManager>.Instance;
 		offers.InitOffers();
 		offers.OnTriggerPointEvent(OfferManager.triggerPointEventID_LevelUpPlayer);
