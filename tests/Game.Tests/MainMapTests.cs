@@ -283,4 +283,34 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.True(panel.activeSelf);
 		Assert.Contains(MapPlotData.GetLocalisedName(0), MenuFixture.Find<UITextBlock>(panel, "TextBlock: Info").Text);
 	}
+
+	[Fact]
+	public void C3_ATapOnABuyableStateBuysItWithCashAndWithoutTheCashBuysNothing()
+	{
+		Menu();
+		Home();
+		Enter();
+		ProfileManager pm = ProfileManager.Instance;
+		int cost = MetaConstsManager.metaConsts.nextPlotUnlockCost;
+		int cash = pm.Cash();
+		Assert.True(pm.Gold() < MetaConstsManager.CashToGold(cost - cash));
+
+		Tap(Button(2, "ValueButton"), 14);
+		MenuFixture.Frames(5);
+		Assert.Null(PlayerMapManager.GetPlotData(2));
+		Assert.Equal(cash, pm.Cash());
+		Assert.True(Button(2, "ValueButton").activeInHierarchy);
+
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + cost, d)));
+		Tap(Button(2, "ValueButton"), 14);
+		MenuFixture.RunUntil(() => PlayerMapManager.GetPlotData(2) != null);
+		MenuFixture.Frames(2);
+
+		Assert.Equal(cash, pm.Cash());
+		Assert.Equal(new[] { 0, 2 }, server.Me.Plots.ConvertAll(p => p.ID).ToArray());
+		// The bought state is the player's: its price gone, its empty plot shown; its neighbour is still for sale.
+		Assert.False(Button(2, "ValueButton").activeInHierarchy);
+		Assert.True(Button(2, "ResourceButton").activeInHierarchy);
+		Assert.True(Button(1, "ValueButton").activeInHierarchy);
+	}
 }
