@@ -231,6 +231,24 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.False(MenuFixture.Server.Send(d => ProfileManager.Instance.RequestPlotUnlockFirst(0, d)));
 	}
 
+	// A building on the player's plot on the server, its build ending in the seconds given (before now when
+	// negative), read by the player.
+	void Plot(int id, int externalID, double secondsLeft)
+	{
+		MetaPlot plot = server.Me.Plots.Find(p => p.ID == id);
+		if (plot == null)
+		{
+			plot = new MetaPlot { ID = id };
+			server.Me.Plots.Add(plot);
+		}
+		plot.ExternalID = externalID;
+		plot.TimeTillUpgrade = new ServerTime(DateTime.UtcNow.AddSeconds(secondsLeft));
+		plot.TimeStartedUpgrade = new ServerTime(DateTime.UtcNow.AddSeconds(secondsLeft - 600));
+		plot.RewardTaken = secondsLeft < 0;
+		Assert.False(MenuFixture.Server.Send(ProfileManager.Instance.RequestPlotGetAll));
+		MenuFixture.Frames(2);
+	}
+
 	GameObject Button(int state, string name)
 	{
 		return Helper.FindInChildren(State(state), name);
@@ -312,5 +330,71 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.False(Button(2, "ValueButton").activeInHierarchy);
 		Assert.True(Button(2, "ResourceButton").activeInHierarchy);
 		Assert.True(Button(1, "ValueButton").activeInHierarchy);
+	}
+
+	// The panel's option button, the message dialog's button, and frames for what they start.
+	void Option(int option)
+	{
+		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: PropertyOption" + option));
+		MenuFixture.Frames(2);
+	}
+
+	void Confirm(string button)
+	{
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, button));
+		MenuFixture.Frames(5);
+	}
+
+	[Fact]
+	public void C4_ThePanelOfABuildSkipsItWithCashFinishesItOnlyWithGoldCancelsItAndDemolishesABuilding()
+	{
+		Menu();
+		Home();
+		ProfileManager pm = ProfileManager.Instance;
+		// The mansion being raised to level 2, ten minutes to go.
+		Plot(0, 30002, 600);
+		Enter();
+		GameObject panel = MenuFixture.Find<UIGrid>(scene, "Grid: PropertyOptions").gameObject;
+		Tap(Button(0, "ResourceButton"), 14);
+		Assert.True(panel.activeSelf);
+		// The skip price: 5% of the (adjusted) build time, in cash.
+		int skip = Mathf.CeilToInt((float)MapPlotBuildings.GetFromExternalID(30002).GetAdjustedBuildTime().TotalSeconds * 0.05f * MetaConstsManager.metaConsts.architectSecondsToCash);
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + skip, d)));
+		int cash = pm.Cash();
+		Option(1);
+		Assert.Equal(skip.ToString(), MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIButton>(overlays, "Button: Soft Currency").gameObject, "TextBlock").Text);
+		Confirm("Button: Soft Currency");
+		MenuFixture.RunUntil(() => !panel.activeSelf);
+		Assert.True(server.Me.Plots[0].TimeTillUpgrade.Time() <= DateTime.UtcNow);
+		// The finished level's reward is taken.
+		MenuFixture.RunUntil(() => server.Me.Plots[0].RewardTaken);
+		MenuFixture.Frames(2);
+
+		// Finishing takes gold, which the player lacks: the panel closes and the build goes on.
+		Plot(0, 30002, 600);
+		Tap(Button(0, "ResourceButton"), 14);
+		Assert.True(pm.Gold() < MetaConstsManager.TimeToGold(TimeSpan.FromSeconds(590)));
+		Option(3);
+		Confirm("Button: Hard Currency");
+		Assert.False(panel.activeSelf);
+		Assert.True(server.Me.Plots[0].TimeTillUpgrade.Time() > DateTime.UtcNow);
+
+		// Cancel takes the mansion back to level 1.
+		Tap(Button(0, "ResourceButton"), 14);
+		Option(2);
+		Confirm("Button: Text");
+		MenuFixture.RunUntil(() => !panel.activeSelf);
+		Assert.Equal(30001, server.Me.Plots[0].ExternalID);
+
+		// A finished bank on plot 2 is demolished for its refund.
+		Plot(2, 31001, -10);
+		cash = pm.Cash();
+		Tap(Button(2, "ResourceButton"), 14);
+		Assert.True(panel.activeSelf);
+		Option(2);
+		Confirm("Button: Text");
+		MenuFixture.RunUntil(() => PlayerMapManager.GetPlotData(2).ExternalID == 0);
+		Assert.Equal(cash + MapPlotBuildings.GetFromExternalID(31001).refund, pm.Cash());
+		Assert.False(panel.activeSelf);
 	}
 }
