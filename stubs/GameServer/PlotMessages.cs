@@ -133,10 +133,13 @@ namespace GameServer
 			SendPlot(c, plot);
 		}
 
+		// the building's income since it was last collected (its storedCash over its incomeTime), which starts again
 		void PlotCollect(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
-			AddCommodity(c, Cash, RowInt(plot.ExternalID, "storedCash"));
+			double share = Math.Min(1.0, (DateTime.UtcNow - plot.TimeTillUpgrade.Time()).TotalSeconds / Math.Max(1, RowInt(plot.ExternalID, "incomeTime")));
+			AddCommodity(c, Cash, (int)(RowInt(plot.ExternalID, "storedCash") * share));
+			plot.TimeTillUpgrade = Now();
 			SendPlot(c, plot);
 		}
 

@@ -397,4 +397,27 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.Equal(cash + MapPlotBuildings.GetFromExternalID(31001).refund, pm.Cash());
 		Assert.False(panel.activeSelf);
 	}
+
+	[Fact]
+	public void C5_ATapOnAnEarningBuildingCollectsItsIncomeShowsItUpToTheCashCapAndStartsItAgain()
+	{
+		Menu();
+		Home();
+		ProfileManager pm = ProfileManager.Instance;
+		// A level 2 mansion, finished half its income time ago.
+		Plot(0, 30002, -1800);
+		int income = PlayerMapManager.GetPlotResourcesForCollection(PlayerMapManager.GetPlotData(0));
+		int room = 300;
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + (pm.CalulateCashCap() - room - pm.Cash()), d)));
+		Assert.True(income > room);
+		int cash = pm.Cash();
+		Enter();
+
+		Tap(Button(0, "ResourceButton"), 14);
+		MenuFixture.RunUntil(() => pm.Cash() > cash);
+		// The number shown is what fits under the cap; the income starts again.
+		UITextBlock shown = Array.Find(MenuFixture.Find<Transform>(scene, "Grid: UIEffectAttach").GetComponentsInChildren<UITextBlock>(), t => t.gameObject.activeSelf);
+		Assert.Equal(room.ToString(), shown.Text);
+		Assert.Equal(0, PlayerMapManager.GetPlotResourcesForCollection(PlayerMapManager.GetPlotData(0)));
+	}
 }
