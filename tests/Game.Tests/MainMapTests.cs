@@ -47,7 +47,9 @@ public class MainMapTests : EngineReset, IDisposable
 		El<UIButton>(root, "IconButton");
 		El<UIButton>(root, "ValueButton");
 		MenuFixture.Build(root, "Image:Icon", "Image:Badge", "TextBlock:Badge", "TextBlock:Prompt", "TextBlock:Value", "TextBlock:IncomeValue", "Particle Root");
-		MenuFixture.Add(prefab, "PF_MET_Safe").AddComponent<ZALVATIA.TimelineController>();
+		GameObject safe = MenuFixture.Add(prefab, "PF_MET_Safe");
+		safe.AddComponent<ZALVATIA.TimelineController>();
+		MenuFixture.Add(safe, "MET_Safe");
 		return prefab;
 	}
 
@@ -130,11 +132,17 @@ public class MainMapTests : EngineReset, IDisposable
 		UIPrefabContainer prefabs = new UIPrefabContainer();
 		prefabs.prefabUIMap3DIconItem = IconItem();
 		prefabs.prefabUIMap3DResourceItem = ResourceItem();
+		prefabs.prefabPlotEffectGold = new GameObject("Gold Effect");
+		prefabs.prefabPlotEffectGoldX2 = prefabs.prefabPlotEffectGold;
 		new GameObject("Assets", typeof(MenuControllerAssets)).GetComponent<MenuControllerAssets>().uiPrefabs = prefabs;
 		MenuFixture.Overlays(o =>
 		{
 			overlays = o;
 			MenuFixture.MessageDialog(o);
+			GameObject tribute = MenuFixture.Add<UIRoot>(o, "UI").gameObject;
+			MenuFixture.Build(tribute, "TextBlock: Rewards", "Button: Accept", "Button: Dismiss");
+			tribute.AddComponent<ModalMapStateRequestDialog>();
+			tribute.SetActive(false);
 			MenuFixture.Build(MenuFixture.Find<UIRoot>(o, "UIRoot:TopStrip").gameObject, "Grid");
 		});
 		scene = MapScene();
@@ -419,5 +427,38 @@ public class MainMapTests : EngineReset, IDisposable
 		UITextBlock shown = Array.Find(MenuFixture.Find<Transform>(scene, "Grid: UIEffectAttach").GetComponentsInChildren<UITextBlock>(), t => t.gameObject.activeSelf);
 		Assert.Equal(room.ToString(), shown.Text);
 		Assert.Equal(0, PlayerMapManager.GetPlotResourcesForCollection(PlayerMapManager.GetPlotData(0)));
+	}
+
+	[Fact]
+	public void C6_ATappedChestPaysItsGoldAndATappedTributeOpensItsRequestWhoseAcceptGivesTheCards()
+	{
+		Menu();
+		Home();
+		ProfileManager pm = ProfileManager.Instance;
+		ServerTime opened = new ServerTime(DateTime.UtcNow.AddMinutes(-1));
+		server.Me.Chests.Add(new MetaChest { ID = 5, InternalID = "chest5", ActiveTime = opened, Rewards = new[] { "commodityGold:25" } });
+		server.Me.Chests.Add(new MetaChest { ID = 6, InternalID = "tribute6", ActiveTime = opened, Rewards = new[] { "RifleBase:1" } });
+		Assert.False(MenuFixture.Server.Send(pm.RequestChestGetAll));
+		Enter();
+		GameObject safe = Helper.FindInChildren(State(5), "PF_MET_Safe");
+		Assert.True(safe.activeInHierarchy);
+		Assert.True(Button(6, "IconButton").activeInHierarchy);
+		Assert.Equal("!", Helper.FindInChildren<UITextBlock>(State(6), "TextBlock:Badge").Text);
+
+		int gold = pm.Gold();
+		Tap(Helper.FindInChildren(safe, "MET_Safe"), 31);
+		MenuFixture.RunUntil(() => pm.Gold() == gold + 25);
+		Assert.DoesNotContain(server.Me.Chests, c => c.ID == 5);
+
+		Tap(Button(6, "IconButton"), 14);
+		ModalMapStateRequestDialog request = MenuFixture.Find<ModalMapStateRequestDialog>(overlays, "UI");
+		Assert.True(request.gameObject.activeInHierarchy);
+		Assert.Equal(CardDefinitionManager.Instance.CardTitleText("RifleBase") + " x1", MenuFixture.Find<UITextBlock>(request.gameObject, "TextBlock: Rewards").Text);
+		Assert.Equal(UIElement.VisibilityType.Hidden, Helper.FindInChildren<UITextBlock>(State(6), "TextBlock:Badge").Visibility);
+		pm.SnapshotCards();
+		MenuFixture.Click(MenuFixture.Find<UIButton>(request.gameObject, "Button: Accept"));
+		MenuFixture.RunUntil(() => server.Me.Chests.Count == 0);
+		MenuFixture.Frames(3);
+		Assert.Equal(new[] { CardDefinitionManager.Instance.FriendlyIDToExternalID("RifleBase") }, new RewardCardHelper().GatherRewards().ConvertAll(c => c.ExternalID).ToArray());
 	}
 }
