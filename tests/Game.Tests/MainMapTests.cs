@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using MenuModes = MenuController.MenuModes;
@@ -152,17 +151,6 @@ public class MainMapTests : EngineReset, IDisposable
 		MenuFixture.Frames(6);
 	}
 
-	static object Call(object target, string method, params object[] args)
-	{
-		return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
-	}
-
-	static MenuMode_MainMenu.MapUI Map()
-	{
-		object mode = MenuController.Instance.RawLogicMode(MenuModes.mainMenu);
-		return (MenuMode_MainMenu.MapUI)typeof(MenuMode_MainMenu).GetField("mapUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mode);
-	}
-
 	// The fingers on the screen for one frame (the first also where the mouse is).
 	static void Fingers(params Vector2[] positions)
 	{
@@ -212,11 +200,17 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C2_FirstEntryPicksTheTappedHomeStateAndDoneMakesItTheHomeWithItsMansion()
+	public void C2_AfterTheNameTheFirstEntryPicksTheTappedHomeStateAndDoneMakesItTheHomeWithItsMansion()
 	{
 		Menu();
+		// While the tutorial asks for the player's name the map shows no state picker.
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.SelectHomeState_EnterName;
 		Enter();
 		GameObject pick = MenuFixture.Find<UIGrid>(scene, "Grid: Pick Home State").gameObject;
+		Assert.False(pick.activeSelf);
+		// Once the tutorial comes to choosing the state, the picker shows, on the first choice.
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseState;
+		MenuFixture.Frames(1);
 		Assert.True(pick.activeSelf);
 		Assert.Equal(MapPlotData.GetLocalisedName(16), Text("TextBlock: StateName"));
 
