@@ -23,6 +23,9 @@ public class MainMapTests : EngineReset, IDisposable
 	{
 		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
 		MenuMode_MainMenu.MapUI.selectedPickHomeStateIndex = 16;
+		UITutorialArrow.Remove();
+		UITutorialArrow.visibility = UIElement.VisibilityType.Visible;
+		UITutorialArrow.color = Color.white;
 		server.Dispose();
 	}
 
@@ -348,7 +351,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C4_ThePanelOfABuildSkipsItWithCashFinishesItOnlyWithGoldCancelsItAndDemolishesABuilding()
+	public void C4_ThePanelOfABuildSkipsItWithCashFinishesItWithGoldNotWithoutCancelsItAndDemolishesABuilding()
 	{
 		Menu();
 		Home();
@@ -380,8 +383,18 @@ public class MainMapTests : EngineReset, IDisposable
 		Confirm("Button: Hard Currency");
 		Assert.False(panel.activeSelf);
 		Assert.True(server.Me.Plots[0].TimeTillUpgrade.Time() > DateTime.UtcNow);
+		// With the gold it is finished.
+		int gold = MetaConstsManager.TimeToGold(TimeSpan.FromSeconds(600));
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:" + gold, d)));
+		Tap(Button(0, "ResourceButton"), 14);
+		Option(3);
+		Confirm("Button: Hard Currency");
+		MenuFixture.RunUntil(() => !panel.activeSelf);
+		Assert.True(server.Me.Plots[0].TimeTillUpgrade.Time() <= DateTime.UtcNow);
+		MenuFixture.RunUntil(() => server.Me.Plots[0].RewardTaken);
 
 		// Cancel takes the mansion back to level 1.
+		Plot(0, 30002, 600);
 		Tap(Button(0, "ResourceButton"), 14);
 		Option(2);
 		Confirm("Button: Text");
