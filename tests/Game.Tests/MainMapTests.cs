@@ -23,6 +23,8 @@ public class MainMapTests : EngineReset, IDisposable
 	{
 		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
 		MenuMode_MainMenu.MapUI.selectedPickHomeStateIndex = 16;
+		MenuMode_MainMenu.MapUI.selectedBuildMobBankStateIndex = 0;
+		MenuMode_MainMenu.MapUI.refreshResourceIcons = false;
 		UITutorialArrow.Remove();
 		UITutorialArrow.visibility = UIElement.VisibilityType.Visible;
 		UITutorialArrow.color = Color.white;
