@@ -24,7 +24,7 @@ namespace GameServer
 			c.Data(CardMessageResponseID.ResponsePlot, plot);
 		}
 
-		void UnlockPlot(Call c, int plotID, int cost)
+		void UnlockPlot(Call c, int plotID, int cost, int externalID = 0)
 		{
 			if (c.Player.Plots.Any(x => x.ID == plotID))
 			{
@@ -36,6 +36,7 @@ namespace GameServer
 			}
 			MetaPlot plot = new MetaPlot();
 			plot.ID = plotID;
+			plot.ExternalID = externalID;
 			plot.TimeStartedUpgrade = Now();
 			plot.TimeTillUpgrade = Now();
 			plot.RewardTaken = true;
@@ -48,9 +49,10 @@ namespace GameServer
 			c.Data(CardMessageResponseID.ResponsePlots, c.Player.Plots);
 		}
 
+		// the home state, with the first mansion on it
 		void PlotUnlockFirst(Call c)
 		{
-			UnlockPlot(c, c.Request.Int(0), 0);
+			UnlockPlot(c, c.Request.Int(0), 0, (int)RowOf("bType", "Mansion")["externalID"]);
 		}
 
 		void PlotUnlockMexico(Call c)
@@ -131,10 +133,13 @@ namespace GameServer
 			SendPlot(c, plot);
 		}
 
+		// the building's income since it was last collected (its storedCash over its incomeTime), which starts again
 		void PlotCollect(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
-			AddCommodity(c, Cash, RowInt(plot.ExternalID, "storedCash"));
+			double share = Math.Min(1.0, (DateTime.UtcNow - plot.TimeTillUpgrade.Time()).TotalSeconds / Math.Max(1, RowInt(plot.ExternalID, "incomeTime")));
+			AddCommodity(c, Cash, (int)(RowInt(plot.ExternalID, "storedCash") * share));
+			plot.TimeTillUpgrade = Now();
 			SendPlot(c, plot);
 		}
 
