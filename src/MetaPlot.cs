@@ -13,8 +13,9 @@ public class MetaPlot
 	public bool RewardTaken;
 	public bool Bust;
 
+	/// <summary>An upgrade is running: its end lies ahead.</summary>
 	public bool IsBuilding()
 	{
-		return ExternalID != 0;
+		return TimeTillUpgrade != null && TimeTillUpgrade.IsInTheFuture();
 	}
 }

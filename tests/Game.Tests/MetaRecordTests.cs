@@ -16,8 +16,8 @@ public class MetaRecordTests : EngineReset
 
 		Assert.True(new MetaChest { Rewards = new[] { "commodityGold:5" } }.IsChest());
 		Assert.False(new MetaChest { Rewards = new[] { "commodityCash:500", "commodityGold:5" } }.IsChest());
-		Assert.True(new MetaPlot { ExternalID = 6000 }.IsBuilding());
-		Assert.False(new MetaPlot().IsBuilding());
+		Assert.True(new MetaPlot { ExternalID = 6000, TimeTillUpgrade = new ServerTime(System.DateTime.UtcNow.AddHours(1)) }.IsBuilding());
+		Assert.False(new MetaPlot { ExternalID = 6000, TimeTillUpgrade = new ServerTime(System.DateTime.UtcNow.AddHours(-1)) }.IsBuilding());
 	}
 
 	[Fact]
