@@ -225,6 +225,11 @@ public class CardDefinitionManager : MonoSingletonAuto<CardDefinitionManager>
 		{
 			return null;
 		}
+		if (gfxType == CardGFXType.MapModel)
+		{
+			// the map's building models are prefabs, the model's file named by the variant
+			return string.Format("Assets/Interface/MetaGame_Heist/MapBuildingModels/1/Prefab/PF_MET_{0}.prefab", string.IsNullOrEmpty(variant) ? definition.friendlyID : variant);
+		}
 		return string.Format("Assets/Interface/MetaGame_Heist/Cards/{0}/Materials/{1}MET_{2}.mat", gfxType, string.IsNullOrEmpty(variant) ? string.Empty : variant + "/", definition.friendlyID);
 	}
 
