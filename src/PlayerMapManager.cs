@@ -145,7 +145,7 @@ public static class PlayerMapManager
 
 	public static int GetPlotResourcesForCollection(MetaPlot plot)
 	{
-		MapPlotBuildings.Info info = MapPlotBuildings.GetFromExternalID(plot.ExternalID);
+		MapPlotBuildings.Info info = (plot == null) ? null : MapPlotBuildings.GetFromExternalID(plot.ExternalID);
 		if (info == null || plot.TimeTillUpgrade.IsInTheFuture() || plot.Bust)
 		{
 			return 0;

@@ -19,8 +19,8 @@ namespace GameServer
 			b.Name = owner.Profile.Name;
 			b.XP = Count(owner, XP);
 			b.Trophies = Count(owner, Trophies);
-			b.Rewards = new string[] { Cash + ":" + Count(owner, Cash) / 10, Trophies + ":" + Count(owner, Trophies) / 10 };
-			b.Penalties = new string[] { Trophies + ":" + Count(attacker, Trophies) / 10 };
+			b.Rewards = new string[] { "commodityCash:" + Count(owner, Cash) / 10, "commodityTrophy:" + Count(owner, Trophies) / 10 };
+			b.Penalties = new string[] { "commodityTrophy:" + Count(attacker, Trophies) / 10 };
 			b.TimeStamp = Now();
 			return b;
 		}

@@ -26,7 +26,7 @@ namespace GameServer
 		public MetaCartelRank Rank = MetaCartelRank.Unknown;
 		public string[] ClientData = new string[0];
 		public string[] AnalyticData = new string[0];
-		public MetaPvPData Pvp = new MetaPvPData();
+		public MetaPvPData Pvp = new MetaPvPData { ShieldTime = new ServerTime(DateTime.UtcNow) };
 		public List<MetaPvPBattleLog> BattleLog = new List<MetaPvPBattleLog>();
 		public List<MetaStageResults> Results = new List<MetaStageResults>();
 		public Dictionary<string, MetaStage> Stages = new Dictionary<string, MetaStage>();
