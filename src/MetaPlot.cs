@@ -15,6 +15,6 @@ public class MetaPlot
 
 	public bool IsBuilding()
 	{
-		return ExternalID != 0;
+		return ExternalID != 0 && (TimeTillUpgrade == null || TimeTillUpgrade.IsInTheFuture());
 	}
 }

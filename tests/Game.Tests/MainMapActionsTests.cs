@@ -177,7 +177,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		GameObject shield = El(MenuFixture.Root("MenuScene_PVPShield"), "UI", typeof(UIRoot));
 		foreach (string slot in new[] { "Button: Slot 1", "Button: Slot 2", "Button: Slot 3" })
 		{
-			El(El(shield, slot), "TextBlock: Prompt");
+			GameObject button = El(shield, slot);
+			El(button, "TextBlock: Prompt");
+			El(button, "SystemText");
 		}
 		El(shield, "Tribute: Close Button", typeof(UIButton));
 		shield.AddComponent<ModalPVPPurchaseShieldDialog>();
@@ -190,10 +192,14 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		return MonoSingleton<MenuController>.Instance.RawLogicMode(MenuController.MenuModes.mainMenu) as MenuMode_MainMenu;
 	}
 
-	// Runs one of the map's tap handlers, as its touch dispatch does.
+	// Runs one of the map's tap handlers, as its touch dispatch does after selecting the tapped state.
 	static void Tap(MenuMode_MainMenu mainMenu, string handler, params object[] args)
 	{
-		object mapUI = typeof(MenuMode_MainMenu).GetField("mapUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mainMenu);
+		MenuMode_MainMenu.MapUI mapUI = (MenuMode_MainMenu.MapUI)typeof(MenuMode_MainMenu).GetField("mapUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mainMenu);
+		if (args.Length > 0)
+		{
+			mapUI.selectedStateIndex = (int)args[0];
+		}
 		mapUI.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(mapUI, args);
 	}
 
@@ -233,4 +239,180 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		MenuFixture.Frames(8);
 		Assert.Equal("Bank job", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
 	}
+
+	// The Mexico plot with the player's safehouse, and the level that unlocks PVP.
+	void Safehouse()
+	{
+		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
+		Me.Plots.Add(new MetaPlot { ID = 48, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
+		Assert.False(Send(pm.RequestPlotGetAll));
+		Give("18002:1000");
+	}
+
+	void Give(string reward)
+	{
+		Assert.False(Send(d => pm.DebugRequestAddReward(reward, d)));
+	}
+
+	static UIButton Button(string panel, string name)
+	{
+		return MenuFixture.Find<UIButton>(MenuFixture.Find<UIGrid>(MenuController.GetSceneRootNode(MenuMode_MainMenu.modeScene), panel).gameObject, name);
+	}
+
+	string DialogTitle()
+	{
+		return MenuFixture.Find<UITextBlock>(overlays, "TextBlock:Title").Text;
+	}
+
+	static void BackToMap()
+	{
+		MenuController.TransitionToMode(MenuController.MenuModes.mainMenu);
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.mainMenu);
+		MenuFixture.Frames(2);
+	}
+
+	static void WaitForMode(MenuController.MenuModes mode)
+	{
+		Until(() => MenuController.GetMode() == mode);
+	}
+
+	// RunUntil, telling what the frames threw when it times out.
+	static void Until(Func<bool> done)
+	{
+		try
+		{
+			MenuFixture.RunUntil(done);
+		}
+		catch (TimeoutException)
+		{
+			Assert.Fail(string.Join("\n", PlayerLoop.LoggedExceptions.Select(e => e.ToString().Split('\n')[0] + e.ToString().Split('\n')[1]).Distinct()));
+		}
+	}
+
+	[Fact]
+	public void C8_TheSafehouseOffersItsPVPActionsOnceUnlocked_AnAttackSinceLastViewedShowsTheBattleLog()
+	{
+		HomeState();
+		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
+		Me.Plots.Add(new MetaPlot { ID = 48, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
+		Assert.False(Send(pm.RequestPlotGetAll));
+		MenuMode_MainMenu mainMenu = MainMap();
+
+		// Below the PVP level the safehouse only says so.
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		Assert.Equal(TextManager.Msg("PVP_TITLE_NotPlayable"), DialogTitle());
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Text"));
+		Assert.False(Button("Grid: PVPPlayerOptions", "Button: Menu").gameObject.activeInHierarchy);
+
+		Give("18002:1000");
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		Assert.True(Button("Grid: PVPPlayerOptions", "Button: Menu").gameObject.activeInHierarchy);
+		// No build runs and a next level exists: upgrade, no cancel or finish; the other actions.
+		Assert.Equal(UIElement.VisibilityType.Visible, Button("Grid: PVPPlayerOptions", "Button: PropertyOption1").Visibility);
+		Assert.Equal(UIElement.VisibilityType.Collapsed, Button("Grid: PVPPlayerOptions", "Button: PropertyOption2").Visibility);
+		Assert.Equal(UIElement.VisibilityType.Collapsed, Button("Grid: PVPPlayerOptions", "Button: PropertyOption7").Visibility);
+		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption4"));
+		WaitForMode(MenuController.MenuModes.pvpAssignDefenders);
+		BackToMap();
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption3"));
+		WaitForMode(MenuController.MenuModes.pvpUpgradeDefences);
+
+		// The safehouse was attacked: tapping it opens the battle log instead of the panel.
+		BackToMap();
+		Me.BattleLog.Add(new MetaPvPBattleLog { TimeStamp = new ServerTime(DateTime.UtcNow.AddMinutes(-1)), RewardDelta = new[] { "commodityTrophy:3" } });
+		Assert.False(Send(pm.RequestPvPHeartBeat));
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		WaitForMode(MenuController.MenuModes.pvpBattleLog);
+		Assert.Equal(MenuMode_MainMenu.BattleLogState.None, MenuMode_MainMenu.GetPVPBattleLogState());
+	}
+
+	[Fact]
+	public void D10_ProtectBuysTheChosenShieldWithGold_NotWithoutEnoughGold()
+	{
+		HomeState();
+		Safehouse();
+		MenuMode_MainMenu mainMenu = MainMap();
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption6"));
+		ModalPVPPurchaseShieldDialog shield = ModalPVPPurchaseShieldDialog.FindDialogObject("UI");
+		Until(() => shield.gameObject.activeSelf);
+		Assert.True(shield.Showing());
+		GameObject dialog = shield.gameObject;
+		Assert.Equal("25", MenuFixture.Find<UIButton>(dialog, "Button: Slot 2").GetComponentInChildren<UISystemText>().Text);
+
+		// No gold: nothing is bought.
+		ServerTime before = Me.Pvp.ShieldTime;
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog, "Button: Slot 2"));
+		MenuFixture.Frames(10);
+		Assert.Same(before, Me.Pvp.ShieldTime);
+		Assert.True(shield.Showing());
+
+		Give("18000:30");
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog, "Button: Slot 2"));
+		MenuFixture.RunUntil(() => !shield.Showing());
+		Assert.Equal(5, pm.Gold());
+		Assert.InRange((pm.PvpData.ShieldTime.Time() - DateTime.UtcNow).TotalDays, 2.9, 3.0);
+	}
+
+	[Fact]
+	public void C9_AnEnemyBaseShowsItsOwnerAndLoot_ViewProfile_NewEnemy_AttackOnlyWithTheCash()
+	{
+		HomeState();
+		Safehouse();
+		foreach (string name in new[] { "Rival", "Other" })
+		{
+			GameServer.Player rival = new GameServer.Player();
+			rival.ID = "P-" + name;
+			rival.Profile.Name = new MetaUTF8String(name);
+			rival.Cards.Add(new MetaCard { ExternalID = GameServer.Server.Cash, InternalID = "C-" + name, Data = new[] { "1000" } });
+			server.server.Players[rival.ID] = rival;
+		}
+		MenuMode_MainMenu mainMenu = MainMap();
+		// The map asks for the bases of the PVP level.
+		Until(() => pm.PvpBases != null && pm.PvpBases.Count == 2);
+		MenuFixture.Frames(2);
+		Tap(mainMenu, "OnClickPVPEnemyBaseIcon", -2);
+		GameObject panel = Button("Grid: PVPEnemyOptions", "Button: Attack").transform.parent.gameObject;
+		Assert.Equal("Rival", MenuFixture.Find<UISystemText>(panel, "SystemText: Name").Text);
+		Assert.Equal("100", MenuFixture.Find<UITextBlock>(panel, "TextBlock: Loot Value").Text);
+		Assert.Equal("500", MenuFixture.Find<UITextBlock>(panel, "TextBlock: Attack Cost").Text);
+
+		MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: Menu"));
+		WaitForMode(MenuController.MenuModes.profileExternal);
+		Assert.Equal("Rival", pm.ProfilePeek.Name.text);
+
+		// A new enemy instead of this one.
+		BackToMap();
+		Tap(mainMenu, "OnClickPVPEnemyBaseIcon", -2);
+		// A base may be dismissed once its time stamp has passed.
+		Until(() => pm.PvpBases[0].TimeStamp.IsInThePast());
+		MenuFixture.Frames(1);
+		MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: NewEnemy"));
+		Until(() => Me.Bases.Count == 1);
+		MenuFixture.Frames(2);
+		Assert.Equal("Other", MenuFixture.Find<UISystemText>(panel, "SystemText: Name").Text);
+
+		// Without the cash nor the gold for it, no attack.
+		MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: Attack"));
+		MenuFixture.Frames(10);
+		Assert.Equal(MenuController.MenuModes.mainMenu, MenuController.GetMode());
+		Assert.Equal(0, Me.AttackingBase);
+
+		Give("18001:500");
+		string[] pvpMissions = MetaConstsManager.metaConsts.pvpMissionUIDs;
+		// The tweak's PVP mission, as a mission of the missions table.
+		MetaConstsManager.metaConsts.pvpMissionUIDs = new[] { "mission01" };
+		try
+		{
+			MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: Attack"));
+			WaitForMode(MenuController.MenuModes.jobCards);
+			Assert.Equal(Me.Bases[0].InternalID, Me.AttackingBase);
+		}
+		finally
+		{
+			MetaConstsManager.metaConsts.pvpMissionUIDs = pvpMissions;
+		}
+	}
 }
+
