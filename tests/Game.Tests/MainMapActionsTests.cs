@@ -109,6 +109,8 @@ public class MainMapActionsTests : EngineReset, IDisposable
 			"Particle Root", "TextBlock:IncomeValue", "PF_MET_Safe");
 		prefabs.prefabRewardCard = El(null, "UI Reward Card", typeof(UIGrid));
 		El(prefabs.prefabRewardCard, "TextBlock: Name");
+		prefabs.prefabOfferItemPanel = El(null, "Offer Item", typeof(UIGrid));
+		El(El(prefabs.prefabOfferItemPanel, "UI Small Reward Card", typeof(UIButton)), "Image:Card");
 		new GameObject("Underlay", typeof(Camera)).transform.parent = MenuController.GetMap3DCamera().transform;
 		GameObject arrow = new GameObject("Tutorial Arrow", typeof(ZALVATIA.TimelineController));
 		El(arrow, "Timeline Thread", typeof(ZALVATIA.TimelineThread));
@@ -173,6 +175,22 @@ public class MainMapActionsTests : EngineReset, IDisposable
 			MenuFixture.MessageDialog(o);
 			MenuFixture.Build(o, "UIRoot:TopStrip/Grid", "UIRoot:CardRewardDialog/CardHolder", "UIRoot:CardRewardDialog/Button: Close");
 			MenuFixture.Find<UIRoot>(o, "UIRoot:CardRewardDialog").gameObject.AddComponent<ModalCardRewardDialog>();
+			MenuFixture.Build(o, "UIRoot:OfferDialog/Button: Back");
+			El(MenuFixture.Find<UIRoot>(o, "UIRoot:OfferDialog").gameObject, "StackPanel:ListItems");
+			El(MenuFixture.Find<UIRoot>(o, "UIRoot:OfferDialog").gameObject, "ScrollViewer", typeof(UIScrollViewer));
+			MenuFixture.Find<UIRoot>(o, "UIRoot:OfferDialog").gameObject.AddComponent<ModalOfferDialog>();
+			GameObject tutorial = MenuFixture.Find<UIRoot>(o, "UIRoot:TutorialDialog").gameObject;
+			foreach (string part in new[] { "Grid:Root", "TextBlock: Prompt", "Grid: Button", "Grid:SpeechButtons", "Button:Dialog", "Button:Yes", "Button:No" })
+			{
+				El(tutorial, part);
+			}
+			El(tutorial, "FullScreenButton", typeof(UIButton));
+			El(tutorial, "Timeline Controller", typeof(ZALVATIA.TimelineController));
+			MenuFixture.Build(tutorial, "Grid:Input/TextBlock: Desc", "Grid:Input/Button: Action", "Grid:Input/Button: Text", "Button:Yes/TextBlock", "Button:No/TextBlock");
+			tutorial.AddComponent<TutorialDialog>();
+			// The dialogs are hidden until invoked.
+			MenuFixture.Find<UIRoot>(o, "UIRoot:CardRewardDialog").gameObject.SetActive(false);
+			MenuFixture.Find<UIRoot>(o, "UIRoot:OfferDialog").gameObject.SetActive(false);
 		});
 		GameObject shield = El(MenuFixture.Root("MenuScene_PVPShield"), "UI", typeof(UIRoot));
 		foreach (string slot in new[] { "Button: Slot 1", "Button: Slot 2", "Button: Slot 3" })
@@ -412,6 +430,96 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		finally
 		{
 			MetaConstsManager.metaConsts.pvpMissionUIDs = pvpMissions;
+		}
+	}
+
+	[Fact]
+	public void C10_TheConstantRewardIsClaimedWhenReadyWithItsCards_BeforeThatItCountsDown()
+	{
+		HomeState();
+		Give("18009:1");
+		MainMap();
+		GameObject reward = MenuFixture.Find<UIGrid>(MenuController.GetSceneRootNode(MenuMode_MainMenu.modeScene), "Grid: ConstantReward").gameObject;
+		Assert.Equal(UIElement.VisibilityType.Visible, reward.GetComponent<UIGrid>().Visibility);
+		int cash = pm.Cash();
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(reward, "Button: ConstantReward"));
+		ModalCardRewardDialog cards = ModalCardRewardDialog.FindDialogObject("UIRoot:CardRewardDialog");
+		Until(() => cards.gameObject.activeSelf && cards.Showing());
+		Assert.True(pm.Cash() > cash);
+		Assert.NotEmpty(Helper.FetchChildList(MenuFixture.Find<Transform>(cards.gameObject, "CardHolder")));
+		MenuFixture.Click(MenuFixture.Find<UIButton>(cards.gameObject, "Button: Close"));
+		Until(() => !MonoSingletonAuto<ConstantRewardManager>.Instance.RewardAvailable(1));
+
+		// The next one is not ready: its countdown.
+		MenuFixture.Frames(10);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(reward, "Button: ConstantReward"));
+		Assert.Equal(TextManager.Msg("DLG_TITLE_ConstantReward"), DialogTitle());
+		ModalDialog dialog = ModalDialog.FindDialogObject("UIRoot:Dialog");
+		MenuFixture.Frames(2);
+		Assert.True(dialog.Showing());
+		// It closes itself once the reward is ready.
+		Me.Profile.ConstantRewardTime = GameServer.Server.Now();
+		Assert.False(Send(pm.RequestProfile));
+		Until(() => !dialog.Showing());
+	}
+
+	[Fact]
+	public void C11_ATimedOfferShowsItsButtonWithTheTimeLeftAndTheButtonPresentsIt()
+	{
+		HomeState();
+		new GameObject("SmartIAPAgent").AddComponent<SmartIAPAgent>().consumableProductSkus = new[] { "starterpack", "healthpack" };
+		MonoSingletonAuto<PurchaseManager>.Instance.StartReceiptQueues();
+		Until(() => MonoSingletonAuto<PurchaseManager>.Instance.ProcessingReceipts);
+		OfferManager offers = MonoSingletonAuto<OfferManager>.Instance;
+		offers.InitOffers();
+		MainMap();
+		GameObject offer = MenuFixture.Find<UIGrid>(MenuController.GetSceneRootNode(MenuMode_MainMenu.modeScene), "Grid: ActiveOffer").gameObject;
+		MenuFixture.Frames(4);
+		Assert.Equal(UIElement.VisibilityType.Hidden, offer.GetComponent<UIGrid>().Visibility);
+
+		// A level up: the starter pack is offered on the map, then stays on its button for its time.
+		Give("18002:100");
+		offers.OnTriggerPointEvent(OfferManager.triggerPointEventID_LevelUpPlayer);
+		BackToMap();
+		ModalOfferDialog dialog = MenuFixture.Find<ModalOfferDialog>(overlays, "UIRoot:OfferDialog");
+		Until(() => dialog.gameObject.activeSelf && dialog.Showing());
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Back"));
+		Until(() => offer.GetComponent<UIGrid>().Visibility == UIElement.VisibilityType.Visible);
+		Assert.Matches(@"^\d\d:\d\d:\d\d$", MenuFixture.Find<UITextBlock>(offer, "TextBlock").Text);
+		Assert.False(dialog.Showing());
+
+		MenuFixture.Click(MenuFixture.Find<UIButton>(offer, "Button: ActiveOffer"));
+		Until(() => dialog.Showing());
+	}
+
+	[Fact]
+	public void C12_TheCinemaIsClosedWithoutAnAd_ThePrintFactoryOpensTheDailyLoginOnlyOnceActive()
+	{
+		HomeState();
+		MenuMode_MainMenu mainMenu = MainMap();
+		Tap(mainMenu, "OnClickCinemaIcon");
+		Assert.Equal(TextManager.Msg("CINEMA_ClosedPrompt_Title"), DialogTitle());
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Text"));
+
+		Tap(mainMenu, "OnClickPrintFactoryIcon");
+		Assert.True(TutorialDialog.IsActive());
+		Assert.Equal(MenuController.MenuModes.mainMenu, MenuController.GetMode());
+
+		// Shown on this platform, with some progress, a day after the first login: open.
+		bool shown = MetaConstsManager.metaConsts.showPrintFactory_Android;
+		MetaConstsManager.metaConsts.showPrintFactory_Android = true;
+		try
+		{
+			Give("18009:1");
+			Me.Profile.FirstLogin = new ServerTime(DateTime.UtcNow.AddDays(-1));
+			Assert.False(Send(pm.RequestProfile));
+			Tap(mainMenu, "OnClickPrintFactoryIcon");
+			WaitForMode(MenuController.MenuModes.dailyLogin);
+		}
+		finally
+		{
+			MetaConstsManager.metaConsts.showPrintFactory_Android = shown;
 		}
 	}
 }
