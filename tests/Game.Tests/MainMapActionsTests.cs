@@ -221,50 +221,13 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		mapUI.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(mapUI, args);
 	}
 
-	// The player owns the home state with a built safe house, so the map is set up.
-	void HomeState()
+	// A plot of the player with a built safe house: on state 0 the home state (the map is set up),
+	// on 48 the PVP safehouse.
+	void Plot(int id)
 	{
 		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
-		Me.Plots.Add(new MetaPlot { ID = 0, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
+		Me.Plots.Add(new MetaPlot { ID = id, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
 		Assert.False(Send(pm.RequestPlotGetAll));
-	}
-
-	[Fact]
-	public void C7_TheArmouredCarStartsTheLeastPlayedOfItsMissionsAndAJobOpensItsOwn()
-	{
-		HomeState();
-		MenuMode_MainMenu mainMenu = MainMap();
-		string[] carMissions = MetaConstsManager.metaConsts.armouredCarMissionUIDs;
-		// The tweak's armoured car missions, as missions of the missions table.
-		MetaConstsManager.metaConsts.armouredCarMissionUIDs = new[] { "mission01", "mission02" };
-		try
-		{
-			MonoSingletonAuto<MissionManager>.Instance.LocalMissionStats().RecordPlay("mission01", true);
-			Tap(mainMenu, "OnClickArmouredCar");
-			MenuFixture.RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.jobs);
-			Assert.Equal("mission02", MissionManager.ActiveUIMissionData.UID());
-			Assert.Equal("Casino job", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
-			Assert.True(MonoSingleton<MenuController>.Instance.JobCardsUIEnabled);
-		}
-		finally
-		{
-			MetaConstsManager.metaConsts.armouredCarMissionUIDs = carMissions;
-		}
-
-		// A job of the job lists opens the same way.
-		MenuMode_MainMenu.ShowMissionDialog_Async(MonoSingletonAuto<MissionManager>.Instance.Mission("mission01"));
-		MenuFixture.RunUntil(() => MissionManager.ActiveUIMissionData.UID() == "mission01");
-		MenuFixture.Frames(8);
-		Assert.Equal("Bank job", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
-	}
-
-	// The Mexico plot with the player's safehouse, and the level that unlocks PVP.
-	void Safehouse()
-	{
-		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
-		Me.Plots.Add(new MetaPlot { ID = 48, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
-		Assert.False(Send(pm.RequestPlotGetAll));
-		Give("18002:1000");
 	}
 
 	void Give(string reward)
@@ -308,12 +271,39 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void C7_TheArmouredCarStartsTheLeastPlayedOfItsMissionsAndAJobOpensItsOwn()
+	{
+		Plot(0);
+		MenuMode_MainMenu mainMenu = MainMap();
+		string[] carMissions = MetaConstsManager.metaConsts.armouredCarMissionUIDs;
+		// The tweak's armoured car missions, as missions of the missions table.
+		MetaConstsManager.metaConsts.armouredCarMissionUIDs = new[] { "mission01", "mission02" };
+		try
+		{
+			MonoSingletonAuto<MissionManager>.Instance.LocalMissionStats().RecordPlay("mission01", true);
+			Tap(mainMenu, "OnClickArmouredCar");
+			WaitForMode(MenuController.MenuModes.jobs);
+			Assert.Equal("mission02", MissionManager.ActiveUIMissionData.UID());
+			Assert.Equal("Casino job", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
+			Assert.True(MonoSingleton<MenuController>.Instance.JobCardsUIEnabled);
+		}
+		finally
+		{
+			MetaConstsManager.metaConsts.armouredCarMissionUIDs = carMissions;
+		}
+
+		// A job of the job lists opens the same way.
+		MenuMode_MainMenu.ShowMissionDialog_Async(MonoSingletonAuto<MissionManager>.Instance.Mission("mission01"));
+		MenuFixture.RunUntil(() => MissionManager.ActiveUIMissionData.UID() == "mission01");
+		MenuFixture.Frames(8);
+		Assert.Equal("Bank job", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
+	}
+
+	[Fact]
 	public void C8_TheSafehouseOffersItsPVPActionsOnceUnlocked_AnAttackSinceLastViewedShowsTheBattleLog()
 	{
-		HomeState();
-		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
-		Me.Plots.Add(new MetaPlot { ID = 48, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
-		Assert.False(Send(pm.RequestPlotGetAll));
+		Plot(0);
+		Plot(48);
 		MenuMode_MainMenu mainMenu = MainMap();
 
 		// Below the PVP level the safehouse only says so.
@@ -348,8 +338,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	[Fact]
 	public void D10_ProtectBuysTheChosenShieldWithGold_NotWithoutEnoughGold()
 	{
-		HomeState();
-		Safehouse();
+		Plot(0);
+		Plot(48);
+		Give("18002:1000");
 		MenuMode_MainMenu mainMenu = MainMap();
 		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
 		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption6"));
@@ -376,8 +367,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	[Fact]
 	public void C9_AnEnemyBaseShowsItsOwnerAndLoot_ViewProfile_NewEnemy_AttackOnlyWithTheCash()
 	{
-		HomeState();
-		Safehouse();
+		Plot(0);
+		Plot(48);
+		Give("18002:1000");
 		foreach (string name in new[] { "Rival", "Other" })
 		{
 			GameServer.Player rival = new GameServer.Player();
@@ -436,7 +428,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	[Fact]
 	public void C10_TheConstantRewardIsClaimedWhenReadyWithItsCards_BeforeThatItCountsDown()
 	{
-		HomeState();
+		Plot(0);
 		Give("18009:1");
 		MainMap();
 		GameObject reward = MenuFixture.Find<UIGrid>(MenuController.GetSceneRootNode(MenuMode_MainMenu.modeScene), "Grid: ConstantReward").gameObject;
@@ -467,7 +459,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	[Fact]
 	public void C11_ATimedOfferShowsItsButtonWithTheTimeLeftAndTheButtonPresentsIt()
 	{
-		HomeState();
+		Plot(0);
 		new GameObject("SmartIAPAgent").AddComponent<SmartIAPAgent>().consumableProductSkus = new[] { "starterpack", "healthpack" };
 		MonoSingletonAuto<PurchaseManager>.Instance.StartReceiptQueues();
 		Until(() => MonoSingletonAuto<PurchaseManager>.Instance.ProcessingReceipts);
@@ -496,7 +488,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	[Fact]
 	public void C12_TheCinemaIsClosedWithoutAnAd_ThePrintFactoryOpensTheDailyLoginOnlyOnceActive()
 	{
-		HomeState();
+		Plot(0);
 		MenuMode_MainMenu mainMenu = MainMap();
 		Tap(mainMenu, "OnClickCinemaIcon");
 		Assert.Equal(TextManager.Msg("CINEMA_ClosedPrompt_Title"), DialogTitle());
