@@ -102,6 +102,7 @@ namespace GameServer
 				throw new InvalidOperationException("plot " + plot.ID + " is not building");
 			}
 			plot.ExternalID = (RowInt(plot.ExternalID, "level") > 1) ? plot.ExternalID - 1 : 0;
+			plot.TimeTillUpgrade = Now();
 			plot.RewardTaken = true;
 			SendPlot(c, plot);
 		}

@@ -300,10 +300,13 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C8_TheSafehouseOffersItsPVPActionsOnceUnlocked_AnAttackSinceLastViewedShowsTheBattleLog()
+	public void C8_TheSafehouseOffersItsPVPActionsOnceUnlocked_CancelsABuild_AnAttackSinceLastViewedShowsTheBattleLog()
 	{
 		Plot(0);
-		Plot(48);
+		// The safehouse being upgraded to its second level.
+		ServerTime now = new ServerTime(DateTime.UtcNow);
+		Me.Plots.Add(new MetaPlot { ID = 48, ExternalID = 30002, TimeStartedUpgrade = now, TimeTillUpgrade = new ServerTime(DateTime.UtcNow.AddHours(1)) });
+		Assert.False(Send(pm.RequestPlotGetAll));
 		MenuMode_MainMenu mainMenu = MainMap();
 
 		// Below the PVP level the safehouse only says so.
@@ -315,10 +318,6 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Give("18002:1000");
 		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
 		Assert.True(Button("Grid: PVPPlayerOptions", "Button: Menu").gameObject.activeInHierarchy);
-		// No build runs and a next level exists: upgrade, no cancel or finish; the other actions.
-		Assert.Equal(UIElement.VisibilityType.Visible, Button("Grid: PVPPlayerOptions", "Button: PropertyOption1").Visibility);
-		Assert.Equal(UIElement.VisibilityType.Collapsed, Button("Grid: PVPPlayerOptions", "Button: PropertyOption2").Visibility);
-		Assert.Equal(UIElement.VisibilityType.Collapsed, Button("Grid: PVPPlayerOptions", "Button: PropertyOption7").Visibility);
 		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption4"));
 		WaitForMode(MenuController.MenuModes.pvpAssignDefenders);
 		BackToMap();
@@ -326,8 +325,23 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption3"));
 		WaitForMode(MenuController.MenuModes.pvpUpgradeDefences);
 
-		// The safehouse was attacked: tapping it opens the battle log instead of the panel.
+		// While the upgrade runs: cancel or finish it; cancelling asks first, then the server takes the level back.
 		BackToMap();
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		Assert.Equal(UIElement.VisibilityType.Visible, Button("Grid: PVPPlayerOptions", "Button: PropertyOption2").Visibility);
+		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption1"));
+		Assert.Equal(TextManager.Msg("MAPOPTIONS_Cancel_Title"), DialogTitle());
+		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Text"));
+		Until(() => PlayerMapManager.GetPlotData(48).ExternalID == 30001 && PlayerMapManager.GetPlotData(48).TimeTillUpgrade.IsInThePast());
+		Assert.False(Button("Grid: PVPPlayerOptions", "Button: Menu").gameObject.activeInHierarchy);
+		// No build runs and a next level exists: upgrade, no cancel or finish.
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		Assert.Equal(UIElement.VisibilityType.Visible, Button("Grid: PVPPlayerOptions", "Button: PropertyOption1").Visibility);
+		Assert.Equal(UIElement.VisibilityType.Collapsed, Button("Grid: PVPPlayerOptions", "Button: PropertyOption2").Visibility);
+		Assert.Equal(UIElement.VisibilityType.Collapsed, Button("Grid: PVPPlayerOptions", "Button: PropertyOption7").Visibility);
+
+		// The safehouse was attacked: tapping it opens the battle log instead of the panel.
+		mainMenu.CloseLists();
 		Me.BattleLog.Add(new MetaPvPBattleLog { TimeStamp = new ServerTime(DateTime.UtcNow.AddMinutes(-1)), RewardDelta = new[] { "commodityTrophy:3" } });
 		Assert.False(Send(pm.RequestPvPHeartBeat));
 		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
