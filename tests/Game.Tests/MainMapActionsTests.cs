@@ -414,8 +414,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		MenuFixture.Frames(1);
 		MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: NewEnemy"));
 		Until(() => Me.Bases.Count == 1);
-		MenuFixture.Frames(2);
-		Assert.Equal("Other", MenuFixture.Find<UISystemText>(panel, "SystemText: Name").Text);
+		Until(() => MenuFixture.Find<UISystemText>(panel, "SystemText: Name").Text == "Other");
 
 		// Without the cash nor the gold for it, no attack.
 		MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: Attack"));
