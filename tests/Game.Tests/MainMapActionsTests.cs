@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -463,6 +464,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		ModalDialog dialog = ModalDialog.FindDialogObject("UIRoot:Dialog");
 		MenuFixture.Frames(2);
 		Assert.True(dialog.Showing());
+		Assert.Equal(TextManager.Msg("DLG_BODY_ConstantReward").Replace("<REWARDTIME>", string.Empty), Regex.Replace(MenuFixture.Find<UITextBlock>(overlays, "TextBlock:Prompt").Text, @"\d\d:\d\d:\d\d(\.\d+)?", string.Empty));
 		// It closes itself once the reward is ready.
 		Me.Profile.ConstantRewardTime = GameServer.Server.Now();
 		Assert.False(Send(pm.RequestProfile));

@@ -17,10 +17,10 @@ public class TextAndLanguageTests : EngineReset
 	public void TokensAreReplacedByTheirDelegates()
 	{
 		string askedKey = null;
-		TextManager.RegisterTokenDelegate("<OPENMINUTES>", (token, key) => { askedKey = key; return "5"; });
+		TextManager.RegisterTokenDelegate("<LEVEL>", (token, key) => { askedKey = key; return "5"; });
 
-		Assert.Equal("Your next free reward opens in 5 minutes.", TextManager.TokenisedMsg("DLG_BODY_ConstantReward"));
-		Assert.Equal("DLG_BODY_ConstantReward", askedKey);
+		Assert.Equal("Not playable 5", TextManager.TokenisedMsg("CANADA_BODY_NotPlayable"));
+		Assert.Equal("CANADA_BODY_NotPlayable", askedKey);
 		Assert.Equal("Change language?", TextManager.TokenisedMsg("LANGUAGE_Change_Prompt"));
 	}
 
