@@ -110,25 +110,6 @@ public class LevelAssetTests : EngineReset
 		return player;
 	}
 
-	// An enemy as a level holds one: health and a body collider (layer 9) that takes damage.
-	static Health Enemy(Vector3 position)
-	{
-		GameObject go = new GameObject("Grunt", typeof(Animator));
-		go.transform.position = position;
-		Health health = go.AddComponent<Health>();
-		health.SetFullHealth(100f, 100f);
-		GameObject body = MenuFixture.Add(go, "Body");
-		body.transform.localPosition = new Vector3(0f, 1f, 0f);
-		body.layer = 9;
-		body.AddComponent<BoxCollider>();
-		body.AddComponent<DamageHandlerCarrier>().damageHandler = new DamageHandler { damageString = "BASE%100" };
-		body.AddComponent<CharacterBoneCollider>();
-		EnemyBaseController enemy = go.AddComponent<EnemyBaseController>();
-		enemy.healthComponent = health;
-		enemy.anim = go.GetComponent<Animator>();
-		return health;
-	}
-
 	// The debug options object of the scene sets the forced aim: the point that the right button fixes is
 	// where the player's shots go while the touch aims elsewhere (without it, they go where the touch is).
 	[Fact]
@@ -137,7 +118,7 @@ public class LevelAssetTests : EngineReset
 		using (new MenuFixture.Server())
 		{
 			Player player = PlayerInCover();
-			Health enemy = Enemy(new Vector3(0f, 0f, 10f));
+			Health enemy = PlayerControlTests.Enemy("Grunt", new Vector3(0f, 0f, 10f)).healthComponent;
 			HUD_DebugOptions.Instance.forceAimMode = true;
 			Vector3 centre = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
 			Input.SetMousePosition(centre);

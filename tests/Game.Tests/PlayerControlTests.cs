@@ -129,7 +129,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 	}
 
 	// An enemy as a level holds one: health and a body collider (layer 9) with its damage receiver.
-	static EnemyBaseController Enemy(string name, Vector3 position)
+	internal static EnemyBaseController Enemy(string name, Vector3 position)
 	{
 		GameObject go = new GameObject(name, typeof(Animator));
 		go.transform.position = position;
