@@ -24,7 +24,8 @@ public class ChatCartelManager : MonoSingletonAuto<ChatCartelManager>
 		{
 			if (!error)
 			{
-				hasPending = profileManager.cartelChat.chatHash != hashBefore;
+				// the first poll only learns the chat's state
+				hasPending = hashBefore != null && profileManager.cartelChat.chatHash != hashBefore;
 			}
 		});
 	}

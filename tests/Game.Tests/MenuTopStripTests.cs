@@ -5,7 +5,7 @@ using Xunit;
 using MenuModes = MenuController.MenuModes;
 
 /// <summary>
-/// B2/B3 the top strip over a screen, D6/D7 its health and rank dialogs, C25 no mode: the player
+/// B2/B3 the top strip over a screen, G17 its chat badge, D6/D7 its health and rank dialogs, C25 no mode: the player
 /// logged in to the game server stand-in.
 /// </summary>
 public class MenuTopStripTests : EngineReset, IDisposable
@@ -34,7 +34,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 				"Image: Token Currency", "Image: Trophy Currency", "TextBlock: Soft Currency", "TextBlock: Hard Currency", "TextBlock: Token Currency",
 				"TextBlock: Trophy Currency", "Grid: Soft Currency Progress/Value/Border", "Grid: TokensAndTrophies", "Button: Back", "Button: Buy Hard Currency",
 				"Button: Chat", "Button: Hard Currency", "Button: Health", "Button: Level", "Button: Soft Currency", "Button: Token Currency",
-				"Button: Trophy Currency", "Grid: Chat NIcon");
+				"Button: Trophy Currency", "Grid: Chat NIcon/TextBlock");
 			foreach (string currency in new[] { "Hard", "Soft", "Token", "Trophy" })
 			{
 				MenuFixture.Find<UIButton>(root, "Button: " + currency + " Currency").gameObject.AddComponent<ZALVATIA.TimelineController>();
@@ -79,6 +79,30 @@ public class MenuTopStripTests : EngineReset, IDisposable
 		Assert.NotEqual((gold + 40).ToString(), Text(strip, "TextBlock: Hard Currency"));
 		MenuFixture.Frames(120);
 		Assert.Equal((gold + 40).ToString(), Text(strip, "TextBlock: Hard Currency"));
+	}
+
+	[Fact]
+	public void G17_TheChatBadgeShowsWhenTheCartelChatHasChangedSinceTheLastPoll()
+	{
+		ModalTopStripDialog strip = Strip();
+		GameObject badge = MenuFixture.Find<UIGrid>(strip.gameObject, "Grid: Chat NIcon").gameObject;
+		int interval = MetaConstsManager.metaConsts.chatCartelMessagesRefreshInterval;
+		MetaConstsManager.metaConsts.chatCartelMessagesRefreshInterval = 0;
+		try
+		{
+			MenuController.TransitionToMode(MenuModes.legal);
+			MenuFixture.Frames(10);
+			Assert.False(badge.activeSelf);
+
+			// another member writes in the cartel's chat: a poll brings it
+			GameServer.Cartel cartel = server.server.Cartels[(string)ProfileManager.Instance.GetProfile().CartelUID];
+			cartel.Chat.Lines.Add(new GameServer.ChatLine { Message = new MetaChatMessage { InternalID = "T1" }, Texts = new[] { "hello" }, Time = new ServerTime(DateTime.UtcNow) });
+			MenuFixture.RunUntil(() => badge.activeSelf);
+		}
+		finally
+		{
+			MetaConstsManager.metaConsts.chatCartelMessagesRefreshInterval = interval;
+		}
 	}
 
 	[Fact]
