@@ -86,17 +86,20 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	{
 		ModalTopStripDialog strip = Strip();
 		GameObject badge = MenuFixture.Find<UIGrid>(strip.gameObject, "Grid: Chat NIcon").gameObject;
+		MenuController.TransitionToMode(MenuModes.legal);
+		// the first poll learns the empty chat: no badge
+		MenuFixture.RunUntil(() => ProfileManager.Instance.cartelChat.chatHash != null);
+		MenuFixture.Frames(2);
+		Assert.False(badge.activeSelf);
+
+		// another member writes in the cartel's chat (no poll is due for its interval, so none is under way):
+		// the next poll brings it
+		GameServer.Cartel cartel = server.server.Cartels[(string)ProfileManager.Instance.GetProfile().CartelUID];
+		cartel.Chat.Lines.Add(new GameServer.ChatLine { Message = new MetaChatMessage { InternalID = "T1" }, Texts = new[] { "hello" }, Time = new ServerTime(DateTime.UtcNow) });
 		int interval = MetaConstsManager.metaConsts.chatCartelMessagesRefreshInterval;
 		MetaConstsManager.metaConsts.chatCartelMessagesRefreshInterval = 0;
 		try
 		{
-			MenuController.TransitionToMode(MenuModes.legal);
-			MenuFixture.Frames(10);
-			Assert.False(badge.activeSelf);
-
-			// another member writes in the cartel's chat: a poll brings it
-			GameServer.Cartel cartel = server.server.Cartels[(string)ProfileManager.Instance.GetProfile().CartelUID];
-			cartel.Chat.Lines.Add(new GameServer.ChatLine { Message = new MetaChatMessage { InternalID = "T1" }, Texts = new[] { "hello" }, Time = new ServerTime(DateTime.UtcNow) });
 			MenuFixture.RunUntil(() => badge.activeSelf);
 		}
 		finally
