@@ -495,6 +495,9 @@ public class CardScreensTests : EngineReset, IDisposable
 		GameObject overlays = Menu(MenuMode_WeaponNew.modeScene);
 		GameObject scene = WeaponScene();
 		Tab(overlays, "Weapons");
+		// the screen fits each owned part of a type the pistol has none of, through the server: the requests go in
+		// turn, so they are answered once a later one is
+		Assert.False(MenuFixture.Server.Send(pm.RequestServerTime));
 
 		// The player's pistol, common; next shows the shotgun, previous the pistol again.
 		Assert.Equal(MenuModes.weapon, MenuController.GetMode());
