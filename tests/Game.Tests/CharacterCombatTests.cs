@@ -70,11 +70,11 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	// A shot as a projectile resolves it: the engine's raycast along the shot, and "Hit" sent to the
-	// nearest collider that it meets.
-	static bool Shoot(Vector3 from, Vector3 direction, HitInfo hitInfo)
+	// nearest collider that it meets on the layer (the enemies' unless another is given).
+	internal static bool Shoot(Vector3 from, Vector3 direction, HitInfo hitInfo, int layer = 9)
 	{
 		RaycastHit hit;
-		if (!Physics.Raycast(from, direction, out hit, 100f, 1 << 9))
+		if (!Physics.Raycast(from, direction, out hit, 100f, 1 << layer))
 		{
 			return false;
 		}

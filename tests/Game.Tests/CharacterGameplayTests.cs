@@ -140,14 +140,20 @@ public class CharacterGameplayTests : EngineReset
 		return WeaponDatabase.CreateWeaponInstance(1103);
 	}
 
-	// A weapon as WeaponManager binds one, with the projectile set of the level's weapon resources.
-	static WeaponProjectile Gun(Weapon.OwnerType owner, Vector3 position, GameObject bullet)
+	// The level's weapon resources: a projectile set whose player projectile is the bullet (kept inactive, as a prefab).
+	internal static ProjectileSet WeaponResources(GameObject bullet)
 	{
 		bullet.SetActive(false);
 		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
 		set.playerHumanProjectiles.normalProjectile = bullet;
-		set.enemyProjectiles.normalProjectile = bullet;
 		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
+		return set;
+	}
+
+	// A weapon as WeaponManager binds one, with the projectile set of the level's weapon resources.
+	static WeaponProjectile Gun(Weapon.OwnerType owner, Vector3 position, GameObject bullet)
+	{
+		WeaponResources(bullet).enemyProjectiles.normalProjectile = bullet;
 		GameObject weaponObject = new GameObject("Weapon");
 		weaponObject.transform.position = position;
 		WeaponProjectile weapon = weaponObject.AddComponent<WeaponProjectile>();

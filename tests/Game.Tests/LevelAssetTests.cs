@@ -65,23 +65,14 @@ public class LevelAssetTests : EngineReset
 	// cover point and the player, which the level's loading gives its body and weapon.
 	static Player PlayerInCover()
 	{
-		GameObject rig = new GameObject("Rig", typeof(Animator));
-		GameObject root = MenuFixture.Add(rig, "Root");
-		MenuFixture.Add(root, "Head").transform.localPosition = new Vector3(0f, 1.6f, 0f);
-		MenuFixture.Add(root, "L_Foot");
-		MenuFixture.Add<SkinnedMeshRenderer>(rig, "Mesh");
-		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRM/PLRM_Default.prefab"), rig);
+		PlayerTests.BodyRig(PlayerTests.MaleRig);
 		WeaponDatabase.LoadData();
 		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
 		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
 		GameObject camera = new GameObject("Main Camera", typeof(Camera));
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 1f, -2f);
-		GameObject bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
-		bullet.SetActive(false);
-		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
-		set.playerHumanProjectiles.normalProjectile = bullet;
-		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
+		CharacterGameplayTests.WeaponResources(new GameObject("Bullet", typeof(PoolObject), typeof(Projectile)));
 		Player player = null;
 		EnterAndPlay("mission01", delegate { }, level =>
 		{

@@ -74,7 +74,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 	// What the game's scenes hold around a level: the flow controller (its shell not started), the
 	// level list, the HUD with the mission reminder, skill button and mission-complete sequence, and
 	// the loading screen (its UI not made, so it stays inactive).
-	static void MakeGameScenes()
+	internal static void MakeGameScenes()
 	{
 		GameObject flow = new GameObject("GameFlowController");
 		flow.AddComponent<GameFlowController>().enabled = false;

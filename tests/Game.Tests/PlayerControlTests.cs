@@ -44,13 +44,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 		Assert.False(MenuFixture.Server.Send(mission.EnumerateStages));
 		Assert.False(MenuFixture.Server.Send(d => missions.RequestEnterMission(mission.UID(), mission.SelectedStage(), d)));
 		Assert.False(MenuFixture.Server.Send(d => missions.RequestProceedMission(mission.UID(), mission.SelectedStage(), false, 0, d)));
-		GameObject rig = new GameObject("Rig", typeof(Animator));
-		GameObject root = MenuFixture.Add(rig, "Root");
-		MenuFixture.Add(root, "Head").transform.localPosition = new Vector3(0f, 1.6f, 0f);
-		MenuFixture.Add(root, "L_Foot");
-		MenuFixture.Add<SkinnedMeshRenderer>(rig, "Mesh");
-		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRM/PLRM_Default.prefab"), rig);
-		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset("Assets/Rigs/Players/PLRF/PLRF_Default.prefab"), rig);
+		PlayerTests.BodyRig(PlayerTests.MaleRig, PlayerTests.FemaleRig);
 		WeaponDatabase.LoadData();
 		EnemyManager.Instance.LoadData();
 		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null && EnemyManager.Instance.EnemyDeck("grunt") != null);
@@ -65,11 +59,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 1f, -2f);
 		GameObject bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
-		bullet.SetActive(false);
-		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
-		set.playerHumanProjectiles.normalProjectile = bullet;
-		set.enemyProjectiles.normalProjectile = bullet;
-		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
+		CharacterGameplayTests.WeaponResources(bullet).enemyProjectiles.normalProjectile = bullet;
 
 		GameObject level = new GameObject("Level");
 		MenuFixture.Add(level, "AIBrainManager").AddComponent<AIBrainManager>();

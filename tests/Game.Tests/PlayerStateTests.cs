@@ -46,15 +46,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	// under both rig paths, and a mesh for each part that a new profile's body wears.
 	static void Assets()
 	{
-		GameObject rig = new GameObject("Rig");
-		rig.AddComponent<Animator>();
-		GameObject root = new GameObject("Root");
-		root.transform.parent = rig.transform;
-		new GameObject("Head").transform.parent = root.transform;
-		new GameObject("L_Foot").transform.parent = root.transform;
-		new GameObject("Mesh").AddComponent<SkinnedMeshRenderer>().transform.parent = rig.transform;
-		Asset("Assets/Rigs/Players/PLRM/PLRM_Default.prefab", rig);
-		Asset("Assets/Rigs/Players/PLRF/PLRF_Default.prefab", rig);
+		PlayerTests.BodyRig(PlayerTests.MaleRig, PlayerTests.FemaleRig);
 		foreach (string part in new string[] { "Characters/Male/Head1", "Characters/Male/Torso1", "Characters/Male/Legs1" })
 		{
 			GameObject mesh = new GameObject(part.Substring(part.LastIndexOf('/') + 1));
@@ -99,17 +91,8 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => error.HasValue);
 		Assert.False(error.Value);
 
-		new GameObject("GameFlowController").AddComponent<GameFlowController>().enabled = false;
-		new GameObject("LevelData").AddComponent<LevelData>();
-		HUDManager hud = new GameObject("HUDManager").AddComponent<HUDManager>();
-		new GameObject("HUD_TextPrompt_MissionReminder").AddComponent<HUD_3DTextBase>();
-		HUDManager.AddHUDElement(GameObject.Find("HUD_TextPrompt_MissionReminder"));
-		new GameObject("HUD_SkillButton").AddComponent<HUD_3DSkillButton>().transform.parent = hud.transform;
-		new GameObject("HUD_MissionComplete").AddComponent<HUD_3DMissionComplete>();
+		LevelFlowTests2.MakeGameScenes();
 		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
-		GameObject loading = new GameObject("LoadingScreen");
-		loading.SetActive(false);
-		new GameObject("LoadingScreenUI").AddComponent<LoadingScreen>().transform.parent = loading.transform;
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
@@ -123,11 +106,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		GameObject level = new GameObject(Application.loadedLevelName);
 		new GameObject("AIBrainManager").AddComponent<AIBrainManager>().transform.parent = level.transform;
 		new GameObject("AIAlertManager").AddComponent<AIAlertManager>().transform.parent = level.transform;
-		GameObject bullet = new GameObject("Bullet", typeof(PoolObject), typeof(Projectile));
-		bullet.SetActive(false);
-		ProjectileSet set = new GameObject("Set_AR").AddComponent<ProjectileSet>();
-		set.playerHumanProjectiles.normalProjectile = bullet;
-		new GameObject("WeaponResources").AddComponent<WeaponResourceHolder>().projectileSetPrefabs = new[] { set.gameObject };
+		CharacterGameplayTests.WeaponResources(new GameObject("Bullet", typeof(PoolObject), typeof(Projectile)));
 		CoverPoint cover = new GameObject("CoverPoint0").AddComponent<CoverPoint>();
 		cover.transform.parent = level.transform;
 		cover.actionTrigger = new CoverPoint.ActionTrigger();
@@ -201,12 +180,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		DamageHandler attack = new DamageHandler();
 		attack.ParseAttacker("BASE=" + damage, null);
 		HitInfo hitInfo = new HitInfo { attackDamageHandler = attack };
-		RaycastHit hit;
-		Vector3 target = player.GetHeadPos();
-		Assert.True(Physics.Raycast(target + new Vector3(0f, 0f, 10f), Vector3.back, out hit, 20f, 1 << 8));
-		hitInfo.hitPoint = hit.point;
-		hitInfo.receivingCollider = hit.collider;
-		hit.collider.gameObject.SendMessage("Hit", hitInfo, SendMessageOptions.DontRequireReceiver);
+		Assert.True(CharacterCombatTests.Shoot(player.GetHeadPos() + new Vector3(0f, 0f, 10f), Vector3.back, hitInfo, 8));
 		return hitInfo;
 	}
 

@@ -36,6 +36,23 @@ public class PlayerTests : EngineReset, IDisposable
 		done();
 	}
 
+	internal const string MaleRig = "Assets/Rigs/Players/PLRM/PLRM_Default.prefab", FemaleRig = "Assets/Rigs/Players/PLRF/PLRF_Default.prefab";
+
+	// The body rig that the asset bundles would hold under each of the given rig paths: an animator, its mesh and a
+	// root bone with the head at head height and the left foot.
+	internal static void BodyRig(params string[] paths)
+	{
+		GameObject rig = new GameObject("Rig", typeof(Animator));
+		GameObject root = MenuFixture.Add(rig, "Root");
+		MenuFixture.Add(root, "Head").transform.localPosition = new Vector3(0f, 1.6f, 0f);
+		MenuFixture.Add(root, "L_Foot");
+		MenuFixture.Add<SkinnedMeshRenderer>(rig, "Mesh");
+		foreach (string path in paths)
+		{
+			typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), rig);
+		}
+	}
+
 	// Logs in and runs Boot's card validation, which gives a new profile its body card.
 	void LogIn()
 	{
@@ -53,19 +70,7 @@ public class PlayerTests : EngineReset, IDisposable
 		bool validated = false;
 		pm.StartCoroutine(Run(MonoSingletonAuto<CharacterManager>.Instance.ValidateCards_Async(), () => validated = true));
 		RunUntil(() => validated);
-		// The body rig that the asset bundle would hold: an animator, its mesh, a root bone and a head.
-		GameObject rig = new GameObject("Rig");
-		rig.AddComponent<Animator>();
-		GameObject root = new GameObject("Root");
-		root.transform.parent = rig.transform;
-		new GameObject("Head").transform.parent = root.transform;
-		GameObject mesh = new GameObject("Mesh");
-		mesh.transform.parent = rig.transform;
-		mesh.AddComponent<SkinnedMeshRenderer>();
-		foreach (string path in new string[] { "Assets/Rigs/Players/PLRM/PLRM_Default.prefab", "Assets/Rigs/Players/PLRF/PLRF_Default.prefab" })
-		{
-			typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), rig);
-		}
+		BodyRig(MaleRig, FemaleRig);
 		// Boot's second file set: the weapon card data.
 		WeaponDatabase.LoadData();
 		RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
