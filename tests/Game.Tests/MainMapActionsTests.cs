@@ -28,8 +28,6 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	public void Dispose()
 	{
 		server.Dispose();
-		// the print factory's tutorial dialog leaves its mode in a static, which stops the map's touches
-		TutorialDialog.ForceCloseTutorialDialog();
 	}
 
 	GameServer.Player Me

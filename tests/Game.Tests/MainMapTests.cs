@@ -21,7 +21,6 @@ public class MainMapTests : EngineReset, IDisposable
 
 	public void Dispose()
 	{
-		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
 		MenuMode_MainMenu.MapUI.selectedPickHomeStateIndex = 16;
 		MenuMode_MainMenu.MapUI.selectedBuildMobBankStateIndex = 0;
 		MenuMode_MainMenu.MapUI.refreshResourceIcons = false;

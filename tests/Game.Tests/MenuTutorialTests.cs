@@ -17,9 +17,6 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	public void Dispose()
 	{
 		server.Dispose();
-		// the tutorial's mode and step are the game's statics: the next test starts with none
-		TutorialDialog.ForceCloseTutorialDialog();
-		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
 	}
 
 	// The overlays' tutorial dialog with the parts it binds.
