@@ -10,6 +10,8 @@ public class ItemManager : MonoSingletonAuto<ItemManager>
 	List<CommodityCardDefinition> commodityCardDefs = new List<CommodityCardDefinition>();
 	List<PropertyCardDefinition> propertyCardDefs = new List<PropertyCardDefinition>();
 	List<AccessCardDefinition> accessCardDefs = new List<AccessCardDefinition>();
+	List<PVPStageCardDefinition> pvpStageCardDefs = new List<PVPStageCardDefinition>();
+	List<PVPDefenderCardDefinition> pvpDefenderCardDefs = new List<PVPDefenderCardDefinition>();
 
     public void Awake()
     {
@@ -71,6 +73,36 @@ public class ItemManager : MonoSingletonAuto<ItemManager>
 			{
 				accessCardDefs = ZalleLix.ToObject<List<AccessCardDefinition>>(data, ZalleLix.JsonLib.FastJson);
 				MonoSingletonAuto<CardDefinitionManager>.Instance.RegisterCardDefinitions(accessCardDefs.Cast<CardDefinition>(), typeof(AccessCardDefinition), typeof(AccessCard));
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+
+			return true;
+		});
+
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistPVPStageCards.JSON", (data) =>
+		{
+			try
+			{
+				pvpStageCardDefs = ZalleLix.ToObject<List<PVPStageCardDefinition>>(data, ZalleLix.JsonLib.FastJson);
+				MonoSingletonAuto<CardDefinitionManager>.Instance.RegisterCardDefinitions(pvpStageCardDefs.Cast<CardDefinition>(), typeof(PVPStageCardDefinition), typeof(PVPStageCard));
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+
+			return true;
+		});
+
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistPVPDefenderCards.JSON", (data) =>
+		{
+			try
+			{
+				pvpDefenderCardDefs = ZalleLix.ToObject<List<PVPDefenderCardDefinition>>(data, ZalleLix.JsonLib.FastJson);
+				MonoSingletonAuto<CardDefinitionManager>.Instance.RegisterCardDefinitions(pvpDefenderCardDefs.Cast<CardDefinition>(), typeof(PVPDefenderCardDefinition), typeof(PVPDefenderCard));
 			}
 			catch (Exception)
 			{

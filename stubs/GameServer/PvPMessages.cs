@@ -1,9 +1,12 @@
 // Stand-in for the game's server: PvP (the bases a player may attack, which are other players',
-// attacks and their battle logs, defenders on stage cards, shields) and the leaderboards and leagues.
+// attacks and their battle logs, the player's own stage and defender cards and the defenders on the
+// stages, shields) and the leaderboards and leagues.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using LitJson;
 
 namespace GameServer
 {
@@ -35,9 +38,53 @@ namespace GameServer
 			return b;
 		}
 
+		JsonData PvPDataFile(string name)
+		{
+			return JsonMapper.ToObject(File.ReadAllText(Path.Combine(DataFolder, name)));
+		}
+
+		// a card of HeistPVPStageCards.JSON: its external id less its level (as the client's PvPGetBaseFriendly takes it) is a stage's
+		bool IsPvPStage(MetaCard card)
+		{
+			foreach (JsonData row in PvPDataFile("HeistPVPStageCards.JSON"))
+			{
+				if ((int)row["externalID"] == card.ExternalID - card.ExternalID % 100)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		static string[] EmptyStage()
+		{
+			return new string[] { Json.Write(new MetaPvPDataStruct()), string.Empty, string.Empty, string.Empty };
+		}
+
+		// the player's own base, at its first heartbeat: the first level (a whole hundred) of each stage and the tweak's default defenders
+		void DealPvPBase(Call c)
+		{
+			if (c.Player.Cards.Any(IsPvPStage))
+			{
+				return;
+			}
+			foreach (JsonData row in PvPDataFile("HeistPVPStageCards.JSON"))
+			{
+				if ((int)row["externalID"] % 100 == 0)
+				{
+					GiveCard(c, (int)row["externalID"], EmptyStage());
+				}
+			}
+			foreach (int defender in Tweak.pvpDefaultDefenderIDs ?? new int[0])
+			{
+				GiveCard(c, defender, null);
+			}
+		}
+
 		// the bases on offer (one of each other player's not offered yet), the shield and the battle log
 		void PvPHeartBeat(Call c)
 		{
+			DealPvPBase(c);
 			foreach (Player other in Players.Values)
 			{
 				if (other != c.Player && !c.Player.Bases.Any(b => (string)b.ProfileID == other.ID))
@@ -70,12 +117,32 @@ namespace GameServer
 			c.Data(CardMessageResponseID.ResponseCard, stage);
 		}
 
+		// the client's PvPPossibleFreeSlot: pvpVIPFreeConsumables lists the defender for the stage ("stage:defender,defender")
+		bool PvPPossibleFreeSlot(MetaCard stage, MetaCard defender)
+		{
+			string stageFriendly = FriendlyIDs.First(f => f.Value == stage.ExternalID - stage.ExternalID % 100).Key;
+			string defenderFriendly = FriendlyIDs.First(f => f.Value == defender.ExternalID - defender.ExternalID % 100).Key;
+			return (Tweak.pvpVIPFreeConsumables ?? new string[0]).Any(x => x.Split(':')[0] == stageFriendly && x.Split(':')[1].Split(',').Contains(defenderFriendly));
+		}
+
 		// MIDs: stage card, then the defender cards; Ints: their counts; Strs: their order (PvPPlaceDefenders2).
 		// The stage's Data: its MetaPvPDataStruct (F: free slots used), the defenders, the counts, the order.
+		// A defender goes on free as the client's PvPDefenderIsFree counts it: the VIP level's freePvPConsume
+		// (HeistVIP.JSON) less the free slots that the other stages use.
 		void PvPPlaceDefenders(Call c)
 		{
 			MetaCard stage = FindCard(c.Player, c.Request.MID(0));
 			MetaPvPDataStruct data = new MetaPvPDataStruct();
+			int vipTokens = Count(c.Player, VIPToken);
+			int freeSlots = PvPDataFile("HeistVIP.JSON").Cast<JsonData>().Where(v => (int)v["tokens"] <= vipTokens).OrderBy(v => (int)v["tokens"]).Select(v => (int)v["freePvPConsume"]).LastOrDefault();
+			freeSlots -= c.Player.Cards.Where(x => x != stage && x.Data != null && x.Data.Length > 0 && x.Data[0].Length > 0 && IsPvPStage(x)).Sum(x => JsonMapper.ToObject<MetaPvPDataStruct>(x.Data[0]).F);
+			foreach (string defender in c.Request.MIDs.Skip(1))
+			{
+				if (data.F < freeSlots && PvPPossibleFreeSlot(stage, FindCard(c.Player, defender)))
+				{
+					data.F++;
+				}
+			}
 			stage.Data = new string[] { Json.Write(data), string.Join(",", c.Request.MIDs.Skip(1)), string.Join(",", c.Request.Ints), c.Request.Str(0) };
 			c.Data(CardMessageResponseID.ResponseCard, stage);
 		}
@@ -92,7 +159,7 @@ namespace GameServer
 			FindCard(c.Player, c.Request.MID(1));
 			if (stage.Data == null || stage.Data.Length < 4)
 			{
-				stage.Data = new string[] { Json.Write(new MetaPvPDataStruct()), string.Empty, string.Empty, string.Empty };
+				stage.Data = EmptyStage();
 			}
 			stage.Data[1] = stage.Data[1].Length == 0 ? c.Request.MID(1) : stage.Data[1] + "," + c.Request.MID(1);
 			stage.Data[2] = stage.Data[2].Length == 0 ? "1" : stage.Data[2] + ",1";

@@ -56,19 +56,6 @@ public class ScreensBTests : EngineReset, IDisposable
 		return error.Value;
 	}
 
-	sealed class StageDefinition : CardDefinition
-	{
-	}
-
-	sealed class DefenderDefinition : CardDefinition
-	{
-	}
-
-	MetaCard Stage()
-	{
-		return Me().Cards.First(x => (string)x.InternalID == "C-stage");
-	}
-
 	Account Me()
 	{
 		return server.Players[(string)pm.GetUID()];
@@ -232,20 +219,15 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C8_AssignDefenders_RefusesNone_PlacesTheChosenOnTheStage_BattleLogShowsTheAttacksSinceViewed()
+	public void C8_AssignDefenders_RefusesNone_PlacesTheChosenOnTheStage_AFreeSlotWhileOneIsLeft_BattleLogShowsTheAttacksSinceViewed()
 	{
-		// the PVP stage and defender cards, as their card data would define them
-		CardDefinitionManager.Instance.RegisterCardDefinitions(new CardDefinition[] { new StageDefinition { externalID = 40100, friendlyID = "pvpStageYard" } }, typeof(StageDefinition), typeof(PVPStageCard));
-		CardDefinitionManager.Instance.RegisterCardDefinitions(new CardDefinition[] { new DefenderDefinition { externalID = 40200, friendlyID = "pvpGuard" }, new DefenderDefinition { externalID = 40300, friendlyID = "pvpDog" } }, typeof(DefenderDefinition), typeof(PVPDefenderCard));
-		Me().Cards.Add(new MetaCard { ExternalID = 40100, InternalID = "C-stage" });
-		Me().Cards.Add(new MetaCard { ExternalID = 40200, InternalID = "C-guard" });
-		Me().Cards.Add(new MetaCard { ExternalID = 40300, InternalID = "C-dog" });
 		DateTime viewed = DateTime.UtcNow.AddHours(-1);
 		foreach (int hoursAgo in new[] { 3, 0, 0 })
 		{
 			Me().BattleLog.Add(new MetaPvPBattleLog { TimeStamp = new ServerTime(DateTime.UtcNow.AddHours(-hoursAgo)), RewardDelta = new string[0] });
 		}
-		Assert.False(Send(pm.RequestGetCards));
+		// the VIP level with one free defender slot; the heartbeat deals the base's stages and defenders
+		Assert.False(Send(d => pm.DebugRequestAddReward("commodityVIPToken:2", d)));
 		Assert.False(Send(pm.RequestPvPHeartBeat));
 		UIPrefabContainer prefabs = new UIPrefabContainer();
 		prefabs.prefabPVPAssignDefendersItem = Prefab("TextBlock: Name", "Image: Chosen");
@@ -255,20 +237,50 @@ public class ScreensBTests : EngineReset, IDisposable
 			Scene(MenuMode_PVPBattleLog.modeScene, "StackPanel: Log"));
 
 		MenuController.TransitionToMode(MenuController.MenuModes.pvpAssignDefenders);
+		Assert.Equal("Yard", Text("TextBlock: Stage"));
 		Tap("Button: Assign");
 		PlayerLoop.RunFrame(0.02f);
-		Assert.Null(Stage().Data);
+		Assert.Equal(string.Empty, pm.PVPStageCards()[0].Data[1]);
 		foreach (UIElement row in Rows("StackPanel: Defenders"))
 		{
 			Tap(row.GetComponent<UIButton>());
 		}
 		Tap("Button: Assign");
-		RunUntil(() => Stage().Data != null);
-		Assert.Equal("C-guard,C-dog", Stage().Data[1]);
+		RunUntil(() => pm.PVPStageCards()[0].Data[1].Length > 0);
+		MetaCard guard = pm.PVPDefenderCards()[0];
+		Assert.Equal((string)guard.InternalID + "," + (string)pm.PVPDefenderCards()[1].InternalID, pm.PVPStageCards()[0].Data[1]);
+		Assert.Equal(1, pm.PvPUsedFreeSlots());
+
+		// the guard may go free on the house too, but no free slot is left
+		Tap("Button: NextStage");
+		Assert.Equal("House", Text("TextBlock: Stage"));
+		Tap(Rows("StackPanel: Defenders")[0].GetComponent<UIButton>());
+		Tap("Button: Assign");
+		RunUntil(() => pm.PVPStageCards()[1].Data[1] == (string)guard.InternalID);
+		Assert.Equal(1, pm.PvPUsedFreeSlots());
+		Assert.False(pm.PvPDefenderIsFree(pm.PVPStageCards()[1], guard));
 
 		MenuMode_PVPBattleLog.viewFrom = new ServerTime(viewed);
 		MenuController.TransitionToMode(MenuController.MenuModes.pvpBattleLog);
 		Assert.Equal(2, Rows("StackPanel: Log").Count);
+	}
+
+	[Fact]
+	public void C8_UpgradeDefences_ListsTheStages_UpgradesOneToItsNextLevel_NoneBeyondTheLast()
+	{
+		Assert.False(Send(pm.RequestPvPHeartBeat));
+		UIPrefabContainer prefabs = new UIPrefabContainer();
+		prefabs.prefabPVPUpgradeDefencesItem = Prefab("TextBlock: Name", "Button: Upgrade");
+		Menu(prefabs, new[] { MenuController.MenuModes.pvpUpgradeDefences }, Scene(MenuMode_PVPUpgradeDefences.modeScene, "StackPanel: Defences"));
+
+		Func<int, UIButton> upgrade = row => Helper.FindInChildren<UIButton>(Rows("StackPanel: Defences")[row].gameObject, "Button: Upgrade");
+		MenuController.TransitionToMode(MenuController.MenuModes.pvpUpgradeDefences);
+		Assert.Equal(new[] { "Yard", "House" }, Rows("StackPanel: Defences").Select(x => Helper.FindInChildren<UITextBlock>(x.gameObject, "TextBlock: Name").Text));
+		Assert.Equal(new[] { true, false }, new[] { upgrade(0).gameObject.activeSelf, upgrade(1).gameObject.activeSelf });
+		Tap(upgrade(0));
+		RunUntil(() => Helper.FindInChildren<UITextBlock>(Rows("StackPanel: Defences")[0].gameObject, "TextBlock: Name").Text == "Yard 2");
+		Assert.False(upgrade(0).gameObject.activeSelf);
+		Assert.Equal(40001, Me().Cards.Single(x => (string)x.InternalID == (string)pm.PVPStageCards()[0].InternalID).ExternalID);
 	}
 
 	// An object of the scene: its name's prefix tells its UI component; a button holds the
