@@ -179,6 +179,7 @@ namespace GameServer
 			{
 				throw new InvalidOperationException("base " + b.InternalID + " cannot be attacked");
 			}
+			Pay(c, new string[] { (string)PvPDataFile("PVPData.JSON")["attackCost"] });
 			c.Player.AttackingBase = b.InternalID;
 			c.Player.Shuffles = 0;
 			MetaProceedPlayStage proceed = new MetaProceedPlayStage();
@@ -187,15 +188,23 @@ namespace GameServer
 			c.Generic(proceed);
 		}
 
+		// the attack on the base chosen by PvPAttack starts: PvPAttackEnd ends it
 		void PvPAttackStart(Call c)
 		{
+			FindBase(c, c.Player.AttackingBase);
+			c.Player.AttackStarted = true;
 		}
 
 		// Strs: data validation; Ints: won, stage reached, health lost, finish reason. Rewards or penalties
 		// go to the attacker, the opposite to the defender, whose battle log gets the attack.
 		void PvPAttackEnd(Call c)
 		{
+			if (!c.Player.AttackStarted)
+			{
+				throw new InvalidOperationException("no attack has started");
+			}
 			MetaPvPBase b = FindBase(c, c.Player.AttackingBase);
+			c.Player.AttackStarted = false;
 			bool won = c.Request.Int(0) == 1;
 			Player defender = Players[(string)b.ProfileID];
 			Call defenderCall = new Call(this, c.Request);

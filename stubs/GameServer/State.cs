@@ -36,6 +36,7 @@ namespace GameServer
 		public List<MetaID> Hand = new List<MetaID>();
 		public List<MetaPvPBase> Bases = new List<MetaPvPBase>();
 		public int AttackingBase;
+		public bool AttackStarted;
 	}
 
 	public class Cartel

@@ -432,6 +432,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 			MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: Attack"));
 			WaitForMode(MenuController.MenuModes.jobCards);
 			Assert.Equal(Me.Bases[0].InternalID, Me.AttackingBase);
+			// the attack took the cost that the panel showed
+			Assert.False(Send(pm.RequestProfile));
+			Assert.Equal(0, pm.Cash());
 		}
 		finally
 		{

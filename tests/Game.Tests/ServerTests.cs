@@ -212,8 +212,12 @@ public class ServerTests : EngineReset, IDisposable
 		Assert.False(MenuFixture.Server.Send(pm.RequestPvPHeartBeat));
 		MetaPvPBase target = pm.PvpBases.Single();
 		Assert.Equal("Rival", target.Name.text);
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward(MonoSingletonAuto<PVPManager>.Instance.attackCost, d)));
 		Assert.False(MenuFixture.Server.Send(d => pm.RequestPvPAttack(target.InternalID, d)));
 		int cash0 = pm.Cash();
+		// an attack ends only once started
+		Assert.True(MenuFixture.Server.Send(d => pm.RequestPvPAttackEnd(true, 1, 0, 0, new string[0], d)));
+		Assert.False(MenuFixture.Server.Send(pm.RequestPvPAttackStart));
 		Assert.False(MenuFixture.Server.Send(d => pm.RequestPvPAttackEnd(true, 1, 0, 0, new string[0], d)));
 		Assert.Equal(cash0 + 10, pm.Cash());
 		Assert.Equal(MetaPvPBaseState.Destroyed, pm.PvpBases.Single().State);
