@@ -167,6 +167,10 @@ public static class PlayerMapManager
 		}
 		float progress;
 		string timeLeft;
+		if (info.GetBenefitType() == MapPlotBuildings.Info.BenefitType.Extortion)
+		{
+			return GetResourceProgress(plot, out progress, out timeLeft) && progress >= MetaConstsManager.metaConsts.canExtortThresHold;
+		}
 		return !plot.TimeTillUpgrade.IsInTheFuture() && !plot.Bust && !GetResourceProgress(plot, out progress, out timeLeft);
 	}
 

@@ -438,6 +438,29 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void C5_AMobBankPastItsThresholdIsExtortedAtTheSecondTapAndPaysItsShare()
+	{
+		Menu();
+		Home();
+		ProfileManager pm = ProfileManager.Instance;
+		// A Mob Bank whose income time has run past the share from which it can be extorted.
+		MapPlotBuildings.Info bank = MapPlotBuildings.GetFromExternalID(31001);
+		float share = MetaConstsManager.metaConsts.canExtortThresHold + 0.1f;
+		Plot(2, bank.externalID, -bank.incomeTime * share);
+		int cash = pm.Cash();
+		Enter();
+
+		// The first tap readies the fist, the second extorts; the server's profile holds the pay.
+		Tap(Button(2, "ResourceButton"), 14);
+		Assert.Equal(cash, pm.Cash());
+		Tap(Button(2, "ResourceButton"), 14);
+		MenuFixture.RunUntil(() => pm.Cash() > cash);
+		Assert.Equal(GameServer.Server.Count(server.Me, GameServer.Server.Cash), pm.Cash());
+		Assert.InRange(pm.Cash() - cash, (int)(bank.storedCash * share), (int)(bank.storedCash * (share + 0.05f)));
+		Assert.Equal(0, PlayerMapManager.GetPlotResourcesForCollection(PlayerMapManager.GetPlotData(2)));
+	}
+
+	[Fact]
 	public void C6_ATappedChestPaysItsGoldAndATappedTributeOpensItsRequestWhoseAcceptGivesTheCards()
 	{
 		Menu();
