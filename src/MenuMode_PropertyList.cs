@@ -1,7 +1,7 @@
 /*
  * Property list screen (mode propertyList) of one map state, entered through Show when the player
- * taps an empty plot: the buildings a blueprint builds (first level, the mansion aside), one row
- * each with its build time; tapping one builds it on the plot and returns to the map. A building
+ * taps an empty plot: the buildings whose blueprints the player holds (first level, the mansion
+ * aside), one row each with its build time; tapping one builds it on the plot and returns to the map. A building
  * whose level the mansion has not reached is refused.
  */
 using System;
@@ -48,7 +48,7 @@ public sealed class MenuMode_PropertyList : MenuMode
 		buildingButtons.Clear();
 		foreach (MapPlotBuildings.Info info in MapPlotBuildings.GetAll())
 		{
-			if (info.level != 1 || info.bType == PlayerMapManager.mansionBuildingType)
+			if (info.level != 1 || info.bType == PlayerMapManager.mansionBuildingType || !MonoSingletonAuto<ProfileManager>.Instance.HasCard(info.neededCard))
 			{
 				continue;
 			}

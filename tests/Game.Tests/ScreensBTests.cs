@@ -196,7 +196,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C7_PropertyList_RefusesABuildingAboveTheMansionLevel_BuildsAnother_DetailsUpgradeTheMansion()
+	public void C7_PropertyList_ListsTheHeldBlueprintsBuildings_RefusesOneAboveTheMansionLevel_BuildsAnother_DetailsUpgradeTheMansion()
 	{
 		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
 		Me().Plots.Add(new MetaPlot { ID = 1, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
@@ -216,11 +216,15 @@ public class ScreensBTests : EngineReset, IDisposable
 		Menu(prefabs, new[] { MenuController.MenuModes.propertyList, MenuController.MenuModes.propertyDetails },
 			Scene(MenuMode_PropertyList.modeScene, "TextBlock: State", "StackPanel: Buildings"), details);
 
+		// Only the building of the blueprint held is listed: the cartel mansion, above the mansion's level.
+		Assert.False(Send(d => pm.DebugRequestAddReward("blueprintCartelMansion", d)));
 		MenuMode_PropertyList.Show(2);
-		Assert.Equal(2, Rows("StackPanel: Buildings").Count);
-		Tap(Rows("StackPanel: Buildings")[1].GetComponent<UIButton>());
+		Assert.Equal(new[] { CardDefinitionManager.Instance.CardTitleText("blueprintCartelMansion") }, Rows("StackPanel: Buildings").Select(r => Helper.FindInChildren<UITextBlock>(r.gameObject, "TextBlock: Name").Text));
+		Tap(Rows("StackPanel: Buildings")[0].GetComponent<UIButton>());
 		PlayerLoop.RunFrame(0.02f);
 		Assert.Equal(0, Me().Plots[1].ExternalID);
+		Assert.False(Send(d => pm.DebugRequestAddReward("blueprintMobBank", d)));
+		MenuMode_PropertyList.Show(2);
 		Tap(Rows("StackPanel: Buildings")[0].GetComponent<UIButton>());
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.mainMenu);
 		Assert.Equal(31001, Me().Plots[1].ExternalID);
