@@ -53,6 +53,18 @@ public sealed class MenuMode_CartelUtils : MenuMode
 		MenuController.ForceUIRootUpdate(modeScene);
 	}
 
+	public override void Update(MenuController menuController)
+	{
+		base.Update(menuController);
+
+		// The tutorial's arrow points at the row of the cartel it leads to.
+		int focus = UITutorialArrowHelpers.GetFocusOn_CartelListIndex();
+		if (focus >= 0 && focus < cartelPanels.Count)
+		{
+			cartelPanels[focus].TrackWithTutorialArrow();
+		}
+	}
+
 	public override void End(MenuController menuController, int nextMode)
 	{
 		buttonSearchText.RemoveEventHandlers();

@@ -60,6 +60,17 @@ public sealed class MenuMode_CartelView : MenuMode
 		MenuController.ForceUIRootUpdate(modeScene);
 	}
 
+	public override void Update(MenuController menuController)
+	{
+		base.Update(menuController);
+
+		// The tutorial's arrow points at Join while it leads the player into a cartel.
+		if (UITutorialArrowHelpers.GetFocusOn_CartelView_Join())
+		{
+			UITutorialArrow.Track(buttonJoin.GetUIButton(), UITutorialArrow.Position.Left, UITutorialArrow.ZTrack.Relative, 10);
+		}
+	}
+
 	public override void End(MenuController menuController, int nextMode)
 	{
 		ModalTopStripDialog.HideBackButton();

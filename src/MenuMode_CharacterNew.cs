@@ -90,6 +90,33 @@ public sealed class MenuMode_CharacterNew : MenuMode
 		MenuController.ForceUIRootUpdate(modeScene);
 	}
 
+	public override void Update(MenuController menuController)
+	{
+		base.Update(menuController);
+
+		// The tutorial's arrow leads to the character or the part it names: the step through them until
+		// it is shown (a character where the steps go through characters, a part in its slot), Buy while
+		// the part is not owned, then Done.
+		string focusCharacter = UITutorialArrowHelpers.GetFocusOn_AlternateCharacter();
+		int focusPart = UITutorialArrowHelpers.GetFocusOn_Character();
+		XUIButton focus = null;
+		if (focusCharacter != null && characterSelect)
+		{
+			focus = (MonoSingletonAuto<CardDefinitionManager>.Instance.ExternalIDToFriendlyID(Craft().BodyCard().externalID) == focusCharacter) ? buttonDone : buttonNext;
+		}
+		else if (focusPart != 0)
+		{
+			CharacterPartCardDefinition part = MonoSingletonAuto<CardDefinitionManager>.Instance.CardDefinitionFromExternalID<CharacterPartCardDefinition>(focusPart);
+			focus = (part.bodyPart != partTypes[partTypeIndex]) ? buttonSlot
+				: (ShownPartID() != focusPart) ? buttonNext
+				: (MonoSingletonAuto<ProfileManager>.Instance.FindCard(focusPart) == null) ? buttonBuy : buttonDone;
+		}
+		if (focus != null)
+		{
+			UITutorialArrow.Track(focus.GetUIButton(), UITutorialArrow.Position.Above, UITutorialArrow.ZTrack.Relative, 10);
+		}
+	}
+
 	public override void End(MenuController menuController, int nextMode)
 	{
 		foreach (XUIButton button in Buttons())

@@ -17,6 +17,7 @@ public sealed class MenuMode_PropertyList : MenuMode
 	private UITextBlock uiTextBlockState;
 	private UIStackPanel uiStackPanelBuildings;
 	private List<XUIButton> buildingButtons = new List<XUIButton>();
+	private List<string> buildingBlueprints = new List<string>();
 
 	public static void Show(int stateIndex)
 	{
@@ -46,6 +47,7 @@ public sealed class MenuMode_PropertyList : MenuMode
 
 		uiStackPanelBuildings.DestroyChildElements();
 		buildingButtons.Clear();
+		buildingBlueprints.Clear();
 		foreach (MapPlotBuildings.Info info in MapPlotBuildings.GetAll())
 		{
 			if (info.level != 1 || info.bType == PlayerMapManager.mansionBuildingType || !MonoSingletonAuto<ProfileManager>.Instance.HasCard(info.neededCard))
@@ -61,12 +63,25 @@ public sealed class MenuMode_PropertyList : MenuMode
 			XUIButton button = new XUIButton(goItem.GetComponent<UIButton>(), uiControl => OnClickBuilding(rowInfo), XUIButton.StateType.AnimateBorderColours);
 			button.InstallEventHandlers();
 			buildingButtons.Add(button);
+			buildingBlueprints.Add(info.neededCard);
 		}
 
 		ModalTopStripDialog.ShowBackButton(null, true);
 		ModalBottomStripDialog.Disable();
 		MenuController.EnableSkyboxCamera(true);
 		MenuController.ForceUIRootUpdate(modeScene);
+	}
+
+	public override void Update(MenuController menuController)
+	{
+		base.Update(menuController);
+
+		// The tutorial's arrow points at the row of the blueprint it leads to, the row that builds it.
+		int focus = buildingBlueprints.IndexOf(UITutorialArrowHelpers.GetFocusOn_ResourceDialog_BlueprintFID());
+		if (focus >= 0 && UITutorialArrowHelpers.GetFocusOn_ResourceSpecDialog_PurchaseInstant())
+		{
+			UITutorialArrow.Track(buildingButtons[focus].GetUIButton(), UITutorialArrow.Position.LeftEdge, UITutorialArrow.ZTrack.Relative, 10);
+		}
 	}
 
 	public override void End(MenuController menuController, int nextMode)

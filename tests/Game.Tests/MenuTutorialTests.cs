@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using MenuModes = MenuController.MenuModes;
@@ -97,5 +98,28 @@ public class MenuTutorialTests : EngineReset, IDisposable
 		Assert.False(tutorials.IsActive("selectHomeState"));
 		Assert.Equal(MenuModes.noMode, UITutorialArrowHelpers.GetFocusOn_BottomStripMode());
 		Assert.Null(UITutorialArrowHelpers.GetFocusOn_Jobs_Play());
+	}
+
+	[Fact]
+	public void G32_WhileTheTutorialLeadsIntoACartelTheCartelViewPointsTheArrowAtJoin()
+	{
+		MenuFixture.Start("Common:MenuScene_Overlays", "Cartel:" + MenuMode_CartelView.modeScene);
+		MenuFixture.Overlays();
+		GameObject view = MenuFixture.Root(MenuMode_CartelView.modeScene);
+		MenuFixture.Build(view, "TextBlock: Name", "TextBlock: Members", "TextBlock: Access", "TextBlock: Requirement", "Image: Icon", "Button: Join");
+		MenuFixture.Add<UIStackPanel>(view, "StackPanel: Members");
+		UIPrefabContainer prefabs = new UIPrefabContainer();
+		prefabs.prefabCartelPlayerItem = new GameObject("Member", typeof(UIGrid));
+		MenuFixture.Build(prefabs.prefabCartelPlayerItem, "SystemText: Info");
+		new GameObject("Assets", typeof(MenuControllerAssets)).GetComponent<MenuControllerAssets>().uiPrefabs = prefabs;
+		MenuFixture.LoadGroup("Cartel");
+		FieldInfo tracked = typeof(UITutorialArrow).GetField("uiElementToTrack", BindingFlags.NonPublic | BindingFlags.Static);
+
+		MenuMode_CartelView.ShowWithCartel(ProfileManager.Instance.GetProfile().CartelUID);
+		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.cartelView);
+		Assert.False(UITutorialArrow.IsActive());
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.CartelMansionBuilt_Join;
+		MenuFixture.Frames(1);
+		Assert.Same(MenuFixture.Find<UIButton>(view, "Button: Join"), tracked.GetValue(null));
 	}
 }
