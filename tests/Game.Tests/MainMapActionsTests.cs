@@ -276,22 +276,13 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	{
 		Plot(0);
 		MenuMode_MainMenu mainMenu = MainMap();
-		string[] carMissions = MetaConstsManager.metaConsts.armouredCarMissionUIDs;
-		// The tweak's armoured car missions, as missions of the missions table.
-		MetaConstsManager.metaConsts.armouredCarMissionUIDs = new[] { "mission01", "mission02" };
-		try
-		{
-			MonoSingletonAuto<MissionManager>.Instance.LocalMissionStats().RecordPlay("mission01", true);
-			Tap(mainMenu, "OnClickArmouredCar");
-			WaitForMode(MenuController.MenuModes.jobs);
-			Assert.Equal("mission02", MissionManager.ActiveUIMissionData.UID());
-			Assert.Equal("Casino job", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
-			Assert.True(MonoSingleton<MenuController>.Instance.JobCardsUIEnabled);
-		}
-		finally
-		{
-			MetaConstsManager.metaConsts.armouredCarMissionUIDs = carMissions;
-		}
+		// The tweak's armoured car missions, car1 and car2: car1 has been played.
+		MonoSingletonAuto<MissionManager>.Instance.LocalMissionStats().RecordPlay("car1", true);
+		Tap(mainMenu, "OnClickArmouredCar");
+		WaitForMode(MenuController.MenuModes.jobs);
+		Assert.Equal("car2", MissionManager.ActiveUIMissionData.UID());
+		Assert.Equal("Armoured convoy", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
+		Assert.True(MonoSingleton<MenuController>.Instance.JobCardsUIEnabled);
 
 		// A job of the job lists opens the same way.
 		MenuMode_MainMenu.ShowMissionDialog_Async(MonoSingletonAuto<MissionManager>.Instance.Mission("mission01"));
@@ -325,6 +316,11 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
 		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption3"));
 		WaitForMode(MenuController.MenuModes.pvpUpgradeDefences);
+		// Testing the defences plays the tweak's first PVP mission.
+		BackToMap();
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption5"));
+		WaitForMode(MenuController.MenuModes.jobCards);
 
 		// While the upgrade runs: cancel or finish it; cancelling asks first, then the server takes the level back.
 		BackToMap();
@@ -424,19 +420,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Assert.Equal(0, Me.AttackingBase);
 
 		Give("18001:500");
-		string[] pvpMissions = MetaConstsManager.metaConsts.pvpMissionUIDs;
-		// The tweak's PVP mission, as a mission of the missions table.
-		MetaConstsManager.metaConsts.pvpMissionUIDs = new[] { "mission01" };
-		try
-		{
-			MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: Attack"));
-			WaitForMode(MenuController.MenuModes.jobCards);
-			Assert.Equal(Me.Bases[0].InternalID, Me.AttackingBase);
-		}
-		finally
-		{
-			MetaConstsManager.metaConsts.pvpMissionUIDs = pvpMissions;
-		}
+		MenuFixture.Click(Button("Grid: PVPEnemyOptions", "Button: Attack"));
+		WaitForMode(MenuController.MenuModes.jobCards);
+		Assert.Equal(Me.Bases[0].InternalID, Me.AttackingBase);
 	}
 
 	[Fact]
@@ -493,7 +479,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Until(() => dialog.gameObject.activeSelf && dialog.Showing());
 		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Back"));
 		Until(() => offer.GetComponent<UIGrid>().Visibility == UIElement.VisibilityType.Visible);
-		Assert.Matches(@"^\d\d:\d\d:\d\d$", MenuFixture.Find<UITextBlock>(offer, "TextBlock").Text);
+		// The time left is what remains of the offer's day-long time frame, which ends with its schedule at midnight.
+		double off = Math.Abs((TimeSpan.FromDays(1) - DateTime.UtcNow.TimeOfDay - TimeSpan.Parse(MenuFixture.Find<UITextBlock>(offer, "TextBlock").Text)).TotalSeconds);
+		Assert.True(off < 3 || off > 86397);
 		Assert.False(dialog.Showing());
 
 		MenuFixture.Click(MenuFixture.Find<UIButton>(offer, "Button: ActiveOffer"));
