@@ -216,18 +216,22 @@ public class MainMapTests : EngineReset, IDisposable
 		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseState;
 		MenuFixture.Frames(1);
 		Assert.True(pick.activeSelf);
+		// The state it opens on is named by its text.
+		Assert.NotEqual(MapPlotData.GetNonLocalisedName(16), Text("TextBlock: StateName"));
 		Assert.Equal(MapPlotData.GetLocalisedName(16), Text("TextBlock: StateName"));
 
-		Tap(State(2), 31);
-		Assert.Equal(MapPlotData.GetLocalisedName(2), Text("TextBlock: StateName"));
+		Tap(State(20), 31);
+		Assert.Equal(MapPlotData.GetLocalisedName(20), Text("TextBlock: StateName"));
 		Assert.Equal(UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseStateMapClicked, UITutorialArrowHelpers.tutorialType);
 		MenuFixture.Click(MenuFixture.Find<UIButton>(pick, "Button: DoneHomeState"));
 		MenuFixture.RunUntil(() => PlayerMapManager.GetMapIsSetup());
 		MenuFixture.Frames(2);
 
-		Assert.Equal(2, PlayerMapManager.GetHomeStateIndex());
-		Assert.Equal(2, server.Me.Plots[0].ID);
+		Assert.Equal(20, PlayerMapManager.GetHomeStateIndex());
+		Assert.Equal(20, server.Me.Plots[0].ID);
 		Assert.False(pick.activeSelf);
+		// The new home's neighbours are for sale.
+		Assert.True(Button(21, "ValueButton").activeInHierarchy);
 		Assert.Equal(UITutorialArrowHelpers.TutorialType.None, UITutorialArrowHelpers.tutorialType);
 	}
 

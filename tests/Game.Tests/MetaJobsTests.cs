@@ -559,6 +559,8 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.Equal(72 * 3600, due["NotPlayedRecently-Medium"]);
 		Assert.Equal(168 * 3600, due["NotPlayedRecently-Long"]);
 		Assert.True(due["HealthRestored"] > 0);
+		// each carries its text, not its key
+		Assert.All(EtceteraAndroid.scheduledNotifications.Values, n => Assert.DoesNotContain("NOTIF_", n.title + n.subtitle));
 		notifications.OnApplicationPause(false);
 		Assert.Empty(EtceteraAndroid.scheduledNotifications);
 	}
