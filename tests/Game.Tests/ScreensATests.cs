@@ -291,12 +291,25 @@ public class ScreensATests : EngineReset, IDisposable
 		Click(wardrobe, "Button: Slot");
 		Assert.Equal("Torso", Text(wardrobe, "TextBlock: Part"));
 
-		// The second head is not owned: Done puts the torso and legs on, not it.
+		// The second torso is for sale: without the cash nothing is bought, with it the cash is paid and the torso is the player's.
+		Click(wardrobe, "Button: Next");
+		UIButton buy = Helper.FindInChildren<UIButton>(wardrobe, "Button: Buy");
+		Assert.Equal(UIElement.VisibilityType.Visible, buy.Visibility);
+		Click(wardrobe, "Button: Buy");
+		Assert.Null(pm.FindCard(Id("partMaleTorso2")));
+		int price = MonoSingletonAuto<MetaPurchaseManager>.Instance.GetPurchaseItemsByCardID("partMaleTorso2")[0].CashCost;
+		Send(d => pm.DebugRequestAddReward("18001:" + price, d));
+		int cash = pm.Cash();
+		Click(wardrobe, "Button: Buy");
+		RunUntil(() => buy.Visibility == UIElement.VisibilityType.Collapsed);
+		Assert.Equal(cash - price, pm.Cash());
+
+		// The second head is not owned: Done puts the bought torso and the legs on, not it.
 		MetaCard male = pm.FindCard(pm.GetBody());
 		Click(wardrobe, "Button: Done");
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.mainMenu);
 		string[] parts = Me().Cards.Find(c => (string)c.InternalID == (string)male.InternalID).Data;
-		Assert.Equal(new[] { (string)pm.FindCard(Id("partMaleTorso1")).InternalID, (string)pm.FindCard(Id("partMaleLegs1")).InternalID }, parts);
+		Assert.Equal(new[] { (string)pm.FindCard(Id("partMaleTorso2")).InternalID, (string)pm.FindCard(Id("partMaleLegs1")).InternalID }, parts);
 
 		// Set up for character select (the home state tutorial), next shows the other character and Done makes it the player's.
 		MenuMode_CharacterNew.SetupForCharacterSelect(true);
