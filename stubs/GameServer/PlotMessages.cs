@@ -109,16 +109,24 @@ namespace GameServer
 			SendPlot(c, plot);
 		}
 
+		// paid in gold for the build time left, as the client's MetaConstsManager.TimeToGold prices it
 		void PlotFinishBuild(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
+			AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling(Math.Max(0, (plot.TimeTillUpgrade.Time() - DateTime.UtcNow).TotalSeconds)), Tweak.timeToGold));
 			plot.TimeTillUpgrade = Now();
 			SendPlot(c, plot);
 		}
 
+		// paid in cash as the client's map panel prices it: 5% of the building's build time, less the remapped
+		// business attribute's percentage (MapPlotBuildings.Info.GetAdjustedBuildTime), times architectSecondsToCash
 		void PlotSkipBuild(Call c)
 		{
-			PlotFinishBuild(c);
+			MetaPlot plot = FindPlot(c, c.Request.Int(0));
+			int reduction = PieceWiseLinear(Tweak.playerBaseBusiness + Count(c.Player, 18008) * Tweak.playerBusinessIncrement, Tweak.playerBusinessRemap);
+			AddCommodity(c, Cash, -(int)Math.Ceiling((float)(RowInt(plot.ExternalID, "buildTime") * (100 - reduction) / 100.0) * 0.05f * Tweak.architectSecondsToCash));
+			plot.TimeTillUpgrade = Now();
+			SendPlot(c, plot);
 		}
 
 		void PlotSell(Call c)
@@ -134,12 +142,15 @@ namespace GameServer
 			SendPlot(c, plot);
 		}
 
-		// the building's income since it was last collected (its storedCash over its incomeTime), which starts again
+		// the building's income since it was last collected (its storedCash over its incomeTime), which starts again;
+		// as the client's map takes it, no more than fills the cash cap (ProfileManager.CalulateCashCap: the storedCash
+		// of each plot's building, the level below while it is building or its reward is not taken)
 		void PlotCollect(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
 			double share = Math.Min(1.0, (DateTime.UtcNow - plot.TimeTillUpgrade.Time()).TotalSeconds / Math.Max(1, RowInt(plot.ExternalID, "incomeTime")));
-			AddCommodity(c, Cash, (int)(RowInt(plot.ExternalID, "storedCash") * share));
+			int cap = c.Player.Plots.Where(p => p.ExternalID != 0).Sum(p => RowInt((p.TimeTillUpgrade.Time() > DateTime.UtcNow || !p.RewardTaken) ? p.ExternalID - 1 : p.ExternalID, "storedCash"));
+			AddCommodity(c, Cash, Math.Min((int)(RowInt(plot.ExternalID, "storedCash") * share), cap - Count(c.Player, Cash)));
 			plot.TimeTillUpgrade = Now();
 			SendPlot(c, plot);
 		}

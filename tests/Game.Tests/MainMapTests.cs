@@ -351,6 +351,19 @@ public class MainMapTests : EngineReset, IDisposable
 		MenuFixture.Frames(5);
 	}
 
+	// The price on the message dialog's currency button.
+	int Price(string button)
+	{
+		return int.Parse(MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIButton>(overlays, button).gameObject, "TextBlock").Text);
+	}
+
+	// The player's profile read again from the server.
+	static ProfileManager Refreshed()
+	{
+		Assert.False(MenuFixture.Server.Send(ProfileManager.Instance.RequestProfile));
+		return ProfileManager.Instance;
+	}
+
 	[Fact]
 	public void C4_ThePanelOfABuildSkipsItWithCashFinishesItWithGoldNotWithoutCancelsItAndDemolishesABuilding()
 	{
@@ -368,10 +381,11 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + skip, d)));
 		int cash = pm.Cash();
 		Option(1);
-		Assert.Equal(skip.ToString(), MenuFixture.Find<UITextBlock>(MenuFixture.Find<UIButton>(overlays, "Button: Soft Currency").gameObject, "TextBlock").Text);
+		Assert.Equal(skip, Price("Button: Soft Currency"));
 		Confirm("Button: Soft Currency");
 		MenuFixture.RunUntil(() => !panel.activeSelf);
 		Assert.True(server.Me.Plots[0].TimeTillUpgrade.Time() <= DateTime.UtcNow);
+		Assert.Equal(cash - skip, Refreshed().Cash());
 		// The finished level's reward is taken.
 		MenuFixture.RunUntil(() => server.Me.Plots[0].RewardTaken);
 		MenuFixture.Frames(2);
@@ -387,11 +401,14 @@ public class MainMapTests : EngineReset, IDisposable
 		// With the gold it is finished.
 		int gold = MetaConstsManager.TimeToGold(TimeSpan.FromSeconds(600));
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:" + gold, d)));
+		gold = pm.Gold();
 		Tap(Button(0, "ResourceButton"), 14);
 		Option(3);
+		int price = Price("Button: Hard Currency");
 		Confirm("Button: Hard Currency");
 		MenuFixture.RunUntil(() => !panel.activeSelf);
 		Assert.True(server.Me.Plots[0].TimeTillUpgrade.Time() <= DateTime.UtcNow);
+		Assert.Equal(gold - price, Refreshed().Gold());
 		MenuFixture.RunUntil(() => server.Me.Plots[0].RewardTaken);
 
 		// Cancel takes the mansion back to level 1.
@@ -424,7 +441,8 @@ public class MainMapTests : EngineReset, IDisposable
 		Plot(0, 30002, -1800);
 		int income = PlayerMapManager.GetPlotResourcesForCollection(PlayerMapManager.GetPlotData(0));
 		int room = 300;
-		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + (pm.CalulateCashCap() - room - pm.Cash()), d)));
+		int cap = pm.CalulateCashCap();
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + (cap - room - pm.Cash()), d)));
 		Assert.True(income > room);
 		int cash = pm.Cash();
 		Enter();
@@ -435,6 +453,7 @@ public class MainMapTests : EngineReset, IDisposable
 		UITextBlock shown = Array.Find(MenuFixture.Find<Transform>(scene, "Grid: UIEffectAttach").GetComponentsInChildren<UITextBlock>(), t => t.gameObject.activeSelf);
 		Assert.Equal(room.ToString(), shown.Text);
 		Assert.Equal(0, PlayerMapManager.GetPlotResourcesForCollection(PlayerMapManager.GetPlotData(0)));
+		Assert.Equal(cap, Refreshed().Cash());
 	}
 
 	[Fact]
