@@ -9,18 +9,38 @@ namespace GameServer
 {
 	public partial class Server
 	{
+		// the health attribute remapped by playerHealthRemap (the client's ProfileManager.AttributeHealthRemapValue)
 		int MaxHealth(Player p)
 		{
-			return Tweak.playerBaseHealth + Count(p, 18006) * Tweak.playerHealthIncrement;
+			return PieceWiseLinear(Tweak.playerBaseHealth + Count(p, 18006) * Tweak.playerHealthIncrement, Tweak.playerHealthRemap);
 		}
 
-		// full health for gold: the hours missing at playerHealthPerHour, priced by the tweak's timeToGold table
+		// the client's ProfileManager.HealthPerHour: playerHealthPerHour and the plots' health buff, times the remapped
+		// recovery attribute's percentage and the VIP level's healthRestore percentage
+		float HealthPerHour(Player p)
+		{
+			float bias = PieceWiseLinear(Tweak.playerBaseRecovery + Count(p, 18007) * Tweak.playerRecoveryIncrement, Tweak.playerRecoveryRemap) / 100f;
+			JsonData vip = Rows.Where(r => r.ContainsKey("healthRestore") && (int)r["tokens"] <= Count(p, VIPToken)).OrderBy(r => (int)r["tokens"]).Last();
+			return (Tweak.playerHealthPerHour + PlotBuff(p, 1)) * bias * ((int)vip["healthRestore"] / 100f);
+		}
+
+		// a plot buff as the client's ProfileManager.UpdatePlot keeps it: the highest buffValue of the type among the
+		// plots' buildings (the level below while one is building)
+		float PlotBuff(Player p, int type)
+		{
+			return p.Plots.Where(x => x.ExternalID != 0).Select(x => x.TimeTillUpgrade.Time() > DateTime.UtcNow ? x.ExternalID - 1 : x.ExternalID)
+				.Where(id => RowInt(id, "buffType") == type).Select(id => (float)RowInt(id, "buffValue")).DefaultIfEmpty(0f).Max();
+		}
+
+		// full health for gold, as the client's health dialog prices it: the hours missing from the health recovered
+		// so far, at HealthPerHour, by the tweak's timeToGold table
 		void PurchaseHealth(Call c)
 		{
-			float missing = MaxHealth(c.Player) - c.Player.Profile.Health;
-			if (missing > 0)
+			float rate = HealthPerHour(c.Player);
+			float health = Math.Min(MaxHealth(c.Player), c.Player.Profile.Health + (float)(DateTime.UtcNow - c.Player.Profile.LastHealthUpdate.Time()).TotalHours * rate);
+			if (health < MaxHealth(c.Player))
 			{
-				AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling(missing / Tweak.playerHealthPerHour * 3600f), Tweak.timeToGold));
+				AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling((MaxHealth(c.Player) - health) / rate * 3600f), Tweak.timeToGold));
 			}
 			c.Player.Profile.Health = MaxHealth(c.Player);
 			c.Player.Profile.LastHealthUpdate = Now();

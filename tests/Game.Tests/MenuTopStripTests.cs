@@ -161,7 +161,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D6_HealthDialogPricesTheRecoveryAndBuysNothingWithoutTheGold()
+	public void D6_HealthDialogPricesTheRecoveryBuysNothingWithoutTheGoldAndWithItFillsTheHealthForThatPrice()
 	{
 		ProfileManager pm = ProfileManager.Instance;
 		server.Me.Profile.Health = pm.AttributeHealthRemapValue() * 0.5f;
@@ -192,6 +192,15 @@ public class MenuTopStripTests : EngineReset, IDisposable
 		Assert.Equal(0, MenuMode_Helpers.cachedPurchaseCost_GoldSpent);
 		Assert.True(pm.Health() < pm.AttributeHealthRemapValue());
 		Assert.Equal(server.Me.Profile.Health, pm.GetProfile().Health);
+
+		// With the gold the health is filled to the dialog's full health, for its price.
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:" + cost, d)));
+		int gold = pm.Gold();
+		cost = int.Parse(MenuFixture.Find<UITextBlock>(instant.gameObject, "TextBlock").Text);
+		MenuFixture.Click(instant);
+		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
+		Assert.Equal(gold - cost, pm.Gold());
+		Assert.Equal(pm.AttributeHealthRemapValue(), pm.GetProfile().Health);
 	}
 
 	[Fact]
