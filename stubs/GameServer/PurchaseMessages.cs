@@ -77,7 +77,10 @@ namespace GameServer
 			throw new InvalidOperationException("beyond the table: " + value);
 		}
 
-		// Strs: item id, a row of data/ with id, items, GoldCost, CashCost, CanBuyWithGold, CanBuyWithCash
+		// Strs: item id, a row of data/ with id, items, GoldCost, CashCost, TokenCost, discount, CanBuyWithGold,
+		// CanBuyWithCash, CanBuyWithTokens, discountWeapon. Paid in the currency the client's weapon screen asks for
+		// (cash when it sells for cash, else gold, else tokens), at the price it shows: the cost less its discount
+		// percentage, and for a discountWeapon item less the plots' weapon discount (MenuMode_WeaponNew)
 		void PurchaseItem(Call c)
 		{
 			JsonData item = RowOf("id", c.Request.Str(0));
@@ -85,18 +88,15 @@ namespace GameServer
 			{
 				throw new InvalidOperationException("no item " + c.Request.Str(0));
 			}
-			if (Flag(item, "CanBuyWithCash") && Count(c.Player, Cash) >= (int)item["CashCost"])
-			{
-				AddCommodity(c, Cash, -(int)item["CashCost"]);
-			}
-			else if (Flag(item, "CanBuyWithGold"))
-			{
-				AddCommodity(c, Gold, -(int)item["GoldCost"]);
-			}
-			else
+			string currency = Flag(item, "CanBuyWithCash") ? "Cash" : Flag(item, "CanBuyWithGold") ? "Gold" : Flag(item, "CanBuyWithTokens") ? "Token" : null;
+			if (currency == null)
 			{
 				throw new InvalidOperationException("cannot pay for " + c.Request.Str(0));
 			}
+			int cost = (int)item[currency + "Cost"];
+			cost -= cost * (int)item["discount"] / 100;
+			float weaponPrice = Flag(item, "discountWeapon") ? (100f - PlotBuff(c.Player, 0)) / 100f : 1f;
+			AddCommodity(c, currency == "Cash" ? Cash : currency == "Gold" ? Gold : Token, -(int)((float)cost * weaponPrice));
 			List<string> rewards = new List<string>();
 			foreach (JsonData reward in item["items"])
 			{

@@ -485,10 +485,10 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C14_WeaponsTabStepsWeaponsAndPartsBuysAPartWithCashOnceThereIsCashAndLeavesWithTheShownWeaponInUse()
+	public void C14_WeaponsTabStepsWeaponsAndPartsBuysPartsAtTheShownPriceOnceThereIsTheMoneyAndLeavesWithTheShownWeaponInUse()
 	{
 		WeaponPrefabs();
-		Give("PistolBase", "ShotgunBase", "jigsawPistol", "jigsawShotgun", "craftPistolStock", "craftPistolMagazine", "craftPistolSight", "craftPistolSkin");
+		Give("PistolBase", "ShotgunBase", "jigsawPistol", "jigsawShotgun", "craftPistolMagazine", "craftPistolSight", "craftPistolSkin");
 		ProfileManager pm = ProfileManager.Instance;
 		MetaCard pistol = Array.Find(pm.WeaponBaseCards(), card => card.externalID == CardDefinitionManager.Instance.FriendlyIDToExternalID("PistolBase"));
 		Assert.False(MenuFixture.Server.Send(d => pm.RequestUseWeapon(pistol.internalID, d)));
@@ -509,10 +509,17 @@ public class CardScreensTests : EngineReset, IDisposable
 		Press(scene, "Button: Previous2");
 		Assert.Equal(TextManager.Msg("WEAP_Name_Pistol"), Text(scene, "TextBlock: Title"));
 
-		// Edit: the owned body is on; the barrel tab shows the barrel for sale for cash, the next (rare) barrel locked
-		// until the pistol has two more jigsaw pieces.
+		// Edit: the body tab shows the stock for sale for gold at its discounted price, which buys it and puts it on;
+		// the barrel tab shows the barrel for sale for cash, the next (rare) barrel locked until the pistol has two
+		// more jigsaw pieces.
 		Press(scene, "Button: Action");
-		Assert.True(Shown(scene, "Border: Equipped"));
+		Assert.True(Shown(scene, "Border: Gold"));
+		int gold = pm.Gold();
+		Give("18000:" + Text(scene, "TextBlock: GoldCost"));
+		Press(scene, "Button: Action");
+		MenuFixture.RunUntil(() => Shown(scene, "Border: Equipped"));
+		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
+		Assert.Equal(gold, pm.Gold());
 		Press(scene, "Button: Trigger");
 		Assert.True(Shown(scene, "Border: Cash"));
 		Assert.Equal("500", Text(scene, "TextBlock: CashCost"));
