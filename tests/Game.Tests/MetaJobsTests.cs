@@ -454,10 +454,10 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Give("commodityGold:" + stock.GoldCost);
 		int gold0 = pm.Gold();
 		error = null;
-		MenuMode_Helpers.AttemptPurchaseWithGold(stock.GoldCost, e => error = e);
+		MenuMode_Helpers.AttemptPurchaseWithGold(stock.DiscountGoldCost, e => error = e);
 		Assert.False(error.Value);
 		Assert.False(MenuFixture.Server.Send(d => pm.RequestPurchaseItem(stock.id, d)));
-		Assert.Equal(gold0 - stock.GoldCost, pm.Gold());
+		Assert.Equal(gold0 - stock.DiscountGoldCost, pm.Gold());
 	}
 
 	[Fact]
