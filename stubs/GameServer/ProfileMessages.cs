@@ -1,5 +1,5 @@
-// Stand-in for the game's server: connection, login and profile messages, client and analytic data,
-// XP attributes and the debug messages.
+// Stand-in for the game's server: connection, login (with the experiments of data/) and profile messages,
+// client and analytic data, XP attributes and the debug messages.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -54,6 +54,7 @@ namespace GameServer
 				}
 			}
 			c.Generic(new string[] { p.ID, p.Session, p.Secret, p.AnalID }, new int[] { p.Nonce });
+			SendExperiments(c);
 		}
 
 		// sessionID: the stored profile id; MIDs[0]: its secret
@@ -68,6 +69,13 @@ namespace GameServer
 			p.Session = Guid.NewGuid().ToString("N");
 			p.Nonce = 1;
 			c.Generic(new string[] { p.Session, p.AnalID }, new int[] { p.Nonce });
+			SendExperiments(c);
+		}
+
+		// at log-in: the experiments of data/Experiments.JSON, the client's MetaExperiment list
+		public void SendExperiments(Call c)
+		{
+			c.Line(CardMessageResponseID.ResponseExperiment, "DataObject", System.IO.File.ReadAllText(System.IO.Path.Combine(DataFolder, "Experiments.JSON")));
 		}
 
 		// no social account is ever linked: the profile is an unlinked one

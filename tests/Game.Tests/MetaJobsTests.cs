@@ -418,7 +418,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.Equal(new[] { PurchaseManager.PurchaseErrorCodes.Failed, PurchaseManager.PurchaseErrorCodes.Failed }, results);
 		Assert.Equal(gold0, pm.Gold());
 		Assert.Equal("gold_small", store.PurchaseIapId);
-		Assert.Equal(500, store.PurchaseGoldQuantity);
+		Assert.Equal(store.GetCacheItem("gold_small").quantity, store.PurchaseGoldQuantity);
 	}
 
 	[Fact]
@@ -518,13 +518,9 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G20_ExperimentSetsTheStoreQuantitiesItNames()
+	public void G20_TheServersExperimentAtLogInSetsTheStoreQuantitiesItNames()
 	{
 		LogIn();
-		JsonData line = new JsonData();
-		line["CID"] = (int)CardMessageResponseID.ResponseExperiment;
-		line["DataObject"] = "[{\"Name\":\"goldPurchase\",\"Id\":\"7\",\"Value\":\"gold_small=800|gold_huge=9000\",\"Selected\":true},{\"Name\":\"beatTheBank\",\"Id\":\"8\",\"Value\":\"minday=1\"}]";
-		pm.HandleMessages(line);
 		Assert.Equal("7", MetaExperimentManager.GetExperimentValue("goldPurchase").Id);
 		Assert.Equal("goldPurchase", MetaExperimentManager.GetSelectedExperiment().Name);
 		Assert.Null(MetaExperimentManager.GetExperimentValue("videoAdNetwork"));
@@ -534,7 +530,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.Equal(800, store.GetCacheItem("gold_small").quantity);
 		Assert.Equal(800, store.GetCacheItem("gold_small").offerQuantity);
 		Assert.Equal(1000, store.GetCacheItem("gold_large").quantity);
-		// the product the experiment names that the store lacks is counted as not set
+		// the store's product that the experiment leaves is counted as not set
 		Assert.Equal(1, store.UpdateIapQuantities());
 	}
 

@@ -464,18 +464,14 @@ public class ProfileScreensTests : EngineReset, IDisposable
 			bank = root.AddComponent<ModalBeatTheBankDialog>();
 			root.SetActive(false);
 		});
-		// Without the offer the shop opens at once.
+		// Before the offers read the server's experiments the shop opens at once.
 		MenuFixture.Click(MenuFixture.Find<UIButton>(overlays, "Button: Buy Hard Currency"));
 		MenuFixture.RunUntil(() => shop.FindDialogRoot().Modal);
 		Assert.False(ModalBeatTheBankDialog.isActive());
 		MenuFixture.Back();
 		Assert.False(shop.FindDialogRoot().Modal);
 
-		// The server's experiment that offers a new player double gold in their first month.
-		LitJson.JsonData line = new LitJson.JsonData();
-		line["CID"] = (int)CardMessageResponseID.ResponseExperiment;
-		line["DataObject"] = "[{\"Name\":\"beatTheBank\",\"Id\":\"9\",\"Value\":\"minday=0|maxday=30|commodityProgression=0|xPLevel=0|offerID=12|streamID=1|goldMultiplier=2\"}]";
-		pm.HandleMessages(line);
+		// The server's experiment at log-in offers a new player double gold in their first month.
 		MonoSingletonAuto<OfferManager>.Instance.InitOffers();
 		// The offer's art, as its asset bundle holds it.
 		typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(MetaConstsManager.metaConsts.beatTheBankMaterial1), new Material((Shader)null));
