@@ -9,18 +9,38 @@ namespace GameServer
 {
 	public partial class Server
 	{
+		// the health attribute remapped by playerHealthRemap (the client's ProfileManager.AttributeHealthRemapValue)
 		int MaxHealth(Player p)
 		{
-			return Tweak.playerBaseHealth + Count(p, 18006) * Tweak.playerHealthIncrement;
+			return PieceWiseLinear(Tweak.playerBaseHealth + Count(p, 18006) * Tweak.playerHealthIncrement, Tweak.playerHealthRemap);
 		}
 
-		// full health for gold: the hours missing at playerHealthPerHour, priced by the tweak's timeToGold table
+		// the client's ProfileManager.HealthPerHour: playerHealthPerHour and the plots' health buff, times the remapped
+		// recovery attribute's percentage and the VIP level's healthRestore percentage
+		float HealthPerHour(Player p)
+		{
+			float bias = PieceWiseLinear(Tweak.playerBaseRecovery + Count(p, 18007) * Tweak.playerRecoveryIncrement, Tweak.playerRecoveryRemap) / 100f;
+			JsonData vip = Rows.Where(r => r.ContainsKey("healthRestore") && (int)r["tokens"] <= Count(p, VIPToken)).OrderBy(r => (int)r["tokens"]).Last();
+			return (Tweak.playerHealthPerHour + PlotBuff(p, 1)) * bias * ((int)vip["healthRestore"] / 100f);
+		}
+
+		// a plot buff as the client's ProfileManager.UpdatePlot keeps it: the highest buffValue of the type among the
+		// plots' buildings (the level below while one is building)
+		float PlotBuff(Player p, int type)
+		{
+			return p.Plots.Where(x => x.ExternalID != 0).Select(x => x.TimeTillUpgrade.Time() > DateTime.UtcNow ? x.ExternalID - 1 : x.ExternalID)
+				.Where(id => RowInt(id, "buffType") == type).Select(id => (float)RowInt(id, "buffValue")).DefaultIfEmpty(0f).Max();
+		}
+
+		// full health for gold, as the client's health dialog prices it: the hours missing from the health recovered
+		// so far, at HealthPerHour, by the tweak's timeToGold table
 		void PurchaseHealth(Call c)
 		{
-			float missing = MaxHealth(c.Player) - c.Player.Profile.Health;
-			if (missing > 0)
+			float rate = HealthPerHour(c.Player);
+			float health = Math.Min(MaxHealth(c.Player), c.Player.Profile.Health + (float)(DateTime.UtcNow - c.Player.Profile.LastHealthUpdate.Time()).TotalHours * rate);
+			if (health < MaxHealth(c.Player))
 			{
-				AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling(missing / Tweak.playerHealthPerHour * 3600f), Tweak.timeToGold));
+				AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling((MaxHealth(c.Player) - health) / rate * 3600f), Tweak.timeToGold));
 			}
 			c.Player.Profile.Health = MaxHealth(c.Player);
 			c.Player.Profile.LastHealthUpdate = Now();
@@ -57,7 +77,10 @@ namespace GameServer
 			throw new InvalidOperationException("beyond the table: " + value);
 		}
 
-		// Strs: item id, a row of data/ with id, items, GoldCost, CashCost, CanBuyWithGold, CanBuyWithCash
+		// Strs: item id, a row of data/ with id, items, GoldCost, CashCost, TokenCost, discount, CanBuyWithGold,
+		// CanBuyWithCash, CanBuyWithTokens, discountWeapon. Paid in the currency the client's weapon screen asks for
+		// (cash when it sells for cash, else gold, else tokens), at the price it shows: the cost less its discount
+		// percentage, and for a discountWeapon item less the plots' weapon discount (MenuMode_WeaponNew)
 		void PurchaseItem(Call c)
 		{
 			JsonData item = RowOf("id", c.Request.Str(0));
@@ -65,18 +88,15 @@ namespace GameServer
 			{
 				throw new InvalidOperationException("no item " + c.Request.Str(0));
 			}
-			if (Flag(item, "CanBuyWithCash") && Count(c.Player, Cash) >= (int)item["CashCost"])
-			{
-				AddCommodity(c, Cash, -(int)item["CashCost"]);
-			}
-			else if (Flag(item, "CanBuyWithGold"))
-			{
-				AddCommodity(c, Gold, -(int)item["GoldCost"]);
-			}
-			else
+			string currency = Flag(item, "CanBuyWithCash") ? "Cash" : Flag(item, "CanBuyWithGold") ? "Gold" : Flag(item, "CanBuyWithTokens") ? "Token" : null;
+			if (currency == null)
 			{
 				throw new InvalidOperationException("cannot pay for " + c.Request.Str(0));
 			}
+			int cost = (int)item[currency + "Cost"];
+			cost -= cost * (int)item["discount"] / 100;
+			float weaponPrice = Flag(item, "discountWeapon") ? (100f - PlotBuff(c.Player, 0)) / 100f : 1f;
+			AddCommodity(c, currency == "Cash" ? Cash : currency == "Gold" ? Gold : Token, -(int)((float)cost * weaponPrice));
 			List<string> rewards = new List<string>();
 			foreach (JsonData reward in item["items"])
 			{
