@@ -90,11 +90,32 @@ public class WeaponDatabase : MonoSingletonAuto<WeaponDatabase>
 	private static List<WeaponBaseCardDefinition> baseCards;
 	private static List<WeaponCraftPartCardDefinition> craftParts;
 
-	/// <summary>Requests the weapon card data: the base weapons and their craft parts.</summary>
+	/// <summary>Requests the weapon data: the records of the weapons that are not crafted, the base weapons
+	/// and their craft parts.</summary>
 	public static void LoadData()
 	{
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistWeaponDatabase.JSON", LoadWeapons);
 		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistWeaponBaseCards.JSON", LoadBaseCards);
 		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistWeaponCraftPartCards.JSON", LoadCraftParts);
+	}
+
+	/// <summary>The records as the data holds them: the UI player's default weapon and the ability weapons.</summary>
+	public static bool LoadWeapons(string data)
+	{
+		List<WeaponDBItem> items;
+		try
+		{
+			items = ZalleLix.ToObject<List<WeaponDBItem>>(data, ZalleLix.JsonLib.FastJson);
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+		foreach (WeaponDBItem item in items)
+		{
+			weapons[item.externalID] = item;
+		}
+		return true;
 	}
 
 	public static bool LoadBaseCards(string data)
@@ -133,7 +154,6 @@ public class WeaponDatabase : MonoSingletonAuto<WeaponDatabase>
 		{
 			return;
 		}
-		Dictionary<int, WeaponDBItem> table = new Dictionary<int, WeaponDBItem>();
 		foreach (WeaponBaseCardDefinition card in baseCards)
 		{
 			int externalID = MonoSingletonAuto<MetaWeaponManager>.Instance.CraftWeaponDBidFromType(card.type);
@@ -169,9 +189,8 @@ public class WeaponDatabase : MonoSingletonAuto<WeaponDatabase>
 			item.bulletLifetime = stats.GetResolvedDamage("life");
 			item.burstCount = 1;
 			item.blastCount = 1;
-			table[externalID] = item;
+			weapons[externalID] = item;
 		}
-		weapons = table;
 	}
 
 	public static WeaponDBItem GetWeaponByID(int externalID)

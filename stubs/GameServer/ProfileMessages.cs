@@ -48,7 +48,11 @@ namespace GameServer
 			c.Player = p;
 			foreach (string card in Tweak.characterStartingCards ?? new string[0])
 			{
-				if (FriendlyIDs.ContainsKey(card))			// as the client reads the list, unknown ids are skipped
+				if (FriendlyIDs.ContainsKey(card) && RowOf("friendlyID", card).ContainsKey("initialCraftParts"))
+				{
+					GiveWeapon(c, card);				// a weapon base card: the new player's weapon
+				}
+				else if (FriendlyIDs.ContainsKey(card))			// as the client reads the list, unknown ids are skipped
 				{
 					Grant(c, card);
 				}

@@ -213,6 +213,20 @@ namespace GameServer
 			return card;
 		}
 
+		/// <summary>
+		/// Gives a weapon base card with the craft part cards of its initialCraftParts on it (its Data holds
+		/// their ids, one per part type) and makes it the weapon in use.
+		/// </summary>
+		public void GiveWeapon(Call call, string friendlyID)
+		{
+			List<string> parts = new List<string>();
+			foreach (JsonData part in RowOf("friendlyID", friendlyID)["initialCraftParts"])
+			{
+				parts.Add((string)GiveCard(call, FriendlyIDs[(string)part], null).InternalID);
+			}
+			call.Player.Profile.WeaponInternalID = GiveCard(call, FriendlyIDs[friendlyID], parts.ToArray()).InternalID;
+		}
+
 		public void RemoveCard(Call call, MetaCard card)
 		{
 			call.Player.Cards.Remove(card);

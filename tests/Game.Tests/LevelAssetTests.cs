@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// A level's assets (F26): the mission's enemy profile (HeistMissions.JSON) decides which enemy skins the
-/// level's loading mode loads and its exit mode frees. The in-level debug cheats (H7) in a played level.
+/// level's loading mode loads and its exit mode frees. A new player's own weapon (F1) and the in-level debug
+/// cheats (H7) in a played level.
 /// </summary>
 public class LevelAssetTests : EngineReset
 {
@@ -60,12 +61,13 @@ public class LevelAssetTests : EngineReset
 		}
 	}
 
-	// The main player in the level's first cover: its body rig and the weapon data as Boot loads them, the
-	// debug options, camera and bullets that the other scenes hold; the level root holds the AI managers, the
-	// cover point and the player, which the level's loading gives its body and weapon.
+	// The main player in the level's first cover: its body rig, its weapon's parts and the weapon data as Boot loads
+	// them, the debug options, camera and bullets that the other scenes hold; the level root holds the AI managers,
+	// the cover point and the player, which the level's loading gives its body and weapon.
 	static Player PlayerInCover()
 	{
 		PlayerTests.BodyRig(PlayerTests.MaleRig);
+		PlayerTests.WeaponParts();
 		WeaponDatabase.LoadData();
 		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
 		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
@@ -84,13 +86,8 @@ public class LevelAssetTests : EngineReset
 			cover.actionScene.AddComponent<ActionSceneCounter>().numCompletionsRequired = 1;
 			player = MenuFixture.Add<Player>(level, "MainPlayer");
 			player.gameObject.AddComponent<Health>();
-			player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
 		});
-		// A new profile holds no weapon card: the forced weapon gets the barrel with the tip its shots leave
-		// from; the cover animations play out as the animator controller would play them.
-		GameObject barrel = new GameObject("Barrel");
-		MenuFixture.Add(barrel, "locator_WeaponTip");
-		player.scriptWeapon[0].GetComponent<MetaWeaponRoot>().ComposeWeapon(new[] { barrel });
+		// the cover animations play out as the animator controller would play them
 		MenuFixture.Frames(2);
 		Assert.Equal((int)Player.PlayerMode.LevelEnterCover, player.logicController.GetLogicMode());
 		player.anim.Play(Player.START);
@@ -99,6 +96,40 @@ public class LevelAssetTests : EngineReset
 		MenuFixture.Frames(2);
 		Assert.Equal((int)Player.PlayerMode.Idle, player.logicController.GetLogicMode());
 		return player;
+	}
+
+	// What a shot of the profile's weapon deals: the damage strings of the part cards that its weapon card holds,
+	// with the profile's attack added per ten shots a second of the weapon's rate of fire.
+	static float ShotDamage()
+	{
+		ProfileManager pm = ProfileManager.Instance;
+		DamageHandler parts = new DamageHandler();
+		parts.ParseAttacker(string.Join(" ", Array.ConvertAll(pm.FindCard(pm.GetWeapon()).Data,
+			id => CardDefinitionManager.Instance.CardDefinitionFromExternalID<WeaponCraftPartCardDefinition>(pm.FindCard((MetaID)id).externalID).damageString)), null);
+		return parts.GetResolvedDamage() + (int)(pm.AttributeAttackRemapValue() * 10f / parts.GetResolvedDamage("rof"));
+	}
+
+	// A new player, logged in as the game logs in, plays mission01 with the weapon that its new profile holds: a touch
+	// on the enemy fires it, each shot with the damage of its parts.
+	[Fact]
+	public void F1_ANewPlayersTouchOnAnEnemyFiresTheProfilesOwnWeaponWithTheDamageOfItsParts()
+	{
+		using (new MenuFixture.Server())
+		{
+			Player player = PlayerInCover();
+			Health enemy = PlayerControlTests.Enemy("Grunt", new Vector3(0f, 0f, 10f)).healthComponent;
+			WeaponProjectile weapon = player.scriptWeapon[0];
+			Assert.Equal(ProfileManager.Instance.PlayerWeaponID(), weapon.WeaponDBInstance.externalID);
+			int clip = weapon.GetCurrentClipAmmo();
+			Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
+			Input.PressMouseButton(0);
+			MenuFixture.Frames(10);
+			Input.ReleaseMouseButton(0);
+			MenuFixture.Frames(10);
+			int shots = clip - weapon.GetCurrentClipAmmo();
+			Assert.True(shots > 0);
+			Assert.Equal(100f - shots * ShotDamage(), enemy.health);
+		}
 	}
 
 	// The debug options object of the scene sets the forced aim: the point that the right button fixes is

@@ -30,10 +30,10 @@ public class PlayerControlTests : EngineReset, IDisposable
 		}
 	}
 
-	// Logs in, enters a mission, loads the player's body rig and the weapon and enemy data as Boot does, then makes the
-	// level: the HUD with its skill button, the main camera behind the cover, the bullet of the projectile set, the level
-	// root with the AI managers (alerts raised from the alerter prefab) and the cover points (each with a positioner and
-	// an action scene with one element), and the main player forced to the automatic weapon.
+	// Logs in, enters a mission, loads the player's body rig, its weapon's parts and the weapon and enemy data as Boot
+	// does, then makes the level: the HUD with its skill button, the main camera behind the cover, the bullet of the
+	// projectile set, the level root with the AI managers (alerts raised from the alerter prefab) and the cover points
+	// (each with a positioner and an action scene with one element), and the main player.
 	Player Level(int coverPoints)
 	{
 		server = new MenuFixture.Server();
@@ -45,6 +45,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 		Assert.False(MenuFixture.Server.Send(d => missions.RequestEnterMission(mission.UID(), mission.SelectedStage(), d)));
 		Assert.False(MenuFixture.Server.Send(d => missions.RequestProceedMission(mission.UID(), mission.SelectedStage(), false, 0, d)));
 		PlayerTests.BodyRig(PlayerTests.MaleRig, PlayerTests.FemaleRig);
+		PlayerTests.WeaponParts();
 		WeaponDatabase.LoadData();
 		EnemyManager.Instance.LoadData();
 		MenuFixture.RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null && EnemyManager.Instance.EnemyDeck("grunt") != null);
@@ -80,31 +81,19 @@ public class PlayerControlTests : EngineReset, IDisposable
 		}
 		level.AddComponent<ActionController>();
 		level.AddComponent<LevelController>();
-		Player player = new GameObject("MainPlayer", typeof(Health)).AddComponent<Player>();
-		player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
-		return player;
+		return new GameObject("MainPlayer", typeof(Health)).AddComponent<Player>();
 	}
 
 	// The level starts and the player walks into its first cover.
 	static void StartInCover(Player player)
 	{
 		Frames(1);
-		Barrel(player.scriptWeapon[0]);
 		LevelController.AwakeLevel();
 		Frames(2);
 		EnterCover(player);
 		// the level has loaded and plays
 		LevelController.EnableChildren(true);
 		LevelController.SetMode(LevelController.Mode.playing);
-	}
-
-	// A new profile holds no weapon card, so a crafted weapon has no parts: it gets the barrel with the tip its shots
-	// leave from, as a crafted weapon is composed.
-	static void Barrel(WeaponProjectile weapon)
-	{
-		GameObject barrel = new GameObject("Barrel");
-		MenuFixture.Add(barrel, "locator_WeaponTip");
-		weapon.GetComponent<MetaWeaponRoot>().ComposeWeapon(new[] { barrel });
 	}
 
 	// The cover enter animations play out as the animator controller would play them; the player waits in cover.
@@ -139,7 +128,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 	}
 
 	// An enemy set up from its card by its spawn once the scene plays, with the brain's actions, walking the spawn's
-	// position points, and a weapon with its barrel.
+	// position points, and its weapon.
 	static EnemyBaseController Spawned(string aiActions, params Vector3[] points)
 	{
 		EnemyBaseController enemy = Enemy("Grunt", points[0]);
@@ -154,7 +143,6 @@ public class PlayerControlTests : EngineReset, IDisposable
 		}
 		// a pistol shot of this card (20) beats the player's armour (10)
 		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard("enemy:grunt|H:100|DPS:60"));
-		Barrel(enemy.weaponProjectile[0]);
 		return enemy;
 	}
 

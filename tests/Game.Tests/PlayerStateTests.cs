@@ -61,11 +61,12 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	// A profile logged in to the in-process server with its cards checked, the weapon cards read
-	// and the player's body loaded, as boot does.
+	// and the player's body loaded, as boot does, and its weapon's parts as the asset bundles hold them.
 	ProfileManager LogIn()
 	{
 		server = new MenuFixture.Server();
 		Assets();
+		PlayerTests.WeaponParts();
 		WeaponDatabase.LoadData();
 		RunUntil(() => WeaponDatabase.GetWeaponByID(1103) != null);
 		Await(MonoSingletonAuto<PlayerManager>.Instance.LoadPlayer_Async(CraftCharacterContext.Player));
@@ -75,10 +76,10 @@ public class PlayerStateTests : EngineReset, IDisposable
 	// Enters the first mission through the server and runs the level flow. When the level scene
 	// loads, the test makes what it holds: the HUD, the main camera, the level root with its
 	// controllers, one cover point (action scene, death camera trigger) and the main player prefab
-	// with its weapon forced (a sniper's prefab also holds the scope camera). A tap on the mission
+	// (a sniper's prefab forces the rifle and holds the scope camera). A tap on the mission
 	// reminder starts play. The menu's last step before the level (the cards chosen) comes in
 	// between.
-	static Player Play(int weaponID, bool sniper = false, Action chooseCards = null)
+	static Player Play(bool sniper = false, Action chooseCards = null)
 	{
 		bool? error = null;
 		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
@@ -117,9 +118,9 @@ public class PlayerStateTests : EngineReset, IDisposable
 		main.transform.parent = level.transform;
 		main.AddComponent<Health>();
 		Player player = main.AddComponent<Player>();
-		player.weaponForcedID = (WeaponDatabase.WeaponID)weaponID;
 		if (sniper)
 		{
+			player.weaponForcedID = (WeaponDatabase.WeaponID)1101;
 			GameObject scope = new GameObject("ScopeCamera");
 			scope.transform.parent = main.transform;
 			Camera lens = scope.AddComponent<Camera>();
@@ -154,17 +155,6 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => Mode(player) == (int)Player.PlayerMode.Idle);
 	}
 
-	// The tip locator that the weapon's part prefabs hold (a profile without a weapon card gets the
-	// default parts, which the data here leaves out).
-	static WeaponProjectile Weapon(Player player)
-	{
-		WeaponProjectile weapon = player.scriptWeapon[0];
-		GameObject tip = new GameObject("locator_WeaponTip");
-		tip.transform.parent = weapon.transform;
-		weapon.weaponTipLocator = tip.transform;
-		return weapon;
-	}
-
 	// A touch held on the screen (left of the skill card): the player stands out of cover and aims.
 	static void Aim(Player player, Player.PlayerMode aiming = Player.PlayerMode.Aiming)
 	{
@@ -188,7 +178,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	public void F9_ShotsOutOfCoverBringTheHealthDownAndAtZeroThePlayerDiesAndTheLevelIsLost()
 	{
 		ProfileManager pm = LogIn();
-		Player player = Play(1103);
+		Player player = Play();
 		TakeCover(player);
 		float full = player.GetHealth();
 		Assert.Equal(pm.Health(), full, 3);
@@ -213,9 +203,9 @@ public class PlayerStateTests : EngineReset, IDisposable
 	public void F5_HeldFireEmptiesThePlayersClipAndTheReloadRefillsItOverTheWeaponsReloadTime()
 	{
 		LogIn();
-		Player player = Play(1103);
+		Player player = Play();
 		TakeCover(player);
-		WeaponProjectile weapon = Weapon(player);
+		WeaponProjectile weapon = player.scriptWeapon[0];
 		int clip = weapon.GetClipCapacity(false, true);
 		Assert.True(clip > 0);
 		Assert.Equal(clip, weapon.GetCurrentClipAmmo());
@@ -236,9 +226,9 @@ public class PlayerStateTests : EngineReset, IDisposable
 	public void F6_ASniperZoomsItsScopeFiresFromItAndLeavesItByItselfOnceUntouchedForItsAutoExitTime()
 	{
 		LogIn();
-		Player player = Play(1101, true);
+		Player player = Play(true);
 		TakeCover(player);
-		WeaponProjectile weapon = Weapon(player);
+		WeaponProjectile weapon = player.scriptWeapon[0];
 		ScopeCamera scope = player.GetComponentInChildren<ScopeCamera>();
 		int clip = weapon.GetCurrentClipAmmo();
 
@@ -278,7 +268,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		slot.AddComponent<HUD_PressHandlingSimple>().pressExtentsObject = slot;
 		slot.AddComponent<HUD_SkillActive>().timelineHandler = slot.AddComponent<ZALVATIA.TimelineController>();
 		new GameObject("3DHUDCamera").AddComponent<Camera>();
-		Player player = Play(1103, false, delegate
+		Player player = Play(false, delegate
 		{
 			HUDManager.AddHUDElement(slot);
 			slot.GetComponent<HUD_SkillActive>().Initialise(0);
@@ -295,7 +285,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		MenuFixture.Frames(1);
 		Input.ReleaseMouseButton(0);
 		MenuFixture.Frames(2);
-		WeaponProjectile shotgun = Weapon(player);
+		WeaponProjectile shotgun = player.scriptWeapon[0];
 		Assert.Equal(1102, shotgun.WeaponDBInstance.externalID);
 		Assert.Equal(shells, shotgun.GetCurrentClipAmmo());
 
@@ -303,7 +293,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => skills.GetSkillCount(1102) < 0);
 		Input.ReleaseMouseButton(0);
 		MenuFixture.Frames(2);
-		Assert.Equal(1103, player.scriptWeapon[0].WeaponDBInstance.externalID);
+		Assert.Equal(pm.PlayerWeaponID(), player.scriptWeapon[0].WeaponDBInstance.externalID);
 		Assert.True(player.scriptWeapon[0].gameObject.activeSelf);
 		Assert.False(shotgun.gameObject.activeSelf);
 	}

@@ -53,6 +53,18 @@ public class PlayerTests : EngineReset, IDisposable
 		}
 	}
 
+	// The part prefabs that the asset bundles would hold under the paths of the profile weapon's parts, each with
+	// the tip locator that the weapon's shots leave from.
+	internal static void WeaponParts()
+	{
+		foreach (string path in MonoSingletonAuto<MetaWeaponManager>.Instance.EnumeratePlayerMetaWeaponAssets())
+		{
+			GameObject part = new GameObject(path);
+			MenuFixture.Add(part, "locator_WeaponTip");
+			typeof(AssetRef).GetProperty("Asset").SetValue(AssetManager.LoadAsset(path), part);
+		}
+	}
+
 	// Logs in and runs Boot's card validation, which gives a new profile its body card.
 	void LogIn()
 	{
@@ -99,12 +111,9 @@ public class PlayerTests : EngineReset, IDisposable
 		cover.AddComponent<CoverPoint>().actionScene = scene;
 		level.AddComponent<ActionController>();
 		level.AddComponent<LevelController>();
-		// A new profile holds no weapon card: the player prefab forces the automatic weapon.
 		GameObject main = new GameObject("MainPlayer");
 		main.AddComponent<Health>();
-		Player player = main.AddComponent<Player>();
-		player.weaponForcedID = (WeaponDatabase.WeaponID)1103;
-		return player;
+		return main.AddComponent<Player>();
 	}
 
 	[Fact]
@@ -116,7 +125,7 @@ public class PlayerTests : EngineReset, IDisposable
 		PlayerLoop.RunFrame(0.05f);
 		Assert.True(player.IsActive());
 		Assert.NotNull(player.transform.Find("Rig(Clone)"));
-		Assert.Equal(1103, player.scriptWeapon[0].WeaponDBInstance.externalID);
+		Assert.Equal(ProfileManager.Instance.PlayerWeaponID(), player.scriptWeapon[0].WeaponDBInstance.externalID);
 		PlayerLoop.RunFrame(0.05f);
 		Assert.Equal((int)Player.PlayerMode.LevelIntro, player.logicController.GetLogicMode());
 
