@@ -251,7 +251,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F8_AnAbilityCardsSecondaryWeaponIsTakenByATapOnItsSkillCardUsedUpAndTheDefaultWeaponComesBack()
+	public void F8_AnAbilityCardsWeaponIsTakenByATapOnItsSkillCardFiresWithItsOwnDamageUntilUsedUpAndTheProfilesWeaponComesBack()
 	{
 		ProfileManager pm = LogIn();
 		Send(d => pm.DebugRequestAddReward("abilityShotgun_1", d));
@@ -275,10 +275,18 @@ public class PlayerStateTests : EngineReset, IDisposable
 			MonoSingletonAuto<MetaAbilityManager>.Instance.RegisterCards(pm.RandomAbilities, null, null);
 		});
 		Assert.Equal(new[] { "abilityShotgun_1" }, MonoSingletonAuto<MetaAbilityManager>.Instance.EquippedAbilityFriendlyIDs());
+		// the card's weapon: its record, and its prefab as the asset bundles hold it (a weapon with the tip that its
+		// shots leave from)
+		int shotgunID = CardDefinitionManager.Instance.CardDefinitionFromFriendlyID<AbilityCardDefinition>("abilityShotgun_1").awardExIDs[0];
+		WeaponDatabase.WeaponDBItem record = WeaponDatabase.GetWeaponByID(shotgunID);
+		GameObject bundle = new GameObject("Bundle");
+		bundle.SetActive(false);
+		GameObject prefab = MenuFixture.Add(bundle, "AbilityShotgun");
+		prefab.AddComponent<WeaponProjectile>().weaponTipLocator = MenuFixture.Add(prefab, "locator_WeaponTip").transform;
+		Asset(record.prefabPath, prefab);
 		TakeCover(player);
 		HUD_3DSkillButton skills = HUD_3DSkillButton.Instance;
-		int shells = WeaponDatabase.GetWeaponByID(1102).clipCapacity;
-		Assert.Equal(shells, skills.GetSkillCount(1102));
+		Assert.Equal(record.clipCapacity, skills.GetSkillCount(shotgunID));
 
 		Input.SetMousePosition(new Vector3(Screen.width / 2, Screen.height / 2, 0f));
 		Input.PressMouseButton(0);
@@ -286,11 +294,20 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Input.ReleaseMouseButton(0);
 		MenuFixture.Frames(2);
 		WeaponProjectile shotgun = player.scriptWeapon[0];
-		Assert.Equal(1102, shotgun.WeaponDBInstance.externalID);
-		Assert.Equal(shells, shotgun.GetCurrentClipAmmo());
+		Assert.Equal(shotgunID, shotgun.WeaponDBInstance.externalID);
+		Assert.Equal(record.clipCapacity, shotgun.GetCurrentClipAmmo());
+		// an enemy where the aiming touch points
+		Ray ray = Camera.main.ScreenPointToRay(new Vector3(Screen.width / 4, Screen.height / 2, 0f));
+		Health enemy = PlayerControlTests.Enemy("Grunt", ray.GetPoint(10f) - Vector3.up).healthComponent;
+		enemy.SetFullHealth(1000f, 1000f);
 
+		// each pellet deals the record's damage shared among its pellets, with the profile's attack added
 		Aim(player);
-		RunUntil(() => skills.GetSkillCount(1102) < 0);
+		RunUntil(() => skills.GetSkillCount(shotgunID) < 0);
+		float pellet = (int)(record.bulletAttack / record.blastCount) + pm.AttributeAttackRemapValue();
+		Assert.Equal(pellet, shotgun.attackDamageHandler.GetResolvedDamage());
+		Assert.True(enemy.health < 1000f);
+		Assert.Equal(0f, (1000f - enemy.health) % pellet);
 		Input.ReleaseMouseButton(0);
 		MenuFixture.Frames(2);
 		Assert.Equal(pm.PlayerWeaponID(), player.scriptWeapon[0].WeaponDBInstance.externalID);
