@@ -285,7 +285,7 @@ public class CharacterCombatTests : EngineReset
 	[Fact]
 	public void F5_AClipEmptiesAndTheReloadRefillsItAfterTheReloadTimeOfTheData()
 	{
-		Assert.True(WeaponDatabase.LoadBaseCards("[{\"externalID\":3003,\"friendlyID\":\"weaponAutomatic\",\"type\":\"Automatic\",\"initialCraftParts\":[\"craftAutoBarrel\",\"craftAutoMagazine\",\"craftAutoStock\"]}]"));
+		Assert.True(WeaponDatabase.LoadBaseCards("[{\"externalID\":3002,\"friendlyID\":\"weaponAutomatic\",\"type\":\"Automatic\",\"initialCraftParts\":[\"craftAutoBarrel\",\"craftAutoMagazine\",\"craftAutoStock\"]}]"));
 		Assert.False(WeaponDatabase.LoadCraftParts("{broken"));
 		Assert.True(WeaponDatabase.LoadCraftParts("[{\"friendlyID\":\"craftAutoBarrel\",\"damageString\":\"BASE=15\"},{\"friendlyID\":\"craftAutoMagazine\",\"damageString\":\"clip=3 reload=0.5\"},{\"friendlyID\":\"craftAutoStock\",\"damageString\":\"rof=10\"},{\"friendlyID\":\"craftPistolStock\",\"damageString\":\"rof=2\"}]"));
 		WeaponDatabase.WeaponInstance instance = WeaponDatabase.CreateWeaponInstance(1103);
