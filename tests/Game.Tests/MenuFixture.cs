@@ -215,6 +215,17 @@ public static class MenuFixture
 		}
 	}
 
+	/// <summary>A finger on the field, the text typed on the device's keyboard and the keyboard ended.</summary>
+	public static void Type(UIControl field, string text)
+	{
+		Click(field);
+		Frames(1);
+		TouchScreenKeyboard.Type(text);
+		Frames(1);
+		TouchScreenKeyboard.End(false);
+		Frames(1);
+	}
+
 	/// <summary>The Android back key pressed for one frame.</summary>
 	public static void Back()
 	{

@@ -76,6 +76,30 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void G31_TheNameStepSendsTheTypedName_ABlankOneIsRefused()
+	{
+		MenuFixture.Start("Common:MenuScene_Overlays");
+		TutorialDialog dialog = Dialog();
+		UIButton field = MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Text");
+		UIButton action = MenuFixture.Find<UIButton>(dialog.gameObject, "Button: Action");
+		string before = server.Me.Profile.Name.text;
+
+		Assert.True(TutorialDialog.DoSelectHomeState());
+		MenuFixture.Frames(70);
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button:Dialog"));
+		MenuFixture.Type(field, "  ");
+		MenuFixture.Click(action);
+		MenuFixture.Frames(10);
+		Assert.Equal(before, server.Me.Profile.Name.text);
+
+		// the field opens again after the first edit ended
+		MenuFixture.Type(field, "Alice");
+		Assert.Equal("Alice", field.GetComponentInChildren<UISystemText>().Text);
+		MenuFixture.Click(action);
+		MenuFixture.RunUntil(() => server.Me.Profile.Name.text == "Alice");
+	}
+
+	[Fact]
 	public void G32_ArrowGoesWithTheScreenAndTheTutorialPointsAtTheJobs()
 	{
 		MenuController menu = MenuFixture.Start();

@@ -370,7 +370,7 @@ public class ScreensBTests : EngineReset, IDisposable
 
 	static void Type(string buttonName, string text)
 	{
-		GameObject.Find(buttonName).GetComponentInChildren<UISystemText>().Text = text;
+		MenuFixture.Type(GameObject.Find(buttonName).GetComponent<UIButton>(), text);
 	}
 
 	static System.Collections.Generic.List<UIElement> Rows(string stackPanel)

@@ -87,6 +87,7 @@ namespace UnityEngine
 			s_InEndOfFrame = false;
 			Time.Reset();
 			Input.Reset();
+			TouchScreenKeyboard.Reset();
 			Application.Reset();
 			Social.Active = null;
 			LoggedExceptions.Clear();
