@@ -113,7 +113,7 @@ public sealed class MenuMode_Cartel : MenuMode
 
 	/// <summary>
 	/// The cartel's name, membership, access and icon, and one row for each member showing the
-	/// member's rank; the other cartel's view shows the same.
+	/// member's name and rank; the other cartel's view shows the same.
 	/// </summary>
 	public static void PopulateDetails(MetaCartel cartel, UITextBlock uiTextBlockName, UITextBlock uiTextBlockMembers, UITextBlock uiTextBlockAccess, UIImage uiImageIcon, UIStackPanel uiStackPanelMembers)
 	{
@@ -122,12 +122,13 @@ public sealed class MenuMode_Cartel : MenuMode
 		uiTextBlockAccess.Text = MenuMode_Helpers.GetCartelAccessibilityAsManagedText(cartel.Access);
 		uiImageIcon.AtlasSprite = MenuMode_Helpers.GetCartelIconFromIndex(cartel.Icon);
 
-		// One row for each member, showing the member's rank.
+		// One row for each member, showing the member's name and rank.
 		uiStackPanelMembers.DestroyChildElements();
 		foreach (MetaCartelMember member in MonoSingletonAuto<ProfileManager>.Instance.CartelMembers)
 		{
 			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabCartelPlayerItem) as GameObject;
 			uiStackPanelMembers.AddChild(goItem.GetComponent<UIElement>());
+			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Name").Text = (string)member.Name;
 			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Info").Text = TextManager.Msg("CARTEL_Rank_" + member.Rank);
 		}
 	}

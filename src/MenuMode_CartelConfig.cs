@@ -48,7 +48,7 @@ public sealed class MenuMode_CartelConfig : MenuMode
 		icon = editing ? cartel.Icon : 0;
 		buttonName.SetText(editing ? (string)cartel.Name : string.Empty);
 		buttonName.SetActive(!editing);
-		buttonMotto.SetText(string.Empty);
+		buttonMotto.SetText(editing ? (string)cartel.Motto : string.Empty);
 		uiImageIcon.AtlasSprite = MenuMode_Helpers.GetCartelIconFromIndex(icon);
 
 		buttonName.InstallEventHandlers();
@@ -101,9 +101,9 @@ public sealed class MenuMode_CartelConfig : MenuMode
 		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
 		MetaConsts consts = MetaConstsManager.metaConsts;
 		MetaCartel cartel = profileManager.CartelData;
-		UIHelper.ShowServerWaitDialog();
 		if (editing)
 		{
+			UIHelper.ShowServerWaitDialog();
 			if (consts.cartelLimitEntryByTrophy)
 			{
 				profileManager.RequestChangeCartelDetails2(mottoText, icon, cartel.Access, cartel.MinTrophies, OnResponse);
@@ -112,15 +112,25 @@ public sealed class MenuMode_CartelConfig : MenuMode
 			{
 				profileManager.RequestChangeCartelDetails(mottoText, icon, cartel.Access, cartel.MinLevel, OnResponse);
 			}
+			return;
 		}
-		else if (consts.cartelLimitEntryByTrophy)
+		// A new cartel costs the tweak sheet's cash, paid as other purchases are; without it nothing is sent.
+		MenuMode_Helpers.AttemptPurchaseWithCash(consts.cartelCostToCreate, delegate(bool purchaseCancelled)
 		{
-			profileManager.RequestCreateCartel2(nameText, mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerTrophy, OnResponse);
-		}
-		else
-		{
-			profileManager.RequestCreateCartel(nameText, mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerLevel, OnResponse);
-		}
+			if (purchaseCancelled)
+			{
+				return;
+			}
+			UIHelper.ShowServerWaitDialog();
+			if (consts.cartelLimitEntryByTrophy)
+			{
+				profileManager.RequestCreateCartel2(nameText, mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerTrophy, OnResponse);
+			}
+			else
+			{
+				profileManager.RequestCreateCartel(nameText, mottoText, icon, default(MetaCartel.Accessibility), consts.cartelCreateMinPlayerLevel, OnResponse);
+			}
+		});
 	}
 
 	private void OnResponse(bool errorOccurred)

@@ -1,7 +1,7 @@
 /*
  * Chat screen (mode chat), entered through Show from the top strip's chat button: the global chat
  * room or, for a player in a cartel, the cartel's chat; the last messages of the chosen room, one
- * row each, and a text to send to it.
+ * row each with its sender and text, and a text to send to it.
  */
 using System;
 using UnityEngine;
@@ -120,6 +120,8 @@ public sealed class MenuMode_Chat : MenuMode
 		{
 			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabChatMessageItem) as GameObject;
 			uiStackPanelMessages.AddChild(goItem.GetComponent<UIElement>());
+			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Name").Text = (string)message.Name;
+			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Text").Text = (string)message.Text;
 		}
 		MenuController.ForceUIRootUpdate(modeScene);
 	}

@@ -109,6 +109,12 @@ public sealed class MenuMode_Invite : MenuMode
 		profileManager.RequestRedeemInvite(buttonRedeemCode.GetUISystemText().Text.Trim(), delegate(bool errorOccurred)
 		{
 			UIHelper.DismissServerWaitDialog();
+			// the server refuses an unknown code without a network error
+			if (errorOccurred && ServerDataManager.Instance.GetErrorType() == ServerDataManager.ServerErrorType.None)
+			{
+				ShowDialog("INVITE_Redeem_Invalid");
+				return;
+			}
 			if (errorOccurred)
 			{
 				ServerErrorHandler.ProcessServerError();

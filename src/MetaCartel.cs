@@ -12,6 +12,7 @@ public class MetaCartel
 
 	public MetaID InternalID;
 	public MetaUTF8String Name;
+	public MetaUTF8String Motto;
 	public int Icon;
 	public int IconLeagueCartel;
 	public ServerTime HaloCartel;

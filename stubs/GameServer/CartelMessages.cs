@@ -81,7 +81,7 @@ namespace GameServer
 			cartel.Data.Name = (MetaUTF8String)c.Request.Str(0);
 			cartel.Data.HaloCartel = Now();
 			cartel.Chat.ID = NewID("R");
-			SetDetails(cartel, c.Request.Ints);
+			SetDetails(cartel, c.Request.Str(1), c.Request.Ints);
 			Cartels[(string)cartel.Data.InternalID] = cartel;
 			AddMember(c, cartel, c.Player, MetaCartelRank.Leader);
 			SendProfile(c);
@@ -97,18 +97,20 @@ namespace GameServer
 			cartel.Data.MinTrophies = c.Request.Int(2);
 		}
 
-		void SetDetails(Cartel cartel, int[] ints)
+		void SetDetails(Cartel cartel, string motto, int[] ints)
 		{
+			cartel.Data.Motto = (MetaUTF8String)motto;
 			cartel.Data.Icon = ints[0];
 			cartel.Data.Access = (MetaCartel.Accessibility)ints[1];
 			cartel.Data.MinLevel = ints[2];
 		}
 
+		// Strs: motto (sent form); Ints: icon, access, minimum level
 		void ChangeCartelDetails(Call c)
 		{
 			RequireRank(c, MetaCartelRank.Elder);
 			Cartel cartel = MyCartel(c);
-			SetDetails(cartel, c.Request.Ints);
+			SetDetails(cartel, c.Request.Str(0), c.Request.Ints);
 			SendCartel(c, cartel);
 		}
 
@@ -116,7 +118,7 @@ namespace GameServer
 		{
 			RequireRank(c, MetaCartelRank.Elder);
 			Cartel cartel = MyCartel(c);
-			SetDetails(cartel, c.Request.Ints);
+			SetDetails(cartel, c.Request.Str(0), c.Request.Ints);
 			cartel.Data.MinLevel = 0;
 			cartel.Data.MinTrophies = c.Request.Int(2);
 			SendCartel(c, cartel);
@@ -187,6 +189,7 @@ namespace GameServer
 			foreach (string id in cartel.Members)
 			{
 				MetaCartelMember member = new MetaCartelMember();
+				member.Name = Players[id].Profile.Name;
 				member.Rank = Players[id].Rank;
 				members.Add(member);
 			}
@@ -305,13 +308,17 @@ namespace GameServer
 
 		// CHAT
 
+		// texts in their sent form; the line keeps them as the player wrote them, the message carries
+		// the sender's name and the text
 		ChatLine AddChatLine(Chat chat, Player from, string[] texts)
 		{
 			ChatLine line = new ChatLine();
 			line.Message = new MetaChatMessage();
 			line.Message.InternalID = NewID("T");
 			line.From = from.ID;
-			line.Texts = texts;
+			line.Texts = texts.Select(t => ((MetaUTF8String)t).text).ToArray();
+			line.Message.Name = from.Profile.Name;
+			line.Message.Text = new MetaUTF8String(string.Join(" ", line.Texts));
 			line.Time = Now();
 			chat.Lines.Add(line);
 			return line;

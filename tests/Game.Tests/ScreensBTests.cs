@@ -79,6 +79,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	{
 		Account other = new Account();
 		other.ID = "P-other";
+		other.Profile.Name = new MetaUTF8String("Other");
 		server.Players[other.ID] = other;
 		foreach (string name in new[] { "Open", "Elite" })
 		{
@@ -93,7 +94,7 @@ public class ScreensBTests : EngineReset, IDisposable
 		UIPrefabContainer prefabs = new UIPrefabContainer();
 		prefabs.prefabCartelInfoPanel = Prefab("Border: Avatar Edge", "Image: Icon", "Image: Avatar Overlay", "Image: Name Icon", "Grid:Info", "Grid:Position",
 			"SystemText: Name", "TextBlock: Type", "TextBlock: Members", "TextBlock: Position", "TextBlock: Trophies", "Image:VIP", "Image: Position Icon");
-		prefabs.prefabCartelPlayerItem = Prefab("SystemText: Info");
+		prefabs.prefabCartelPlayerItem = Prefab("SystemText: Name", "SystemText: Info");
 		Menu(prefabs, new[] { MenuController.MenuModes.cartelUtils, MenuController.MenuModes.cartelView, MenuController.MenuModes.cartel },
 			Scene(MenuMode_CartelUtils.modeScene, "StackPanel: Cartels", "Button: SearchText", "Button: Search", "Button: Create"),
 			Scene(MenuMode_CartelView.modeScene, "TextBlock: Name", "TextBlock: Members", "TextBlock: Access", "TextBlock: Requirement", "Image: Icon", "StackPanel: Members", "Button: Join"),
@@ -124,7 +125,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	public void C4_Chat_SendsTypedMessagesToTheGlobalRoomAndListsThem_ABlankOneIsNotSent()
 	{
 		UIPrefabContainer prefabs = new UIPrefabContainer();
-		prefabs.prefabChatMessageItem = Prefab();
+		prefabs.prefabChatMessageItem = Prefab("SystemText: Name", "SystemText: Text");
 		Menu(prefabs, new[] { MenuController.MenuModes.chat }, Scene(MenuMode_Chat.modeScene, "StackPanel: Messages", "Button: Global", "Button: Cartel", "Button: MessageText", "Button: Send"));
 
 		MenuMode_Chat.Show();
@@ -135,6 +136,9 @@ public class ScreensBTests : EngineReset, IDisposable
 			Tap("Button: Send");
 		}
 		RunUntil(() => Rows("StackPanel: Messages").Count == 2);
+		// each row shows its sender and the text as typed
+		GameObject row = Rows("StackPanel: Messages")[0].gameObject;
+		Assert.Equal(new[] { pm.GetName(), "hello" }, new[] { "SystemText: Name", "SystemText: Text" }.Select(x => Helper.FindInChildren<UISystemText>(row, x).Text));
 		Type("Button: MessageText", "  ");
 		Tap("Button: Send");
 		PlayerLoop.RunFrame(0.02f);
