@@ -285,11 +285,10 @@ public class CharacterCombatTests : EngineReset
 	[Fact]
 	public void F5_AClipEmptiesAndTheReloadRefillsItAfterTheReloadTimeOfTheData()
 	{
-		Assert.True(WeaponDatabase.LoadBaseCards("[{\"externalID\":3002,\"friendlyID\":\"weaponAutomatic\",\"type\":\"Automatic\",\"initialCraftParts\":[\"craftAutoBarrel\",\"craftAutoMagazine\",\"craftAutoStock\"]}]"));
 		Assert.False(WeaponDatabase.LoadCraftParts("{broken"));
-		Assert.True(WeaponDatabase.LoadCraftParts("[{\"friendlyID\":\"craftAutoBarrel\",\"damageString\":\"BASE=15\"},{\"friendlyID\":\"craftAutoMagazine\",\"damageString\":\"clip=3 reload=0.5\"},{\"friendlyID\":\"craftAutoStock\",\"damageString\":\"rof=10\"},{\"friendlyID\":\"craftPistolStock\",\"damageString\":\"rof=2\"}]"));
-		WeaponDatabase.WeaponInstance instance = WeaponDatabase.CreateWeaponInstance(1103);
-		Assert.Equal(15f, instance.bulletAttack);
+		// the automatic of the weapon card data: BASE=8, clip=30 reload=2, rof=10
+		WeaponDatabase.WeaponInstance instance = CharacterGameplayTests.AutomaticInstance();
+		Assert.Equal(8f, instance.bulletAttack);
 		Assert.True(instance.CraftWeapon());
 		EnemyBaseController enemy = Enemy("Grunt", Vector3.zero, 100f, string.Empty);
 		GameObject weaponObject = new GameObject("Weapon");
@@ -302,25 +301,25 @@ public class CharacterCombatTests : EngineReset
 		weapon.RegisterWeapon(weaponObject);
 		enemy.SetWeapon(weaponObject.transform);
 		Run(1);
-		Assert.Equal(3, weapon.GetCurrentClipAmmo());
+		Assert.Equal(30, weapon.GetCurrentClipAmmo());
 
 		Assert.True(weapon.FireAutomatic(null));
-		Run(10);
+		Run(70);
 		Assert.Equal(0, weapon.GetCurrentClipAmmo());
 		Assert.False(weapon.CanFire());
 
 		enemy.DoAmmoSwap();
 		Assert.False(weapon.FireAutomatic(null));
-		Run(6);
+		Run(30);
 		Assert.Equal(0, weapon.GetCurrentClipAmmo());
-		Run(6);
-		Assert.Equal(3, weapon.GetCurrentClipAmmo());
+		Run(15);
+		Assert.Equal(30, weapon.GetCurrentClipAmmo());
 		Assert.True(weapon.CanFire());
 
 		weapon.attackDamageHandler = new DamageHandler();
 		weapon.attackDamageHandler.ParseAttacker("clip#+2", weapon.WeaponDBInstance);
-		Assert.Equal(5, weapon.GetClipCapacity());
-		Assert.Equal(3, weapon.GetClipCapacity(true));
+		Assert.Equal(32, weapon.GetClipCapacity());
+		Assert.Equal(30, weapon.GetClipCapacity(true));
 	}
 
 	[Fact]

@@ -132,7 +132,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	// The automatic weapon of the weapon card data files: BASE=8 speed=100 life=1 clip=30 rof=10.
-	static WeaponDatabase.WeaponInstance AutomaticInstance()
+	internal static WeaponDatabase.WeaponInstance AutomaticInstance()
 	{
 		string data = GameServer.Server.FindDataFolder();
 		Assert.True(WeaponDatabase.LoadBaseCards(File.ReadAllText(Path.Combine(data, "HeistWeaponBaseCards.JSON"))));

@@ -259,11 +259,6 @@ public static class MenuFixture
 			server.Start(0);
 			ServerDataManager.ServerURL = server.Url;
 			ProfileManager pm = LogIn();
-			// The tweak file of data/ holds no rank colours, which the rank bars read: one per rank here.
-			if (MetaConstsManager.metaConsts.rankColours == null)
-			{
-				MetaConstsManager.metaConsts.rankColours = new[] { 255, 255, 255, 255, 200, 0, 255, 80, 0 };
-			}
 			// The server stand-in sends an empty cartel id for a player without a cartel,
 			// where the game asks CartelUID.Valid() of every profile: the player founds one.
 			Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d));
