@@ -95,6 +95,7 @@ namespace GameServer
 			Cartel cartel = MyCartel(c);
 			cartel.Data.MinLevel = 0;
 			cartel.Data.MinTrophies = c.Request.Int(2);
+			SendCartel(c, cartel);
 		}
 
 		void SetDetails(Cartel cartel, string motto, int[] ints)
