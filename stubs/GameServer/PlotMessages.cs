@@ -123,7 +123,7 @@ namespace GameServer
 		void PlotSkipBuild(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
-			int reduction = PieceWiseLinear(Tweak.playerBaseBusiness + Count(c.Player, 18008) * Tweak.playerBusinessIncrement, Tweak.playerBusinessRemap);
+			int reduction = PieceWiseLinear(Tweak.playerBaseBusiness + Count(c.Player, AttributeBusiness) * Tweak.playerBusinessIncrement, Tweak.playerBusinessRemap);
 			AddCommodity(c, Cash, -(int)Math.Ceiling((float)(RowInt(plot.ExternalID, "buildTime") * (100 - reduction) / 100.0) * 0.05f * Tweak.architectSecondsToCash));
 			plot.TimeTillUpgrade = Now();
 			SendPlot(c, plot);

@@ -12,14 +12,14 @@ namespace GameServer
 		// the health attribute remapped by playerHealthRemap (the client's ProfileManager.AttributeHealthRemapValue)
 		int MaxHealth(Player p)
 		{
-			return PieceWiseLinear(Tweak.playerBaseHealth + Count(p, 18006) * Tweak.playerHealthIncrement, Tweak.playerHealthRemap);
+			return PieceWiseLinear(Tweak.playerBaseHealth + Count(p, AttributeHealth) * Tweak.playerHealthIncrement, Tweak.playerHealthRemap);
 		}
 
 		// the client's ProfileManager.HealthPerHour: playerHealthPerHour and the plots' health buff, times the remapped
 		// recovery attribute's percentage and the VIP level's healthRestore percentage
 		float HealthPerHour(Player p)
 		{
-			float bias = PieceWiseLinear(Tweak.playerBaseRecovery + Count(p, 18007) * Tweak.playerRecoveryIncrement, Tweak.playerRecoveryRemap) / 100f;
+			float bias = PieceWiseLinear(Tweak.playerBaseRecovery + Count(p, AttributeRecovery) * Tweak.playerRecoveryIncrement, Tweak.playerRecoveryRemap) / 100f;
 			JsonData vip = Rows.Where(r => r.ContainsKey("healthRestore") && (int)r["tokens"] <= Count(p, VIPToken)).OrderBy(r => (int)r["tokens"]).Last();
 			return (Tweak.playerHealthPerHour + PlotBuff(p, 1)) * bias * ((int)vip["healthRestore"] / 100f);
 		}
