@@ -82,10 +82,13 @@ public sealed class MenuMode_JobList_v2 : MenuMode
 	{
 		ClearJobs();
 		MissionManager missionManager = MonoSingletonAuto<MissionManager>.Instance;
+		// The missions that the map starts itself (the armoured car, the PVP attack, the Canada buildings) are no jobs.
+		MetaConsts consts = MetaConstsManager.metaConsts;
+		string[][] mapMissionUIDs = { consts.armouredCarMissionUIDs, consts.pvpMissionUIDs, consts.canadaPremiumMissionUIDs, consts.canadaNonPremiumMissionUIDs };
 		for (int i = 0; i < missionManager.NumMissions; i++)
 		{
 			MissionData missionData = missionManager.Mission(i);
-			if (!missionData.Active())
+			if (!missionData.Active() || Array.Exists(mapMissionUIDs, uids => Array.IndexOf(uids, missionData.UID()) >= 0))
 			{
 				continue;
 			}

@@ -156,7 +156,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		ProfileManager pm = LogIn();
 		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
 		Assert.False(Send(missions.EnumerateAvailableMissions));
-		Assert.Equal(6, missions.NumMissions);
+		Assert.Equal(9, missions.NumMissions);
 		Assert.True(missions.MissionsAvailable());
 		Assert.Null(missions.Mission("noSuchMission"));
 		EnterAndPlay(missions.Mission(missions.Mission(0).UID()));

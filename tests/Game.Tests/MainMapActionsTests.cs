@@ -93,9 +93,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 
 	/// <summary>
 	/// The main map scene as the menu loads it: the map with its 49 states (each with its icon and
-	/// resource anchors, Mexico with an enemy base), the cinema and the print factory, the option
-	/// panels, the offer and reward buttons; the overlays with the message, card reward, offer and
-	/// shield dialogs. The main menu is entered.
+	/// resource anchors, Mexico with an enemy base, Canada with a building), the cinema and the
+	/// print factory, the option panels, the offer and reward buttons; the overlays with the message,
+	/// card reward, offer and shield dialogs. The main menu is entered.
 	/// </summary>
 	MenuMode_MainMenu MainMap()
 	{
@@ -148,6 +148,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 			El(state, "Resource");
 		}
 		El(El(Helper.FindInChildren(map, "MAP_48_Mexico"), "pvpEnemyBase1"), "Resource");
+		El(El(El(map, "MAP_49_Canada"), "canadaBase1"), "Resource");
 		El(El(map, "MAP_0000_Cinema"), "Resource");
 		El(El(map, "MAP_0000_PrintFactory"), "Resource");
 		foreach (string name in new[] { "MAP_TreesMounts", "PF_MET_Cinema_Sparkles", "PF_MET_Fist", "PF_MET_ArmouredCar", "Grid: EffectAttach", "Grid: UIEffectAttach", "MAP_0000_CanadaConstruction", "MAP_0000_CanadaCollision" })
@@ -289,6 +290,26 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		MenuFixture.RunUntil(() => MissionManager.ActiveUIMissionData.UID() == "mission01");
 		MenuFixture.Frames(8);
 		Assert.Equal("Bank job", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
+	}
+
+	[Fact]
+	public void C7_ACanadaBuildingStartsTheTweaksMissionOnceUnlocked_ThenWaitsADay()
+	{
+		Plot(0);
+		Give("18002:1000");
+		MenuMode_MainMenu mainMenu = MainMap();
+		// The first building is a premium one: the tweak's premium mission, canada1.
+		Tap(mainMenu, "OnClickCanadaBuilding", -8);
+		WaitForMode(MenuController.MenuModes.jobs);
+		Assert.Equal("canada1", MissionManager.ActiveUIMissionData.UID());
+		Assert.Equal("Tower penthouse", MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_Jobs.modeScene), "TextBlock: Name").Text);
+
+		// Won: the building has no mission until its day-long cycle has passed.
+		MonoSingletonAuto<MissionManager>.Instance.LocalMissionStats().RecordPlay("canada1", true);
+		BackToMap();
+		Tap(mainMenu, "OnClickCanadaBuilding", -8);
+		Assert.Equal(TextManager.Msg("CANADA_TITLE_Disabled"), DialogTitle());
+		Assert.StartsWith(TextManager.Msg("CANADA_BODY_NoMissionAvailable").Replace("<COUNTDOWN>", "23:59:"), MenuFixture.Find<UITextBlock>(overlays, "TextBlock:Prompt").Text);
 	}
 
 	[Fact]

@@ -223,10 +223,11 @@ public class ScreensATests : EngineReset, IDisposable
 	[Fact]
 	public void C1_JobsTab_ListsTheRunningMissionsCollectsResultsAndPlayStartsTheChosenStage()
 	{
-		// The missions table: two running, one that starts tomorrow.
+		// The shipped missions table and one that starts tomorrow.
 		string data = Copy(Server.FindDataFolder());
 		string tomorrow = new ServerTime(DateTime.UtcNow.AddDays(1)).SendString();
-		File.WriteAllText(Path.Combine(data, "HeistMissions.JSON"), "[{\"UID\":\"jobA\",\"Name\":\"Bank Job\"},{\"UID\":\"jobB\",\"Name\":\"Armoured Car\"},{\"UID\":\"jobC\",\"Name\":\"Later\",\"StartTime\":\"" + tomorrow + "\"}]");
+		string missions = Path.Combine(data, "HeistMissions.JSON");
+		File.WriteAllText(missions, File.ReadAllText(missions).TrimEnd().TrimEnd(']') + ",{\"UID\":\"later\",\"Name\":\"Later\",\"StartTime\":\"" + tomorrow + "\"}]");
 		server.Stop();
 		server = new Server(data);
 		server.Start(0);
@@ -247,8 +248,8 @@ public class ScreensATests : EngineReset, IDisposable
 
 		Assert.Equal(MenuController.MenuModes.jobListV2, MenuController.GetMode());
 		GameObject stack = Helper.FindInChildren(jobList, "StackPanel: Jobs");
-		Assert.Equal(new[] { "Bank Job", "Armoured Car" }, new[] { Text(stack.transform.GetChild(0).gameObject, "TextBlock: Name"), Text(stack.transform.GetChild(1).gameObject, "TextBlock: Name") });
-		Assert.Equal(2, stack.transform.childCount);
+		// The running jobs, not the missions that the map starts (armoured car, PVP, Canada).
+		Assert.Equal(new[] { "Bank job", "Casino job" }, CardNames(stack));
 		Assert.Equal(UIElement.VisibilityType.Visible, Helper.FindInChildren<UIButton>(jobList, "Button: Collect").Visibility);
 		Click(jobList, "Button: Collect");
 		RunUntil(() => Helper.FindInChildren<UIButton>(jobList, "Button: Collect").Visibility == UIElement.VisibilityType.Collapsed);
@@ -256,13 +257,13 @@ public class ScreensATests : EngineReset, IDisposable
 
 		Click(stack.transform.GetChild(1).gameObject, "Job Panel(Clone)");
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.jobs);
-		Assert.Equal("Armoured Car", Text(jobs, "TextBlock: Name"));
+		Assert.Equal("Casino job", Text(jobs, "TextBlock: Name"));
 		Assert.Equal("1", Text(jobs, "TextBlock: Stage"));
 		// The job cards switched off, as the Jobs tab does while the first card shuffle waits: Play starts the stage.
 		MonoSingleton<MenuController>.Instance.JobCardsUIEnabled = false;
 		Click(jobs, "Button: Play");
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.exit);
-		Assert.Equal("jobB", MissionManager.ActiveMissionInstance.missionUID);
+		Assert.Equal("mission02", MissionManager.ActiveMissionInstance.missionUID);
 	}
 
 	[Fact]
