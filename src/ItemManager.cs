@@ -10,8 +10,6 @@ public class ItemManager : MonoSingletonAuto<ItemManager>
 	List<CommodityCardDefinition> commodityCardDefs = new List<CommodityCardDefinition>();
 	List<PropertyCardDefinition> propertyCardDefs = new List<PropertyCardDefinition>();
 	List<AccessCardDefinition> accessCardDefs = new List<AccessCardDefinition>();
-	List<PVPStageCardDefinition> pvpStageCardDefs = new List<PVPStageCardDefinition>();
-	List<PVPDefenderCardDefinition> pvpDefenderCardDefs = new List<PVPDefenderCardDefinition>();
 
     public void Awake()
     {
@@ -82,12 +80,19 @@ public class ItemManager : MonoSingletonAuto<ItemManager>
 			return true;
 		});
 
-		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistPVPStageCards.JSON", (data) =>
+		RequestCardDefinitions<PVPStageCardDefinition>("HeistPVPStageCards.JSON", typeof(PVPStageCard));
+		RequestCardDefinitions<PVPDefenderCardDefinition>("HeistPVPDefenderCards.JSON", typeof(PVPDefenderCard));
+	}
+
+	// A card file whose definitions are registered as they are, for cards of the given type.
+	void RequestCardDefinitions<TDefinition>(string fileName, Type cardType) where TDefinition : CardDefinition
+	{
+		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile(fileName, (data) =>
 		{
 			try
 			{
-				pvpStageCardDefs = ZalleLix.ToObject<List<PVPStageCardDefinition>>(data, ZalleLix.JsonLib.FastJson);
-				MonoSingletonAuto<CardDefinitionManager>.Instance.RegisterCardDefinitions(pvpStageCardDefs.Cast<CardDefinition>(), typeof(PVPStageCardDefinition), typeof(PVPStageCard));
+				List<TDefinition> defs = ZalleLix.ToObject<List<TDefinition>>(data, ZalleLix.JsonLib.FastJson);
+				MonoSingletonAuto<CardDefinitionManager>.Instance.RegisterCardDefinitions(defs.Cast<CardDefinition>(), typeof(TDefinition), cardType);
 			}
 			catch (Exception)
 			{
@@ -96,22 +101,6 @@ public class ItemManager : MonoSingletonAuto<ItemManager>
 
 			return true;
 		});
-
-		MonoSingletonAuto<ServerDataManager>.Instance.RequestDataFile("HeistPVPDefenderCards.JSON", (data) =>
-		{
-			try
-			{
-				pvpDefenderCardDefs = ZalleLix.ToObject<List<PVPDefenderCardDefinition>>(data, ZalleLix.JsonLib.FastJson);
-				MonoSingletonAuto<CardDefinitionManager>.Instance.RegisterCardDefinitions(pvpDefenderCardDefs.Cast<CardDefinition>(), typeof(PVPDefenderCardDefinition), typeof(PVPDefenderCard));
-			}
-			catch (Exception)
-			{
-				return false;
-			}
-
-			return true;
-		});
-
 	}
 
 	// callbacks

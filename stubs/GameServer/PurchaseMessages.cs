@@ -36,13 +36,14 @@ namespace GameServer
 		// so far, at HealthPerHour, by the tweak's timeToGold table
 		void PurchaseHealth(Call c)
 		{
+			int max = MaxHealth(c.Player);
 			float rate = HealthPerHour(c.Player);
-			float health = Math.Min(MaxHealth(c.Player), c.Player.Profile.Health + (float)(DateTime.UtcNow - c.Player.Profile.LastHealthUpdate.Time()).TotalHours * rate);
-			if (health < MaxHealth(c.Player))
+			float health = Math.Min(max, c.Player.Profile.Health + (float)(DateTime.UtcNow - c.Player.Profile.LastHealthUpdate.Time()).TotalHours * rate);
+			if (health < max)
 			{
-				AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling((MaxHealth(c.Player) - health) / rate * 3600f), Tweak.timeToGold));
+				AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling((max - health) / rate * 3600f), Tweak.timeToGold));
 			}
-			c.Player.Profile.Health = MaxHealth(c.Player);
+			c.Player.Profile.Health = max;
 			c.Player.Profile.LastHealthUpdate = Now();
 			SendProfile(c);
 		}

@@ -43,17 +43,22 @@ namespace GameServer
 			return JsonMapper.ToObject(File.ReadAllText(Path.Combine(DataFolder, name)));
 		}
 
-		// a card of HeistPVPStageCards.JSON: its external id less its level (as the client's PvPGetBaseFriendly takes it) is a stage's
+		// the first level (a whole hundred) of each stage of HeistPVPStageCards.JSON, read once
+		List<int> pvpStageIDs;
+
+		List<int> PvPStageIDs()
+		{
+			if (pvpStageIDs == null)
+			{
+				pvpStageIDs = PvPDataFile("HeistPVPStageCards.JSON").Cast<JsonData>().Select(row => (int)row["externalID"]).Where(id => id % 100 == 0).ToList();
+			}
+			return pvpStageIDs;
+		}
+
+		// a stage card: its external id less its level (as the client's PvPGetBaseFriendly takes it) is a stage's
 		bool IsPvPStage(MetaCard card)
 		{
-			foreach (JsonData row in PvPDataFile("HeistPVPStageCards.JSON"))
-			{
-				if ((int)row["externalID"] == card.ExternalID - card.ExternalID % 100)
-				{
-					return true;
-				}
-			}
-			return false;
+			return PvPStageIDs().Contains(card.ExternalID - card.ExternalID % 100);
 		}
 
 		static string[] EmptyStage()
@@ -68,12 +73,9 @@ namespace GameServer
 			{
 				return;
 			}
-			foreach (JsonData row in PvPDataFile("HeistPVPStageCards.JSON"))
+			foreach (int stage in PvPStageIDs())
 			{
-				if ((int)row["externalID"] % 100 == 0)
-				{
-					GiveCard(c, (int)row["externalID"], EmptyStage());
-				}
+				GiveCard(c, stage, EmptyStage());
 			}
 			foreach (int defender in Tweak.pvpDefaultDefenderIDs ?? new int[0])
 			{
@@ -134,7 +136,7 @@ namespace GameServer
 			MetaCard stage = FindCard(c.Player, c.Request.MID(0));
 			MetaPvPDataStruct data = new MetaPvPDataStruct();
 			int vipTokens = Count(c.Player, VIPToken);
-			int freeSlots = PvPDataFile("HeistVIP.JSON").Cast<JsonData>().Where(v => (int)v["tokens"] <= vipTokens).OrderBy(v => (int)v["tokens"]).Select(v => (int)v["freePvPConsume"]).LastOrDefault();
+			int freeSlots = Rows.Where(v => v.ContainsKey("freePvPConsume") && (int)v["tokens"] <= vipTokens).OrderBy(v => (int)v["tokens"]).Select(v => (int)v["freePvPConsume"]).LastOrDefault();
 			freeSlots -= c.Player.Cards.Where(x => x != stage && x.Data != null && x.Data.Length > 0 && x.Data[0].Length > 0 && IsPvPStage(x)).Sum(x => JsonMapper.ToObject<MetaPvPDataStruct>(x.Data[0]).F);
 			foreach (string defender in c.Request.MIDs.Skip(1))
 			{
