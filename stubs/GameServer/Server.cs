@@ -131,7 +131,7 @@ namespace GameServer
 				}
 				lock (stateLock)
 				{
-					Write(context, Handle(form["name"], form["data"]));
+					Write(context, Handle(form["name"], form["data"], int.Parse(form["nonce"])));
 				}
 			}
 			else if (path == "/data/hashes")
@@ -168,13 +168,12 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Runs one message: the Open line first (with the session's nonce), then what its handler answers.
+		/// Runs one message: the Open line first (with the session's nonce, else the request's), then what its handler answers.
 		/// </summary>
-		string Handle(string name, string data)
+		string Handle(string name, string data, int nonce)
 		{
 			Call call = new Call(this, Request.Parse(data));
 			call.Player = FindPlayer(call.Request.sessionID);
-			int nonce = 0;
 			if (call.Player != null && call.Player.Session == call.Request.sessionID)
 			{
 				nonce = call.Player.Nonce++;

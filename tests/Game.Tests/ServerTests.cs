@@ -75,6 +75,17 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void A6_ForgottenSession_AnswersProfileError4ThatTheErrorDialogAnswers()
+	{
+		LogIn();
+		server.Players.Clear();
+		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
+		Assert.Equal(ServerDataManager.ServerErrorType.ProfileError4, ServerDataManager.Instance.GetErrorType());
+		Assert.True(ServerErrorHandler.ProcessServerError());
+		Assert.True(GameFlowController.ForceRestart);
+	}
+
+	[Fact]
 	public void G1_Plots_UnlockFirstFreeThenNextForItsCash()
 	{
 		LogIn();
