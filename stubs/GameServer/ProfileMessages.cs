@@ -12,8 +12,9 @@ namespace GameServer
 		void Connect(Call c)
 		{
 			MetaConnectData data = new MetaConnectData();
-			data.DownDateTime = Now();
-			data.UpDateTime = Now();
+			data.ScheduleDown = Now().Time() < MaintenanceUp;
+			data.DownDateTime = new ServerTime(MaintenanceDown);
+			data.UpDateTime = new ServerTime(MaintenanceUp);
 			c.Generic(data);
 			Time(c);
 		}

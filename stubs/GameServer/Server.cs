@@ -18,6 +18,12 @@ namespace GameServer
 		public readonly string DataFolder;
 		public string Url { get; private set; }
 
+		/// <summary>
+		/// The maintenance window (UTC; none by default): Connect reports it until it ends, and every other
+		/// message inside it is answered with the ServerMaintenance error.
+		/// </summary>
+		public DateTime MaintenanceDown, MaintenanceUp;
+
 		HttpListener listener;
 		Thread thread;
 		readonly object stateLock = new object();
@@ -187,6 +193,10 @@ namespace GameServer
 			else if (call.Player == null && name != "Connect" && name != "Time" && name != "CreateProfile" && name != "LogIn" && name != "QueryGameCentre")
 			{
 				call.Error(ServerDataManager.ServerErrorType.ProfileError4, "no profile");
+			}
+			else if (name != "Connect" && Now().Time() >= MaintenanceDown && Now().Time() < MaintenanceUp)
+			{
+				call.Error(ServerDataManager.ServerErrorType.ServerMaintenance, "maintenance:" + new ServerTime(MaintenanceUp).SendString());
 			}
 			else
 			{

@@ -86,6 +86,23 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void A6_Maintenance_ConnectReportsTheWindowAndARequestInsideItGetsTheMaintenanceError()
+	{
+		server.MaintenanceDown = DateTime.UtcNow.AddMinutes(10);
+		server.MaintenanceUp = DateTime.UtcNow.AddMinutes(70);
+		LogIn();
+		Assert.True(pm.ServerConnectData.ScheduleDown);
+		Assert.Equal(new ServerTime(server.MaintenanceUp).SendString(), pm.ServerConnectData.UpDateTime.SendString());
+		server.MaintenanceDown = DateTime.UtcNow;
+		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
+		Assert.Equal(ServerDataManager.ServerErrorType.ServerMaintenance, ServerDataManager.Instance.GetErrorType());
+		// the maintenance dialog says when the server is back and the game quits
+		Assert.True(ServerErrorHandler.ProcessServerError());
+		MenuFixture.Frames(2);
+		Assert.True(Application.quitRequested);
+	}
+
+	[Fact]
 	public void G1_Plots_UnlockFirstFreeThenNextForItsCash()
 	{
 		LogIn();
