@@ -293,7 +293,7 @@ public sealed class MenuController : ResourceController<MenuController>
 		bool timeOutFlag = !(inactivityTimeOutResult == GameFlowController.InactivityTimeOutResult.noRestart);
 
 		// There's inactivity, but don't do anything if there's an active server error
-		if (timeOutFlag && MonoSingletonAuto<ServerDataManager>.Instance.GetErrorType() == ServerDataManager.ServerErrorType.Success)
+		if (timeOutFlag && MonoSingletonAuto<ServerDataManager>.Instance.GetErrorType() == ServerDataManager.ServerErrorType.None)
 		{
 			// The check runs only when no server error is set, so an existing error is never
 			// overwritten. Resetting the counter and setting TimeOut keeps this block from firing

@@ -43,4 +43,20 @@ public class MenuBootTests : EngineReset, IDisposable
 		Assert.True(MenuController.GetSceneRootNode("MenuScene_Legal").activeInHierarchy);
 		Assert.True(MenuController.MainUICamera().gameObject.activeSelf);
 	}
+
+	[Fact]
+	public void A14_AnIdleMenuPastTheInactivityTimeOutPromptsAndRestarts()
+	{
+		MenuFixture.Start();
+		// The start scene's DebugGlobal turns the time-out on at Core.Init.
+		GameFlowController.Instance.enableInactivityTimeOut = true;
+		GameFlowController.InitInactivityTimeOut();
+		for (int i = 0; i * 30 <= MetaConstsManager.metaConsts.inactivityTimeOutSeconds; i++)
+		{
+			PlayerLoop.RunFrame(30.0f);
+		}
+		Assert.True(GameFlowController.NotifyRestart);
+		Assert.True(GameFlowController.ForceRestart);
+		Assert.Equal(MenuModes.exit, MenuController.GetMode());
+	}
 }
