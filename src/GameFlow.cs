@@ -108,7 +108,7 @@ public class GameFlow
 			MonoSingletonAuto<ProfileManager>.Instance.ForceRestart();
 			ServerErrorHandler.RegisterServerRetryHandler();
 
-			StartCoroutine(MonoSingletonAuto<ProfileManager>.Instance.WaitForInit());
+			Coroutine logIn = StartCoroutine(MonoSingletonAuto<ProfileManager>.Instance.WaitForInit());
 			LogStageTimer();
 
 			StartStageTimer("WaitForProfile");
@@ -116,6 +116,7 @@ public class GameFlow
 			       (MonoSingletonAuto<ProfileManager>.Instance.logInStatus == ProfileManager.LogInStatus.Complete) ||
 			       (MonoSingletonAuto<ProfileManager>.Instance.logInStatus == ProfileManager.LogInStatus.NotStarted))
 			{
+				if (GameFlowController.ForceRestart) { break; }
 				GameFlowController.UpdateServerBootTime();
 				yield return Core.WaitForEndOfFrame;
 
@@ -129,6 +130,13 @@ public class GameFlow
 			{
 				Application.Quit();
 				yield break;
+			}
+			else if (GameFlowController.ForceRestart)
+			{
+				// restarted from the server-error dialog: the log-in waits no more for the request it gave up
+				MonoSingleton<GameFlowController>.Instance.StopCoroutine(logIn);
+				SceneHelper.UnloadScene("SplashScreen");
+				yield return Core.WaitForEndOfFrame;
 			}
 			else if (MonoSingletonAuto<ProfileManager>.Instance.logInStatus != ProfileManager.LogInStatus.Ended)
 			{

@@ -59,6 +59,22 @@ public class GameFlowController : MonoSingleton<GameFlowController>
 	}
 
 	/// <summary>
+	/// A restart that the server-error dialog left pending is carried out as ServerErrorHandler's restart,
+	/// unless one is already under way.
+	/// </summary>
+	void Update()
+	{
+		if (PendingRestart)
+		{
+			PendingRestart = false;
+			if (!ForceRestart)
+			{
+				ServerErrorHandler.SilentRestart();
+			}
+		}
+	}
+
+	/// <summary>
 	/// Called by GameShell before each boot: clears the restart flags and brings back the boot
 	/// camera, which the boot hides once the global scenes load.
 	/// </summary>

@@ -310,6 +310,32 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void A6_BootWithTheServerDownRestartsFromTheErrorDialogUntilThePlayerLogsIn()
+	{
+		StartServer();
+		int port = new Uri(server.Url).Port;
+		server.Stop();
+		// The program's start: the start object runs the shell; the splash objects appear when the engine loads their scene.
+		GameFlowController flow = MakeStartObject();
+		new GameObject("Global Scenes", typeof(SceneGroup)).GetComponent<SceneGroup>().CreateSceneList(new[] { "GlobalUI" });
+		flow.enabled = true;
+		int splashes = 0;
+		Action splash = () =>
+		{
+			if (Application.loadedLevelName == "SplashScreen" && !MonoSingleton<SplashScreen>.ValidInstance(true))
+			{
+				MakeSplashScreen();
+				splashes++;
+			}
+		};
+		// Each log-in's Connect fails; the dialog's first button (restart) boots again.
+		RunUntil(() => splashes == 3, splash);
+		server.Start(port);
+		RunUntil(() => ProfileManager.Instance.logInStatus == ProfileManager.LogInStatus.Ended, splash);
+		Assert.Equal(1, flow.FlowStageCount("Boot"));
+	}
+
+	[Fact]
 	public void A11_LoadLevelShowsTheLoadingScreenUntilTheLevelScenesAreReady()
 	{
 		GameFlowController flow = MakeStartObject();

@@ -72,6 +72,7 @@ public class ServerTests : EngineReset, IDisposable
 		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.True(GameFlowController.PendingRestart);
 		Assert.False(ServerDataManager.Instance.FailLastRequest());
+		GameFlowController.PendingRestart = false;			// read by the start object, which later tests make
 	}
 
 	[Fact]
