@@ -10,8 +10,8 @@ using UnityEngine;
 /// <summary>
 /// The game's client of its server. Requests (AddMessage, AddMessageQuick) and data files
 /// (RequestDataFile) go with WWW to ServerURL, which the environment variable GAME_SERVER_URL
-/// sets (default http://127.0.0.1:8087/). It keeps the last error, the connectivity state, the
-/// message nonce and the stored profile id.
+/// sets (default http://127.0.0.1:8087/). It keeps the last error, the connectivity state (Lost from a
+/// request's network error or time-out until a request gets through), the message nonce and the stored profile id.
 /// </summary>
 public class ServerDataManager : MonoSingletonAuto<ServerDataManager>
 {
@@ -58,6 +58,7 @@ public class ServerDataManager : MonoSingletonAuto<ServerDataManager>
 	{
 		OK,
 		Retrying,
+		Lost,
 	}
 
 	public const string DefaultServerURL = "http://127.0.0.1:8087/";
@@ -229,7 +230,7 @@ public class ServerDataManager : MonoSingletonAuto<ServerDataManager>
 	void Fail(ServerErrorType type, string text)
 	{
 		SetServerError(type, text);
-		metaConnectivity = MetaConnectivity.OK;			// a retry has ended; the error handlers take the failure
+		metaConnectivity = MetaConnectivity.Lost;		// until a request gets through (Update)
 		if (networkErrorDel != null)
 		{
 			currentFailed = true;				// held until RetryLastRequest or FailLastRequest
@@ -390,9 +391,10 @@ public class ServerDataManager : MonoSingletonAuto<ServerDataManager>
 		{
 			RetryLastRequest();
 		}
-		else
+		else if (current == null && requests.Count == 0)
 		{
-			metaConnectivity = MetaConnectivity.OK;
+			// nothing left to resend: the server is asked for its time, and the answer (or its failure) ends the retry
+			MonoSingletonAuto<ProfileManager>.Instance.RequestServerTime(null);
 		}
 	}
 

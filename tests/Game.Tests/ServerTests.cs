@@ -104,6 +104,29 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void A14_E4_LostConnection_PausesTheLevelAndRetriesUntilTheServerIsBack()
+	{
+		LogIn();
+		// A level as LevelFlowTests makes it, brought to playing.
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		new GameObject("HUD_Pause").AddComponent<HUD_ElementBase>();
+		GameObject level = new GameObject("Level");
+		level.AddComponent<ActionController>();
+		level.AddComponent<LevelController>();
+		MenuFixture.Frames(2);
+		LevelController.SetMode(LevelController.Mode.playing);
+		server.Stop();
+		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
+		// the watch's dialog is answered and retries after retryConnectivityDelay; the server is still down
+		MenuFixture.Frames(400);
+		Assert.True(PauseManager.Instance.GamePaused);
+		Assert.True(ServerErrorHandler.ConnectivityErrorOpen());
+		server.Start(new Uri(server.Url).Port);
+		MenuFixture.RunUntil(() => !ServerErrorHandler.ConnectivityErrorOpen());
+		Assert.Equal(ServerDataManager.MetaConnectivity.OK, ServerDataManager.Instance.metaConnectivity);
+	}
+
+	[Fact]
 	public void G1_Plots_UnlockFirstFreeThenNextForItsCash()
 	{
 		LogIn();
