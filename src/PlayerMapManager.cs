@@ -122,7 +122,8 @@ public static class PlayerMapManager
 	}
 
 	/// <summary>
-	/// False when the plot has no resource collection in progress.
+	/// False when the plot has no resource collection in progress; a full Extortion building stays at
+	/// full progress, as it can still be extorted.
 	/// </summary>
 	public static bool GetResourceProgress(MetaPlot plot, out float progress, out string timeLeft)
 	{
@@ -134,12 +135,12 @@ public static class PlayerMapManager
 			return false;
 		}
 		float elapsed = (float)plot.TimeTillUpgrade.SpanFromServer().TotalSeconds;
-		if (elapsed >= info.incomeTime)
+		if (elapsed >= info.incomeTime && info.GetBenefitType() != MapPlotBuildings.Info.BenefitType.Extortion)
 		{
 			return false;
 		}
 		progress = Mathf.Clamp01(elapsed / info.incomeTime);
-		timeLeft = FormatTimeLeft(TimeSpan.FromSeconds(info.incomeTime - elapsed));
+		timeLeft = FormatTimeLeft(TimeSpan.FromSeconds(Mathf.Max(0f, info.incomeTime - elapsed)));
 		return true;
 	}
 
@@ -167,9 +168,11 @@ public static class PlayerMapManager
 		}
 		float progress;
 		string timeLeft;
+		// An Extortion building while it earns: the map readies it at canExtortThresHold, and once extorted it can be
+		// squeezed again below that (where a collect at or below safeExtortionThreshold leaves it bust).
 		if (info.GetBenefitType() == MapPlotBuildings.Info.BenefitType.Extortion)
 		{
-			return GetResourceProgress(plot, out progress, out timeLeft) && progress >= MetaConstsManager.metaConsts.canExtortThresHold;
+			return GetResourceProgress(plot, out progress, out timeLeft);
 		}
 		return !plot.TimeTillUpgrade.IsInTheFuture() && !plot.Bust && !GetResourceProgress(plot, out progress, out timeLeft);
 	}

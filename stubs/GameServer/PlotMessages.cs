@@ -109,12 +109,13 @@ namespace GameServer
 			SendPlot(c, plot);
 		}
 
-		// paid in gold for the build time left, as the client's MetaConstsManager.TimeToGold prices it
+		// paid in gold for the build time left, as the client's MetaConstsManager.TimeToGold prices it; a bust plot reopens
 		void PlotFinishBuild(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
 			AddCommodity(c, Gold, -PieceWiseLinear((int)Math.Ceiling(Math.Max(0, (plot.TimeTillUpgrade.Time() - DateTime.UtcNow).TotalSeconds)), Tweak.timeToGold));
 			plot.TimeTillUpgrade = Now();
+			plot.Bust = false;
 			SendPlot(c, plot);
 		}
 
@@ -144,22 +145,34 @@ namespace GameServer
 
 		// the building's income since it was last collected (its storedCash over its incomeTime), which starts again;
 		// as the client's map takes it, no more than fills the cash cap (ProfileManager.CalulateCashCap: the storedCash
-		// of each plot's building, the level below while it is building or its reward is not taken)
+		// of each plot's building, the level below while it is building or its reward is not taken). An extortion at
+		// or below safeExtortionThreshold pays nothing and leaves the plot bust, rebuilding for its buildTime
 		void PlotCollect(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
 			double share = Math.Min(1.0, (DateTime.UtcNow - plot.TimeTillUpgrade.Time()).TotalSeconds / Math.Max(1, RowInt(plot.ExternalID, "incomeTime")));
 			int cap = c.Player.Plots.Where(p => p.ExternalID != 0).Sum(p => RowInt((p.TimeTillUpgrade.Time() > DateTime.UtcNow || !p.RewardTaken) ? p.ExternalID - 1 : p.ExternalID, "storedCash"));
-			AddCommodity(c, Cash, Math.Min((int)(RowInt(plot.ExternalID, "storedCash") * share), cap - Count(c.Player, Cash)));
-			plot.TimeTillUpgrade = Now();
+			plot.Bust = (string)Rows.First(r => r.ContainsKey("benefit") && (int)r["externalID"] == plot.ExternalID)["benefit"] == "Extortion" && share <= Tweak.safeExtortionThreshold;
+			if (plot.Bust)
+			{
+				plot.TimeStartedUpgrade = Now();
+				plot.TimeTillUpgrade = new ServerTime(DateTime.UtcNow.AddSeconds(RowInt(plot.ExternalID, "buildTime")));
+				plot.RewardTaken = false;
+			}
+			else
+			{
+				AddCommodity(c, Cash, Math.Min((int)(RowInt(plot.ExternalID, "storedCash") * share), cap - Count(c.Player, Cash)));
+				plot.TimeTillUpgrade = Now();
+			}
 			SendPlot(c, plot);
 		}
 
-		// the finished building's reward is taken
+		// the finished building's reward is taken; a bust plot's rebuild is over
 		void PlotCollectReward(Call c)
 		{
 			MetaPlot plot = FindPlot(c, c.Request.Int(0));
 			plot.RewardTaken = true;
+			plot.Bust = false;
 			SendPlot(c, plot);
 		}
 

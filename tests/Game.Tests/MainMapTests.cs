@@ -460,18 +460,25 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.Equal(cap, Refreshed().Cash());
 	}
 
-	[Fact]
-	public void C5_AMobBankPastItsThresholdIsExtortedAtTheSecondTapAndPaysItsShare()
+	// The map entered with a Mob Bank on plot 2 whose income time has run by the share given.
+	MapPlotBuildings.Info MobBank(float share)
 	{
 		Menu();
 		Home();
-		ProfileManager pm = ProfileManager.Instance;
-		// A Mob Bank whose income time has run past the share from which it can be extorted.
 		MapPlotBuildings.Info bank = MapPlotBuildings.GetFromExternalID(31001);
-		float share = MetaConstsManager.metaConsts.canExtortThresHold + 0.1f;
 		Plot(2, bank.externalID, -bank.incomeTime * share);
-		int cash = pm.Cash();
 		Enter();
+		return bank;
+	}
+
+	[Fact]
+	public void C5_AMobBankPastItsThresholdIsExtortedAtTheSecondTapAndPaysItsShare()
+	{
+		// A Mob Bank whose income time has run past the share from which it can be extorted.
+		float share = MetaConstsManager.metaConsts.canExtortThresHold + 0.1f;
+		MapPlotBuildings.Info bank = MobBank(share);
+		ProfileManager pm = ProfileManager.Instance;
+		int cash = pm.Cash();
 
 		// The first tap readies the fist, the second extorts; the server's profile holds the pay.
 		Tap(Button(2, "ResourceButton"), 14);
@@ -481,6 +488,34 @@ public class MainMapTests : EngineReset, IDisposable
 		Assert.Equal(GameServer.Server.Count(server.Me, GameServer.Server.Cash), pm.Cash());
 		Assert.InRange(pm.Cash() - cash, (int)(bank.storedCash * share), (int)(bank.storedCash * (share + 0.05f)));
 		Assert.Equal(0, PlayerMapManager.GetPlotResourcesForCollection(PlayerMapManager.GetPlotData(2)));
+	}
+
+	[Fact]
+	public void C5_AFullMobBankIsExtortedForItsStore_SqueezedAgainItGoesBustAndReopensForGold()
+	{
+		// A Mob Bank left past its whole income time.
+		MapPlotBuildings.Info bank = MobBank(2f);
+		ProfileManager pm = ProfileManager.Instance;
+		int cash = pm.Cash();
+		Tap(Button(2, "ResourceButton"), 14);
+		Tap(Button(2, "ResourceButton"), 14);
+		MenuFixture.RunUntil(() => pm.Cash() > cash);
+		Assert.Equal(cash + bank.storedCash, pm.Cash());
+
+		// Extorted again as soon as it earns, below the safe share, it goes bust for nothing; its panel reopens it for gold.
+		MenuFixture.RunUntil(() => PlayerMapManager.GetResourceProgress(PlayerMapManager.GetPlotData(2), out float progress, out string left));
+		Tap(Button(2, "ResourceButton"), 14);
+		MenuFixture.RunUntil(() => PlayerMapManager.GetIsBust(PlayerMapManager.GetPlotData(2)));
+		Assert.Equal(cash + bank.storedCash, pm.Cash());
+		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:" + MetaConstsManager.TimeToGold(TimeSpan.FromSeconds(bank.buildTime)), d)));
+		int gold = pm.Gold();
+		Assert.True(MenuFixture.Find<UIGrid>(scene, "Grid: PropertyOptions").gameObject.activeSelf);
+		Option(3);
+		Assert.Equal(TextManager.Msg("MAPOPTIONS_Reopen_Title"), MenuFixture.Find<UITextBlock>(overlays, "TextBlock:Title").Text);
+		int price = Price("Button: Hard Currency");
+		Confirm("Button: Hard Currency");
+		MenuFixture.RunUntil(() => !PlayerMapManager.GetIsBust(PlayerMapManager.GetPlotData(2)));
+		Assert.Equal(gold - price, Refreshed().Gold());
 	}
 
 	[Fact]
