@@ -90,7 +90,6 @@ namespace GameServer
 
 		void Profile(Call c)
 		{
-			Time(c);
 			SendProfile(c);
 			c.Data(CardMessageResponseID.ResponseCards, c.Player.Cards);
 			c.Data(CardMessageResponseID.ResponsePlots, c.Player.Plots);

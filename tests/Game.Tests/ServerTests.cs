@@ -265,4 +265,13 @@ public class ServerTests : EngineReset, IDisposable
 		Assert.False(MenuFixture.Server.Send(d => pm.RequestPeekProfile("P-other", d)));
 		Assert.Equal("Rival", pm.ProfilePeek.Name.text);
 	}
+
+	[Fact]
+	public void C4_AProfileReplyLeavesTheServerClockThatConnectSet()
+	{
+		LogIn();
+		System.Threading.Thread.Sleep(2000);
+		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
+		Assert.InRange((DateTime.UtcNow - pm.GetServerTime()).TotalSeconds, -0.5, 1.5);
+	}
 }
