@@ -135,10 +135,16 @@ namespace GameServer
 			throw new InvalidOperationException("receipt not valid");
 		}
 
-		// Ints: cash, special, as the client's daily rain table gave them
+		// Ints: cash, special, as the client's daily rain table gave them; each special is one card of the specialGacha of
+		// DailyLogIn.JSON at the player's rain day (the last day before it past the table's end, as DailyLoginManager reads it)
 		void DailyReward(Call c)
 		{
-			AddCommodity(c, Cash, c.Request.Int(0) + c.Request.Int(1));
+			AddCommodity(c, Cash, c.Request.Int(0));
+			JsonData day = Rows.Where(r => r.ContainsKey("specialGacha") && (int)r["day"] <= c.Player.Profile.RainDay).OrderBy(r => (int)r["day"]).Last();
+			for (int i = 0; i < c.Request.Int(1); i++)
+			{
+				Grant(c, (string)day["specialGacha"]);
+			}
 			c.Player.Profile.RainDay++;
 			c.Player.Profile.RainLastTime = Now();
 			SendProfile(c);

@@ -420,7 +420,7 @@ public class ScreensATests : EngineReset, IDisposable
 		Swipe();
 		Assert.Equal(200, cashSwipe.Cash);
 		RunUntil(() => pm.RainDay() == 1);
-		Assert.Equal(200 + cashSwipe.Special, pm.Cash());
+		Assert.Equal(200, pm.Cash());
 		RunUntil(() => Text(daily, "TextBlock: Last") == "200");
 		Assert.Equal("1", Text(Day(daily, 0), "TextBlock: Day"));
 	}

@@ -274,4 +274,19 @@ public class ServerTests : EngineReset, IDisposable
 		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.InRange((DateTime.UtcNow - pm.GetServerTime()).TotalSeconds, -0.5, 1.5);
 	}
+
+	[Fact]
+	public void G10_EachRainSpecialIsACardOfTheRainDaysSpecialGacha()
+	{
+		LogIn();
+		Me().Profile.RainDay = 1;
+		int cash = pm.Cash();
+		pm.SnapshotCards();
+		bool? error = null;
+		MonoSingletonAuto<DailyLoginManager>.Instance.RequestEndMakeItRain(1, 80, 2, e => error = e);
+		MenuFixture.RunUntil(() => error.HasValue);
+		Assert.Equal(cash + 80, pm.Cash());
+		int gacha = CardDefinitionManager.Instance.FriendlyIDToExternalID("gachaBronze");
+		Assert.Equal(2, new RewardCardHelper().GatherRewards().FindAll(c => c.ExternalID == gacha).Count);
+	}
 }
