@@ -91,7 +91,6 @@ namespace GameServer
 
 		void Profile(Call c)
 		{
-			Time(c);
 			SendProfile(c);
 			c.Data(CardMessageResponseID.ResponseCards, c.Player.Cards);
 			c.Data(CardMessageResponseID.ResponsePlots, c.Player.Plots);
