@@ -267,10 +267,20 @@ public static class MenuMode_Helpers
 		MissionData missionData = MonoSingletonAuto<MissionManager>.Instance.Mission(MetaConstsManager.metaConsts.pvpMissionUIDs[0]);
 		bool responseComplete = false;
 		bool responseError = false;
-		missionData.EnumerateStages(delegate(bool error)
+		// The stage is entered first, as every way into the job cards does, then its stages are loaded.
+		MonoSingletonAuto<MissionManager>.Instance.RequestEnterMission(missionData.UID(), missionData.SelectedStage(), delegate(bool enterError)
 		{
-			responseComplete = true;
-			responseError = error;
+			if (enterError)
+			{
+				responseComplete = true;
+				responseError = true;
+				return;
+			}
+			missionData.EnumerateStages(delegate(bool error)
+			{
+				responseComplete = true;
+				responseError = error;
+			});
 		});
 		while (!responseComplete)
 		{

@@ -131,7 +131,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		}
 		El(cards, "ScrollViewer", typeof(UIScrollViewer));
 		El(cards, "CardCamera", typeof(Camera));
-		El(El(cards, "Button: Reshuffle"), "Image");
+		GameObject reshuffle = El(cards, "Button: Reshuffle");
+		El(reshuffle, "Image");
+		El(reshuffle, "TextBlock");
 		El(cards, "Button: Play");
 
 		GameObject scene3D = MenuFixture.Root(MenuMode_MainMenu.modeScene);
@@ -342,6 +344,8 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
 		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption5"));
 		WaitForMode(MenuController.MenuModes.jobCards);
+		// with the stage entered: its shuffle cost
+		Until(() => MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_JobCards.modeScene), "TextBlock").Text == "10");
 
 		// While the upgrade runs: cancel or finish it; cancelling asks first, then the server takes the level back.
 		BackToMap();
