@@ -55,9 +55,10 @@ namespace GameServer
 			UnlockPlot(c, c.Request.Int(0), 0, (int)RowOf("bType", "Mansion")["externalID"]);
 		}
 
+		// the PVP plot, with the first level of the safehouse (the mansion's building) on it
 		void PlotUnlockMexico(Call c)
 		{
-			UnlockPlot(c, Tweak.pvpMexicoPlotID, 0);
+			UnlockPlot(c, Tweak.pvpMexicoPlotID, 0, (int)RowOf("bType", "Mansion")["externalID"]);
 		}
 
 		void PlotUnlock(Call c)
