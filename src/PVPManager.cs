@@ -79,17 +79,36 @@ public class PVPManager : MonoSingletonAuto<PVPManager>
 	}
 
 	/// <summary>
-	/// Requests the PvP state from the server when it is due; false when no request was made.
+	/// Requests the PvP state from the server when it is due; false when no request was made. A
+	/// player with the map set up who has reached the PvP level without the PvP plot asks for the
+	/// plot first.
 	/// </summary>
 	public bool UpdateProfile(ServerDataManager.ServerResponseDel del)
 	{
-		DateTime now = MonoSingletonAuto<ProfileManager>.Instance.GetServerTime();
-		if (!PVPIsPlayable() || (now - lastHeartBeat).TotalSeconds < MetaConstsManager.metaConsts.pvpHeartbeatFrequency)
+		MetaConsts consts = MetaConstsManager.metaConsts;
+		ProfileManager profileManager = MonoSingletonAuto<ProfileManager>.Instance;
+		DateTime now = profileManager.GetServerTime();
+		bool unlockPlot = consts.pvpEnabled && PlayerPromotionData.GetLevel() >= consts.pvpUnlockAtLevel && PlayerMapManager.GetMapIsSetup()
+			&& !profileManager.Plots.Exists(x => x.ID == consts.pvpMexicoPlotID);
+		if ((!unlockPlot && !PVPIsPlayable()) || (now - lastHeartBeat).TotalSeconds < consts.pvpHeartbeatFrequency)
 		{
 			return false;
 		}
 		lastHeartBeat = now;
-		MonoSingletonAuto<ProfileManager>.Instance.RequestPvPHeartBeat(del);
+		if (unlockPlot)
+		{
+			profileManager.RequestPlotUnlockMexico(delegate(bool error)
+			{
+				if (error)
+				{
+					del(true);
+					return;
+				}
+				profileManager.RequestPvPHeartBeat(del);
+			});
+			return true;
+		}
+		profileManager.RequestPvPHeartBeat(del);
 		return true;
 	}
 

@@ -372,6 +372,19 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void C8_APlayerWhoReachesThePVPLevelGetsTheSafehouse_ItsPanelShowsItsFirstLevel()
+	{
+		Plot(0);
+		Give("18002:1000");
+		MenuMode_MainMenu mainMenu = MainMap();
+		Until(() => PlayerMapManager.GetPlotData(48) != null && PlayerMapManager.GetPlotData(48).TimeTillUpgrade.IsInThePast());
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		GameObject panel = Button("Grid: PVPPlayerOptions", "Button: Menu").transform.parent.gameObject;
+		Assert.Equal(TextManager.Msg("MAPOPTIONS_PVPPlayer_SubTitle").Replace("<LEVEL>", "1"), MenuFixture.Find<UITextBlock>(panel, "TextBlock:SafehouseLevel").Text);
+		Assert.Equal(UIElement.VisibilityType.Visible, Button("Grid: PVPPlayerOptions", "Button: PropertyOption1").Visibility);
+	}
+
+	[Fact]
 	public void D10_ProtectBuysTheChosenShieldWithGold_NotWithoutEnoughGold()
 	{
 		Plot(0);
