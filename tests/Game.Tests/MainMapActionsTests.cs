@@ -131,7 +131,9 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		}
 		El(cards, "ScrollViewer", typeof(UIScrollViewer));
 		El(cards, "CardCamera", typeof(Camera));
-		El(El(cards, "Button: Reshuffle"), "Image");
+		GameObject reshuffle = El(cards, "Button: Reshuffle");
+		El(reshuffle, "Image");
+		El(reshuffle, "TextBlock");
 		El(cards, "Button: Play");
 
 		GameObject scene3D = MenuFixture.Root(MenuMode_MainMenu.modeScene);
@@ -342,6 +344,8 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
 		MenuFixture.Click(Button("Grid: PVPPlayerOptions", "Button: PropertyOption5"));
 		WaitForMode(MenuController.MenuModes.jobCards);
+		// with the stage entered: its shuffle cost
+		Until(() => MenuFixture.Find<UITextBlock>(MenuController.GetSceneRootNode(MenuMode_JobCards.modeScene), "TextBlock").Text == "10");
 
 		// While the upgrade runs: cancel or finish it; cancelling asks first, then the server takes the level back.
 		BackToMap();
@@ -365,6 +369,19 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
 		WaitForMode(MenuController.MenuModes.pvpBattleLog);
 		Assert.Equal(MenuMode_MainMenu.BattleLogState.None, MenuMode_MainMenu.GetPVPBattleLogState());
+	}
+
+	[Fact]
+	public void C8_APlayerWhoReachesThePVPLevelGetsTheSafehouse_ItsPanelShowsItsFirstLevel()
+	{
+		Plot(0);
+		Give("18002:1000");
+		MenuMode_MainMenu mainMenu = MainMap();
+		Until(() => PlayerMapManager.GetPlotData(48) != null && PlayerMapManager.GetPlotData(48).TimeTillUpgrade.IsInThePast());
+		Tap(mainMenu, "OnClickResourceIcon", 48, 0f);
+		GameObject panel = Button("Grid: PVPPlayerOptions", "Button: Menu").transform.parent.gameObject;
+		Assert.Equal(TextManager.Msg("MAPOPTIONS_PVPPlayer_SubTitle").Replace("<LEVEL>", "1"), MenuFixture.Find<UITextBlock>(panel, "TextBlock:SafehouseLevel").Text);
+		Assert.Equal(UIElement.VisibilityType.Visible, Button("Grid: PVPPlayerOptions", "Button: PropertyOption1").Visibility);
 	}
 
 	[Fact]
