@@ -141,8 +141,8 @@ public class PlayerControlTests : EngineReset, IDisposable
 			spawn.positionPoints.Add(new GameObject("Point").transform);
 			spawn.positionPoints[spawn.positionPoints.Count - 1].position = point;
 		}
-		// a pistol shot of this card (20) beats the player's armour (10)
-		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard("enemy:grunt|H:100|DPS:60"));
+		// the grunt of the shipped enemy profile (mission02, as the grunt deck)
+		EnemyManager.Instance.SetupEnemy(enemy.gameObject, spawn, new EnemyCard(MonoSingletonAuto<MissionManager>.Instance.Mission("mission02").enemyProfile[0]));
 		return enemy;
 	}
 
