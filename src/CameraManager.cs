@@ -205,7 +205,7 @@ public class CameraManager : MonoSingletonAuto<CameraManager>
 		moveTimer += dt;
 		float t = moveTime > 0.0f ? Mathf.Clamp01(moveTimer / moveTime) : 1.0f;
 		float eased = t * t * (3.0f - 2.0f * t);
-		if (moveSpline != null && moveSpline.NumControlPoints > 1)
+		if (moveSpline != null && moveSpline.NumSegments > 2)
 		{
 			int segment;
 			position = moveSpline.Position(eased, out segment);

@@ -57,13 +57,14 @@ public class Curve
 		return 0.5f * (2.0f * p1 + (p2 - p0) * t + (2.0f * p0 - 5.0f * p1 + 4.0f * p2 - p3) * t2 + (3.0f * p1 - p0 - 3.0f * p2 + p3) * t3);
 	}
 
-	// u runs from 0 to 1 over all segments.
+	// u runs from 0 to 1 over the inner segments, from the second control point to the last but one: the first and
+	// last control points are the spline's end handles.
 	public Vector3 Position(float u, out int segment)
 	{
-		int numSegments = NumSegments;
-		float scaled = Mathf.Clamp01(u) * numSegments;
-		segment = Mathf.Min((int)scaled, Mathf.Max(numSegments - 1, 0));
-		return Position(scaled - segment, segment);
+		int numInner = Mathf.Max(NumSegments - 2, 1);
+		float scaled = Mathf.Clamp01(u) * numInner;
+		segment = Mathf.Min((int)scaled, numInner - 1) + 1;
+		return Position(scaled - (segment - 1), segment);
 	}
 
 	private Vector3 ClampedControlPoint(int index)

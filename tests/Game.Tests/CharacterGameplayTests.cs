@@ -243,7 +243,7 @@ public class CharacterGameplayTests : EngineReset
 		trigger.splineToCoverPointInfo = new SplineToCoverPointInfo { endCamera = end.GetComponent<Camera>(), runningTime = 1f };
 		trigger.points.Add(new Vector3(0f, 0f, 0f));
 		trigger.points.Add(new Vector3(5f, 0f, 5f));
-		trigger.points.Add(new Vector3(10f, 0f, 0f));
+		trigger.points.Add(new Vector3(14f, 0f, -4f));	// the end handle, past the end camera
 		Run(1);
 
 		trigger.MoveToCoverPoint();
