@@ -3,8 +3,9 @@
  * component, and drives their visibility through that component's Show and Activate calls. Every
  * static member reaches the registry through the instance property, which looks the manager up on
  * demand if Start has not yet run. Start subscribes to level events, builds groups and spawns a 3D
- * camera that begins switched off, and level exit hides every element. HideActiveHUDs records what
- * it hides so that a later ShowActiveHUDs restores exactly those elements and then forgets them.
+ * camera that begins switched off; the start of a level load builds the in-level groups and level
+ * exit hides every element. HideActiveHUDs records what it hides so that a later ShowActiveHUDs
+ * restores exactly those elements and then forgets them.
  */
 using UnityEngine;
 using System;
@@ -176,6 +177,19 @@ public class HUDManager : MonoBehaviour
 		};
 		
 		EventManager.AddListener("OnLevelExit", del);
+		
+		del = delegate(MonoBehaviour obj, EventArgs args) {
+			OnLevelLoadBegin();
+		};
+		
+		EventManager.AddListener("OnLevelLoadBegin", del);
+	}
+	
+	// The level's HUD groups, as PlayTutorial makes them before its level.
+	private void OnLevelLoadBegin()
+	{
+		CreateHUDGroup("InGameCommon");
+		CreateHUDGroup("InGameSpecific");
 	}
 	
 	private void OnLevelReady()

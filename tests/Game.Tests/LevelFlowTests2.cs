@@ -72,18 +72,23 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 	}
 
 	// What the game's scenes hold around a level: the flow controller (its shell not started), the
-	// level list, the HUD with the mission reminder, skill button and mission-complete sequence, and
-	// the loading screen (its UI not made, so it stays inactive).
+	// level list, the HUD with its skill button and the prefabs of the mission reminder and of the
+	// mission complete with its one-second Show sequence, and the loading screen (its UI not made,
+	// so it stays inactive).
 	internal static void MakeGameScenes()
 	{
 		GameObject flow = new GameObject("GameFlowController");
 		flow.AddComponent<GameFlowController>().enabled = false;
+		// the time manager that the first Core.Init of the run makes and that times the timelines
+		TimeManager.Create();
 		new GameObject("LevelData").AddComponent<LevelData>();
-		HUDManager hud = new GameObject("HUDManager").AddComponent<HUDManager>();
-		new GameObject("HUD_TextPrompt_MissionReminder").AddComponent<HUD_3DTextBase>();
-		HUDManager.AddHUDElement(GameObject.Find("HUD_TextPrompt_MissionReminder"));
+		HUDManager_Crime hud = new GameObject("HUDManager").AddComponent<HUDManager_Crime>();
+		hud.hudMissionReminder = new GameObject("HUD_TextPrompt_MissionReminder", typeof(HUD_3DTextBase));
+		hud.hudMissionComplete = new GameObject("HUD_MissionComplete", typeof(HUD_3DMissionComplete));
+		AddRange(hud.hudMissionComplete.AddComponent<TimelineController>(), "Show", 0.0f, 1.0f);
+		hud.hudMissionReminder.SetActive(false);
+		hud.hudMissionComplete.SetActive(false);
 		new GameObject("HUD_SkillButton").AddComponent<HUD_3DSkillButton>().transform.parent = hud.transform;
-		new GameObject("HUD_MissionComplete").AddComponent<HUD_3DMissionComplete>();
 		GameObject loading = new GameObject("LoadingScreen");
 		loading.SetActive(false);
 		new GameObject("LoadingScreenUI").AddComponent<LoadingScreen>().transform.parent = loading.transform;
@@ -168,9 +173,10 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		RunUntil(() => LevelController.IsLevelExiting());
 		Assert.Equal(LevelController.LevelExitReason.missionComplete, missions.ExitReason);
 
-		// Results: the end of the stage goes to the server; the sequence ends, the level exits.
+		// Results: the end of the stage goes to the server; the mission complete plays, the level exits.
+		RunUntil(() => HUDManager.isShowing("HUD_MissionComplete"));
+		Assert.False(HUD_3DMissionComplete.Instance.SequenceComplete);
 		RunUntil(() => pm.LastStageStats != null);
-		MonoSingleton<HUD_3DMissionComplete>.Instance.SequenceComplete = true;
 		RunUntilExitTurnsTheLevelOff();
 		Assert.Equal(1, pm.LastStageStats.Won);
 		Assert.Equal(1, pm.LastStageStats.Completed);
@@ -193,7 +199,6 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.Equal(LevelController.LevelExitReason.missionFail_squadDead, missions.ExitReason);
 		RunUntil(() => pm.LastStageStats != null);
 		Assert.True(cover.gameObject.activeSelf);
-		MonoSingleton<HUD_3DMissionComplete>.Instance.SequenceComplete = true;
 		RunUntilExitTurnsTheLevelOff();
 		Assert.Equal(0, pm.LastStageStats.Won);
 		Assert.Equal(1, pm.LastStageStats.Played);
@@ -214,7 +219,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.Equal(LevelController.LevelExitReason.none, missions.ExitReason);
 		RunUntil(() => pm.LastStageStats != null);
 		Assert.Equal(0, pm.LastStageStats.Won);
-		Assert.False(MonoSingleton<HUD_3DMissionComplete>.Instance.SequenceComplete);
+		Assert.False(HUD_3DMissionComplete.Instance.SequenceComplete);
 	}
 
 	[Fact]
