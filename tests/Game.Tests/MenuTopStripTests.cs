@@ -164,7 +164,8 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	public void D6_HealthDialogPricesTheRecoveryBuysNothingWithoutTheGoldAndWithItFillsTheHealthForThatPrice()
 	{
 		ProfileManager pm = ProfileManager.Instance;
-		server.Me.Profile.Health = pm.AttributeHealthRemapValue() * 0.5f;
+		// Back from a death with no health: the longest recovery a new player prices.
+		server.Me.Profile.Health = 0;
 		Assert.False(MenuFixture.Server.Send(pm.RequestProfile));
 		ModalHealthDialog health = null;
 		ModalTopStripDialog strip = Strip(overlays =>
