@@ -525,21 +525,12 @@ public class MainMapActionsTests : EngineReset, IDisposable
 		Assert.True(TutorialDialog.IsActive());
 		Assert.Equal(MenuController.MenuModes.mainMenu, MenuController.GetMode());
 
-		// Shown on this platform, with some progress, a day after the first login: open.
-		bool shown = MetaConstsManager.metaConsts.showPrintFactory_Android;
-		MetaConstsManager.metaConsts.showPrintFactory_Android = true;
-		try
-		{
-			Give("18009:1");
-			Me.Profile.FirstLogin = new ServerTime(DateTime.UtcNow.AddDays(-1));
-			Assert.False(Send(pm.RequestProfile));
-			Tap(mainMenu, "OnClickPrintFactoryIcon");
-			WaitForMode(MenuController.MenuModes.dailyLogin);
-		}
-		finally
-		{
-			MetaConstsManager.metaConsts.showPrintFactory_Android = shown;
-		}
+		// With some progress, a day after the first login: open.
+		Give("18009:1");
+		Me.Profile.FirstLogin = new ServerTime(DateTime.UtcNow.AddDays(-1));
+		Assert.False(Send(pm.RequestProfile));
+		Tap(mainMenu, "OnClickPrintFactoryIcon");
+		WaitForMode(MenuController.MenuModes.dailyLogin);
 	}
 }
 

@@ -287,9 +287,6 @@ public class MetaJobsTests : EngineReset, IDisposable
 	{
 		LogIn();
 		DailyLoginManager daily = MonoSingletonAuto<DailyLoginManager>.Instance;
-		// the tweak sheet hides the print factory on Android
-		Assert.False(daily.IsVisible());
-		MetaConstsManager.metaConsts.showPrintFactory_Android = true;
 		Assert.False(daily.IsVisible());
 		Give("commodityProgression:1");
 		Assert.True(daily.IsVisible());
