@@ -129,7 +129,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	// What the "LoadingScreen" scene holds: the loading screen with its elements under a UI root.
-	static LoadingScreen MakeLoadingScreen()
+	internal static LoadingScreen MakeLoadingScreen()
 	{
 		GameObject root = new GameObject("LoadingScreen");
 		GameObject ui = Child<UIRoot>(root, "UIRoot").gameObject;

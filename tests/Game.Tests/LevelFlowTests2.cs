@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -256,6 +257,19 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.True(MissionManager.ActiveMissionInstance.IsTutorialMission());
 		Assert.Equal(tutorials.GetActive("firstPlay").data[0], MissionManager.ActiveMissionInstance.missionUID);
 		Assert.Equal("BankJob", GameFlowController.LevelToLoad);
+	}
+
+	[Fact]
+	public void BackFromAJobTheFrontendsLoadingScreenShowsAHintOfThePool()
+	{
+		LogIn();
+		Assert.False(Send(d => MonoSingletonAuto<MissionManager>.Instance.RequestProceedMission("mission01", 0, false, 0, d)));
+		new GameObject("GameFlowController").AddComponent<GameFlowController>().enabled = false;
+		MonoSingleton<GameFlowController>.Instance.StartCoroutine(LoadingScreen.Load("FrontEnd"));
+		RunUntil(() => Application.loadedLevelName == "LoadingScreen");
+		LoadingScreen loading = FlowTests.MakeLoadingScreen();
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Contains(MenuFixture.Find<UITextBlock>(loading.gameObject, "uiTextBlock_hints").Text, new[] { 1, 2, 3 }.Select(i => TextManager.Msg("HINT_POOL_" + i)));
 	}
 
 	[Fact]
