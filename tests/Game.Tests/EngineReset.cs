@@ -5,9 +5,10 @@ public abstract class EngineReset
 {
 	protected EngineReset()
 	{
-		// the tutorial's mode and step are the game's statics: the last test's dialog is closed while it still stands
+		// the tutorial's mode, step and arrow are the game's statics: the last test's dialog is closed while it still stands
 		TutorialDialog.ForceCloseTutorialDialog();
 		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
+		UITutorialArrow.visibility = UIElement.VisibilityType.Visible;
 		PlayerLoop.Reset();
 		// an earlier test's Application.Quit leaves the auto singletons refusing to be made again
 		MenuFixture.ClearQuit();

@@ -53,6 +53,13 @@ public class FlowTests : EngineReset, IDisposable
 		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
 	}
 
+	// The device's player after the first mission: its first-play tutorial done, as the server keeps it.
+	void PlayedTheFirstMission()
+	{
+		MenuFixture.LogIn();
+		server.Players[(string)ProfileManager.Instance.GetUID()].ClientData = new[] { "T0:1" };
+	}
+
 	static void RunUntil(Func<bool> done, Action eachFrame = null)
 	{
 		DateTime end = DateTime.UtcNow.AddSeconds(30);
@@ -288,6 +295,7 @@ public class FlowTests : EngineReset, IDisposable
 	{
 		StartServer();
 		GameFlowController flow = MakeStartObject();
+		PlayedTheFirstMission();
 		// The first scene's "Global Scenes" group; the splash objects appear when the engine loads their scene.
 		new GameObject("Global Scenes", typeof(SceneGroup)).GetComponent<SceneGroup>().CreateSceneList(new[] { "GlobalUI" });
 		SplashScreen splash = null;
@@ -376,6 +384,7 @@ public class FlowTests : EngineReset, IDisposable
 	{
 		StartServer();
 		GameFlowController flow = MakeStartObject();
+		PlayedTheFirstMission();
 		new GameObject("Global Scenes", typeof(SceneGroup)).GetComponent<SceneGroup>().CreateSceneList(new[] { "GlobalUI" });
 		new GameObject("LevelData").AddComponent<LevelData>();
 		new GameObject("HUDManager").AddComponent<HUDManager>();
@@ -417,6 +426,41 @@ public class FlowTests : EngineReset, IDisposable
 		Assert.False(GameFlowController.ForceRestart);
 	}
 
+
+	[Fact]
+	public void A9_ANewPlayerPlaysTheFirstPlayMissionFirstThenComesToTheFrontend()
+	{
+		StartServer();
+		GameFlowController flow = MakeStartObject();
+		new GameObject("Global Scenes", typeof(SceneGroup)).GetComponent<SceneGroup>().CreateSceneList(new[] { "GlobalUI" });
+		new GameObject("LevelData").AddComponent<LevelData>();
+		new GameObject("HUDManager").AddComponent<HUDManager>();
+		Action bankScenes = LevelScenes("BankJob", x => { });
+		GameObject level = null;
+		flow.StartCoroutine(GameFlow.GameShell());
+		RunUntil(() => flow.FlowStageCount("FrontEnd") == 1, () =>
+		{
+			if (Application.loadedLevelName == "SplashScreen" && !MonoSingleton<SplashScreen>.ValidInstance(true))
+			{
+				MakeSplashScreen();
+			}
+			// The level's controller, its own loading left out (its art is not here): it runs until the level has loaded.
+			if (flow.FlowStageCount("MainGame") == 1 && level == null)
+			{
+				level = new GameObject("Level", typeof(LevelController));
+				level.GetComponent<LevelController>().enabled = false;
+			}
+			if (LevelData.Instance.GetSceneGroup("BankJob").Loaded && !MonoSingleton<LoadingScreen>.ValidInstance(true))
+			{
+				LevelController.SetComplete();
+			}
+			bankScenes();
+		});
+		Assert.Equal(1, flow.FlowStageCount("MainGame"));
+		Assert.Equal("mission01", MissionManager.ActiveMissionInstance.missionUID);
+		Assert.True(MissionManager.ActiveMissionInstance.IsTutorialMission());
+		Assert.Contains("T0:1", server.Players[(string)ProfileManager.Instance.GetUID()].ClientData);
+	}
 
 	[Fact]
 	public void A10_A13_FrontendLoadsRunsTheMenuAndIsUnloadedWhenTheMenuIsLeft()

@@ -15,7 +15,6 @@ using ZALVATIA;
 public class LevelFlowTests2 : EngineReset, IDisposable
 {
 	Server server;
-	string dataCopy;
 	MissionData mission;
 	CoverPoint cover;
 
@@ -25,10 +24,6 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		{
 			server.Stop();
 			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
-		}
-		if (dataCopy != null)
-		{
-			System.IO.Directory.Delete(dataCopy, true);
 		}
 	}
 
@@ -52,11 +47,11 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		return error.Value;
 	}
 
-	ProfileManager LogIn(string dataFolder = null)
+	ProfileManager LogIn()
 	{
 		PlayerPrefs.DeleteAll();
 		GameFlowController.ForceRestart = false;
-		server = new Server(dataFolder ?? Server.FindDataFolder());
+		server = new Server(Server.FindDataFolder());
 		server.Start(0);
 		ServerDataManager.ServerURL = server.Url;
 		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
@@ -237,17 +232,8 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 	[Fact]
 	public void WhileTheFirstPlayTutorialIsPendingBootPlaysItsMissionAsATutorial()
 	{
-		// The server's data with a pending first-play tutorial whose mission is mission01.
-		dataCopy = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "LevelFlowTests2-" + Guid.NewGuid().ToString("N"));
-		System.IO.Directory.CreateDirectory(dataCopy);
-		foreach (string file in System.IO.Directory.GetFiles(Server.FindDataFolder()))
-		{
-			System.IO.File.Copy(file, System.IO.Path.Combine(dataCopy, System.IO.Path.GetFileName(file)));
-		}
-		string tutorialFile = System.IO.Path.Combine(dataCopy, "HeistTutorialData.JSON");
-		string table = System.IO.File.ReadAllText(tutorialFile).Trim();
-		System.IO.File.WriteAllText(tutorialFile, "[{\"friendlyID\":\"firstPlay\",\"profileID\":\"T0\",\"onBoardingSet\":[0],\"criteria\":[],\"data\":[\"mission01\"]}," + table.Substring(1));
-		LogIn(dataCopy);
+		// A new player's first-play tutorial is pending.
+		LogIn();
 		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
 		MakeGameScenes();
 		// The end of Boot runs PlayTutorial; the test runs it the same way.

@@ -107,17 +107,19 @@ public class MenuTutorialTests : EngineReset, IDisposable
 		UIButton jobs = new GameObject("Button: Job List").AddComponent<UIButton>();
 		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
 
-		// A new player's first tutorial points the bottom strip at the job list, at its home state.
+		// A new player's first tutorial points the bottom strip at the job list, at its first job.
 		Assert.True(tutorials.IsActive("selectHomeState"));
 		Assert.Equal(MenuModes.jobListV2, UITutorialArrowHelpers.GetFocusOn_BottomStripMode());
-		Assert.Equal("HomeState", UITutorialArrowHelpers.GetFocusOn_Jobs_Play());
+		Assert.Equal("mission01", UITutorialArrowHelpers.GetFocusOn_Jobs_Play());
 		UITutorialArrow.Track(jobs, UITutorialArrow.Position.Above, UITutorialArrow.ZTrack.Relative, 10);
 		Assert.True(UITutorialArrow.IsActive());
 		MenuController.SetMode(MenuModes.noMode);
 		Assert.False(UITutorialArrow.IsActive());
 
-		// Done, the status goes to the server and the strip points at nothing.
+		// Done, with the weapon and wardrobe tutorials that come next: the status goes to the server and the strip points at nothing.
 		tutorials.Consume("selectHomeState");
+		tutorials.Consume("upgradeWeapon");
+		tutorials.Consume("customizeCharacter");
 		MenuFixture.RunUntil(() => server.Me.ClientData != null && server.Me.ClientData.Length > 0);
 		Assert.False(tutorials.IsActive("selectHomeState"));
 		Assert.Equal(MenuModes.noMode, UITutorialArrowHelpers.GetFocusOn_BottomStripMode());

@@ -627,7 +627,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.False(tutorials.IsPending("selectHomeState"));
 		Assert.True(tutorials.IsComplete("afterMission2"));
 		Assert.False(tutorials.IsActive("afterMission2"));
-		// another on-boarding set: pending
+		// its criteria not met: pending
 		Assert.False(tutorials.IsActive("buildMobBank"));
 		Assert.True(tutorials.IsPending("buildMobBank"));
 		Assert.False(tutorials.IsActive("noSuchTutorial"));
