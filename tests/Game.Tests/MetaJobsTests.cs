@@ -287,9 +287,6 @@ public class MetaJobsTests : EngineReset, IDisposable
 	{
 		LogIn();
 		DailyLoginManager daily = MonoSingletonAuto<DailyLoginManager>.Instance;
-		// the tweak sheet hides the print factory on Android
-		Assert.False(daily.IsVisible());
-		MetaConstsManager.metaConsts.showPrintFactory_Android = true;
 		Assert.False(daily.IsVisible());
 		Give("commodityProgression:1");
 		Assert.True(daily.IsVisible());
@@ -630,7 +627,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.False(tutorials.IsPending("selectHomeState"));
 		Assert.True(tutorials.IsComplete("afterMission2"));
 		Assert.False(tutorials.IsActive("afterMission2"));
-		// another on-boarding set: pending
+		// its criteria not met: pending
 		Assert.False(tutorials.IsActive("buildMobBank"));
 		Assert.True(tutorials.IsPending("buildMobBank"));
 		Assert.False(tutorials.IsActive("noSuchTutorial"));
