@@ -258,6 +258,7 @@ public class MissionManager : MonoSingletonAuto<MissionManager>
 		data.location = mission.Location;
 		data.description = mission.Description;
 		data.missionType = mission.MissionType;
+		data.stageTypeName = mission.MissionType.ToString();
 		data.targetValue = mission.TargetValue;
 		data.timeLimit = mission.TimeLimit;
 		data.boss = mission.Boss;

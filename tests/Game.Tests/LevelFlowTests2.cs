@@ -264,6 +264,19 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void ALevelsLoadingScreenDescribesItsMissionsType()
+	{
+		LogIn();
+		Assert.False(Send(d => MonoSingletonAuto<MissionManager>.Instance.RequestProceedMission("mission02", 0, false, 0, d)));
+		new GameObject("GameFlowController").AddComponent<GameFlowController>().enabled = false;
+		MonoSingleton<GameFlowController>.Instance.StartCoroutine(LoadingScreen.Load("BankJob"));
+		RunUntil(() => Application.loadedLevelName == "LoadingScreen");
+		LoadingScreen loading = FlowTests.MakeLoadingScreen();
+		PlayerLoop.RunFrame(0.05f);
+		Assert.Equal(TextManager.Msg("MDESC_LOAD_TimeLimit"), MenuFixture.Find<UITextBlock>(loading.gameObject, "uiTextBlock_hints").Text);
+	}
+
+	[Fact]
 	public void TheLevelTimerCountsDownTheMissionsTimeLimitAndStopsAtZero()
 	{
 		LogIn();
