@@ -253,27 +253,26 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 	[Fact]
 	public void BackFromAJobTheFrontendsLoadingScreenShowsAHintOfThePool()
 	{
-		LogIn();
-		Assert.False(Send(d => MonoSingletonAuto<MissionManager>.Instance.RequestProceedMission("mission01", 0, false, 0, d)));
-		new GameObject("GameFlowController").AddComponent<GameFlowController>().enabled = false;
-		MonoSingleton<GameFlowController>.Instance.StartCoroutine(LoadingScreen.Load("FrontEnd"));
-		RunUntil(() => Application.loadedLevelName == "LoadingScreen");
-		LoadingScreen loading = FlowTests.MakeLoadingScreen();
-		PlayerLoop.RunFrame(0.05f);
-		Assert.Contains(MenuFixture.Find<UITextBlock>(loading.gameObject, "uiTextBlock_hints").Text, new[] { 1, 2, 3 }.Select(i => TextManager.Msg("HINT_POOL_" + i)));
+		Assert.Contains(LoadingHint("mission01", "FrontEnd"), new[] { 1, 2, 3 }.Select(i => TextManager.Msg("HINT_POOL_" + i)));
 	}
 
 	[Fact]
 	public void ALevelsLoadingScreenDescribesItsMissionsType()
 	{
+		Assert.Equal(TextManager.Msg("MDESC_LOAD_TimeLimit"), LoadingHint("mission02", "BankJob"));
+	}
+
+	// The hint that the loading screen shows for the level, once the mission is entered.
+	string LoadingHint(string mission, string levelName)
+	{
 		LogIn();
-		Assert.False(Send(d => MonoSingletonAuto<MissionManager>.Instance.RequestProceedMission("mission02", 0, false, 0, d)));
+		Assert.False(Send(d => MonoSingletonAuto<MissionManager>.Instance.RequestProceedMission(mission, 0, false, 0, d)));
 		new GameObject("GameFlowController").AddComponent<GameFlowController>().enabled = false;
-		MonoSingleton<GameFlowController>.Instance.StartCoroutine(LoadingScreen.Load("BankJob"));
+		MonoSingleton<GameFlowController>.Instance.StartCoroutine(LoadingScreen.Load(levelName));
 		RunUntil(() => Application.loadedLevelName == "LoadingScreen");
 		LoadingScreen loading = FlowTests.MakeLoadingScreen();
 		PlayerLoop.RunFrame(0.05f);
-		Assert.Equal(TextManager.Msg("MDESC_LOAD_TimeLimit"), MenuFixture.Find<UITextBlock>(loading.gameObject, "uiTextBlock_hints").Text);
+		return MenuFixture.Find<UITextBlock>(loading.gameObject, "uiTextBlock_hints").Text;
 	}
 
 	[Fact]
