@@ -548,4 +548,15 @@ public class CardScreensTests : EngineReset, IDisposable
 		MenuController.TransitionToMode(MenuModes.legal);
 		MenuFixture.RunUntil(() => server.Me.Profile.WeaponInternalID == Array.Find(pm.WeaponBaseCards(), card => card.externalID == CardDefinitionManager.Instance.FriendlyIDToExternalID("ShotgunBase")).internalID);
 	}
+
+	[Fact]
+	public void C14_ANewPlayersWeaponScreenOpensOnTheStartingAutomatic()
+	{
+		WeaponPrefabs();
+		GameObject overlays = Menu(MenuMode_WeaponNew.modeScene);
+		GameObject scene = WeaponScene();
+		Tab(overlays, "Weapons");
+		MenuFixture.RunUntil(() => !WeaponManager.GetCraftingEditor().Busy());
+		Assert.Equal(TextManager.Msg("WEAP_Name_Automatic"), Text(scene, "TextBlock: Title"));
+	}
 }
