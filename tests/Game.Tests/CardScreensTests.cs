@@ -550,13 +550,38 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C14_ANewPlayersWeaponScreenOpensOnTheStartingAutomatic()
+	public void C14_ANewPlayersWeaponScreenOpensOnTheStartingAutomaticAndTheWeaponTutorialLeadsToBuyingItsBarrelForCash()
 	{
+		// A new player with the cash for the part the tutorial names: its turn at the main menu starts it on the
+		// starting Automatic's basic parts.
 		WeaponPrefabs();
+		ProfileManager pm = ProfileManager.Instance;
+		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
+		int part = int.Parse(tutorials.tutorialData.Find(t => t.friendlyID == "upgradeWeapon").data[0]);
+		PurchaseItem item = MetaPurchaseManager.Instance.GetPurchaseItemsByCardIDAndContext(part, "weapon")[0];
+		Give("commodityCash:" + item.CashCost);
+		TutorialDialog.DoUpgradeWeapon();
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.UpgradeWeapon_Intro, UITutorialArrowHelpers.tutorialType);
+		Assert.True(tutorials.IsActive("upgradeWeapon"));
 		GameObject overlays = Menu(MenuMode_WeaponNew.modeScene);
 		GameObject scene = WeaponScene();
 		Tab(overlays, "Weapons");
 		MenuFixture.RunUntil(() => !WeaponManager.GetCraftingEditor().Busy());
 		Assert.Equal(TextManager.Msg("WEAP_Name_Automatic"), Text(scene, "TextBlock: Title"));
+
+		// Edit, the barrel, the next barrel, buy: the cash goes and the barrel is fitted to the Automatic.
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.UpgradeWeapon_SelectEdit, UITutorialArrowHelpers.tutorialType);
+		Press(scene, "Button: Action");
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.UpgradeWeapon_SelectBarrel, UITutorialArrowHelpers.tutorialType);
+		Press(scene, "Button: Trigger");
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.UpgradeWeapon_SelectNext, UITutorialArrowHelpers.tutorialType);
+		Press(scene, "Button: Next2");
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.UpgradeWeapon_SelectBuy, UITutorialArrowHelpers.tutorialType);
+		int cash = pm.Cash();
+		Press(scene, "Button: Action");
+		MenuFixture.RunUntil(() => Shown(scene, "Border: Equipped"));
+		Assert.Equal(cash - item.CashCost, pm.Cash());
+		Assert.Contains((string)pm.FindCard(part).internalID, server.Me.Cards.Find(card => card.InternalID == pm.GetWeapon()).Data);
+		Assert.True(WeaponManager.Instance.AlreadyEquippedTutorialWeapon());
 	}
 }
