@@ -101,6 +101,22 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
+	public void G31_TheWardrobeTutorialOpensItsDialogForANewPlayerInTheStartingClothes()
+	{
+		MenuFixture.Start("Common:MenuScene_Overlays");
+		Dialog();
+		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
+
+		// Its turn at the main menu (UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode): the dialog opens and the tutorial stays to do.
+		Assert.True(tutorials.IsActive("customizeCharacter"));
+		TutorialDialog.DoCustomizeCharacter();
+		MenuFixture.Frames(70);
+		Assert.True(TutorialDialog.IsActive());
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.CustomizeCharacter_Intro, UITutorialArrowHelpers.tutorialType);
+		Assert.True(tutorials.IsActive("customizeCharacter"));
+	}
+
+	[Fact]
 	public void G32_ArrowGoesWithTheScreenAndTheTutorialPointsAtTheJobs()
 	{
 		MenuController menu = MenuFixture.Start();
