@@ -1,6 +1,7 @@
-// Does Unity's part of starting the game and no more: makes the object that the first scene holds
-// (GameFlowController with its boot camera), then runs frames at a fixed step, paced in real time,
-// until Application.Quit or the number of seconds given as the first argument (default 20).
+// Does Unity's part of starting the game and no more: makes the objects that the first scene holds
+// (DebugGlobal, and GameFlowController with its boot camera), then runs frames at a fixed step,
+// paced in real time, until Application.Quit or the number of seconds given as the first argument
+// (default 20).
 // The engine's log (Debug.Log, warnings, errors, exceptions) goes to the console as it happens.
 using System.Diagnostics;
 using System.Globalization;
@@ -15,6 +16,7 @@ public static class Program
 	{
 		float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 20.0f;
 
+		new GameObject("DebugGlobal", typeof(DebugGlobal));
 		GameObject start = new GameObject("GameFlowController");
 		start.SetActive(false);
 		GameObject bootCamera = new GameObject("Boot Camera", typeof(Camera));

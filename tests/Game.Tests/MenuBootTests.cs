@@ -47,9 +47,10 @@ public class MenuBootTests : EngineReset, IDisposable
 	[Fact]
 	public void A14_AnIdleMenuPastTheInactivityTimeOutPromptsAndRestarts()
 	{
+		// The start scene's DebugGlobal turns the time-out on at Core.Init, which the start object's Awake runs.
+		MenuFixture.FirstSceneDebugGlobal();
 		MenuFixture.Start();
-		// The start scene's DebugGlobal turns the time-out on at Core.Init.
-		GameFlowController.Instance.enableInactivityTimeOut = true;
+		Core.Init();
 		GameFlowController.InitInactivityTimeOut();
 		for (int i = 0; i * 30 <= MetaConstsManager.metaConsts.inactivityTimeOutSeconds; i++)
 		{

@@ -123,6 +123,16 @@ public static class MenuFixture
 		return root.AddComponent<ModalDialog>();
 	}
 
+	/// <summary>
+	/// The first scene's DebugGlobal, which Core.Init reads when it first runs; Core.Init runs once
+	/// a process, so it is made to run again, as at the program's start.
+	/// </summary>
+	public static void FirstSceneDebugGlobal()
+	{
+		typeof(Core).GetField("coreInitialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		new GameObject("DebugGlobal", typeof(DebugGlobal));
+	}
+
 	/// <summary>A scene's root object, named as the scene, as loading it would make.</summary>
 	public static GameObject Root(string scene)
 	{

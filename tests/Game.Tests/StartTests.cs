@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +9,8 @@ public class StartTests : EngineReset
 
 	static GameObject MakeStartObject(out GameObject bootCamera)
 	{
-		// What the first scene holds: GameFlowController with its boot camera.
+		// What the first scene holds: DebugGlobal, and GameFlowController with its boot camera.
+		MenuFixture.FirstSceneDebugGlobal();
 		GameObject start = new GameObject("GameFlowController");
 		start.SetActive(false);
 		bootCamera = new GameObject("Boot Camera", typeof(Camera));
@@ -22,8 +22,6 @@ public class StartTests : EngineReset
 	[Fact]
 	public void StartObjectInitialisesCoreSingletonsAndRunsTheShell()
 	{
-		// Core.Init creates the singletons once per process; PlayerLoop.Reset destroyed any earlier ones.
-		typeof(Core).GetField("coreInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		GameObject bootCamera;
 		GameObject start = MakeStartObject(out bootCamera);
 		bootCamera.SetActive(false);
@@ -52,12 +50,7 @@ public class StartTests : EngineReset
 		GameObject bootCamera;
 		GameObject start = MakeStartObject(out bootCamera);
 		start.SetActive(true);
-		GameFlowController flow = start.GetComponent<GameFlowController>();
 		GameFlowController.InitInactivityTimeOut();
-		// Disabled (the default) it never notifies.
-		Assert.Equal(GameFlowController.InactivityTimeOutResult.noRestart, GameFlowController.TestInactivityTimeOut(2));
-
-		flow.enableInactivityTimeOut = true;
 		for (int i = 0; i < 45; i++)
 		{
 			PlayerLoop.RunFrame(Frame);
