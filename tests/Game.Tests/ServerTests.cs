@@ -90,7 +90,7 @@ public class ServerTests : EngineReset, IDisposable
 	public void A6_Maintenance_ConnectReportsTheWindowAndARequestInsideItGetsTheMaintenanceError()
 	{
 		server.MaintenanceDown = DateTime.UtcNow.AddMinutes(10);
-		server.MaintenanceUp = DateTime.UtcNow.AddMinutes(70);
+		server.MaintenanceUp = DateTime.UtcNow.AddMinutes(70.5);
 		LogIn();
 		Assert.True(pm.ServerConnectData.ScheduleDown);
 		Assert.Equal(new ServerTime(server.MaintenanceUp).SendString(), pm.ServerConnectData.UpDateTime.SendString());
@@ -100,6 +100,7 @@ public class ServerTests : EngineReset, IDisposable
 		// the maintenance dialog says when the server is back and the game quits
 		Assert.True(ServerErrorHandler.ProcessServerError());
 		MenuFixture.Frames(2);
+		Assert.Contains("1h 10m", NativeDialog.lastMessage);
 		Assert.True(Application.quitRequested);
 	}
 
