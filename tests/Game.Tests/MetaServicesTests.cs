@@ -46,7 +46,8 @@ public class MetaServicesTests : EngineReset
 	[Fact]
 	public void PushRegistersOnceAndTagsReachGameThrive()
 	{
-		MetaConstsManager.metaConsts = new MetaConsts { enableGameThriveAndroid = true };
+		// the shipped tweak, through MetaConstsManager's own delegate
+		CardCatalogueTests.Feed("NewHeistTweak.JSON", (ServerDataManager.ServerResponseDataFile)typeof(MetaConstsManager).GetField("ConfirmTweak", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
 		MonoSingletonAuto<ZALVATIAGameThrive>.Instance.Init();
 		MonoSingletonAuto<ZALVATIAGameThrive>.Instance.Init();
 		ZALVATIAGameThrive.SendTag("InviteID", "ABC123");
