@@ -3,7 +3,8 @@ using System.Globalization;
 
 /// <summary>
 /// A point in time on the server's clock (UTC). Its text form, as sent to and read from the
-/// server, is the number of whole seconds since 1970-01-01 UTC; an ISO 8601 date is also read.
+/// server, is the number of seconds since 1970-01-01 UTC with their fraction; an ISO 8601 date is
+/// also read.
 /// A string converts to it implicitly, which lets LitJson fill ServerTime fields from JSON.
 /// "Now" is ProfileManager.GetServerTime(). new ServerTime() holds DateTime.MinValue.
 /// </summary>
@@ -25,10 +26,10 @@ public class ServerTime
 
 	public ServerTime(string text)
 	{
-		long seconds;
-		if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out seconds))
+		decimal seconds;
+		if (decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
 		{
-			time = epoch.AddSeconds(seconds);
+			time = epoch.AddTicks((long)(seconds * TimeSpan.TicksPerSecond));
 		}
 		else
 		{
@@ -48,7 +49,7 @@ public class ServerTime
 
 	public string SendString()
 	{
-		return ((long)(time - epoch).TotalSeconds).ToString(CultureInfo.InvariantCulture);
+		return ((decimal)(time - epoch).Ticks / TimeSpan.TicksPerSecond).ToString(CultureInfo.InvariantCulture);
 	}
 
 	public bool IsInTheFuture()

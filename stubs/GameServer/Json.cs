@@ -1,6 +1,6 @@
 // Stand-in for the game's server: JSON in and out. Records are written by their public fields, the
 // way the client's LitJson reads them back: MetaID as its text, ServerTime as its send form
-// (seconds since 1970), MetaUTF8String as its escaped send form, enums as numbers.
+// (seconds since 1970 with their fraction), MetaUTF8String as its escaped send form, enums as numbers.
 using System;
 using System.Collections;
 using System.Globalization;

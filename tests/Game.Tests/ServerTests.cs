@@ -93,7 +93,7 @@ public class ServerTests : EngineReset, IDisposable
 		server.MaintenanceUp = DateTime.UtcNow.AddMinutes(70.5);
 		LogIn();
 		Assert.True(pm.ServerConnectData.ScheduleDown);
-		Assert.Equal(new ServerTime(server.MaintenanceUp).SendString(), pm.ServerConnectData.UpDateTime.SendString());
+		Assert.Equal(server.MaintenanceUp, pm.ServerConnectData.UpDateTime.Time());
 		server.MaintenanceDown = DateTime.UtcNow;
 		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.Equal(ServerDataManager.ServerErrorType.ServerMaintenance, ServerDataManager.Instance.GetErrorType());
