@@ -71,7 +71,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 		Assert.Equal(pm.Cash().ToString(), Text(strip, "TextBlock: Soft Currency"));
 		Assert.Equal(pm.Gold().ToString(), Text(strip, "TextBlock: Hard Currency"));
 		Assert.Equal(PlayerPromotionData.GetLevel().ToString(), Text(strip, "TextBlock: Level Index"));
-		Assert.Equal(MenuMode_Helpers.GetNormalisedHealth(), MenuFixture.Find<UIImage>(strip.gameObject, "Image: Health Bar").FillAmount, 3);
+		Assert.Equal(MenuMode_Helpers.GetNormalisedHealth(), MenuFixture.Find<UIImage>(strip.gameObject, "Image: Health Bar").FillAmount, 0.001f);
 
 		int gold = pm.Gold();
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18000:40", d)));

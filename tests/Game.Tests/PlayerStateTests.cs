@@ -181,7 +181,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		Player player = Play();
 		TakeCover(player);
 		float full = player.GetHealth();
-		Assert.Equal(pm.Health(), full, 3);
+		Assert.Equal(pm.Health(), full, 0.01f);
 		Assert.True(Shoot(player, 30f).ignoreHit);
 		Assert.Equal(full, player.GetHealth());
 

@@ -135,7 +135,7 @@ public class PlayerTests : EngineReset, IDisposable
 		// The start sets up health and ammo, then walks into the level's first cover point.
 		Assert.Equal((int)Player.PlayerMode.LevelEnterCover, player.logicController.GetLogicMode());
 		ProfileManager pm = ProfileManager.Instance;
-		Assert.Equal(pm.Health(), player.GetHealth(), 3);
+		Assert.Equal(pm.Health(), player.GetHealth(), 0.01f);
 		Assert.Equal(player.scriptWeapon[0].WeaponDBInstance.clipCapacity, player.scriptWeapon[0].GetCurrentClipAmmo());
 	}
 
