@@ -90,16 +90,17 @@ public class ServerTests : EngineReset, IDisposable
 	public void A6_Maintenance_ConnectReportsTheWindowAndARequestInsideItGetsTheMaintenanceError()
 	{
 		server.MaintenanceDown = DateTime.UtcNow.AddMinutes(10);
-		server.MaintenanceUp = DateTime.UtcNow.AddMinutes(70);
+		server.MaintenanceUp = DateTime.UtcNow.AddMinutes(70.5);
 		LogIn();
 		Assert.True(pm.ServerConnectData.ScheduleDown);
-		Assert.Equal(new ServerTime(server.MaintenanceUp).SendString(), pm.ServerConnectData.UpDateTime.SendString());
+		Assert.Equal(server.MaintenanceUp, pm.ServerConnectData.UpDateTime.Time());
 		server.MaintenanceDown = DateTime.UtcNow;
 		Assert.True(MenuFixture.Server.Send(pm.RequestProfile));
 		Assert.Equal(ServerDataManager.ServerErrorType.ServerMaintenance, ServerDataManager.Instance.GetErrorType());
 		// the maintenance dialog says when the server is back and the game quits
 		Assert.True(ServerErrorHandler.ProcessServerError());
 		MenuFixture.Frames(2);
+		Assert.Contains("1h 10m", NativeDialog.lastMessage);
 		Assert.True(Application.quitRequested);
 	}
 
