@@ -78,6 +78,11 @@ namespace GameServer
 			stage.Played++;
 			if (won)
 			{
+				// a stage won for the first time moves the player's progression on by one
+				if (stage.Won == 0)
+				{
+					AddCommodity(c, Progression, 1);
+				}
 				stage.Won++;
 				stage.Completed = 1;
 			}

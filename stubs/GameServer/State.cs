@@ -71,7 +71,7 @@ namespace GameServer
 		public readonly Dictionary<string, Chat> ChatRooms = new Dictionary<string, Chat>();
 		int nextID = 1;
 
-		public const int Gold = 18000, Cash = 18001, XP = 18002, AttributeAny = 18003, AttributeHealth = 18006, AttributeRecovery = 18007, AttributeBusiness = 18008, Token = 18011, VIPToken = 18012, Trophies = 18013;
+		public const int Gold = 18000, Cash = 18001, XP = 18002, AttributeAny = 18003, AttributeHealth = 18006, AttributeRecovery = 18007, AttributeBusiness = 18008, Progression = 18009, Token = 18011, VIPToken = 18012, Trophies = 18013;
 
 		void LoadData()
 		{

@@ -160,6 +160,10 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.Equal(9, missions.NumMissions);
 		Assert.True(missions.MissionsAvailable());
 		Assert.Null(missions.Mission("noSuchMission"));
+		// A new player: no progression yet, so no daily login and no constant rewards.
+		Assert.Equal(0, pm.Progression());
+		Assert.False(MonoSingletonAuto<DailyLoginManager>.Instance.IsVisible());
+		Assert.False(MonoSingletonAuto<ConstantRewardManager>.Instance.CanShowRewards());
 		EnterAndPlay(missions.Mission(missions.Mission(0).UID()));
 
 		// Playing: the player's start activates the first cover point; its elements complete it.
@@ -179,6 +183,10 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		Assert.Equal(1, missions.LocalMissionStats().TotalWins(mission.UID()));
 		Assert.False(Send(pm.RequestPendingStageResults));
 		Assert.Equal(mission.UID() + ":0", pm.StageResults[0].UID);
+		// The first win moves the progression on: the daily login and the constant rewards show.
+		Assert.Equal(1, pm.Progression());
+		Assert.True(MonoSingletonAuto<DailyLoginManager>.Instance.IsVisible());
+		Assert.True(MonoSingletonAuto<ConstantRewardManager>.Instance.CanShowRewards());
 	}
 
 	[Fact]
