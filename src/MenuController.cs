@@ -75,9 +75,10 @@ public sealed class MenuController : ResourceController<MenuController>
 		// (LOADING is the mode held while scenes load); no MenuMode is registered for them.
 		intro,
 		panicMode,
-		gameScene,
 		missionRewards,
 		LOADING,
+		// The mode that starting a job goes to (the job cards' Play sets exit).
+		gameScene = exit,
 	}
 
 	/// <summary>

@@ -412,6 +412,11 @@ public class CardScreensTests : EngineReset, IDisposable
 		// The hand's cards of the locked card's kind count as locked.
 		List<string> kinds = hand.ConvertAll(id => CardDefinitionManager.Instance.InternalIDToFriendlyID(id));
 		Assert.Equal(kinds.FindAll(kind => kind == kinds[0]), MetaAbilityManager.Instance.LockedAbilityFriendlyIDs());
+		// The job's start ends the first job's tutorial: back in the menu, its first tutorial is not the name step again.
+		TutorialEventManager tutorials = TutorialEventManager.Instance;
+		Assert.True(tutorials.IsComplete("selectHomeState"));
+		UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode(MenuModes.mainMenu);
+		Assert.NotEqual(UITutorialArrowHelpers.TutorialType.SelectHomeState_EnterName, UITutorialArrowHelpers.tutorialType);
 	}
 
 	// The weapon screen's scene: the part buttons, the details panel with its action button (a border per action), the

@@ -9,6 +9,7 @@ public abstract class EngineReset
 		TutorialDialog.ForceCloseTutorialDialog();
 		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
 		UITutorialArrow.visibility = UIElement.VisibilityType.Visible;
+		TutorialDialog.doneCollectDayZero = false;
 		PlayerLoop.Reset();
 		// an earlier test's Application.Quit leaves the auto singletons refusing to be made again
 		MenuFixture.ClearQuit();
