@@ -356,7 +356,8 @@ public class CardScreensTests : EngineReset, IDisposable
 	[Fact]
 	public void C13_JobCardsShowTheDealtCardsATapLocksOneAReshuffleBuysTheOthersOnceAndPlayStartsTheMission()
 	{
-		Give("abilityArmour_1", "abilityArmour_1", "abilityArmour_2", "abilityDamage_1", "abilityDamage_1", "abilityShotgun_1", "18000:10");
+		// A player who has won a job (progression 1), with ability cards and gold.
+		Give("abilityArmour_1", "abilityArmour_1", "abilityArmour_2", "abilityDamage_1", "abilityDamage_1", "abilityShotgun_1", "18000:10", "commodityProgression:1");
 		Menu("MenuScene_Jobs,MenuScene_JobCards");
 		GameObject jobs = MenuFixture.Root(MenuMode_Jobs.modeScene);
 		MenuFixture.Build(jobs, "TextBlock: Name", "TextBlock: Stage", "Button: Play");
@@ -375,12 +376,14 @@ public class CardScreensTests : EngineReset, IDisposable
 			skill.Initialise(i);
 		}
 
-		// The jobs screen's Play enters the stage: the job cards show the three cards it dealt, the reshuffle priced by it.
+		// The jobs screen's Play enters the stage: the job cards show the three cards it dealt, the reshuffle priced by it,
+		// and start the first card shuffle's tutorial.
 		MenuController.Instance.RawLogicMode<MenuMode_Jobs>().SetMissionData(new MissionData { uid = "mission01", name = "Bank job" });
 		MenuController.TransitionToMode(MenuModes.jobs);
 		MenuFixture.Click(MenuFixture.Find<UIButton>(jobs, "Button: Play"));
 		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.jobCards);
 		MenuFixture.Frames(40);
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.FirstCardShuffle_PickBoostersIntro, UITutorialArrowHelpers.tutorialType);
 		List<MetaID> dealt = new List<MetaID>(pm.RandomAbilities);
 		Assert.Equal(Titles(dealt), SlotNames(scene));
 		Assert.Equal("10", cost.Text);
@@ -412,9 +415,11 @@ public class CardScreensTests : EngineReset, IDisposable
 		// The hand's cards of the locked card's kind count as locked.
 		List<string> kinds = hand.ConvertAll(id => CardDefinitionManager.Instance.InternalIDToFriendlyID(id));
 		Assert.Equal(kinds.FindAll(kind => kind == kinds[0]), MetaAbilityManager.Instance.LockedAbilityFriendlyIDs());
-		// The job's start ends the first job's tutorial: back in the menu, its first tutorial is not the name step again.
+		// The job's start ends the first job's and the card shuffle's tutorials and leaves the weapon and wardrobe ones for
+		// their turn: back in the menu, its first tutorial is not the name step again.
 		TutorialEventManager tutorials = TutorialEventManager.Instance;
-		Assert.True(tutorials.IsComplete("selectHomeState"));
+		Assert.True(tutorials.IsComplete("selectHomeState") && tutorials.IsComplete(TutorialEventManager.FirstCardShuffle()));
+		Assert.False(tutorials.IsComplete("upgradeWeapon") || tutorials.IsComplete("customizeCharacter"));
 		UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode(MenuModes.mainMenu);
 		Assert.NotEqual(UITutorialArrowHelpers.TutorialType.SelectHomeState_EnterName, UITutorialArrowHelpers.tutorialType);
 	}

@@ -72,10 +72,13 @@ public class ScreensATests : EngineReset, IDisposable
 		pm.StartCoroutine(pm.WaitForInit());
 		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
 		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
-		// the start's next step: the character cards checked and the craft characters made
+		// the start's next steps: the character cards checked and the craft characters made, the tutorial status read
 		bool validated = false;
 		pm.StartCoroutine(Then(CharacterManager.Instance.ValidateCards_Async(), () => validated = true));
 		RunUntil(() => validated);
+		bool read = false;
+		pm.StartCoroutine(Then(TutorialEventManager.Instance.ReadStatus_Async(), () => read = true));
+		RunUntil(() => read);
 	}
 
 	static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action done)
@@ -259,8 +262,8 @@ public class ScreensATests : EngineReset, IDisposable
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.jobs);
 		Assert.Equal("Casino job", Text(jobs, "TextBlock: Name"));
 		Assert.Equal("1", Text(jobs, "TextBlock: Stage"));
-		// The job cards switched off, as the Jobs tab does while the first card shuffle waits: Play starts the stage.
-		MonoSingleton<MenuController>.Instance.JobCardsUIEnabled = false;
+		// Before a won job the first card shuffle waits: the Jobs tab switched the job cards off, and Play starts the stage.
+		Assert.False(MonoSingleton<MenuController>.Instance.JobCardsUIEnabled);
 		Click(jobs, "Button: Play");
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.exit);
 		Assert.Equal("mission02", MissionManager.ActiveMissionInstance.missionUID);
