@@ -5,7 +5,7 @@
  * CharacterManager craft character); a part the player does not own is bought with its shop item
  * (MetaPurchaseManager); Done puts the owned chosen parts on the character. Set up for character
  * select (the home state tutorial), previous and next step through the player's characters
- * instead and Done makes the shown one the player's character.
+ * instead and Done makes the shown one the player's character (in the tutorial, then its state is chosen).
  */
 using System;
 using System.Collections.Generic;
@@ -225,6 +225,11 @@ public sealed class MenuMode_CharacterNew : MenuMode
 			{
 				ServerErrorHandler.ProcessServerError();
 				return;
+			}
+			// the home state tutorial goes on from its character to its state
+			if (UITutorialArrowHelpers.tutorialType == UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseCharacter)
+			{
+				TutorialDialog.DoSelectHomeState_Page2();
 			}
 			MenuController.TransitionToPreviousMode();
 		};

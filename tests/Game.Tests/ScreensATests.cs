@@ -315,13 +315,17 @@ public class ScreensATests : EngineReset, IDisposable
 		string[] parts = Me().Cards.Find(c => (string)c.InternalID == (string)male.InternalID).Data;
 		Assert.Equal(new[] { (string)pm.FindCard(Id("partMaleTorso2")).InternalID, (string)pm.FindCard(Id("partMaleLegs1")).InternalID }, parts);
 
-		// Set up for character select (the home state tutorial), next shows the other character and Done makes it the player's.
+		// Set up for character select by the home state tutorial's name step, next shows the other character and Done makes
+		// it the player's; the tutorial goes on to choosing the home state.
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseCharacter;
 		MenuMode_CharacterNew.SetupForCharacterSelect(true);
 		MenuController.TransitionToMode(MenuController.MenuModes.character);
 		Click(wardrobe, "Button: Next");
 		Assert.Equal("Female", Text(wardrobe, "TextBlock: Body"));
 		Click(wardrobe, "Button: Done");
 		RunUntil(() => pm.GetBody() == pm.FindCard(Id("characterFemale")).InternalID);
+		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.mainMenu);
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseState, UITutorialArrowHelpers.tutorialType);
 	}
 
 	static int Id(string friendlyID)
