@@ -72,10 +72,13 @@ public class ScreensATests : EngineReset, IDisposable
 		pm.StartCoroutine(pm.WaitForInit());
 		RunUntil(() => pm.logInStatus == ProfileManager.LogInStatus.Ended || pm.logInStatus == ProfileManager.LogInStatus.Failed);
 		Assert.Equal(ProfileManager.LogInStatus.Ended, pm.logInStatus);
-		// the start's next step: the character cards checked and the craft characters made
+		// the start's next steps: the character cards checked and the craft characters made, the tutorial status read
 		bool validated = false;
 		pm.StartCoroutine(Then(CharacterManager.Instance.ValidateCards_Async(), () => validated = true));
 		RunUntil(() => validated);
+		bool read = false;
+		pm.StartCoroutine(Then(TutorialEventManager.Instance.ReadStatus_Async(), () => read = true));
+		RunUntil(() => read);
 	}
 
 	static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action done)
@@ -259,8 +262,8 @@ public class ScreensATests : EngineReset, IDisposable
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.jobs);
 		Assert.Equal("Casino job", Text(jobs, "TextBlock: Name"));
 		Assert.Equal("1", Text(jobs, "TextBlock: Stage"));
-		// The job cards switched off, as the Jobs tab does while the first card shuffle waits: Play starts the stage.
-		MonoSingleton<MenuController>.Instance.JobCardsUIEnabled = false;
+		// Before a won job the first card shuffle waits: the Jobs tab switched the job cards off, and Play starts the stage.
+		Assert.False(MonoSingleton<MenuController>.Instance.JobCardsUIEnabled);
 		Click(jobs, "Button: Play");
 		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.exit);
 		Assert.Equal("mission02", MissionManager.ActiveMissionInstance.missionUID);
@@ -312,13 +315,17 @@ public class ScreensATests : EngineReset, IDisposable
 		string[] parts = Me().Cards.Find(c => (string)c.InternalID == (string)male.InternalID).Data;
 		Assert.Equal(new[] { (string)pm.FindCard(Id("partMaleTorso2")).InternalID, (string)pm.FindCard(Id("partMaleLegs1")).InternalID }, parts);
 
-		// Set up for character select (the home state tutorial), next shows the other character and Done makes it the player's.
+		// Set up for character select by the home state tutorial's name step, next shows the other character and Done makes
+		// it the player's; the tutorial goes on to choosing the home state.
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseCharacter;
 		MenuMode_CharacterNew.SetupForCharacterSelect(true);
 		MenuController.TransitionToMode(MenuController.MenuModes.character);
 		Click(wardrobe, "Button: Next");
 		Assert.Equal("Female", Text(wardrobe, "TextBlock: Body"));
 		Click(wardrobe, "Button: Done");
 		RunUntil(() => pm.GetBody() == pm.FindCard(Id("characterFemale")).InternalID);
+		RunUntil(() => MenuController.GetMode() == MenuController.MenuModes.mainMenu);
+		Assert.Equal(UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseState, UITutorialArrowHelpers.tutorialType);
 	}
 
 	static int Id(string friendlyID)
