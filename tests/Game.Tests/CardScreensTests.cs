@@ -562,15 +562,22 @@ public class CardScreensTests : EngineReset, IDisposable
 	[Fact]
 	public void C14_ANewPlayersWeaponScreenOpensOnTheStartingAutomaticAndTheWeaponTutorialLeadsToBuyingItsBarrelForCash()
 	{
-		// A new player with the cash for the part the tutorial names: its turn at the main menu starts it on the
-		// starting Automatic's basic parts.
+		// A player past the tutorials before it, who has won the job after the second, with the cash for the part the
+		// tutorial names: its turn at the main menu starts it on the starting Automatic's basic parts.
 		WeaponPrefabs();
 		ProfileManager pm = ProfileManager.Instance;
 		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
 		int part = int.Parse(tutorials.tutorialData.Find(t => t.friendlyID == "upgradeWeapon").data[0]);
 		PurchaseItem item = MetaPurchaseManager.Instance.GetPurchaseItemsByCardIDAndContext(part, "weapon")[0];
-		Give("commodityCash:" + item.CashCost);
-		TutorialDialog.DoUpgradeWeapon();
+		foreach (string done in new[] { "selectHomeState", "dailyLogin", "afterMission2", "buildMobBank" })
+		{
+			tutorials.Consume(done);
+		}
+		TutorialDialog.doneCollectDayZero = true; // the day-zero reward, shown at an earlier visit
+		Give("commodityCash:" + item.CashCost, "commodityProgression:2");
+		Assert.False(tutorials.IsActive("upgradeWeapon"));
+		Give("commodityProgression:1");
+		Assert.False(UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode(MenuModes.mainMenu));
 		Assert.Equal(UITutorialArrowHelpers.TutorialType.UpgradeWeapon_Intro, UITutorialArrowHelpers.tutorialType);
 		Assert.True(tutorials.IsActive("upgradeWeapon"));
 		GameObject overlays = Menu(MenuMode_WeaponNew.modeScene);

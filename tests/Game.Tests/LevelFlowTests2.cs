@@ -157,7 +157,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		ProfileManager pm = LogIn();
 		MissionManager missions = MonoSingletonAuto<MissionManager>.Instance;
 		Assert.False(Send(missions.EnumerateAvailableMissions));
-		Assert.Equal(9, missions.NumMissions);
+		Assert.Equal(11, missions.NumMissions);
 		Assert.True(missions.MissionsAvailable());
 		Assert.Null(missions.Mission("noSuchMission"));
 		// A new player: no progression yet, so no daily login and no constant rewards.

@@ -101,15 +101,24 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G31_TheWardrobeTutorialOpensItsDialogForANewPlayerInTheStartingClothes()
+	public void G31_TheWardrobeTutorialTakesItsTurnAfterTheWeaponTutorialsJob_ItsDialogOpensInTheStartingClothes()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays");
 		Dialog();
 		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
 
-		// Its turn at the main menu (UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode): the dialog opens and the tutorial stays to do.
-		Assert.True(tutorials.IsActive("customizeCharacter"));
-		TutorialDialog.DoCustomizeCharacter();
+		// A player past the first jobs' tutorials and the weapon's, before the job that the weapon tutorial leads to.
+		foreach (string done in new[] { "selectHomeState", "dailyLogin", "afterMission2", "upgradeWeapon" })
+		{
+			tutorials.Consume(done);
+		}
+		TutorialDialog.doneCollectDayZero = true; // the day-zero reward, shown at an earlier visit
+		Assert.False(MenuFixture.Server.Send(d => ProfileManager.Instance.DebugRequestAddReward("commodityProgression:3", d)));
+		Assert.False(tutorials.IsActive("customizeCharacter"));
+
+		// That job won: the main menu gives the wardrobe tutorial its turn, its dialog opens and the tutorial stays to do.
+		Assert.False(MenuFixture.Server.Send(d => ProfileManager.Instance.DebugRequestAddReward("commodityProgression:1", d)));
+		Assert.False(UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode(MenuModes.mainMenu));
 		MenuFixture.Frames(70);
 		Assert.True(TutorialDialog.IsActive());
 		Assert.Equal(UITutorialArrowHelpers.TutorialType.CustomizeCharacter_Intro, UITutorialArrowHelpers.tutorialType);

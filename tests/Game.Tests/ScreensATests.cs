@@ -252,7 +252,7 @@ public class ScreensATests : EngineReset, IDisposable
 		Assert.Equal(MenuController.MenuModes.jobListV2, MenuController.GetMode());
 		GameObject stack = Helper.FindInChildren(jobList, "StackPanel: Jobs");
 		// The running jobs, not the missions that the map starts (armoured car, PVP, Canada).
-		Assert.Equal(new[] { "Bank job", "Casino job" }, CardNames(stack));
+		Assert.Equal(new[] { "Bank job", "Casino job", "Warehouse job", "Casino vault" }, CardNames(stack));
 		Assert.Equal(UIElement.VisibilityType.Visible, Helper.FindInChildren<UIButton>(jobList, "Button: Collect").Visibility);
 		Click(jobList, "Button: Collect");
 		RunUntil(() => Helper.FindInChildren<UIButton>(jobList, "Button: Collect").Visibility == UIElement.VisibilityType.Collapsed);
