@@ -16,6 +16,12 @@ public class CardCatalogueTests : EngineReset
 		Assert.True(loader(File.ReadAllText(Path.Combine(Application.dataPath, fileName))));
 	}
 
+	/// <summary>The shipped tweak (NewHeistTweak.JSON), through MetaConstsManager's own delegate.</summary>
+	internal static void FeedTweak()
+	{
+		Feed("NewHeistTweak.JSON", (ServerDataManager.ServerResponseDataFile)typeof(MetaConstsManager).GetField("ConfirmTweak", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+	}
+
 	/// <summary>
 	/// What ItemManager's and MetaAbilityManager's loaders do with their files, with the managers' own
 	/// instancing delegates.

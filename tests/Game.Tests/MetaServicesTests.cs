@@ -46,8 +46,7 @@ public class MetaServicesTests : EngineReset
 	[Fact]
 	public void PushRegistersOnceAndTagsReachGameThrive()
 	{
-		// the shipped tweak, through MetaConstsManager's own delegate
-		CardCatalogueTests.Feed("NewHeistTweak.JSON", (ServerDataManager.ServerResponseDataFile)typeof(MetaConstsManager).GetField("ConfirmTweak", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null));
+		CardCatalogueTests.FeedTweak();
 		MonoSingletonAuto<ZALVATIAGameThrive>.Instance.Init();
 		MonoSingletonAuto<ZALVATIAGameThrive>.Instance.Init();
 		ZALVATIAGameThrive.SendTag("InviteID", "ABC123");

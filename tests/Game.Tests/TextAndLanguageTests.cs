@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -38,7 +37,7 @@ public class TextAndLanguageTests : EngineReset
 			Assert.Equal("ÉTÉ", lm.ToUpperForGameCulture("été"));
 
 			// the tweak file (NewHeistTweak.JSON, through MetaConstsManager's own delegate) lists the languages on offer
-			CardCatalogueTests.Feed("NewHeistTweak.JSON", (ServerDataManager.ServerResponseDataFile)typeof(MetaConstsManager).GetField("ConfirmTweak", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+			CardCatalogueTests.FeedTweak();
 			lm.LoadData2();
 			Assert.True(lm.LanguageDic["French"].isSupported);
 			Assert.False(lm.LanguageDic.ContainsKey("Japanese"));
