@@ -88,6 +88,12 @@ public sealed class MenuMode_CharacterNew : MenuMode
 
 		MenuController.EnableSkyboxCamera(true);
 		MenuController.ForceUIRootUpdate(modeScene);
+
+		// the home state tutorial's character step has its own dialog
+		if (UITutorialArrowHelpers.tutorialType == UITutorialArrowHelpers.TutorialType.SelectHomeState_ChooseCharacter)
+		{
+			TutorialDialog.DoSelectHomeState_ChooseCharacter();
+		}
 	}
 
 	public override void Update(MenuController menuController)

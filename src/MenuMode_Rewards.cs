@@ -74,7 +74,11 @@ public sealed class MenuMode_Rewards : MenuMode
 			MenuController.TransitionToMode(MenuController.MenuModes.weaponUpAnimation);
 			return;
 		}
-		MenuController.TransitionToMode(MenuController.MenuModes.mainMenu);
+		// the main menu's tutorial launch, as the frontend's start asks it for the main menu
+		if (!UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode(MenuController.MenuModes.mainMenu))
+		{
+			MenuController.TransitionToMode(MenuController.MenuModes.mainMenu);
+		}
 	}
 
 	/// <summary>

@@ -120,21 +120,15 @@ public class SceneGroup : MonoBehaviour
 		Loaded = false;
 	}
 
+	/// <summary>
+	/// Activates the group's root objects; the objects under them keep the active state that the
+	/// game gave them and follow their root in the hierarchy, recursive or not.
+	/// </summary>
 	public void ActivateRootNodes(bool activate, bool recursive)
 	{
 		foreach (GameObject root in rootObjects.Values)
 		{
-			if (recursive)
-			{
-				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
-				{
-					t.gameObject.SetActive(activate);
-				}
-			}
-			else
-			{
-				root.SetActive(activate);
-			}
+			root.SetActive(activate);
 		}
 	}
 

@@ -39,7 +39,8 @@ namespace GameServer
 			plot.ExternalID = externalID;
 			plot.TimeStartedUpgrade = Now();
 			plot.TimeTillUpgrade = Now();
-			plot.RewardTaken = true;
+			// a finished building's reward waits for PlotCollectReward
+			plot.RewardTaken = externalID == 0;
 			c.Player.Plots.Add(plot);
 			SendPlot(c, plot);
 		}
