@@ -65,7 +65,7 @@ public class CardScreensTests : EngineReset, IDisposable
 
 	// The menu with the overlays (the top strip with its content, the bottom strip's Weapons and Card Collection tabs,
 	// the full card dialog) and the Main group of the given scenes and the legal screen (where a tab is pressed); the card prefabs among the menu's assets.
-	static GameObject Menu(string scenes)
+	static GameObject Menu(string scenes, Action<GameObject> fill = null)
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays", "Main:MenuScene_Legal," + scenes);
 		MenuFixture.Build(MenuFixture.Root("MenuScene_Legal"), "Button: TermsOfService", "Button: PrivacyPolicy");
@@ -77,23 +77,20 @@ public class CardScreensTests : EngineReset, IDisposable
 		return MenuFixture.Overlays(overlays =>
 		{
 			MenuFixture.Build(overlays, "UIRoot:TopStrip/Grid", "UIRoot:FullCardDialog/Grid: Dialog/Button: Close");
-			GameObject ribbon = MenuFixture.Find<UIRoot>(overlays, "UIRoot:BottomStrip").gameObject;
-			MenuFixture.Add<UIScrollViewer>(ribbon, "ScrollViewer");
-			string[] tabs = { "Cartel", "Gacha", "Home", "Job List", "Options", "Profile", "Wardrobe", "Weapons", "Invite", "CardCollection", "VIP", "Leaderboards" };
-			for (int i = 0; i < tabs.Length; i++)
-			{
-				MenuFixture.Build(ribbon, "Button: " + tabs[i] + "/Border: Line", "Grid: NIcon " + i);
-			}
-			ribbon.AddComponent<ModalBottomStripDialog>();
+			MenuFixture.BottomStrip(overlays);
 			GameObject dialog = MenuFixture.Find<UIGrid>(overlays, "Grid: Dialog").gameObject;
 			Element<UIGrid>(dialog, "CardHolder");
 			Timeline(dialog, "Timeline Controller", "Timeline Range", "Event: End");
 			dialog.transform.parent.gameObject.AddComponent<ModalFullCardDialog>();
+			if (fill != null)
+			{
+				fill(overlays);
+			}
 		});
 	}
 
 	// A card prefab: a button with the card's name and bottom text and the progress of its jigsaw pieces.
-	static GameObject Card(string name)
+	internal static GameObject Card(string name)
 	{
 		GameObject card = new GameObject(name, typeof(UIButton));
 		MenuFixture.Build(card, "TextBlock: Name", "TextBlock: Bottom", "Grid: Progress");
@@ -292,7 +289,7 @@ public class CardScreensTests : EngineReset, IDisposable
 
 	// The job cards' scene: the card timeline (its out range, then its in range) with its three thread cards, three slots
 	// each with a card that a tap from the card camera hits and a lock icon, the reshuffle and play buttons.
-	static GameObject JobCardsScene()
+	internal static GameObject JobCardsScene()
 	{
 		GameObject scene = MenuFixture.Root(MenuMode_JobCards.modeScene);
 		TimelineController timeline = Timeline(scene, "CardTimelineController", "Range: Out", "Event: OutEnd");
@@ -461,20 +458,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	// The game's resources with the weapon part prefabs that the craft part cards name.
 	void WeaponPrefabs()
 	{
-		string data = GameServer.Server.FindDataFolder();
-		resources = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "CardScreens-" + Guid.NewGuid().ToString("N"));
-		foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(data, "Resources")))
-		{
-			System.IO.Directory.CreateDirectory(resources);
-			System.IO.File.Copy(file, System.IO.Path.Combine(resources, System.IO.Path.GetFileName(file)));
-		}
-		foreach (System.Text.RegularExpressions.Match prefab in System.Text.RegularExpressions.Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(data, "HeistWeaponCraftPartCards.JSON")), "\"prefabPath\": \"([^\"]+)\""))
-		{
-			string path = System.IO.Path.Combine(resources, prefab.Groups[1].Value + ".prefab");
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-			System.IO.File.WriteAllText(path, string.Empty);
-		}
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
+		resources = MenuFixture.ResourcesWithPrefabs("HeistWeaponCraftPartCards.JSON");
 	}
 
 	static string Text(GameObject scene, string name)
@@ -573,15 +557,20 @@ public class CardScreensTests : EngineReset, IDisposable
 		{
 			tutorials.Consume(done);
 		}
-		TutorialDialog.doneCollectDayZero = true; // the day-zero reward, shown at an earlier visit
 		Give("commodityCash:" + item.CashCost, "commodityProgression:2");
 		Assert.False(tutorials.IsActive("upgradeWeapon"));
 		Give("commodityProgression:1");
+		TutorialDialog dialog = null;
+		GameObject overlays = Menu(MenuMode_WeaponNew.modeScene, o => dialog = MenuFixture.TutorialDialog(o));
+		GameObject scene = WeaponScene();
+		TutorialDialog.doneCollectDayZero = true; // the day-zero reward, shown at an earlier visit
 		Assert.False(UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode(MenuModes.mainMenu));
 		Assert.Equal(UITutorialArrowHelpers.TutorialType.UpgradeWeapon_Intro, UITutorialArrowHelpers.tutorialType);
 		Assert.True(tutorials.IsActive("upgradeWeapon"));
-		GameObject overlays = Menu(MenuMode_WeaponNew.modeScene);
-		GameObject scene = WeaponScene();
+		// its dialog names the weapon
+		MenuFixture.Frames(70);
+		Assert.Contains(TextManager.Msg("WEAP_Name_Automatic").ToLower(), MenuFixture.Find<UITextBlock>(dialog.gameObject, "TextBlock: Prompt").Text.ToLower());
+		MenuFixture.Click(MenuFixture.Find<UIButton>(dialog.gameObject, "Button:Dialog"));
 		Tab(overlays, "Weapons");
 		MenuFixture.RunUntil(() => !WeaponManager.GetCraftingEditor().Busy());
 		Assert.Equal(TextManager.Msg("WEAP_Name_Automatic"), Text(scene, "TextBlock: Title"));

@@ -11,6 +11,8 @@ public abstract class EngineReset
 		UITutorialArrow.visibility = UIElement.VisibilityType.Visible;
 		TutorialDialog.doneCollectDayZero = false;
 		PlayerLoop.Reset();
+		// the assets that an earlier test loaded, from its own resources folder
+		((System.Collections.IDictionary)typeof(AssetManager).GetField("assets", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 		// an earlier test's Application.Quit leaves the auto singletons refusing to be made again
 		MenuFixture.ClearQuit();
 	}

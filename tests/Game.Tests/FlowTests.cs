@@ -28,8 +28,18 @@ public class FlowTests : EngineReset, IDisposable
 		type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 	}
 
-	// What a boot sets once per process (as in the app's one run) is set back for the other tests.
 	public void Dispose()
+	{
+		ResetBoot();
+		if (server != null)
+		{
+			server.Stop();
+			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
+		}
+	}
+
+	// What a boot sets once per process (as in the app's one run) is set back for the other tests.
+	internal static void ResetBoot()
 	{
 		GameFlowController.LevelToLoad = null;
 		GameFlowController.ForceRestart = false;
@@ -38,11 +48,6 @@ public class FlowTests : EngineReset, IDisposable
 		SetStatic(typeof(GlobalSceneData), "globalScenes", null);
 		SetStatic(typeof(GlobalSceneData), "globalScenesReady", false);
 		SetStatic(typeof(ZALVATIAGameThrive), "initialised", false);
-		if (server != null)
-		{
-			server.Stop();
-			ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
-		}
 	}
 
 	void StartServer()
@@ -78,7 +83,7 @@ public class FlowTests : EngineReset, IDisposable
 
 	// What the first scene holds: GameFlowController (its Awake runs Core.Init) with its boot camera.
 	// Disabled, its Start does not run the whole shell: each test runs its stage from its own entry.
-	static GameFlowController MakeStartObject()
+	internal static GameFlowController MakeStartObject()
 	{
 		typeof(Core).GetField("coreInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		GameObject start = new GameObject("GameFlowController");
@@ -115,7 +120,7 @@ public class FlowTests : EngineReset, IDisposable
 
 	// What the "SplashScreen" scene holds: the splash with its elements named as its fields, the
 	// logo timeline (the fader), and the "uiCamera".
-	static SplashScreen MakeSplashScreen()
+	internal static SplashScreen MakeSplashScreen()
 	{
 		new GameObject("uiCamera", typeof(Camera));
 		GameObject root = new GameObject("SplashScreen");

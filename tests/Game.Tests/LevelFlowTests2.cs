@@ -68,9 +68,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 	}
 
 	// What the game's scenes hold around a level: the flow controller (its shell not started), the
-	// level list, the HUD with its skill button and the prefabs of the mission reminder and of the
-	// mission complete with its one-second Show sequence, and the loading screen (its UI not made,
-	// so it stays inactive).
+	// level list, the HUD, and the loading screen (its UI not made, so it stays inactive).
 	internal static void MakeGameScenes()
 	{
 		GameObject flow = new GameObject("GameFlowController");
@@ -78,6 +76,16 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		// the time manager that the first Core.Init of the run makes and that times the timelines
 		TimeManager.Create();
 		new GameObject("LevelData").AddComponent<LevelData>();
+		MakeHUD();
+		GameObject loading = new GameObject("LoadingScreen");
+		loading.SetActive(false);
+		new GameObject("LoadingScreenUI").AddComponent<LoadingScreen>().transform.parent = loading.transform;
+	}
+
+	// The HUD with its skill button and the prefabs of the mission reminder and of the mission complete with its
+	// one-second Show sequence.
+	internal static void MakeHUD()
+	{
 		HUDManager_Crime hud = new GameObject("HUDManager").AddComponent<HUDManager_Crime>();
 		hud.hudMissionReminder = new GameObject("HUD_TextPrompt_MissionReminder", typeof(HUD_3DTextBase));
 		hud.hudMissionComplete = new GameObject("HUD_MissionComplete", typeof(HUD_3DMissionComplete));
@@ -85,14 +93,11 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 		hud.hudMissionReminder.SetActive(false);
 		hud.hudMissionComplete.SetActive(false);
 		new GameObject("HUD_SkillButton").AddComponent<HUD_3DSkillButton>().transform.parent = hud.transform;
-		GameObject loading = new GameObject("LoadingScreen");
-		loading.SetActive(false);
-		new GameObject("LoadingScreenUI").AddComponent<LoadingScreen>().transform.parent = loading.transform;
 	}
 
 	// The level scene's root as loading it would make it: the LevelController with its
 	// ActionController and a cover point whose action scene needs its two elements.
-	static CoverPoint MakeLevelScene(string rootName)
+	internal static CoverPoint MakeLevelScene(string rootName)
 	{
 		GameObject level = new GameObject(rootName);
 		GameObject cover = new GameObject("CoverPoint0");

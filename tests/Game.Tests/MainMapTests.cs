@@ -43,7 +43,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	// The map item prefabs that the states' notification and resource items are made from.
-	static GameObject IconItem()
+	internal static GameObject IconItem()
 	{
 		GameObject prefab = new GameObject("UIMap3DIconItem");
 		GameObject root = El<UIRoot>(prefab, "Root").gameObject;
@@ -56,7 +56,7 @@ public class MainMapTests : EngineReset, IDisposable
 		return prefab;
 	}
 
-	static GameObject ResourceItem()
+	internal static GameObject ResourceItem()
 	{
 		GameObject prefab = new GameObject("UIMap3DResourceItem");
 		GameObject root = El<UIRoot>(prefab, "Root").gameObject;
@@ -72,7 +72,7 @@ public class MainMapTests : EngineReset, IDisposable
 	// The map scene: the 3D map with its 49 states (Icon and Resource anchors), the cinema and
 	// print factory, the option panels, the pick-home-state and prompt grids, the offer and
 	// constant-reward buttons, and the tutorial arrow the map bounces.
-	GameObject MapScene()
+	internal static GameObject MapScene()
 	{
 		GameObject root = MenuFixture.Root(MenuMode_MainMenu.modeScene);
 		UIDataHolder holder = MenuFixture.Add<UIDataHolder>(root, "Map3D");
@@ -529,6 +529,8 @@ public class MainMapTests : EngineReset, IDisposable
 		server.Me.Chests.Add(new MetaChest { ID = 6, InternalID = "tribute6", ActiveTime = opened, Rewards = new[] { "RifleBase:1" } });
 		Assert.False(MenuFixture.Server.Send(pm.RequestChestGetAll));
 		Enter();
+		// the map takes the first mansion's reward as it first shows it
+		MenuFixture.RunUntil(() => server.Me.Plots[0].RewardTaken);
 		GameObject safe = Helper.FindInChildren(State(5), "PF_MET_Safe");
 		Assert.True(safe.activeInHierarchy);
 		Assert.True(Button(6, "IconButton").activeInHierarchy);

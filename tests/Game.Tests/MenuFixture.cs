@@ -114,6 +114,30 @@ public static class MenuFixture
 		return root;
 	}
 
+	/// <summary>The overlays' tutorial dialog with the parts it binds.</summary>
+	public static TutorialDialog TutorialDialog(GameObject overlays)
+	{
+		GameObject root = Find<UIRoot>(overlays, "UIRoot:TutorialDialog").gameObject;
+		Build(root, "Grid:Root", "TextBlock: Prompt", "Grid: Button", "Grid:Input/TextBlock: Desc", "Grid:Input/Button: Action",
+			"Grid:Input/Button: Text/SystemText", "Grid:Input/TextBlock", "Button:Dialog", "FullScreenButton", "Button:Yes/TextBlock", "Button:No/TextBlock",
+			"Grid:SpeechButtons");
+		Add<ZALVATIA.TimelineController>(root, "Timeline Controller");
+		return root.AddComponent<TutorialDialog>();
+	}
+
+	/// <summary>The overlays' bottom strip with its tabs and their notification icons.</summary>
+	public static void BottomStrip(GameObject overlays)
+	{
+		GameObject ribbon = Find<UIRoot>(overlays, "UIRoot:BottomStrip").gameObject;
+		Add<UIScrollViewer>(ribbon, "ScrollViewer");
+		string[] tabs = { "Cartel", "Gacha", "Home", "Job List", "Options", "Profile", "Wardrobe", "Weapons", "Invite", "CardCollection", "VIP", "Leaderboards" };
+		for (int i = 0; i < tabs.Length; i++)
+		{
+			Build(ribbon, "Button: " + tabs[i] + "/Border: Line", "Grid: NIcon " + i + "/TextBlock", "Grid: NIcon " + i + "/Border: Left", "Grid: NIcon " + i + "/Border: Right");
+		}
+		ribbon.AddComponent<ModalBottomStripDialog>();
+	}
+
 	/// <summary>The overlays' message dialog with the parts it binds.</summary>
 	public static ModalDialog MessageDialog(GameObject overlays)
 	{
@@ -133,6 +157,32 @@ public static class MenuFixture
 		new GameObject("DebugGlobal", typeof(DebugGlobal));
 	}
 
+	/// <summary>
+	/// A copy of the game's resources with a blank prefab at each prefabPath that the given data files name, made the
+	/// engine's resources folder (UNITY_RESOURCES_PATH); the caller deletes it and clears the setting.
+	/// </summary>
+	public static string ResourcesWithPrefabs(params string[] dataFiles)
+	{
+		string data = GameServer.Server.FindDataFolder();
+		string resources = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Resources-" + System.Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(resources);
+		foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(data, "Resources")))
+		{
+			System.IO.File.Copy(file, System.IO.Path.Combine(resources, System.IO.Path.GetFileName(file)));
+		}
+		foreach (string dataFile in dataFiles)
+		{
+			foreach (System.Text.RegularExpressions.Match prefab in System.Text.RegularExpressions.Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(data, dataFile)), "\"prefabPath\": \"([^\"]+)\""))
+			{
+				string path = System.IO.Path.Combine(resources, prefab.Groups[1].Value + ".prefab");
+				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+				System.IO.File.WriteAllText(path, string.Empty);
+			}
+		}
+		System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
+		return resources;
+	}
+
 	/// <summary>A scene's root object, named as the scene, as loading it would make.</summary>
 	public static GameObject Root(string scene)
 	{
@@ -150,7 +200,7 @@ public static class MenuFixture
 	/// <summary>
 	/// Makes each path of named children ("Grid: Card/Card 1") under parent, reusing those that
 	/// exist; a name's prefix gives its element type (Button, TextBlock, SystemText, Image, Grid,
-	/// Border, UIRoot, WrapPanel, FullScreenButton), any other name is a plain object.
+	/// Border, UIRoot, WrapPanel, StackPanel, FullScreenButton), any other name is a plain object.
 	/// </summary>
 	public static void Build(GameObject parent, params string[] paths)
 	{
@@ -188,6 +238,7 @@ public static class MenuFixture
 		case "Image": return typeof(UIImage);
 		case "Grid": return typeof(UIGrid);
 		case "WrapPanel": return typeof(UIWrapPanel);
+		case "StackPanel": return typeof(UIStackPanel);
 		case "Border": return typeof(UIBorder);
 		case "UIRoot": return typeof(UIRoot);
 		default: return null;

@@ -24,15 +24,7 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	static TutorialDialog Dialog()
 	{
 		TutorialDialog dialog = null;
-		MenuFixture.Overlays(overlays =>
-		{
-			GameObject root = MenuFixture.Find<UIRoot>(overlays, "UIRoot:TutorialDialog").gameObject;
-			MenuFixture.Build(root, "Grid:Root", "TextBlock: Prompt", "Grid: Button", "Grid:Input/TextBlock: Desc", "Grid:Input/Button: Action",
-				"Grid:Input/Button: Text/SystemText", "Grid:Input/TextBlock", "Button:Dialog", "FullScreenButton", "Button:Yes/TextBlock", "Button:No/TextBlock",
-				"Grid:SpeechButtons");
-			MenuFixture.Add<ZALVATIA.TimelineController>(root, "Timeline Controller");
-			dialog = root.AddComponent<TutorialDialog>();
-		});
+		MenuFixture.Overlays(overlays => dialog = MenuFixture.TutorialDialog(overlays));
 		return dialog;
 	}
 
@@ -132,10 +124,10 @@ public class MenuTutorialTests : EngineReset, IDisposable
 		UIButton jobs = new GameObject("Button: Job List").AddComponent<UIButton>();
 		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;
 
-		// A new player's first tutorial points the bottom strip at the job list, at its first job.
+		// A new player's first tutorial points the bottom strip at the job list, at its first job, the one after the first-play mission.
 		Assert.True(tutorials.IsActive("selectHomeState"));
 		Assert.Equal(MenuModes.jobListV2, UITutorialArrowHelpers.GetFocusOn_BottomStripMode());
-		Assert.Equal("mission01", UITutorialArrowHelpers.GetFocusOn_Jobs_Play());
+		Assert.Equal("mission02", UITutorialArrowHelpers.GetFocusOn_Jobs_Play());
 		UITutorialArrow.Track(jobs, UITutorialArrow.Position.Above, UITutorialArrow.ZTrack.Relative, 10);
 		Assert.True(UITutorialArrow.IsActive());
 		MenuController.SetMode(MenuModes.noMode);

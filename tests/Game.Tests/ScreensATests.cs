@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text.RegularExpressions;
 using System.Reflection;
 using GameServer;
 using UnityEngine;
@@ -273,14 +272,7 @@ public class ScreensATests : EngineReset, IDisposable
 	public void C2_WardrobeTab_StepsThroughTheSlotsPartsAndPutsOnlyOwnedOnesOn_AndSelectsACharacter()
 	{
 		// The character part prefabs ship beside the game's resources.
-		string resources = Copy(Path.Combine(Server.FindDataFolder(), "Resources"));
-		foreach (Match prefab in Regex.Matches(File.ReadAllText(Path.Combine(Server.FindDataFolder(), "CharacterPartCards.JSON")), "\"prefabPath\": \"([^\"]+)\""))
-		{
-			string path = Path.Combine(resources, prefab.Groups[1].Value + ".prefab");
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllText(path, string.Empty);
-		}
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
+		copies.Add(MenuFixture.ResourcesWithPrefabs("CharacterPartCards.JSON"));
 		LogIn();
 		GameObject wardrobe = Scene(MenuMode_CharacterNew.modeScene, "TextBlock: Body", "TextBlock: Part", "TextBlock: Name", "Button: Previous", "Button: Next", "Button: Slot", "Button: Buy", "Button: Done");
 		OpenMenu(MenuMode_CharacterNew.modeScene);

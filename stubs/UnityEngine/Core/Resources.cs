@@ -1,7 +1,7 @@
 // Part of the stand-in for the Unity engine (assembly UnityEngine): Resources, TextAsset and AsyncOperation.
 // Resources.Load reads a TextAsset from a file under the resources root (env UNITY_RESOURCES_PATH, else
-// <repository>/data/Resources) when one ships; missing art gives a blank placeholder of the asked type;
-// anything else that does not ship is null.
+// <repository>/data/Resources) when one ships, and a shipped .prefab file as a blank GameObject; missing art
+// gives a blank placeholder of the asked type; anything else that does not ship is null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -125,7 +125,13 @@ namespace UnityEngine
 				return o;
 			o = null;
 			string file = FindFile(path);
-			if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
+			if (file != null && Path.GetExtension(file) == ".prefab")
+			{
+				// a shipped prefab: a blank object of its name, which Instantiate copies
+				if (type.IsAssignableFrom(typeof(GameObject)))
+					o = new GameObject(Path.GetFileName(path));
+			}
+			else if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
 				o = new TextAsset(File.ReadAllBytes(file));
 			else if (IsArt(type) && !type.IsAbstract)
 				o = CreateBlank(type);
