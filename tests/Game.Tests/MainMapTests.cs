@@ -390,9 +390,8 @@ public class MainMapTests : EngineReset, IDisposable
 		MenuFixture.RunUntil(() => !panel.activeSelf);
 		Assert.True(server.Me.Plots[0].TimeTillUpgrade.Time() <= DateTime.UtcNow);
 		Assert.Equal(cash - skip, Refreshed().Cash());
-		// The finished level's reward is taken.
-		MenuFixture.RunUntil(() => server.Me.Plots[0].RewardTaken);
-		MenuFixture.Frames(2);
+		// The finished level's reward is taken, and the client has the answer.
+		MenuFixture.RunUntil(() => PlayerMapManager.GetPlotData(0).RewardTaken);
 
 		// Finishing takes gold, which the player lacks: the panel closes and the build goes on.
 		Plot(0, 30002, 600);
@@ -549,7 +548,7 @@ public class MainMapTests : EngineReset, IDisposable
 		pm.SnapshotCards();
 		MenuFixture.Click(MenuFixture.Find<UIButton>(request.gameObject, "Button: Accept"));
 		MenuFixture.RunUntil(() => server.Me.Chests.Count == 0);
-		MenuFixture.Frames(3);
+		MenuFixture.RunUntil(() => new RewardCardHelper().GatherRewards().Count > 0);
 		Assert.Equal(new[] { CardDefinitionManager.Instance.FriendlyIDToExternalID("RifleBase") }, new RewardCardHelper().GatherRewards().ConvertAll(c => c.ExternalID).ToArray());
 	}
 }
