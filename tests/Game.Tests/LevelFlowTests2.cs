@@ -49,11 +49,7 @@ public class LevelFlowTests2 : EngineReset, IDisposable
 
 	ProfileManager LogIn()
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
+		server = MenuFixture.StartServer();
 		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
 		ProfileManager pm = ProfileManager.Instance;
 		pm.ForceRestart();

@@ -304,6 +304,20 @@ public static class MenuFixture
 	}
 
 	/// <summary>
+	/// The game server stand-in started in-process on a free port with the repository's data/ folder, and the game
+	/// pointed at it with no player kept on the device; the caller stops it and points the game back.
+	/// </summary>
+	public static GameServer.Server StartServer()
+	{
+		PlayerPrefs.DeleteAll();
+		GameFlowController.ForceRestart = false;
+		GameServer.Server server = new GameServer.Server(GameServer.Server.FindDataFolder());
+		server.Start(0);
+		ServerDataManager.ServerURL = server.Url;
+		return server;
+	}
+
+	/// <summary>
 	/// The game server stand-in started in-process on a free port with the repository's data/
 	/// folder, and the player logged in to it as the boot flow does, with the tutorial status read.
 	/// Dispose stops it.
@@ -314,11 +328,7 @@ public static class MenuFixture
 
 		public Server()
 		{
-			PlayerPrefs.DeleteAll();
-			GameFlowController.ForceRestart = false;
-			server = new GameServer.Server(GameServer.Server.FindDataFolder());
-			server.Start(0);
-			ServerDataManager.ServerURL = server.Url;
+			server = MenuFixture.StartServer();
 			ProfileManager pm = LogIn();
 			// The server stand-in sends an empty cartel id for a player without a cartel,
 			// where the game asks CartelUID.Valid() of every profile: the player founds one.

@@ -21,11 +21,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 
 	public MetaJobsTests()
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
+		server = MenuFixture.StartServer();
 	}
 
 	public void Dispose()

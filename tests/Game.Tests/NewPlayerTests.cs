@@ -22,11 +22,7 @@ public class NewPlayerTests : EngineReset, IDisposable
 
 	public NewPlayerTests()
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
+		server = MenuFixture.StartServer();
 		// the art of the player's character and weapon parts
 		resources = MenuFixture.ResourcesWithPrefabs("CharacterPartCards.JSON", "HeistWeaponCraftPartCards.JSON");
 	}

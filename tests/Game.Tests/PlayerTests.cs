@@ -68,11 +68,7 @@ public class PlayerTests : EngineReset, IDisposable
 	// Logs in and runs Boot's card validation, which gives a new profile its body card.
 	void LogIn()
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
+		server = MenuFixture.StartServer();
 		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
 		ProfileManager pm = ProfileManager.Instance;
 		pm.ForceRestart();

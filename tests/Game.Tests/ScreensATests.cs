@@ -20,11 +20,7 @@ public class ScreensATests : EngineReset, IDisposable
 
 	public ScreensATests()
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
+		server = MenuFixture.StartServer();
 	}
 
 	public void Dispose()

@@ -18,11 +18,7 @@ public class ScreensBTests : EngineReset, IDisposable
 
 	public ScreensBTests()
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
+		server = MenuFixture.StartServer();
 
 		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
 		pm = ProfileManager.Instance;

@@ -16,11 +16,7 @@ public class ServerTests : EngineReset, IDisposable
 
 	public ServerTests()
 	{
-		PlayerPrefs.DeleteAll();
-		GameFlowController.ForceRestart = false;
-		server = new Server(Server.FindDataFolder());
-		server.Start(0);
-		ServerDataManager.ServerURL = server.Url;
+		server = MenuFixture.StartServer();
 	}
 
 	public void Dispose()
