@@ -49,12 +49,17 @@ public class AIAction_DeleteOffscreen : AIAction {
 					ownerBrain.HandleRemoval(false);			// remove from scene
 				}
 			}
+			else
+			{
+				offscreenTimer = 0.0f;
+			}
 		}
 		else
 		{
 			if( ownerBrain.isOnScreen( onscreenValue, onscreenValue ) )
 			{
 				hasBeenOnScreen = true;					// turn on removal on exit screen
+				offscreenTimer = 0.0f;
 			}		
 			else
 			{
