@@ -458,7 +458,7 @@ public class AIAction_Fire : AIAction
 			targetDir.y = 0.0f;
 			targetDir.Normalize();
 			
-			Vector3 targetDirRelative = new Vector3(targetDir.z, targetDir.y, targetDir.x);
+			Vector3 targetDirRelative = new Vector3(targetDir.z, targetDir.y, -targetDir.x);
 
 			vTargetAccuracyOffset = (Random.Range(-1.0f,1.0f)) * targetDirRelative;
 			vTargetAccuracyOffset += (Random.Range(0.0f,-1.0f)) * targetDir;
