@@ -94,6 +94,9 @@ public class AIAction_Flee : AIAction_MoveTo
 			{
 				Vector3 awayDirection = (ownerBrain.vStandPos - ownerBrain.transform.position);
 				awayDirection.y = 0.0f;
+				awayDirection.Normalize();
+				if (awayDirection == Vector3.zero)
+					awayDirection = -ownerBrain.transform.forward;
 				awayDirection *= 2000.0f;
 				ownerBrain.SetMoveToPosition(ownerBrain.transform.position + awayDirection);
 			}			
@@ -102,7 +105,8 @@ public class AIAction_Flee : AIAction_MoveTo
 	
 	public override bool ActionProcessHit(HitInfo hitInfo)
 	{
-		ActivateFlee();
+		if (!fleeOnDeath)
+			ActivateFlee();
 
 		// Never ends processing.
 		return false;
