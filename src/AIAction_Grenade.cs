@@ -81,7 +81,7 @@ public class AIAction_Grenade : AIAction_Fire
 
                             string ph = "projectilehealth=";
                             var damageText = enemyController.grenadeWeaponProjectile.attackDamageHandler.damageString;
-                            if( damageText.Contains(ph) )
+                            if( damageText.ToLower().Contains(ph) )
                             {
                                 var param = damageText.ToLower().Split(' ');
                                 foreach( var p in param )
