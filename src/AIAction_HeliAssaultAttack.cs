@@ -144,8 +144,11 @@ public class AIAction_HeliAssaultAttack : AIAction
         // then track the player!
         Vector3 playerTrackTarget = ownerBrain.vFireAtPos;
 
-        double percentage = (double)weaponProjectile[0].GetCurrentClipAmmo() / (double)weaponProjectile[0].GetClipCapacity(false, true);
-        firestrafeController = (float)percentage;
+        if (weaponProjectile[0] != null)
+        {
+            double percentage = (double)weaponProjectile[0].GetCurrentClipAmmo() / (double)weaponProjectile[0].GetClipCapacity(false, true);
+            firestrafeController = (float)percentage;
+        }
 
         firestrafeOffset = Vector3.Lerp(-firestrafeDirection, firestrafeDirection, firestrafeController);
 
