@@ -257,7 +257,7 @@ public class AIAction_HeliAssaultMove : AIAction
         qBank = Quaternion.Slerp(qBank, targetBank, 0.1f);
         // pitch - more severe
         float pitchRange = 1;
-        vTiltNormalised.y = Mathf.Clamp(vTiltNormalised.x, -pitchRange, pitchRange) / pitchRange;
+        vTiltNormalised.y = Mathf.Clamp(vTiltNormalised.y, -pitchRange, pitchRange) / pitchRange;
         Quaternion targetPitch = Quaternion.Euler(vTiltNormalised.y * pitchMax, 0, 0);
         qPitch = Quaternion.Slerp(qPitch, targetPitch, 0.1f);
 
