@@ -140,10 +140,10 @@ public class AIAction_Intro : AIAction {
 		// check what circumstance we finish under.
 		bool naturalEnd = false;
 		if (proximityEnd) {
-			CloseToEndTargetPosition();
+			naturalEnd = CloseToEndTargetPosition();
 		}
 		
-		bool animEnd = ainfo.normalizedTime > normalisedEnd;
+		bool animEnd = naturalEnd || ainfo.normalizedTime > normalisedEnd;
 		bool forcedEnd = removeMeFromBrain;
 		bool hackEnded = ownerBrain.okToHitReact;
 		
