@@ -47,11 +47,11 @@ public class AIAction_IntroPVP : AIAction_IntroNew
 		ownerBrain.pvpTriggerMarker = MonoSingletonAuto<PVPEnemyTriggerMarkerManager>.Instance.FindMeAMarker(usage);
 		if (ownerBrain.pvpTriggerMarker == null)
 		{
-			ownerBrain.pvpTriggerMarker = MonoSingletonAuto<PVPEnemyTriggerMarkerManager>.Instance.FindMeAMarker(usage);
+			ownerBrain.pvpTriggerMarker = MonoSingletonAuto<PVPEnemyTriggerMarkerManager>.Instance.FindMeAMarker(PVPEnemyTriggerMarker.Usage.Normal);
 		}
 		ownerBrain.okToDieReact = true;
 		System.Collections.Generic.List<EnemyBaseSpawn.spawnType> list = new System.Collections.Generic.List<EnemyBaseSpawn.spawnType>();
-		bool nearScreenEdge = ownerBrain.pvpTriggerMarker.nearScreenEdge;
+		bool nearScreenEdge = (bool)ownerBrain.pvpTriggerMarker && ownerBrain.pvpTriggerMarker.nearScreenEdge;
 		if ((bool)ownerBrain.pvpTriggerMarker)
 		{
 			switch (ownerBrain.pvpTriggerMarker.entryDirection)
@@ -88,7 +88,10 @@ public class AIAction_IntroPVP : AIAction_IntroNew
 		}
 		// Random.Range with int bounds excludes the upper bound, so the index runs from 0 to Count
 		// - 1, and the animator receives the enum's numeric value.
-		ownerBrain.ownerAnim.SetFloat(AIAction_Intro.spawnAnimID, (float)list[UnityEngine.Random.Range(0, list.Count)]);
+		if (list.Count > 0)
+		{
+			ownerBrain.ownerAnim.SetFloat(AIAction_Intro.spawnAnimID, (float)list[UnityEngine.Random.Range(0, list.Count)]);
+		}
 		ownerBrain.ownerAnim.SetTrigger(AIAction_Intro.animID_SpawnTrigger);
 	}
 
