@@ -107,7 +107,8 @@ public class AIAction_Summon : AIAction
     {
         if (i == 1002)
         {
-            triggerCounter.Increment();
+            if (triggerCounter != null)
+                triggerCounter.Increment();
             summonCounter++;
             SetSummonTime();
         }
