@@ -325,11 +325,11 @@ public class AIAction_VehicleTurret : AIAction
             Debug.DrawLine(turretMountObj.transform.position, turretMountObj.transform.position + turretMountObj.transform.forward * 10.0f, Color.yellow);
         }
 
-        if (turretGunObj != null)
+        if (turretGunObj != null && turretMountObj != null)
         {
             Vector3 mTempPos = turretMountObj.transform.forward;
 
-            float magnitude = (turretGunObj.transform.position - vFireAtPos + vAimInnaccuracy).magnitude;
+            float magnitude = (turretGunObj.transform.position - (vFireAtPos + vAimInnaccuracy)).magnitude;
 
 
             mTempPos *= magnitude;
