@@ -348,13 +348,12 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
     }
 
     /// <summary>
-    /// Both the getter and the setter keep only the low five bits, so any higher bit in a value is
-    /// discarded before it is stored.
+    /// Both the getter and the setter keep the low 32 bits, one for each day slot from 0 to 31.
     /// </summary>
     public int RollingDailyLoginBits
     {
-        get { return (int)(GetDicVal(rollingDailyLoginId) & 0x01F); }
-        set { SetDicVal(rollingDailyLoginId, value & 0x01F); }
+        get { return (int)(GetDicVal(rollingDailyLoginId) & 0xFFFFFFFFL); }
+        set { SetDicVal(rollingDailyLoginId, value & 0xFFFFFFFFL); }
     }
 
     /// <summary>
@@ -540,9 +539,8 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
     Dictionary<string, bool> dicDirty = new Dictionary<string, bool>(32);
     void SetDicVal(string key, long val)
     {
-        // While a server request is pending, writes are ignored entirely, so a counter change made
-        // in that window is not kept.
-        if(!dicLock)
+        // Writes are applied even while a server request is pending, so a counter change made in
+        // that window is kept.
         {
             // Only a new key or a changed value marks anything dirty, so writing the same value
             // again adds nothing to the next save.
@@ -558,7 +556,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
 
     /// <summary>
     /// True while a load or save request to ProfileManager is in flight. Until the callback clears
-    /// it, it blocks SetDicVal, SetDirtyFlags and new saves.
+    /// it, it blocks SetDirtyFlags and new saves.
     /// </summary>
     bool dicLock;
 
@@ -1141,25 +1139,32 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
                         keys.Add(kvp.Value.ToString());
                     }
                 }
-                // Flags are cleared before sending, whatever the server replies. Values in this
-                // batch are therefore not resent by later saves unless they change again.
+                // Flags are cleared before sending; a server error marks this batch dirty again
+                // in the callback.
                 SetDirtyFlags(false);
 
                 if(keys.Count != 0)
                 {
-                    // The lock is held until the callback runs, and SetDicVal ignores writes in
-                    // the meantime.
+                    // The lock is held until the callback runs.
                     dicLock = true;
 
                     MonoSingletonAuto<ProfileManager>.Instance.RequestSetAnalyticData(keys.ToArray(), delegate(bool svrError)
                     {
-                        // The callback only releases the lock. A server error does not restore any
-                        // dirty flags.
+                        // The callback releases the lock. A server error marks the sent keys
+                        // dirty again so a later save resends them.
                         dicLock = false;
 
                         if(svrError)
                         {
                             string serverErrorString = MonoSingletonAuto<ServerDataManager>.Instance.GetErrorString();
+                            for(int i = 0; i < keys.Count; i += 2)
+                            {
+                                if(dicInt.ContainsKey(keys[i]))
+                                {
+                                    dicDirty[keys[i]] = true;
+                                    profileDataDirty = true;
+                                }
+                            }
                         }
                     });
                 }
@@ -1192,14 +1197,13 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
 
             if(ProfileValid())
             {
-                // The lock keeps saves and counter writes from mixing with the incoming data until
-                // the response has been handled.
+                // The lock keeps saves from mixing with the incoming data until the response has
+                // been handled.
                 dicLock = true;
 
                 MonoSingletonAuto<ProfileManager>.Instance.RequestGetAnalyticData(delegate(bool svrError)
                 {
-                    // Released before parsing, because SetDicVal ignores writes while dicLock is
-                    // set.
+                    // Released before parsing.
                     dicLock = false;
 
                     if(!svrError)
