@@ -97,6 +97,12 @@ public class CameraTriggerSpline : CameraTrigger
                     splineToCoverPointInfo.spline.SetControlPoint(totalControlPoints, pos);
                     totalControlPoints++;
                 }
+                if (numPoints == 1 && splineToCoverPointInfo.endCamera)
+                {
+                    pos = splineToCoverPointInfo.endCamera.transform.position;
+                    splineToCoverPointInfo.spline.SetControlPoint(totalControlPoints, pos);
+                    totalControlPoints++;
+                }
             }
             else if (i == numPoints - 1)
             {
