@@ -178,6 +178,11 @@ public class CardMaterialManager : MonoSingletonAuto<CardMaterialManager>
 
 		if (i != -1)
 		{
+			foreach (AssetManager.AssetLoadedDelegate del in cardLoadingAssets[i].assetLoadedDelegates)
+			{
+				del(aref);
+			}
+
 			cardLoadingAssets.RemoveAt(i);
 			preLoadCount--;
 		}
