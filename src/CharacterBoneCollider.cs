@@ -68,7 +68,7 @@ public sealed class CharacterBoneCollider : MonoBehaviour
 	
 	public int GetRaycastSelectWeight()
 	{
-		if(damageHandlerCarrier)
+		if(damageHandlerCarrier && damageHandlerCarrier.damageHandler != null)
 		{
 			return damageHandlerCarrier.damageHandler.raycastSelectWeight;
 		}
@@ -85,7 +85,7 @@ public sealed class CharacterBoneCollider : MonoBehaviour
 		{
 			if(charController.CanBeHit(false))
 			{
-				DamageHandlerCarrier dh = gameObject.GetComponent<DamageHandlerCarrier>();
+				DamageHandlerCarrier dh = damageHandlerCarrier != null ? damageHandlerCarrier : gameObject.GetComponent<DamageHandlerCarrier>();
 				
 				float scoreDamage = 0.0f;
 				
