@@ -171,12 +171,12 @@ public sealed class CharacterManager : MonoSingletonAuto<CharacterManager>
 	}
 
 	/// <summary>
-	/// Returns the stored list itself, not a copy. When CraftCharacter sorts its availableParts in
-	/// place, it reorders the shared list that later craft characters of the same body type also
-	/// receive. An unknown body or slot name throws.
+	/// Returns the stored list itself, not a copy. An unknown body or slot name throws.
 	/// </summary>
 	private List<int> CompatibleParts(string bodyType, string partType) {
 		List<int> result = characterTypeToValidatedCompatiblePartsMap[bodyType][partType];
+		// CraftCharacter copies this list before sorting its availableParts, so the shared list
+		// keeps its order.
 		return result;
 	}
 
@@ -377,16 +377,17 @@ public sealed class CharacterManager : MonoSingletonAuto<CharacterManager>
 			if (card == null) {
 				Debug.LogError ("ZOMG cannot find player card!!");
 				Debug.Break ();
-			}
-			bool finished = false;
-			bool errROr = false;
-			ProfileManager.Instance.RequestUseBody (card.internalID, delegate(bool status) {
-				finished = true;
-				errROr = status;
-			});
-			// Waits for the callback whatever status it reports.
-			while (!finished) {
-				yield return null;
+			} else {
+				bool finished = false;
+				bool errROr = false;
+				ProfileManager.Instance.RequestUseBody (card.internalID, delegate(bool status) {
+					finished = true;
+					errROr = status;
+				});
+				// Waits for the callback whatever status it reports.
+				while (!finished) {
+					yield return null;
+				}
 			}
 		}
 
@@ -505,7 +506,7 @@ public sealed class CharacterManager : MonoSingletonAuto<CharacterManager>
 			bodyType = _bodyType;
 
 			foreach(string key in EnumHelper.EnumNames(typeof(BodyPartType))){
-				availableParts[key] = CharacterManager.Instance.CompatibleParts(bodyType,key);
+				availableParts[key] = new List<int>(CharacterManager.Instance.CompatibleParts(bodyType,key));
 			}
 
 			foreach(string key in EnumHelper.EnumNames(typeof(BodyPartType))){
@@ -600,7 +601,7 @@ public sealed class CharacterManager : MonoSingletonAuto<CharacterManager>
 			int part = equippedParts [partType];
 			List<int> equipParts = availableParts [partType];
 			int index = equipParts.FindIndex (x => x == part);
-			int sub = (index == 0) ? equipParts.Count - 1 : index - 1;
+			int sub = (index <= 0) ? equipParts.Count - 1 : index - 1;
 			int result = equipParts [sub];
 			equippedParts [partType] = result;
 			return result;
