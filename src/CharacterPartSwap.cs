@@ -101,7 +101,7 @@ public sealed class CharacterPartSwap : MonoBehaviour
 		System.Reflection.FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
 		System.Reflection.PropertyInfo[] props = type.GetProperties(BindingFlags.Instance | BindingFlags.Public);
 
-		Component comp = to.GetComponent(type);
+		Component comp = Application.isPlaying ? null : to.GetComponent(type);
 		if(!comp)
 			comp = to.AddComponent(type);
 
