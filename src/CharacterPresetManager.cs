@@ -301,7 +301,9 @@ public sealed class CharacterPresetManager : MonoSingleton<CharacterPresetManage
 		{
 			returnedObject = CreateCharacterFromPreset(preset);
 			
-			CharacterCreationDelegate del = asyncCreationDelegates[preset];
+			CharacterCreationDelegate del;
+			asyncCreationDelegates.TryGetValue(preset, out del);
+			asyncCreationDelegates.Remove(preset);
 			if(del != null)
 				del(returnedObject, preset);
 		}
