@@ -135,12 +135,12 @@ public class ConstantRewardManager : MonoSingletonAuto<ConstantRewardManager>
 		TimeSpan untilReward = (rewardTime.Subtract(currentServerTime));
 		
 		// return zero time if we're in the past...
-		if (untilReward.Hours < 0 || untilReward.Minutes < 0 || untilReward.Seconds < 0)
+		if (untilReward.Days < 0 || untilReward.Hours < 0 || untilReward.Minutes < 0 || untilReward.Seconds < 0)
 		{
 			return new TimeSpan(0, 0, 0);
 		}
 		
-		return new TimeSpan(untilReward.Hours, untilReward.Minutes, untilReward.Seconds);
+		return new TimeSpan(untilReward.Days, untilReward.Hours, untilReward.Minutes, untilReward.Seconds);
 	}
 
 	public void NextReward(int rewardSlot, Action<bool> del)
