@@ -141,6 +141,7 @@ public class CoroutineManager : MonoBehaviour
     private void DoUpdate()
     {
         deltaList.Clear();
+        managedEnded.Clear();
         foreach (CoroutineWrapper coroutine in managedRunning)
         {
             if (coroutine.Running == false)
