@@ -252,7 +252,7 @@ public class EnemyBaseController : CharController, IItem, IPoolRecycleable
 	    {
 	        // we are waiting a delay for the enemy to wait before firing next burst
 	        // set a delay between bursts (shorten this if enemy aggression is up)
-            aimDelay = Mathf.Lerp( 0.1f, 0.3f, aggression );
+            aimDelay = Mathf.Lerp( 0.3f, 0.1f, aggression );
 	    }
 	    
 	    if( FinishedFireDeterministic() )
@@ -395,7 +395,7 @@ public class EnemyBaseController : CharController, IItem, IPoolRecycleable
 	
     protected bool FinishedFireDeterministic()
     {
-	    return shotsToFire == 0;
+	    return shotsToFire <= 0;
     }
 	
     public virtual void UpdateFireDeterminisitic(Vector3? vForceTargetPos)
