@@ -143,7 +143,7 @@ public class EnemyCard : ItemCard
 		
 		// parse out construction properties 
 		name = ExtractString(enemyDef, rxArchetype);
-		aggression = ExtractInt(enemyDef, rxAggression);
+		aggression = ExtractFloat(enemyDef, rxAggression);
 		frequency = ExtractFloat(enemyDef, rxFrequency) * 100.0f;
 		DPSMin = ExtractFloat(enemyDef, rxDPS);
 		HPMin = ExtractFloat(enemyDef, rxHealth);
