@@ -1,7 +1,7 @@
 /*
  * Evaluates a formula string to a float in three stages. First, two-character operators such as <=
  * or && are rewritten to single symbols. Next, the text is split into number and operator tokens.
- * Last, a two-stack loop applies each operator by its position in _operatorsString. Parenthesised
+ * Last, a two-stack loop applies each operator by its rank in _precedence. Parenthesised
  * groups are cut out, joined back into text and evaluated recursively. The one-argument Eval logs
  * any exception and returns 0.
  */
@@ -29,14 +29,16 @@ public class ExpressionEval
         { (int)'&' << 8 | (int)'&', '&' },
         { (int)'|' << 8 | (int)'|', '|' },
         { (int)'=' << 8 | (int)'=', '=' },
-        { (int)'!' << 8 | (int)'=', '.' },
+        { (int)'!' << 8 | (int)'=', '!' },
     };
 
     /// <summary>
-    /// Position here is both the index into _operations and the precedence: a stacked operator is
-    /// applied when an incoming one has a lower index. Parentheses sit last and have no operation.
+    /// Position here is the index into _operations and _precedence: a stacked operator is applied
+    /// when an incoming one has a lower or equal rank (only lower for ^). Parentheses sit last and
+    /// have no operation.
     /// </summary>
-    static string _operatorsString = "-+/*^%<>=.'#&|(" + ')';
+    static string _operatorsString = "-+/*^%<>=!'#&|(" + ')';
+    static int[] _precedence = { 4, 4, 5, 5, 6, 5, 3, 3, 2, 2, 3, 3, 1, 0 };
     static string[] _operators = _operatorsString.Select(s => new string(s, 1)).ToArray();
     /// <summary>
     /// Comparisons and logic give 1 or 0; &amp;&amp; and || treat only exactly 1 as true, so 2
@@ -139,9 +141,10 @@ public class ExpressionEval
             //If this is an operator  
             if (_operatorsString.IndexOf(tokenChar) >= 0)
             {
-                // Example 2*3-1: '-' (index 0) finds '*' (index 3) stacked, so 6 is pushed before
-                // '-' is stacked; equal indices are not popped.
-                while (operatorStack.Count > 0 && _operatorsString.IndexOf(tokenChar) < _operatorsString.IndexOf(operatorStack.Peek()))
+                // Example 2*3-1: '-' (rank 4) finds '*' (rank 5) stacked, so 6 is pushed before
+                // '-' is stacked; equal ranks are popped too, except for ^.
+                while (operatorStack.Count > 0 && (_precedence[_operatorsString.IndexOf(tokenChar)] < _precedence[_operatorsString.IndexOf(operatorStack.Peek())]
+                    || (tokenChar != '^' && _precedence[_operatorsString.IndexOf(tokenChar)] == _precedence[_operatorsString.IndexOf(operatorStack.Peek())])))
                 {
                     char op = operatorStack.Pop();
                     float arg2 = operandStack.Pop();
