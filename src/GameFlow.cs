@@ -402,7 +402,7 @@ public class GameFlow
 		TimeSpan deltaTime = downStartTime - currentTime;
 		DateTime upTime = connectData.UpDateTime.LocalTime();
 
-		dlgBody = dlgBody.Replace("<TimeTillDown>", deltaTime.Minutes.ToString());
+		dlgBody = dlgBody.Replace("<TimeTillDown>", ((int)deltaTime.TotalMinutes).ToString());
 		dlgBody = dlgBody.Replace("<UpTime>", upTime.ToString());
 
 		bool dialogActive = true;
