@@ -12,20 +12,24 @@ public sealed class HUDImageQuad : MonoBehaviour
 	
     public float GeneratedScaleX = 1f;
     public float GeneratedScaleY = 1f;
+
+    // The mesh this quad made itself; a clone's filter may still hold its source's mesh.
+    private Mesh ownedMesh;
 	
 	void Start () 
     {
 	    MeshFilter mf = (MeshFilter)gameObject.GetComponent(typeof(MeshFilter));
+	    ReleaseMesh();
 	    mf.sharedMesh = null;
 		
         if( (mf != null) && (mf.sharedMesh == null) && (UseAtlas == false) ) 
         { 
             atlas = null;
-            mf.sharedMesh = CreatePlaneMesh();
+            mf.sharedMesh = ownedMesh = CreatePlaneMesh();
         } 
         else if( (mf != null) && (mf.sharedMesh == null) && (atlas != null) && (UseAtlas == true) ) 
         { 
-            mf.sharedMesh = CreatePlaneMesh();
+            mf.sharedMesh = ownedMesh = CreatePlaneMesh();
         }
 	}
 	
@@ -33,19 +37,35 @@ public sealed class HUDImageQuad : MonoBehaviour
 	public void UpdateMesh()
 	{
 	    MeshFilter mf = (MeshFilter)gameObject.GetComponent(typeof(MeshFilter));
+	    ReleaseMesh();
 	    mf.sharedMesh = null;
 		
 		if( (mf != null) && (mf.sharedMesh == null) && (UseAtlas == false) ) 
         { 
             atlas = null;
-            mf.sharedMesh = CreatePlaneMesh();
+            mf.sharedMesh = ownedMesh = CreatePlaneMesh();
         } 
         else if( (mf != null) && (mf.sharedMesh == null) && (atlas != null) && (UseAtlas == true) ) 
         { 
-            mf.sharedMesh = CreatePlaneMesh();
+            mf.sharedMesh = ownedMesh = CreatePlaneMesh();
         }
 	}
 	
+    void OnDestroy()
+    {
+        ReleaseMesh();
+    }
+
+    private void ReleaseMesh()
+    {
+        if (ownedMesh != null)
+        {
+            if (Application.isPlaying) Destroy(ownedMesh);
+            else DestroyImmediate(ownedMesh);
+            ownedMesh = null;
+        }
+    }
+
     Mesh CreatePlaneMesh()
     {
         const bool _PIXEL_PERFECTION = true;
