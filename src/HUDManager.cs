@@ -43,7 +43,7 @@ public class HUDManager : MonoBehaviour
 				// FindObjectsOfTypeAll also returns inactive objects, so the manager is found even
 				// when its object is disabled; the first result is cached for later calls.
 				HUDManager[] instList = Resources.FindObjectsOfTypeAll<HUDManager>();
-				inst = instList[0];
+				inst = instList.Length > 0 ? instList[0] : null;
 				return inst;
 			}
 		}
@@ -67,8 +67,8 @@ public class HUDManager : MonoBehaviour
 		Disable3DHUDCamera();
 		if(MonoSingletonAuto<MissionManager>.Instance!=null)
 		{
-			bool leftHandOn = MonoSingletonAuto<MissionManager>.Instance.LeftHandOn;
-			bool aimAboveOn = MonoSingletonAuto<MissionManager>.Instance.AimAboveOn;
+			leftHandOn = MonoSingletonAuto<MissionManager>.Instance.LeftHandOn;
+			aimAboveOn = MonoSingletonAuto<MissionManager>.Instance.AimAboveOn;
 		}
 	}
 	
