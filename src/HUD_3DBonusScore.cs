@@ -25,7 +25,7 @@ public sealed class HUD_3DBonusScore : HUD_3DMultipleTextBase
 
 		currScore = score;
 		
-		scoreIncrement = (targetMult*score-score)/10;
+		scoreIncrement = Mathf.Max(1, (targetMult*score-score)/10);
 	}
 
 	public override void Update()
