@@ -34,6 +34,7 @@ public sealed class HUD_3DCashAmount : HUD_3DTextBase
 		if (bForceCurrent)
 		{
 			displayCash = targetCash;
+			UpdateDisplay();
 		}
 	}
 
