@@ -185,7 +185,10 @@ public sealed class HUD_3DFirePointHighlight : MonoBehaviour
 		vSpin.z = UnityEngine.Random.Range(pulseSpinMin, pulseSpinMax);
 
 		
-		mainTimelineObject.transform.Rotate( vSpin );
+		if (mainTimelineObject)
+		{
+			mainTimelineObject.transform.Rotate( vSpin );
+		}
 		
 		// update mouse target position
 		if (updateMousePosOnPulseOnly)
@@ -199,7 +202,10 @@ public sealed class HUD_3DFirePointHighlight : MonoBehaviour
 	#region inactive
 	private void Inactive_Start(int PrevMode)
 	{
-		mainTimelineController.PlayRange("Inactive" );
+		if (mainTimelineController!=null)
+		{
+			mainTimelineController.PlayRange("Inactive" );
+		}
 	}
 	
 	private void Inactive_Update()
@@ -251,12 +257,15 @@ public sealed class HUD_3DFirePointHighlight : MonoBehaviour
 	
 	private void Idle_Update()
 	{		
-		if ((mainTimelineController.ActiveRange==null || mainTimelineController.ActiveRange.identifier != "pulse"))
+		if ((mainTimelineController==null || mainTimelineController.ActiveRange==null || mainTimelineController.ActiveRange.identifier != "pulse"))
 		{
 			if (! Input.GetMouseButton(0))
             {				
 				disappearCounter -= Time.deltaTime;
-				mainTimelineController.PlayRange("idle" );
+				if (mainTimelineController!=null)
+				{
+					mainTimelineController.PlayRange("idle" );
+				}
 			}
 		}
 		
