@@ -3,6 +3,7 @@ using UnityEngine;
 public sealed class HUD_3DPropertyDamage : HUD_3DTextBase 
 {
     private int displayedPropertyDamageValue = -1;
+    private int displayedTargetValue = -1;
 
     // Update is called once per frame
     public override void Update () 
@@ -12,9 +13,10 @@ public sealed class HUD_3DPropertyDamage : HUD_3DTextBase
             int iTargetValue = MissionManager.MinPropertyDamageValue;
             int iCashDamage = WeaponStatManager.Global_GetDamageCash(Weapon.OwnerType.PlayerHuman) + WeaponStatManager.Global_GetDamageCash(Weapon.OwnerType.PlayerAI);
             
-            if(displayedPropertyDamageValue != iCashDamage)
+            if(displayedPropertyDamageValue != iCashDamage || displayedTargetValue != iTargetValue)
             {
                 displayedPropertyDamageValue = iCashDamage;
+                displayedTargetValue = iTargetValue;
                 textString = "$" + displayedPropertyDamageValue + "/$" + iTargetValue;
                 TextUpdate();
 				
