@@ -4,6 +4,7 @@ public class HUD_HeadsTails : MonoBehaviour
 {
 
 	public bool Tails;
+	private bool flipped;
 	// Use this for initialization
 	void Start ()
 	{
@@ -13,9 +14,10 @@ public class HUD_HeadsTails : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		if(Tails)
+		if(Tails && !flipped)
 		{
 			transform.Rotate(new Vector3(0,180.0f,0));
+			flipped = true;
 		}
 	
 	}
