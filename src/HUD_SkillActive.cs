@@ -60,6 +60,16 @@ public class HUD_SkillActive : MonoBehaviour {
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if(newMaterial != null) {
+			Destroy(newMaterial);
+		}
+		if(newMaterialAlpha != null) {
+			Destroy(newMaterialAlpha);
+		}
+	}
+
 	public void Initialise(int _index) {
 		Index = _index;
 		positioner = GetComponent<HUD_3DHUDPositioner>();
@@ -189,6 +199,12 @@ public class HUD_SkillActive : MonoBehaviour {
 
 	private void AssignMaterialToCard(AssetRef aref)
     {
+		if(newMaterial != null) {
+			Destroy(newMaterial);
+		}
+		if(newMaterialAlpha != null) {
+			Destroy(newMaterialAlpha);
+		}
 		materialStash = null;
 		materialAlphaStash = null;
 
@@ -201,7 +217,7 @@ public class HUD_SkillActive : MonoBehaviour {
 			// assign new material
 			if(imageMesh != null) {
 				// materialStash keeps the mesh's previous material.
-				materialStash = imageMesh.material;
+				materialStash = imageMesh.sharedMaterial;
 				imageMesh.material = newMaterial;
 				imageMesh.material.shader = Shader.Find("ZALVATIA/GUI/Transparent");
 				imageMesh.enabled = true;
