@@ -95,7 +95,7 @@ public class HealthActivateObject : MonoBehaviour, IPoolRecycleable
                 if (activationIndex != hao.index && hao.index != -1)
                 {
                     activationValue = false;
-                    changeActivation = true;
+                    changeActivation = hao.gameObj != null;
                 }
                 else
                 {
