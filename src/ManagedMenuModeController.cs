@@ -275,7 +275,7 @@ public class ManagedMenuModeController : LogicControllerBase
 			
 			foreach (var groupID in groupIDs)
 			{
-				if (id == managedMenuModes[id].RegisteredMode().groupOwnership)
+				if (groupID == managedMenuModes[id].RegisteredMode().groupOwnership)
 				{
 					managedMenuModes[id].RegisteredMode().primaryScene = groupID;
 					

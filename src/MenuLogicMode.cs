@@ -17,8 +17,9 @@ public abstract class MenuMode : LogicMode
 
 	private static bool musicMissionBriefingInFadeOut = false;
 
-	// Set by ManagedMenuModeController when the scenes of a group load.
-	public MenuController.MenuModes groupOwnership;
+	// The group that owns this mode; ManagedMenuModeController sets primaryScene to it when that
+	// group's scenes load.
+	public string groupOwnership;
 	public string primaryScene;
 	
 	public sealed override void Begin (int prevMode) 
