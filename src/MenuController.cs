@@ -1415,6 +1415,7 @@ public sealed class MenuController : ResourceController<MenuController>
 		}
 		 
 		releasedAtlases.Clear();
+		releasedRoots.Clear();
 	}
 
 	// ****************
