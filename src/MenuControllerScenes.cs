@@ -27,7 +27,7 @@ public class MenuControllerScenes : MonoSingleton<MenuControllerScenes>
 	public List<string> GroupIDsForScenes(string[] scenes) {
 		var list = new List<string>();
 		foreach(var scene in scenes) {
-			foreach(var kv in sceneGroupMap) {
+			foreach(var kv in SceneGroupMap) {
 				if(kv.Value.sceneList.Contains(scene))
 					list.AddUnique(kv.Key);
 			}
@@ -67,7 +67,7 @@ public class MenuControllerScenes : MonoSingleton<MenuControllerScenes>
 	
 	public bool ScenesLoaded(string[] names) {
 		foreach(var name in names) {
-			if(!rootNodeMap.ContainsKey(name))
+			if(rootNodeMap == null || !rootNodeMap.ContainsKey(name))
 				return false;
 		}
 		return true;
@@ -100,7 +100,7 @@ public class MenuControllerScenes : MonoSingleton<MenuControllerScenes>
 	}
 	
 	public GameObject SceneRootNode(string name) {
-		if(!rootNodeMap.ContainsKey(name))
+		if(rootNodeMap == null || !rootNodeMap.ContainsKey(name))
 			return null;
 		return rootNodeMap[name];
 	}
