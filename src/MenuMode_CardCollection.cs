@@ -749,7 +749,7 @@ public sealed class MenuMode_CardCollection : MenuMode
 		foreach (var kvp in allCardsMap)
 		{
 			sortedCardList.Add(kvp.Value);
-			if (kvp.Value.externalID > 0)
+			if (kvp.Value.externalID >= 0)
 				countCollected++;
 		}
 		sortedCardList.Sort(
