@@ -405,6 +405,10 @@ public class PlayerInfoPanel
 
     private void OnProfilePictureArrived( FBResult result )
     {
+        if( this.avatarMaterial != null )
+            UnityEngine.Object.Destroy( this.avatarMaterial );
+        if( this.avatarTexture != null )
+            UnityEngine.Object.Destroy( this.avatarTexture );
         this.avatarTexture = result.Texture;
         this.avatarMaterial = new Material( Shader.Find( "ZALVATIA/GUI/Diffuse" ) );
         this.avatarMaterial.name = result.Text;
@@ -439,8 +443,8 @@ public class PlayerInfoPanel
 
     private void MaterialLoaded( AssetRef aref )
     {
-        // Have we been removed since being loaded?
-        if( this.materialAsset == string.Empty )
+        // Have we been removed or replaced since being loaded?
+        if( !string.Equals( this.materialAsset, aref.AssetPath, StringComparison.OrdinalIgnoreCase ) )
         {
             return;
         }
