@@ -1881,7 +1881,7 @@ public sealed class MenuMode_Leaderboards : MenuMode
 							}
 							
 							// Transition
-							if((int)activeTab != targetPositionIndex)
+							if(activeTab != targetTabID)
 							{
 								Fabric.EventManager.Instance.PostEvent("Hud/Swipe");
 							}
