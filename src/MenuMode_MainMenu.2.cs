@@ -606,6 +606,12 @@ public sealed partial class MenuMode_MainMenu : MenuMode {
                         doClickPrintFactory = true;
                         clickedState = plotProperties.stateID;
                     }
+                    // The user hit a state geometry.  Get the state index.
+                    else if (plotProperties != null)
+                    {
+                        clickedState = plotProperties.stateID;
+                        doClickResource = true;
+                    }
                 }
                 else
                 {
