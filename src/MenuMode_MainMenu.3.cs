@@ -657,6 +657,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 				}
 				else
 				{
+					UIHelper.DismissServerWaitDialog();
 					ServerErrorHandler.ProcessServerError();
 				}
 			});
