@@ -235,6 +235,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 				destroyed
 			}
 			private MenuMode_MainMenu.MapUI.PVPEnemyBaseUI.PrefabType prefabType;
+			private string loadedAssetSuffix;
 			private GameObject goHolder;
 			private Camera mapCamera;
 			private MetaPvPBase pvpEnemyBase;
@@ -325,9 +326,10 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 						string text = MetaConstsManager.metaConsts.pvpLevelToBaseAssetSuffix[num3];
 						if (enemyBase.State == MetaPvPBaseState.Destroyed)
 						{
-							if (this.prefabType != MenuMode_MainMenu.MapUI.PVPEnemyBaseUI.PrefabType.destroyed)
+							if (this.prefabType != MenuMode_MainMenu.MapUI.PVPEnemyBaseUI.PrefabType.destroyed || this.loadedAssetSuffix != text)
 							{
 								this.prefabType = MenuMode_MainMenu.MapUI.PVPEnemyBaseUI.PrefabType.destroyed;
+								this.loadedAssetSuffix = text;
 								this.resourceItem.LoadMaterial("Assets/Interface/MetaGame_Heist/MapBuildingModels/1/Prefab/PF_MET_MexicanCartelMansionEnemyDestroyed" + text + ".prefab");
 							}
 							this.resourceItem.uiElementHasIncome.gameObject.SetActive(false);
@@ -335,9 +337,10 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 						}
 						else
 						{
-							if (this.prefabType != MenuMode_MainMenu.MapUI.PVPEnemyBaseUI.PrefabType.realLevel)
+							if (this.prefabType != MenuMode_MainMenu.MapUI.PVPEnemyBaseUI.PrefabType.realLevel || this.loadedAssetSuffix != text)
 							{
 								this.prefabType = MenuMode_MainMenu.MapUI.PVPEnemyBaseUI.PrefabType.realLevel;
+								this.loadedAssetSuffix = text;
 								this.resourceItem.LoadMaterial("Assets/Interface/MetaGame_Heist/MapBuildingModels/1/Prefab/PF_MET_MexicanCartelMansionEnemy" + text + ".prefab");
 							}
 							this.resourceItem.uiElementHasIncome.gameObject.SetActive(true);
