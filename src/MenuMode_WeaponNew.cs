@@ -1161,6 +1161,10 @@ public sealed class MenuMode_WeaponNew : MenuMode
 		{
 			MonoSingletonAuto<ProfileManager>.Instance.RequestUseWeapon(requestUseWeaponID, delegate(bool error)
 			{
+				if (error)
+				{
+					ServerErrorHandler.ProcessServerError();
+				}
 			});
 		}
 		ModalTopStripDialog.HideBackButton();
