@@ -245,7 +245,8 @@ public class MetaAbilityManager : MonoSingletonAuto<MetaAbilityManager>
 					continue;
 				
 				MetaCard card = MonoSingletonAuto<ProfileManager>.Instance.FindCard(id);
-                lockedIDs.Add(card.externalID);
+                if (card != null)
+                    lockedIDs.Add(card.externalID);
 			}
 		}
 		if (selectedCards != null)
@@ -470,7 +471,7 @@ public class MetaAbilityManager : MonoSingletonAuto<MetaAbilityManager>
 	{
 		foreach (MetaCard card in equippedAbilityCards)
 		{
-			AbilityCardDefinition abilityDef = equippedAbilityCardDefs.Find(x=>x.externalID == card.externalID);
+			AbilityCardDefinition abilityDef = equippedAbilityCardDefs.Find(x=>x != null && x.externalID == card.externalID);
 			if (abilityDef != null && card != null)
 			{	
 				if (abilityDef.actionType == "boostStat" || abilityDef.actionType == "dropStat")
@@ -575,7 +576,7 @@ public class MetaAbilityManager : MonoSingletonAuto<MetaAbilityManager>
 	{
 		foreach (MetaCard card in equippedAbilityCards)
 		{
-			AbilityCardDefinition abilityDef = equippedAbilityCardDefs.Find(x=>x.externalID == card.externalID);
+			AbilityCardDefinition abilityDef = equippedAbilityCardDefs.Find(x=>x != null && x.externalID == card.externalID);
 			if (abilityDef != null)
 			{	
 				if (abilityDef.actionType == "boostStat" || abilityDef.actionType == "dropStat")
@@ -628,7 +629,7 @@ public class MetaAbilityManager : MonoSingletonAuto<MetaAbilityManager>
 		DamageHandler damageHandler = wproj.attackDamageHandler;
 		foreach (MetaCard card in equippedAbilityCards)
 		{
-			AbilityCardDefinition abilityDef = equippedAbilityCardDefs.Find(x=>x.externalID == card.externalID);
+			AbilityCardDefinition abilityDef = equippedAbilityCardDefs.Find(x=>x != null && x.externalID == card.externalID);
 			if (abilityDef != null)
 			{
 				if (abilityDef.actionType == "boostStat" || abilityDef.actionType == "dropStat")
@@ -710,7 +711,8 @@ public class MetaAbilityManager : MonoSingletonAuto<MetaAbilityManager>
 									string [] array2 = s.Split(new char[] { '%','#','=','_' });
 									if (array2.Length >= 2)
 									{
-										damageHandler.AddDamageToExternalID(array2[0], abilityDef.externalID, false);
+										if (damageHandler != null)
+											damageHandler.AddDamageToExternalID(array2[0], abilityDef.externalID, false);
 									}
 								}
 							}
@@ -785,7 +787,7 @@ public class MetaAbilityManager : MonoSingletonAuto<MetaAbilityManager>
 		if (idx >= 0)
 		{
 			string weaponInfo = condition.Substring(idx+"EnemyWeap=".Length);
-			if (wproj != null)
+			if (wproj != null && wproj.WeaponDBInstance != null)
 			{
 				string weapInfo = wproj.WeaponDBInstance.type.ToString();
 				if (weaponInfo == weapInfo)
