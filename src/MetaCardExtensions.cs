@@ -73,6 +73,10 @@ public static class MetaCardExtensions
 	// helpers
 	private static List<MetaID> CSVToStringArray(string str)
 	{
+		if (str.Length == 0)
+		{
+			return new List<MetaID>();
+		}
 		string[] array = str.Split(',');
 		var metaStrings = new List<MetaID>(array.Length);
 		foreach (string s in array)
