@@ -60,6 +60,8 @@ public static class MetaConstsManager
 		{
 			if (ranges[x] > value)
 			{
+				if (x == 0)
+					return ranges[1];
 				return Lerp(ranges[x], ranges[x - 2], ranges[x + 1], ranges[x - 1], value);
 			}
 		}
@@ -74,6 +76,8 @@ public static class MetaConstsManager
 		{
 			if (ranges[x] > value)
 			{
+				if (x == 0)
+					return ranges[1];
 				return Lerp(ranges[x], ranges[x - 2], ranges[x + 1], ranges[x - 1], value);
 			}
 		}
