@@ -71,10 +71,27 @@ public class MetaWeaponRoot : MonoBehaviour
     {
         foreach (GameObject current in this.inactiveWeaponParts)
         {
+            RemoveFromPartMap(current);
             UnityEngine.Object.Destroy(current);
         }
         
         this.inactiveWeaponParts.Clear();
+    }
+
+    private void RemoveFromPartMap(GameObject part)
+    {
+        List<string> keys = new List<string>();
+        foreach (KeyValuePair<string, GameObject> entry in this.weaponPartMap)
+        {
+            if (entry.Value == part)
+            {
+                keys.Add(entry.Key);
+            }
+        }
+        foreach (string key in keys)
+        {
+            this.weaponPartMap.Remove(key);
+        }
     }
     
     public void ApplyWeaponSkin(IDictionary<string, Material> materialMap)
