@@ -69,7 +69,7 @@ public class MetaWeaponSkin : MonoBehaviour
 
             string[] tempArray = tempMatPath.Split('_');
 
-            string key = tempArray[0] + "_" + tempArray[1];
+            string key = tempArray.Length < 2 ? tempArray[0] : tempArray[0] + "_" + tempArray[1];
 
             dict[key] = material;
         }
