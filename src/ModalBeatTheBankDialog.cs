@@ -118,6 +118,8 @@ public sealed class ModalBeatTheBankDialog : ModalDialogBase
 		{
 			MonoSingletonAuto<CardMaterialManager>.Instance.UnLoadAsset(aref.AssetPath);
 			MonoSingletonAuto<CardMaterialManager>.Instance.ClearLoadingFlag(aref.AssetPath);
+			materialAsset[idx] = null;
+			materialLoaded[idx] = true;
 			return;
 		}
 		bool flag = MonoSingletonAuto<CardMaterialManager>.Instance.AddAsset(aref.AssetPath);
@@ -158,6 +160,11 @@ public sealed class ModalBeatTheBankDialog : ModalDialogBase
 				materialAsset[i] = null;
 				materialLoaded[i] = false;
 				uiImage[i].ImageMaterial = null;
+				if (newMaterial[i] != null)
+				{
+					Object.Destroy(newMaterial[i]);
+					newMaterial[i] = null;
+				}
 			}
 		}
 		timelineStarted = false;
