@@ -236,7 +236,8 @@ public sealed class ModalDialog : ModalDialogBase
             uiElementCard.Visibility = UIElement.VisibilityType.Collapsed;
         }
 
-        uiElementCashForGold.Visibility = UIElement.VisibilityType.Collapsed;
+        uiTextBlockCashForGoldValue.Text = string.Format("{0}", cashForGoldAmount);
+        uiElementCashForGold.Visibility = UIElement.VisibilityType.Visible;
         uiTextBlockTitle.Text = title;
         uiTextBlockPrompt.Text = prompt;
         buttonActionSoft.SetActive(false);
