@@ -173,6 +173,7 @@ public class ModalOfferDialog : ModalDialogBase
                     if (responseError)
                     {
                         // Abort
+                        GameObject.Destroy(newMaterial);
                         del(true);
                         yield break;
                     }
@@ -259,7 +260,7 @@ public class ModalOfferDialog : ModalDialogBase
         if (timedOfferTextBlock != null)
         {
             System.TimeSpan rot = OfferManager.Instance.GetRemainingOfferTime();
-            string timeText = string.Format("{0:00}:{1:00}:{2:00}", rot.Hours, rot.Minutes, rot.Seconds);
+            string timeText = string.Format("{0:00}:{1:00}:{2:00}", (int)rot.TotalHours, rot.Minutes, rot.Seconds);
             timedOfferTextBlock.Text = timeText;
         }
 
@@ -585,7 +586,7 @@ public class ModalOfferDialog : ModalDialogBase
         if (viewingPanelIndex == 0)
             nextScroll = 3;
 
-        viewingPanelIndex = (viewingPanelIndex + 1 == uiSP.Children.Count - 1) ? 0 : viewingPanelIndex + 1;
+        viewingPanelIndex = (viewingPanelIndex + 1 >= uiSP.Children.Count) ? 0 : viewingPanelIndex + 1;
         timeToScroll = System.DateTime.UtcNow.AddSeconds(nextScroll);
     }
 
