@@ -187,11 +187,10 @@ public abstract class ProcessedNamedVariable<T> : NamedVariable<T>, IProcessedNa
 		{
 			foreach(System.Delegate localfunction in modifiers.GetInvocationList())
 			{
-				// Matches on Target, but removes the delegate that was passed in, once for each
-				// matching entry.
+				// Matches on Target and removes each registered entry that matches.
 				if(localfunction.Target == modifier.Target)
 				{
-					RemoveModifier(modifier as NamedVariableModifier<T>);
+					RemoveModifier(localfunction as NamedVariableModifier<T>);
 				}
 			}
 		}
