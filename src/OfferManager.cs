@@ -274,6 +274,7 @@ public sealed class OfferManager : MonoSingletonAuto<OfferManager>
 
         FieldInfo[] fields = typeof(OfferData).GetFields(BindingFlags.Instance | BindingFlags.Public);
         offerUIDToOfferDataMap.Clear();
+        offerFriendlyIDToOfferDataMap.Clear();
         foreach(OfferData offerData in offerDefinitions)
         {
             offerUIDToOfferDataMap[offerData.uid] = offerData;
@@ -452,7 +453,7 @@ public sealed class OfferManager : MonoSingletonAuto<OfferManager>
     private float EvaluateTrigger(string srcTrigger, bool showDebug = false)
     {
         string trigger = srcTrigger;
-        foreach(KeyValuePair<string, int> kvp in offerParameterMap)
+        foreach(KeyValuePair<string, int> kvp in offerParameterMap.OrderByDescending(x => x.Key.Length))
         {
             if(trigger.Contains(kvp.Key))
             {
