@@ -389,7 +389,7 @@ public class Player : CharController
 	
 	protected virtual void CreateWeapon( int abilityCardID = 0 )
 	{
-		int weaponID = 0;
+		int weaponID = MonoSingletonAuto<ProfileManager>.Instance.PlayerWeaponID( );
 		int crewSlot = (int)profileCrewSlot;
 		
 		if( weaponForcedID > 0 )
@@ -1397,7 +1397,7 @@ public class Player : CharController
 	
 	private void UpdateStanceShift()
 	{
-		anim.SetFloat(animVAR_RightHandCover, 0);
+		anim.SetFloat(animVAR_RightHandCover, usingRightHandCover ? 1 : 0);
 		float lerpInterp = 0.15f;
 		
 		Vector3 pos = transform.position;
