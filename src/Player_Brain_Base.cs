@@ -181,8 +181,6 @@ public class Player_Brain_Base
     GameObject bestTarget = null;
     TargetMarker.TargetType bestTargetType = TargetMarker.TargetType.NONE;
 
-    float minValue = 0.10f;
-
     Vector3 forwardPlayDir = player.transform.forward;
     forwardPlayDir.y = 0.0f;
     forwardPlayDir.Normalize();
@@ -307,7 +305,7 @@ public class Player_Brain_Base
         actualTargetValue *= threatWeighting;
 
 
-        if ( ( actualTargetValue > ( closestDistanceSq - minValue ) ) && (actualTargetValue > 0.0f) )
+        if ( ( actualTargetValue > closestDistanceSq ) && (actualTargetValue > 0.0f) )
         {
           closestDistanceSq = actualTargetValue;
           bestTarget = tm.gameObject;
