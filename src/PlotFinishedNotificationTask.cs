@@ -37,7 +37,6 @@ public sealed class PlotFinishedNotificationTask : ZALVATIANotificationTask
 		// For each Plot upgrade that is not in the past, create a notification
 		foreach(MetaPlot p in MonoSingletonAuto<ProfileManager>.Instance.Plots)
 		{
-			if(p.Bust == false)
 			{
 				if(p.TimeTillUpgrade.IsInTheFuture())
 				{
