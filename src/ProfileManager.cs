@@ -687,7 +687,7 @@ public partial class ProfileManager : MonoSingletonAuto<ProfileManager>
 			CardMessageResponseServerTime cardMessageResponse = JsonMapper.ToObject<CardMessageResponseServerTime>(dataLine.ToJson());
 			serverTime = new ServerTime(cardMessageResponse.Time).Time();
 			localTime = DateTime.UtcNow;
-			serverTime -= secondsToGo;
+			serverTime += TimeSpan.FromTicks(secondsToGo.Ticks / 2);
 			break;
 		case CardMessageResponseID.ResponseExperiment:
 			string test = (string)dataLine["DataObject"];
