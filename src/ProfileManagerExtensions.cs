@@ -281,7 +281,7 @@ public static class ProfileManagerExtensions
 				// pull the cards we need based on the desired body card ID
 				cards = SelectBodyCards(MonoSingletonAuto<ProfileManager>.Instance, _cards, bodyCardID);
 			}
-			List<MetaCard> cs = new List<MetaCard>(cards);
+			List<MetaCard> cs = new List<MetaCard>(cards ?? new MetaCard[0]);
 
             // First get the character
             MetaCard character = cs.Find(x => x.IsCharacterBaseCard());
@@ -289,11 +289,11 @@ public static class ProfileManagerExtensions
 
             if(character != null)
             {
-				hasFallenBack = false;
 				// Then the corresponding part cards
 				CharacterCardDefinition characterCardDef = MonoSingletonAuto<CardDefinitionManager>.Instance.CardDefinitionFromExternalID<CharacterCardDefinition>(character.externalID);
                	if(characterCardDef != null)
 				{
+					hasFallenBack = false;
 					bodyType = characterCardDef.bodyType;
 					foreach (string id in character.Data)
 					{
@@ -340,7 +340,7 @@ public static class ProfileManagerExtensions
 				// pull the cards we need based on the desired body card ID
 				cards = SelectBodyCards(MonoSingletonAuto<ProfileManager>.Instance, _cards, bodyCardID);
 			}
-			List<MetaCard> cs = new List<MetaCard>(cards);
+			List<MetaCard> cs = new List<MetaCard>(cards ?? new MetaCard[0]);
 
             //First get the character
             MetaCard character = cs.Find(x => x.IsCharacterBaseCard());
