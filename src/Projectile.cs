@@ -134,7 +134,7 @@ public class Projectile : MonoBehaviour, IPauseable, IPoolRecycleable
 
 		// Hack here. Parse the string and figure out the projectile health
 		string parseString = "projectilehealth=";
-		if (attackDamageHandler != null && attackDamageHandler.damageString.Contains(parseString))
+		if (attackDamageHandler != null && attackDamageHandler.damageString.ToLower().Contains(parseString))
 		{
 			string[] tokens = attackDamageHandler.damageString.ToLower().Split(' ');
 			foreach (string token in tokens)
@@ -152,7 +152,6 @@ public class Projectile : MonoBehaviour, IPauseable, IPoolRecycleable
 	public void PoolObject_Start()
     {
         this.Start();
-        this.SetupHomingMissiles();
     }
 
     public void PoolObject_OnDestroy()
@@ -210,6 +209,10 @@ public class Projectile : MonoBehaviour, IPauseable, IPoolRecycleable
 					// Pick this controller to be used in the raycast
 					if (character != part.GetCharController())
 					{	// This is the first bit of armor on an entirely new character to be hit...
+						if (currentBestHit >= 0)
+						{	// Keep the most suitable armor of the previous character
+							eliminatedHits.Add(hits[currentBestHit]);
+						}
 						currentBestHit = index;
 						character = part.GetCharController();
 						characterSelectWeight = part.GetRaycastSelectWeight();
@@ -226,12 +229,12 @@ public class Projectile : MonoBehaviour, IPauseable, IPoolRecycleable
 				}
 			}
 
-			if (currentBestHit >= 0 && !addHitToEliminatedHits)
-			{	// This collider is a character's armor, but there's another, allegedly more suitable piece of armor to use...
+			if (currentBestHit >= 0 && addHitToEliminatedHits)
+			{	// This collider isn't armor, so use the previous character's most suitable piece of armor...
 				eliminatedHits.Add(hits[currentBestHit]);
 				currentBestHit = -1;
 			}
-			else if (addHitToEliminatedHits)
+			if (addHitToEliminatedHits)
 			{	// This hit doesn't relate to character armor, so we'll just use it in the raycast
 				eliminatedHits.Add(hit);
 			}
@@ -267,6 +270,16 @@ public class Projectile : MonoBehaviour, IPauseable, IPoolRecycleable
 		raycastBlockLayers = rcBlockLayers;	// Store for remote scripts - of potential debugging value only
 		bool renderProjectileRays = false;	// For layout scene integrity checks - NOT FOR CHECK-IN
 
+		if (accelerateTime > 0)
+		{
+			currentAcceleration = currentAcceleration + (Time.deltaTime / accelerateTime);
+			currentAcceleration = Mathf.Clamp(currentAcceleration, 0f, 1f);
+		}
+		else
+		{
+			currentAcceleration = 1.0f;
+		}
+
 		// Raycast out the projectile to see if it hits anything before moving
 		if (raycast)
 		{	// Raycast out the projectile to see if it hits anything before moving
@@ -276,16 +289,6 @@ public class Projectile : MonoBehaviour, IPauseable, IPoolRecycleable
 			{	// FOR LAYOUT TIME ONLY
 				deltaTime = Mathf.Max(1.0f/30.0f, deltaTime);   // Make lines appear longer
 			}
-
-			if (accelerateTime > 0)
-            {
-                currentAcceleration = currentAcceleration + (Time.deltaTime / accelerateTime);
-                currentAcceleration = Mathf.Clamp(currentAcceleration, 0f, 1f);
-            }
-            else
-            {
-                currentAcceleration = 1.0f;
-            }
 
 			float moveBy = speed * currentAcceleration * deltaTime;//distancePerFrame;
 			RaycastHit[] hits;
