@@ -42,7 +42,7 @@ public class RemapPropToRig : MonoBehaviour
 				if (!boneMapper.TryGetValue(aBone.name, out tempBone))
 				{
 					// If you don't find a bone, take this as a signal to fail.
-					break;
+					return;
 				}
 				newBones[k] = tempBone;
 			}
