@@ -85,6 +85,11 @@ public class RemoteContentManager : MonoSingletonAuto<RemoteContentManager>
 
 			if(string.IsNullOrEmpty(www.error))
 			{
+				if(this.remoteTextureMap.ContainsKey(id))
+				{
+					del(false);
+					yield break;
+				}
 				Texture2D tex = new Texture2D(8, 8);
 				tex.LoadImage(www.bytes);
 				tex.wrapMode = TextureWrapMode.Clamp;
