@@ -219,9 +219,9 @@ public sealed class ServerErrorHandler
             TimeSpan span = upTime - curTime;
 
             string remaining = string.Empty;
-            if (span.Hours > 0)
+            if (span.TotalHours >= 1)
             {
-                remaining = span.Hours + "h " + span.Minutes + "m";
+                remaining = (int)span.TotalHours + "h " + span.Minutes + "m";
             }
             else
             {
