@@ -72,12 +72,10 @@ public class SharedMaterialAnimator : MonoBehaviour
 		tintColor.b = blue.Evaluate( threadTime );
 		tintColor.a = alpha.Evaluate( threadTime );
 
-		// Only the red curve's value is written to the material.
-		float val = tintColor.r;
-
+		// The full tint colour from all four curves is written to the material.
 		if(tempMaterial != null)
         {
-		    tempMaterial.SetFloat("_TintColor", val);
+		    tempMaterial.SetColor("_TintColor", tintColor);
         }
 	}
 }

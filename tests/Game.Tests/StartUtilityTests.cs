@@ -152,8 +152,8 @@ public class StartUtilityTests : EngineReset
 		glow.GetComponent<TimeModifier>().SetLocalTime(0.25f);
 		PlayerLoop.RunFrame(Frame);
 		Material shared = child.GetComponent<MeshRenderer>().sharedMaterial;
-		Assert.Equal(animator.red.Evaluate(0.25f), shared.GetFloat("_TintColor"), 3);
-		Assert.NotEqual(0.0f, shared.GetFloat("_TintColor"));
+		Assert.Equal(animator.red.Evaluate(0.25f), shared.GetColor("_TintColor").r, 3);
+		Assert.NotEqual(0.0f, shared.GetColor("_TintColor").r);
 	}
 
 	[Fact]
