@@ -14,7 +14,7 @@ public struct Size {
     public static readonly Size Zero = new Size(0, 0);      
 
     public static bool IsCloseTo(Size size1, Size size2) {
-        if (Mathf.Abs(size1.width - size2.width) < float.Epsilon && Mathf.Abs(size1.height - size2.height) < float.Epsilon) {
+        if (Mathf.Approximately(size1.width, size2.width) && Mathf.Approximately(size1.height, size2.height)) {
             return true;
 
         }
