@@ -87,14 +87,14 @@ public sealed class TextureCompositer : MonoBehaviour
 		}
 
 		// Skip layers that lie entirely out of bounds
-		if(destinationOffsetX + virtualWidth > 0 &&
-		   destinationOffsetY + virtualHeight > 0 &&
-		   destinationOffsetX < sourceTexture.width &&
-		   destinationOffsetY < sourceTexture.height)
+		if(virtualWidth > 0 &&
+		   virtualHeight > 0 &&
+		   Mathf.Max(0, (int)textureLayer.offset.x) < sourceTexture.width &&
+		   Mathf.Max(0, (int)textureLayer.offset.y) < sourceTexture.height)
 		{
 			// Crop to inside target area
-			virtualWidth = Mathf.Min(virtualWidth, sourceTexture.width - destinationOffsetX);
-			virtualHeight = Mathf.Min(virtualHeight, sourceTexture.height - destinationOffsetY);
+			virtualWidth = Mathf.Min(virtualWidth, sourceTexture.width - Mathf.Max(0, (int)textureLayer.offset.x));
+			virtualHeight = Mathf.Min(virtualHeight, sourceTexture.height - Mathf.Max(0, (int)textureLayer.offset.y));
 
 			Color[] blend = new Color[virtualWidth];
 			Color downColour = Color.white;
