@@ -65,7 +65,7 @@ public sealed class TimeManager : MonoSingletonAuto<TimeManager> {
         baseTime = UnityEngine.Time.time;
 
         realtimeDeltaTime = baseDeltaTime;
-        realTimePreviousTime = baseTime - realtimeDeltaTime;
+        realTimePreviousTime = UnityEngine.Time.realtimeSinceStartup - realtimeDeltaTime;
     }
 
     private void Update() {
