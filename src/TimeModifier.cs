@@ -346,7 +346,7 @@ public class TimeModifier : MonoBehaviour, IPoolRecycleable, ITimeModifier {
                         ret = Math.Limit(ret, startTime, endTime);
                     }
                     else {
-                        increments = (int)(time / duration);
+                        increments = Mathf.FloorToInt(time / duration);
                         float newtime = time - increments * duration;
                         if (clampType == ClampModes.Loop) {
                             ret = startTime + newtime;
