@@ -100,9 +100,12 @@ public class TutorialEventManager : MonoSingletonAuto<TutorialEventManager>
 		while(!requestDone)
 			yield return 0;
 
-		tutorialStatus.Clear();
+		if(requestError)
+			ServerErrorHandler.ProcessServerError();
+		else
+			tutorialStatus.Clear();
 
-		if(MonoSingletonAuto<ProfileManager>.Instance.ClientData != null && MonoSingletonAuto<ProfileManager>.Instance.ClientData.Length > 0)
+		if(!requestError && MonoSingletonAuto<ProfileManager>.Instance.ClientData != null && MonoSingletonAuto<ProfileManager>.Instance.ClientData.Length > 0)
 		{
 			foreach(string field in MonoSingletonAuto<ProfileManager>.Instance.ClientData)
 			{
