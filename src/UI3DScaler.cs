@@ -10,6 +10,9 @@ public sealed class UI3DScaler : MonoBehaviour
 	
 	private float		scale		= 1;
 	
+	private int			baseDepth;
+	private Vector3		basePosition;
+	
 	
 	private void DoScale()
 	{
@@ -17,14 +20,14 @@ public sealed class UI3DScaler : MonoBehaviour
 
 		if ( element )
 		{
-			int depth = element.ZIndex;
+			int depth = baseDepth;
 			element.ZIndex = ( int )( depth * scalar );
 		}
 		else
 		{
 			Vector3 position = base.transform.localPosition;
-			position.x *= scalar;
-			position.y *= scalar;
+			position.x = basePosition.x * scalar;
+			position.y = basePosition.y * scalar;
 			
 			base.transform.localPosition = position;
 		}
@@ -35,6 +38,9 @@ public sealed class UI3DScaler : MonoBehaviour
 		scale = UIManager.DefinitionScalar;
 
 		element = base.GetComponent<UIElement>();
+
+		baseDepth = element ? element.ZIndex : 0;
+		basePosition = base.transform.localPosition;
 
 		DoScale();
 
