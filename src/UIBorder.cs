@@ -42,6 +42,7 @@ public sealed class UIBorder : UIDecorator, IAtlas
 	private UIBorderDrawer borderDrawer;
 	private Mesh mesh;
 	private Material material;
+	private int materialBatchingGroup;
 	private MeshFilter meshFilter;
 	private MeshRenderer meshRenderer;
 
@@ -279,6 +280,7 @@ public sealed class UIBorder : UIDecorator, IAtlas
 			new PropertyChangedSubscriber<UIBorder>("Atlas").Do(new System.Action<UIBorder> ((UIBorder x) => x.CreateMaterial()));
 			new PropertyChangedSubscriber<UIBorder>("AtlasSprite").Do(new System.Action<UIBorder> ((UIBorder x) => x.CreateMaterial()));
 			new PropertyChangedSubscriber<UIBorder>("AtlasOverrideMaterial").Do(new System.Action<UIBorder> ((UIBorder x) => x.CreateMaterial()));
+			new PropertyChangedSubscriber<UIBorder>("ImageMaterial").Do(new System.Action<UIBorder> ((UIBorder x) => x.CreateMaterial()));
 			
 			new PropertyChangedSubscriber<UIBorder>("BatchingGroup").Do(new System.Action<UIBorder> ((UIBorder x) => x.CreateMaterial()));
 
@@ -557,9 +559,10 @@ public sealed class UIBorder : UIDecorator, IAtlas
 					break;
 			}
 
+			createNewMaterial = createNewMaterial || UIMaterialManager.ShouldBatch(materialBatchingGroup);
 			if (createNewMaterial)
 			{
-				if (UIMaterialManager.ShouldBatch(batchingGroup))
+				if (UIMaterialManager.ShouldBatch(materialBatchingGroup))
 				{
 					MonoSingletonAuto<UIMaterialManager>.Instance.ReleaseSharedMaterial(material, true);
 				}
@@ -577,6 +580,7 @@ public sealed class UIBorder : UIDecorator, IAtlas
 		
 		if (createNewMaterial)
 		{
+			materialBatchingGroup = batchingGroup;
 			switch (type)
 			{
 				case BorderType.Solid:
@@ -627,6 +631,17 @@ public sealed class UIBorder : UIDecorator, IAtlas
 								}
 
 								Texture texture = material.mainTexture;
+								if (!UIMaterialManager.ShouldBatch(batchingGroup))
+								{
+									if (Application.isPlaying)
+									{
+										Destroy(material);
+									}
+									else
+									{
+										DestroyImmediate(material);
+									}
+								}
 								material = new Material(atlasOverrideMaterial);
 								material.mainTexture = texture;
 							}
