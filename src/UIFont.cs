@@ -197,6 +197,8 @@ public sealed class UIFont
 
 				if ( fontShader != null )
 				{
+					if ( fontMaterial != null )
+						UnityEngine.Object.Destroy( fontMaterial );
 					fontMaterial = new Material( fontShader );
 				}
 				else
@@ -228,7 +230,7 @@ public sealed class UIFont
 			fontMaterial.shaderKeywords = shaderKeywords.ToArray();
 		}
 
-		if ( dynamicFont == true )
+		if ( dynamicFont == true && dynamicFontAsset )
 			ProcessFontInfo( definition, null );
 
 		if ( definition == UIDefinition.HD )
@@ -775,7 +777,7 @@ public sealed class UIFont
 					}
 				}
 				
-				characterWidth += fontInfo.characterMap[character].advanceX;
+				characterWidth += characterInfo.advanceX;
 			}
 
 			if ( lineStart == true )
