@@ -517,17 +517,17 @@ public sealed class UIStackPanel : UIPanel
                 finalRect.x += offset;
                 // Length along the axis is the desired width clamped to the definition-adjusted
                 // min and max. The cross size is the larger of the panel and child heights,
-                // clamped to the unadjusted min and max.
+                // clamped to the definition-adjusted min and max.
                 offset = Mathf.Clamp(child.DesiredSize.width, UIUtility.AdjustForDefinition(child.MinWidth), UIUtility.AdjustForDefinition(child.MaxWidth));
                 finalRect.width = offset;
-                finalRect.height = Mathf.Clamp(Mathf.Max(arrangeSize.height, child.DesiredSize.height), child.MinHeight, child.MaxHeight);
+                finalRect.height = Mathf.Clamp(Mathf.Max(arrangeSize.height, child.DesiredSize.height), UIUtility.AdjustForDefinition(child.MinHeight), UIUtility.AdjustForDefinition(child.MaxHeight));
             }
             else
             {
                 finalRect.y += offset;
                 offset = Mathf.Clamp(child.DesiredSize.height, UIUtility.AdjustForDefinition(child.MinHeight), UIUtility.AdjustForDefinition(child.MaxHeight));
                 finalRect.height = offset;
-                finalRect.width = Mathf.Clamp(Mathf.Max(arrangeSize.width, child.DesiredSize.width), child.MinWidth, child.MaxWidth);
+                finalRect.width = Mathf.Clamp(Mathf.Max(arrangeSize.width, child.DesiredSize.width), UIUtility.AdjustForDefinition(child.MinWidth), UIUtility.AdjustForDefinition(child.MaxWidth));
             }
 
             child.Arrange(finalRect);
