@@ -472,6 +472,18 @@ public class UITextBlock : UIElement
 		{
 			if (this.batchingGroup != value)
 			{
+				if (UIMaterialManager.ShouldBatch(this.batchingGroup) && !UIMaterialManager.ShouldBatch(value) && this.sharedMaterial)
+				{
+					Material batchedMaterial = this.sharedMaterial;
+					this.sharedMaterial = new Material(batchedMaterial);
+					UIMaterialManager.Instance.ReleaseSharedMaterial(batchedMaterial, true);
+					MeshRenderer textRenderer = this.GetComponent<MeshRenderer>();
+					if (textRenderer)
+					{
+						textRenderer.sharedMaterial = this.sharedMaterial;
+					}
+				}
+				
 				this.batchingGroup = value;
 				
 				MeshRenderer meshRenderer = this.GetComponent<MeshRenderer>();
@@ -811,7 +823,7 @@ public class UITextBlock : UIElement
 				
 				if (c != 0)
 				{
-					if (specialLineBreak && CanLineBreak(c, prevCharacter))
+					if (specialLineBreak && currentWord > startIndex && CanLineBreak(c, prevCharacter))
 					{
 						cutIndex = currentWord - 1;
 						cutWidth = lineWidth;
@@ -888,6 +900,7 @@ public class UITextBlock : UIElement
 						cutWidth = 0f;
 						lineWidth = 0f;
 						startIndex = lineBreakAllowed ? currentWord : currentWord + 1;
+						currentWord = startIndex - 1;
 						prevCharacter = '\0';
 						endAdjust = 0f;
 						lineBreakAllowed = false;
@@ -1091,7 +1104,7 @@ public class UITextBlock : UIElement
 						textBlock.FontScale = this.FontScale;
 						textBlock.FontSpacing = this.FontSpacing;
 						
-						if (info.endIndex > info.startIndex)
+						if (info.endIndex >= info.startIndex)
 						{
 							textBlock.Text = this.text.Substring(info.startIndex, (1 + info.endIndex) - info.startIndex);
 						}
@@ -1170,7 +1183,7 @@ public class UITextBlock : UIElement
 									
 									this.colourStack.Push(c);
 								}
-								catch {}
+								catch { this.colourStack.Push(this.colourStack.Count > 0 ? this.colourStack.Peek() : Color.white); }
 							}
 							
 							hit = true;
