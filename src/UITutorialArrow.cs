@@ -704,6 +704,7 @@ public class UITutorialArrowHelpers
             MonoSingletonAuto<TutorialEventManager>.Instance.missionsSinceSwatDeathNag++;
             MonoSingletonAuto<TutorialEventManager>.Instance.missionsSinceBossDeathNag++;
             MonoSingletonAuto<TutorialEventManager>.Instance.missionsSinceArmourDeathNag++;
+            MonoSingletonAuto<TutorialEventManager>.Instance.missionsSinceGachaDeathNag++;
             MonoSingletonAuto<TutorialEventManager>.Instance.missionsSinceNewClothesNag++;
             MonoSingletonAuto<TutorialEventManager>.Instance.missionsSinceAffordableWeaponNag++;
             MonoSingletonAuto<TutorialEventManager>.Instance.SavePrefs();
