@@ -11,6 +11,9 @@ public sealed class UIUniformGrid : UIPanel
     [SerializeField] protected int columns = 0;
     [SerializeField] protected int firstColumn = 0;
 
+    int computedRows = 0;
+    int computedColumns = 0;
+
     public int Rows
     {
         get { return rows; }
@@ -72,7 +75,7 @@ public sealed class UIUniformGrid : UIPanel
     {
         UpdateComputedValues();
 
-        Size cellSize = new Size(constraint.width / columns, constraint.height / rows);
+        Size cellSize = new Size(constraint.width / computedColumns, constraint.height / computedRows);
 
         float maxWidth = 0;
         float maxHeight = 0;
@@ -96,12 +99,12 @@ public sealed class UIUniformGrid : UIPanel
             }
         }
 
-        return new Size(maxWidth * columns, maxHeight * rows);
+        return new Size(maxWidth * computedColumns, maxHeight * computedRows);
     }
 
     protected override Size ArrangeOverride(Size arrangeSize)
     {
-        Rect cellRect = new Rect(0, 0, arrangeSize.width / columns, arrangeSize.height / rows);
+        Rect cellRect = new Rect(0, 0, arrangeSize.width / computedColumns, arrangeSize.height / computedRows);
 
         float cellWidth = cellRect.width;
         float limitX = arrangeSize.width - 1;
@@ -129,12 +132,15 @@ public sealed class UIUniformGrid : UIPanel
 
     void UpdateComputedValues()
     {
-        if (FirstColumn >= columns)
+        computedRows = rows;
+        computedColumns = columns;
+
+        if (FirstColumn >= computedColumns)
         {
             FirstColumn = 0;
         }
 
-        if (rows == 0 || columns == 0)
+        if (computedRows == 0 || computedColumns == 0)
         {
             int childCount = 0;
 
@@ -151,24 +157,24 @@ public sealed class UIUniformGrid : UIPanel
             // If we have no children, ensure we have might as well have 1 cell of space.
             if (childCount == 0) { childCount = 1; }
 
-            if (rows == 0)
+            if (computedRows == 0)
             {
-                if (columns > 0)
+                if (computedColumns > 0)
                 {
-                    rows = (childCount + FirstColumn + (columns - 1)) / columns;
+                    computedRows = (childCount + FirstColumn + (computedColumns - 1)) / computedColumns;
                 }
                 else
                 {
                     // Auto-size the 'grid'
-                    rows = (int)Mathf.Sqrt(childCount);
+                    computedRows = (int)Mathf.Sqrt(childCount);
 
-                    if ((rows * rows) < childCount) { rows++; }
-                    columns = rows;
+                    if ((computedRows * computedRows) < childCount) { computedRows++; }
+                    computedColumns = computedRows;
                 }
             }
-            else if (columns == 0)
+            else if (computedColumns == 0)
             {
-                columns = (childCount + (rows - 1)) / rows;
+                computedColumns = (childCount + (computedRows - 1)) / computedRows;
             }
         }
     }
