@@ -1,5 +1,5 @@
 /*
- * Scrolls _MainTex on this renderer's own material copy at uvAnimationRate per second.
+ * Scrolls the textureName property on this renderer's own material copy at uvAnimationRate per second.
  */
 using UnityEngine;
 
@@ -19,7 +19,7 @@ public class UV_SpeedIncrease : MonoBehaviour
 		uvOffset += (uvAnimationRate * Time.deltaTime);
 		if (GetComponent<Renderer>().enabled)
 		{
-			GetComponent<Renderer>().material.SetTextureOffset("_MainTex", uvOffset);
+			GetComponent<Renderer>().material.SetTextureOffset(textureName, uvOffset);
         }        
     }
 }
