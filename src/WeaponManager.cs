@@ -64,7 +64,7 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
 
         public bool Loaded()
         {
-            if (assetRef == null || transitionAssetRef == null)
+            if (assetRef == null || (transitionAssetRef == null && cardDefinition.partType != CraftWeaponPartTypes.Skin.ToString()))
             {
                 return false;
             }
@@ -348,9 +348,22 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
                     MetaCard partCard = ProfileManager.Instance.FindCard(partDef.externalID);
                     if (partCard != null)
                     { 
+                        string prevPart;
+                        savedWeap.partTypeToCurrentPartMap.TryGetValue(partDef.partType, out prevPart);
                         savedWeap.partTypeToCurrentPartMap[partDef.partType] = partDef.friendlyID;
                         savedWeap.CommitToProfile(weaponBaseCard.internalID, partDef.externalID, (error) =>
                             {
+                                if (error)
+                                {
+                                    if (prevPart != null)
+                                    {
+                                        savedWeap.partTypeToCurrentPartMap[partDef.partType] = prevPart;
+                                    }
+                                    else
+                                    {
+                                        savedWeap.partTypeToCurrentPartMap.Remove(partDef.partType);
+                                    }
+                                }
                                 return true;
                                 }
                         );
@@ -399,7 +412,7 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
                 { 
                     foreach (KeyValuePair<string, IList<CraftingPart>> partTypeMap in ourWeap.partTypeToCraftingPartsMap)
                     {
-                        ourWeap.partTypeToCurrentPartMap[partTypeMap.Key] = partTypeMap.Value[0].FriendlyID();
+                        ourWeap.partTypeToCurrentPartMap[partTypeMap.Key] = ((partTypeMap.Value != null) && (partTypeMap.Value.Count > 0)) ? partTypeMap.Value[0].FriendlyID() : string.Empty;
                     }
                 }
             }
@@ -1052,10 +1065,17 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
         var weaponType = MetaWeaponManager.Instance.PlayerMetaWeaponType();
         var assetNames = MetaWeaponManager.Instance.EnumeratePlayerMetaWeaponAssets();
 
+        AssetBlob prevBlob;
+        playerWeaponTypeAssets.TryGetValue(weaponType, out prevBlob);
         var partBlob = new AssetBlob(assetNames);
         playerWeaponTypeAssets[weaponType] = partBlob;
 
         yield return StartCoroutine(partBlob.LoadAndYield(false));
+
+        if (prevBlob != null && prevBlob != partBlob)
+        {
+            prevBlob.Unload();
+        }
     }
 
     // Unload all of the player's meta-weapon asset blobs
@@ -1068,6 +1088,7 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
                 blob.Unload();
             }
         }
+        playerWeaponTypeAssets.Clear();
         yield break;
     }
 
@@ -1291,7 +1312,7 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
                             if (currPartCard != null)
                             {
                                 WeaponCraftPartCardDefinition partCardDef = CardDefinitionManager.Instance.CardDefinitionFromExternalIDType(currPartCard.externalID, typeof(WeaponCraftPartCardDefinition)) as WeaponCraftPartCardDefinition;
-                                if (partCardDef.partType == s)
+                                if ((partCardDef.partType == s) && (partCardDef.type == wepTypeName))
                                 {
                                     currWeap.partTypeToCurrentPartMap[s] = partCardDef.friendlyID;
                                 }
