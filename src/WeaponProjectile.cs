@@ -399,6 +399,7 @@ public sealed class WeaponProjectile : Weapon {
 		fireRounds = Mathf.Min(amount, (int)currentClipAmmo.valraw());
 		fireRoundsStart = fireRounds;
 		fireTarget = target;
+		fireForceMiss = false;
 		SetLogicMode((int)WeaponMode.Fire);
 		return true;
 	}
@@ -412,6 +413,7 @@ public sealed class WeaponProjectile : Weapon {
 		fireRounds = (int)currentClipAmmo.valraw();
 		fireRoundsStart = fireRounds;
 		fireTarget = target;
+		fireForceMiss = false;
 		SetLogicMode((int)WeaponMode.Fire);
 		return true;
 	}
@@ -600,7 +602,7 @@ public sealed class WeaponProjectile : Weapon {
 					weaponTimeNum = (projectilesFired * (int)Time.time);
 					weaponTimeNum = weaponTimeNum ^ weaponRand;
 					
-					UnityEngine.Transform fireTrans = this.weaponTipLocator;
+					UnityEngine.Transform fireTrans = this.weaponTipLocator ? this.weaponTipLocator : transform;
 					
 					UnityEngine.Vector3 finalPosition = UnityEngine.Vector3.zero;
 					
@@ -788,7 +790,8 @@ public sealed class WeaponProjectile : Weapon {
 					}
 					
 					// Check if burst is finished or ammo expended
-					if(--fireRounds == 0) {
+					fireRounds -= projectilesFired;
+					if(fireRounds == 0) {
 						SetLogicMode((int)WeaponMode.Idle);
 						if( playerWeapon && CheckFireMode(FireMode.Burst) && fireRoundsStart > 1) {
 							fireTimeout *= fireRoundsStart;
