@@ -381,7 +381,7 @@ public sealed class WeaponThrown : Weapon, IPauseable, IPoolRecycleable
 
     private bool UpdateMapFallOutFailsafe()
     {
-        if (transform.position.y < (startPosition.y + mapFallOutFailsafe))
+        if (isVisible && transform.position.y < (startPosition.y + mapFallOutFailsafe))
         {
             SceneManager.ObjectPools.Destroy(gameObject);
             if (audioOnThrow != string.Empty)
@@ -415,6 +415,9 @@ public sealed class WeaponThrown : Weapon, IPauseable, IPoolRecycleable
 
     private void Explode()
     {
+        if (hasExploded)
+            return;
+
         GameObject explosion = null;
         Vector3 explodePosition = objRigidBody.worldCenterOfMass;
         hasExploded = true;
