@@ -6,6 +6,7 @@ public sealed class WeaponVisibilityOnAmmo : MonoBehaviour
     public WeaponProjectile weaponOwner;
     public List<GameObject> objectList;
     private bool previousVisibility;
+    private bool visibilityApplied;
 
     private void Start()
     {
@@ -26,13 +27,14 @@ public sealed class WeaponVisibilityOnAmmo : MonoBehaviour
             weaponOwner.ammoVisible = false;
         }
 
-        if (previousVisibility != isVisible)
+        if (!visibilityApplied || previousVisibility != isVisible)
         {
             foreach (GameObject obj in objectList)
             {
                 obj.SetActive(isVisible);
             }
             previousVisibility = isVisible;
+            visibilityApplied = true;
         }
     }
 }
