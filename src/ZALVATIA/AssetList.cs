@@ -42,7 +42,7 @@ namespace ZALVATIA
         public string BundleName()
         {
             int idxLastSlash = bundlePath.LastIndexOf("/");
-            return bundlePath.Substring(idxLastSlash, bundlePath.Length - idxLastSlash);
+            return bundlePath.Substring(idxLastSlash + 1, bundlePath.Length - idxLastSlash - 1);
         }
 
         public string BundlePath()
