@@ -30,7 +30,7 @@ public sealed class GUIHelpers
 				-offsetData, 0, // 270 degrees
 				-offsetData, -1, // 292.5 degrees
 				-offsetData, -offsetData, // 315 degrees
-				-1, -1 // 337.5 degrees
+				-1, -offsetData // 337.5 degrees
 			}; // Will be 360 degrees (Around the circle) divided by the step length (Points in the circle)
 				
 			GUI.color = bg; // Set color to background
