@@ -73,7 +73,7 @@ namespace ZALVATIA {
 		public TimelineController GetTimelineController() {
 			if (controllerObject==null) {
 				if (thisTransform==null) {
-					Debug.LogError("GetTimelineController: null Transform reference. "+name+" : "+transform.parent.name+" : "+transform.parent.parent.name);
+					Debug.LogError("GetTimelineController: null Transform reference. "+name+" : "+(transform.parent?transform.parent.name:"")+" : "+((transform.parent && transform.parent.parent)?transform.parent.parent.name:""));
 					return null;
 				}
 				Transform parent=thisTransform.parent;
@@ -591,8 +591,10 @@ namespace ZALVATIA {
 			// Audio Source Components
 			if ((hasComponents & HasComponentTypes.HasAudioSource)==HasComponentTypes.HasAudioSource) {
 				AudioSource audio = go.GetComponent<AudioSource>();
-				if (audio) {
-					if (!audio.isPlaying || Math.Abs(audio.time-objectTime)>0.25f) {
+				if (audio && audio.clip) {
+					if (objectTime>=audio.clip.length) {
+						if (audio.isPlaying) audio.Stop();
+					} else if (!audio.isPlaying || Math.Abs(audio.time-objectTime)>0.25f) {
 						audio.Stop();
 						float clampedTimelineTime = Math.Limit(objectTime, 0.0f, audio.clip.length-0.0166666675f);
 						audio.time = clampedTimelineTime;
