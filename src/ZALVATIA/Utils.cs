@@ -68,7 +68,8 @@ namespace ZALVATIA {
         // get the base name of the entry assembly
         public static string GetProductName()
         {
-            return Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location);
+            Assembly entryAssembly = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
+            return Path.GetFileNameWithoutExtension(entryAssembly.Location);
         }
 
         public static Version GetProductVersion(out string timeStamp)
@@ -190,12 +191,19 @@ namespace ZALVATIA {
             // Read the binary image.
             FileStream inputFile = new FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             BinaryReader binReader = new BinaryReader(inputFile);
-            long fileLen = (new FileInfo(fileName)).Length;
-            byte[] binImage = binReader.ReadBytes((int) fileLen);
-            inputFile.Close();
-            inputFile.Dispose();
-            inputFile = null;
-            binReader.Close();
+            byte[] binImage;
+            try
+            {
+                long fileLen = (new FileInfo(fileName)).Length;
+                binImage = binReader.ReadBytes((int) fileLen);
+            }
+            finally
+            {
+                inputFile.Close();
+                inputFile.Dispose();
+                inputFile = null;
+                binReader.Close();
+            }
             return binImage;
         }
         
@@ -241,7 +249,7 @@ namespace ZALVATIA {
         public class ZALVATIAException : Exception {
             string text;
 
-            public ZALVATIAException(string str) { text = str; }
+            public ZALVATIAException(string str) : base(str) { text = str; }
 
             public string Text {
                 get { return text; }
@@ -315,7 +323,21 @@ namespace ZALVATIA {
             public override void WriteLine(string format, object[] arg)
             {
                 lineNum++;
-                base.WriteLine(format, arg);
+                base.Write(format, arg);
+                base.Write(CoreNewLine);
+            }
+
+            public override void WriteLine(string value)
+            {
+                lineNum++;
+                base.Write(value);
+                base.Write(CoreNewLine);
+            }
+
+            public override void WriteLine()
+            {
+                lineNum++;
+                base.Write(CoreNewLine);
             }
     
             public void Error(string errorMsg)
