@@ -342,7 +342,7 @@ public static class BririTecExtensions
 	}
 	public static bool _ContainsGenericParameters(this Type _this)
 	{
-		return _this.IsGenericType;
+		return _this.ContainsGenericParameters;
 	}
 	public static bool _IsInterface(this Type _this)
 	{
