@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public sealed class ZALVATIAAdManager : MonoSingletonAuto<ZALVATIAAdManager> {
@@ -111,7 +112,7 @@ public sealed class ZALVATIAAdManager : MonoSingletonAuto<ZALVATIAAdManager> {
                     InterstitialTest test;
                     // A field that fails to parse becomes 0, so a tier with bad days or level
                     // numbers matches every player.
-                    if (!float.TryParse(dataList[idx++], out test.probability)) test.probability = 0f;
+                    if (!float.TryParse(dataList[idx++], NumberStyles.Float, CultureInfo.InvariantCulture, out test.probability)) test.probability = 0f;
                     if (!int.TryParse(dataList[idx++], out test.days)) test.days = 0;
                     if (!int.TryParse(dataList[idx++], out test.level)) test.level = 0;
                     InterstitialTests.Add(test);
