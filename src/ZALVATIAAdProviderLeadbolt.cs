@@ -23,11 +23,14 @@ public sealed class ZALVATIAAdProviderLeadbolt : ZALVATIAAdProvider
 	//Set up event listeners and start caching a video
 	public void Initialize()
 	{
-		// Either ID enables the provider, but only the Android ID is passed to the session. Each
+		// Only the Android ID is passed to the session, so the provider starts only when it is set. Each
 		// call adds the handlers again, so calling this twice makes every callback run twice.
 		if (!string.IsNullOrEmpty(ZALVATIA.ZALVATIAPluginSettings.LeadboltIosGameID) ||
 			!string.IsNullOrEmpty(ZALVATIA.ZALVATIAPluginSettings.LeadboltAndroidGameID))
 		{ 
+			if (string.IsNullOrEmpty(ZALVATIA.ZALVATIAPluginSettings.LeadboltAndroidGameID))
+				return;
+
 			Debug.Log("Init Leadbolt");
 			
 			AppTrackerAndroid.startSession(ZALVATIA.ZALVATIAPluginSettings.LeadboltAndroidGameID);
