@@ -245,6 +245,8 @@ public sealed partial class ZALVATIANotificationManager : MonoSingleton<ZALVATIA
 
 			public NID()
 			{
+				Load();
+				nextID = lastUsedID + 1;
 			}
 
 			public int GetNextID()
