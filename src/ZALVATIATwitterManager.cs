@@ -44,6 +44,7 @@ public class ZALVATIATwitterManager : MonoSingletonAuto<ZALVATIATwitterManager>
 		{
 			if (isLoggedIn == false)
 			{
+				isLoggingIn = true;
 				Prime31.TwitterAndroid.showLoginDialog(false);
 				
 				while (isLoggingIn == true)
