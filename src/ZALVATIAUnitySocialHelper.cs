@@ -378,6 +378,8 @@ public class ZALVATIAUnitySocialHelper : MonoSingleton<ZALVATIAUnitySocialHelper
         if (!usesLeaderboards)
         {
             Debug.Log("[ZALVATIAUnitySocialHelper] Leaderboard feature not enabled for this platform");
+            if (del != null)
+                del(false);
             return;
         }
 
