@@ -297,6 +297,8 @@ public class AIAction_VehicleTurret : AIAction
         {
             weaponIndex = assignWeaponIndex;
         }
+        if (weaponProjectile[weaponIndex] == null)
+            return;
         float targetNorm = 1.0f - (float)weaponProjectile[weaponIndex].GetCurrentClipAmmo() / weaponProjectile[weaponIndex].GetClipCapacity(false, true);
 
         fire = targetNorm >= 1.0f;
