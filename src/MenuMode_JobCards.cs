@@ -198,6 +198,7 @@ public sealed class MenuMode_JobCards : MenuMode
 				}
 				else
 				{
+					UIHelper.DismissServerWaitDialog();
 					ServerErrorHandler.ProcessServerError();
 				}
 			});
