@@ -446,7 +446,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 		if (MonoSingletonAuto<OfferManager>.Instance.ActiveTimedOffer())
 		{
 			TimeSpan remainingOfferTime = MonoSingletonAuto<OfferManager>.Instance.GetRemainingOfferTime();
-			string text = string.Format("{0:00}:{1:00}:{2:00}", remainingOfferTime.Hours, remainingOfferTime.Minutes, remainingOfferTime.Seconds);
+			string text = string.Format("{0:00}:{1:00}:{2:00}", (int)remainingOfferTime.TotalHours, remainingOfferTime.Minutes, remainingOfferTime.Seconds);
 			activeOfferGrid.Visibility = UIElement.VisibilityType.Visible;
 			activeOfferText.Text = text;
 			if (DateTime.Now.Ticks > activeOfferAnimationTime.Ticks)
