@@ -177,7 +177,7 @@ public class HUD_SkillActive : MonoBehaviour {
 	public void MaterialLoaded(AssetRef aref)
 	{
 		materialAssetRef = aref;
-		if(materialAsset == string.Empty) {
+		if(!string.Equals(materialAsset, aref.AssetPath, StringComparison.OrdinalIgnoreCase)) {
 			return;
 		}
 		// With no asset, the path is unloaded and its loading flag is cleared.

@@ -140,7 +140,7 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 
 			public void MaterialLoaded(AssetRef aref)
 			{
-				if (this.materialAsset == string.Empty)
+				if (!string.Equals(this.materialAsset, aref.AssetPath, StringComparison.OrdinalIgnoreCase))
 				{
 					return;
 				}
