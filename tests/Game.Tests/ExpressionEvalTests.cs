@@ -10,6 +10,8 @@ public class ExpressionEvalTests : EngineReset
 		Assert.Equal(14f, eval.Eval("2 + 3 * 4"));
 		Assert.Equal(9f, eval.Eval("(1+2)*3"));
 		Assert.Equal(8f, eval.Eval("2^3"));
+		Assert.Equal(11f, eval.Eval("10-2+3"));
+		Assert.Equal(2.5f, eval.Eval("1.5+1"));
 	}
 
 	[Fact]

@@ -69,6 +69,16 @@ public class UiCoreTests : EngineReset
 		Assert.Equal(new Vector2(0f, 360f), cells[2].RenderOffset);
 		Assert.Equal(640f, cells[2].RenderSize.width, 3);
 		Assert.Equal(360f, cells[2].RenderSize.height, 3);
+
+		// A grid with neither Rows nor Columns set sizes itself anew when children come.
+		grid.Visibility = UIElement.VisibilityType.Collapsed;
+		UIUniformGrid autoGrid = Add<UIUniformGrid>(root, "UniformGrid: Auto");
+		Add<UICanvas>(autoGrid, "Cell 0");
+		PlayerLoop.RunFrame(0.1f);
+		UICanvas[] later = { Add<UICanvas>(autoGrid, "Cell 1"), Add<UICanvas>(autoGrid, "Cell 2"), Add<UICanvas>(autoGrid, "Cell 3") };
+		PlayerLoop.RunFrame(0.1f);
+
+		Assert.Equal(new Vector2(640f, 360f), later[2].RenderOffset);
 	}
 
 	static void Tap(Vector2 position)
