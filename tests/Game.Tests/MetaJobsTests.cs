@@ -135,6 +135,12 @@ public class MetaJobsTests : EngineReset, IDisposable
 		Assert.Contains("Cards/G4Large4.mat", loaded);
 		Assert.Contains("Cards/G4Small.mat", loaded);
 
+		// a card that asks for an image while it is still preloading gets it when the preload ends
+		Assert.True(materials.PreLoadAsset("Cards/G4Preloaded.mat", CardDefinitionManager.CardGFXType.Small));
+		Assert.True(materials.LoadAsset("Cards/G4Preloaded.mat", onLoaded, CardDefinitionManager.CardGFXType.Small));
+		MenuFixture.RunUntil(() => materials.preLoadCount == 0);
+		Assert.Contains("Cards/G4Preloaded.mat", loaded);
+
 		// leaving the menus unloads every image
 		materials.Reset();
 		Assert.Null(AssetManager.FindAsset("Cards/G4Large0.mat"));
