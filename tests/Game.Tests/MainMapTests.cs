@@ -13,6 +13,7 @@ public class MainMapTests : EngineReset, IDisposable
 	readonly MenuFixture.Server server;
 	GameObject scene;
 	GameObject overlays;
+	string resources;
 
 	public MainMapTests()
 	{
@@ -27,6 +28,11 @@ public class MainMapTests : EngineReset, IDisposable
 		UITutorialArrow.Remove();
 		UITutorialArrow.visibility = UIElement.VisibilityType.Visible;
 		UITutorialArrow.color = Color.white;
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+		if (resources != null)
+		{
+			System.IO.Directory.Delete(resources, true);
+		}
 		server.Dispose();
 	}
 
@@ -276,6 +282,11 @@ public class MainMapTests : EngineReset, IDisposable
 		OfferManager offers = MonoSingletonAuto<OfferManager>.Instance;
 		offers.InitOffers();
 		offers.OnTriggerPointEvent(OfferManager.triggerPointEventID_LevelUpPlayer);
+		// The home's building model: a blank prefab where the game's art would be.
+		resources = MenuFixture.ResourcesWithPrefabs();
+		string model = System.IO.Path.Combine(resources, "Assets/Interface/MetaGame_Heist/MapBuildingModels/1/Prefab/PF_MET_SafeHouse_L1.prefab");
+		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(model));
+		System.IO.File.WriteAllText(model, string.Empty);
 		Enter();
 
 		// The offer waiting for the main menu was taken by its Begin.
@@ -305,9 +316,15 @@ public class MainMapTests : EngineReset, IDisposable
 		Fingers();
 		Assert.True(camera.localPosition.y < before.y);
 
+		// A tap on the home's building model opens its panel.
+		UIPlotProperties building = Array.Find(UnityEngine.Object.FindObjectsOfType<UIPlotProperties>(), p => p.stateID == 0 && p.name != "PF_MET_Safe");
+		Tap(MenuFixture.Add(building.gameObject, "MET_Building"), 31);
+		GameObject panel = MenuFixture.Find<UIGrid>(scene, "Grid: PropertyOptions").gameObject;
+		Assert.True(panel.activeSelf);
+		Assert.Contains(MapPlotData.GetLocalisedName(0), MenuFixture.Find<UITextBlock>(panel, "TextBlock: Info").Text);
+
 		// A tap on the home's icon opens its panel.
 		Tap(Button(0, "ResourceButton"), 14);
-		GameObject panel = MenuFixture.Find<UIGrid>(scene, "Grid: PropertyOptions").gameObject;
 		Assert.True(panel.activeSelf);
 		Assert.Contains(MapPlotData.GetLocalisedName(0), MenuFixture.Find<UITextBlock>(panel, "TextBlock: Info").Text);
 	}
