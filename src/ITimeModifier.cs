@@ -1,6 +1,9 @@
 using ZALVATIA;
 using UnityEngine;
 
+/// <summary>
+/// Interface exposing local, delta and overall time plus update and inherit modes.
+/// </summary>
 public interface ITimeModifier {
     float LocalTime { get; }
     float DeltaTime { get; }
