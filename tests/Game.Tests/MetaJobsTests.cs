@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The meta jobs of issue 10 that the first meta tests leave, each run once through the game's classes,
+/// The meta jobs that the first meta tests leave, each run once through the game's classes,
 /// against the game server stand-in started in-process on a free port with the repository's data/ folder.
 /// </summary>
 public class MetaJobsTests : EngineReset, IDisposable
