@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// G25: the game's analytics events, sent in chunks through ZALVATIAAnalyticsManager, reach the Flurry
+/// The game's analytics events, sent in chunks through ZALVATIAAnalyticsManager, reach the Flurry
 /// plugin with the device's app version and install time, the current game point and the event's own fields.
 /// </summary>
 public class AnalyticsTests : EngineReset
@@ -29,7 +29,7 @@ public class AnalyticsTests : EngineReset
 	}
 
 	[Fact]
-	public void G25_GamePointsAndEventsReachFlurryWithTheDeviceVersionAndAnInhibitedEventDoesNot()
+	public void GamePointsAndEventsReachFlurryWithTheDeviceVersionAndAnInhibitedEventDoesNot()
 	{
 		long mask = 0;
 		using (new MenuFixture.Server())

@@ -7,7 +7,7 @@ using ZALVATIA;
 using MenuModes = MenuController.MenuModes;
 
 /// <summary>
-/// C13 job cards, C14 weapon crafting, C15 weapon level-up, C18 card collection and D11 the full card,
+/// The job cards, weapon crafting, weapon level-up, card collection and the full card,
 /// each opened from the menu as the program reaches it, the player logged in to the game server stand-in.
 /// </summary>
 public class CardScreensTests : EngineReset, IDisposable
@@ -166,7 +166,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C18_CollectionShowsEachTabsOwnedAndMysteryCardsAndTheOverallProgress()
+	public void CollectionShowsEachTabsOwnedAndMysteryCardsAndTheOverallProgress()
 	{
 		Give("abilityArmour_1", "accessMexico", "blueprintSafeHouse");
 		GameObject collection = Collection();
@@ -202,7 +202,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C15_WeaponUpPlaysItsTypesTimelineWithItsRarityUnlocksTheAchievementsAndExitsByWhereItCameFrom()
+	public void WeaponUpPlaysItsTypesTimelineWithItsRarityUnlocksTheAchievementsAndExitsByWhereItCameFrom()
 	{
 		SignedIn signedIn = SignIn();
 		Menu("MenuScene_WeaponUpAnimation,MenuScene_Rewards,MenuScene_Jobs");
@@ -253,7 +253,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D11_ACollectionCardOpensBigInTheFullCardDialogAndAJigsawPieceShowsItsRequirement()
+	public void ACollectionCardOpensBigInTheFullCardDialogAndAJigsawPieceShowsItsRequirement()
 	{
 		Give("blueprintSafeHouse");
 		GameObject collection = Collection();
@@ -351,7 +351,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C13_JobCardsShowTheDealtCardsATapLocksOneAReshuffleBuysTheOthersOnceAndPlayStartsTheMission()
+	public void JobCardsShowTheDealtCardsATapLocksOneAReshuffleBuysTheOthersOnceAndPlayStartsTheMission()
 	{
 		// A player who has won a job (progression 1), with ability cards and gold.
 		Give("abilityArmour_1", "abilityArmour_1", "abilityArmour_2", "abilityDamage_1", "abilityDamage_1", "abilityShotgun_1", "18000:10", "commodityProgression:1");
@@ -479,7 +479,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C14_WeaponsTabStepsWeaponsAndPartsBuysPartsAtTheShownPriceOnceThereIsTheMoneyAndLeavesWithTheShownWeaponInUse()
+	public void WeaponsTabStepsWeaponsAndPartsBuysPartsAtTheShownPriceOnceThereIsTheMoneyAndLeavesWithTheShownWeaponInUse()
 	{
 		WeaponPrefabs();
 		Give("PistolBase", "ShotgunBase", "jigsawPistol", "jigsawShotgun", "craftPistolMagazine", "craftPistolSight", "craftPistolSkin");
@@ -544,7 +544,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C14_ANewPlayersWeaponScreenOpensOnTheStartingAutomaticAndTheWeaponTutorialLeadsToBuyingItsBarrelForCash()
+	public void ANewPlayersWeaponScreenOpensOnTheStartingAutomaticAndTheWeaponTutorialLeadsToBuyingItsBarrelForCash()
 	{
 		// A player past the tutorials before it, who has won the job after the second, with the cash for the part the
 		// tutorial names: its turn at the main menu starts it on the starting Automatic's basic parts.

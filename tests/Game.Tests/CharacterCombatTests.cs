@@ -85,7 +85,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F10_F2_AShotHitsTheEnemyInLineThroughBothDamageHandlersAndItsConditions()
+	public void AShotHitsTheEnemyInLineThroughBothDamageHandlersAndItsConditions()
 	{
 		EnemyBaseController inLine = Enemy("Grunt A", new Vector3(0f, 0f, 10f), 100f, "BASE%50");
 		EnemyBaseController outOfLine = Enemy("Grunt B", new Vector3(4f, 0f, 10f), 100f, "BASE%50");
@@ -119,7 +119,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F10_DamageStringsResolveSetsAddsAndPercentagesAndSkipBadTerms()
+	public void DamageStringsResolveSetsAddsAndPercentagesAndSkipBadTerms()
 	{
 		DamageHandler attack = new DamageHandler();
 		attack.ParseAttacker("BASE#+5 clip%150 BASE=oops explosive_ON", new WeaponDatabase.WeaponDBItem { bulletAttack = 30f, clipCapacity = 10, reloadTime = 2f });
@@ -137,7 +137,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F13_F16_AKillingHitRaisesTheDeathEventOnceAndTheDeathActionRemovesTheBrain()
+	public void AKillingHitRaisesTheDeathEventOnceAndTheDeathActionRemovesTheBrain()
 	{
 		BrainManager();
 		EnemyBaseController enemy = Enemy("Grunt", new Vector3(0f, 0f, 10f), 50f, "BASE%100");
@@ -165,7 +165,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F12_F13_DecksPullByFrequencyTakeBuffsAndSetUpTheEnemyFromItsCard()
+	public void DecksPullByFrequencyTakeBuffsAndSetUpTheEnemyFromItsCard()
 	{
 		EnemyManager manager = EnemyManager.Instance;
 		Assert.False(manager.LoadEnemyData("not json"));
@@ -208,7 +208,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F14_PresetsGiveTheBrainItsAnimSetAndThreatAndAnUnknownPresetNothing()
+	public void PresetsGiveTheBrainItsAnimSetAndThreatAndAnUnknownPresetNothing()
 	{
 		BrainManager("Enemy_Melee", "Enemy_Shield", "Enemy_HeavyWeaponStrafe");
 		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
@@ -229,7 +229,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F15_MoveToAndPatrolWalkThePositionPointsAndStopAtTheLast()
+	public void MoveToAndPatrolWalkThePositionPointsAndStopAtTheLast()
 	{
 		BrainManager();
 		EnemyBrainSpawn spawn = new GameObject("Spawn").AddComponent<EnemyBrainSpawn>();
@@ -263,7 +263,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F17_AnAlerterAlertsTheBrainsInItsRadiusThatListenToItsType()
+	public void AnAlerterAlertsTheBrainsInItsRadiusThatListenToItsType()
 	{
 		BrainManager();
 		AIBrain near = Brain(Enemy("Near", new Vector3(1f, 0f, 0f), 100f, string.Empty), "alert");
@@ -283,7 +283,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F5_AClipEmptiesAndTheReloadRefillsItAfterTheReloadTimeOfTheData()
+	public void AClipEmptiesAndTheReloadRefillsItAfterTheReloadTimeOfTheData()
 	{
 		Assert.False(WeaponDatabase.LoadCraftParts("{broken"));
 		// the automatic of the weapon card data: BASE=8, clip=30 reload=2, rof=10
@@ -323,7 +323,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F24_EnemiesAreEnemyTargetsUntilTheyDieOrGo()
+	public void EnemiesAreEnemyTargetsUntilTheyDieOrGo()
 	{
 		EnemyBaseController first = Enemy("Grunt", new Vector3(0f, 0f, 10f), 10f, "BASE%100");
 		EnemyBaseController second = Enemy("Grunt 2", new Vector3(3f, 0f, 10f), 10f, "BASE%100");
@@ -346,7 +346,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F7_AnExplosionHurtsTheTargetsOfItsTypeFullyInsideItsRadiusLessToTheOuterRadiusAndNoneBeyond()
+	public void AnExplosionHurtsTheTargetsOfItsTypeFullyInsideItsRadiusLessToTheOuterRadiusAndNoneBeyond()
 	{
 		EnemyBaseController near = Enemy("Near", new Vector3(1f, 0f, 0f), 100f, string.Empty);
 		EnemyBaseController edge = Enemy("Edge", new Vector3(3f, 0f, 0f), 100f, string.Empty);
@@ -374,7 +374,7 @@ public class CharacterCombatTests : EngineReset
 	}
 
 	[Fact]
-	public void F6_TheScopeZoomsInOverItsZoomTimeIsReadyToFireThenZoomsOutAndHides()
+	public void TheScopeZoomsInOverItsZoomTimeIsReadyToFireThenZoomsOutAndHides()
 	{
 		GameObject go = new GameObject("ScopeCamera");
 		Camera camera = go.AddComponent<Camera>();

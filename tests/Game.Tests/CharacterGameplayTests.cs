@@ -63,7 +63,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	[Fact]
-	public void F11_ASpawnPointSpawnsFromItsDeckRespawnsAfterADeathAndAnUnknownDeckNothing()
+	public void ASpawnPointSpawnsFromItsDeckRespawnsAfterADeathAndAnUnknownDeckNothing()
 	{
 		Level();
 		Assert.True(EnemyManager.Instance.LoadEnemyData(EnemyData));
@@ -98,7 +98,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	[Fact]
-	public void F16_F19_AHeliSpawnSeatsItsEnemyInTheHeliZoomsTheCameraOnItAndItsDeathAdvancesTheStage()
+	public void AHeliSpawnSeatsItsEnemyInTheHeliZoomsTheCameraOnItAndItsDeathAdvancesTheStage()
 	{
 		Level();
 		EnemyManager.Instance.LoadEnemyData(EnemyData);
@@ -166,7 +166,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	[Fact]
-	public void F10_AFiredProjectileFliesHitsTheEnemyInLineWithTheWeaponsDamageAndExpiresAfterItsLifetime()
+	public void AFiredProjectileFliesHitsTheEnemyInLineWithTheWeaponsDamageAndExpiresAfterItsLifetime()
 	{
 		Level();
 		EnemyManager.Instance.LoadEnemyData(EnemyData);
@@ -197,7 +197,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	[Fact]
-	public void F7_AThrownGrenadeExplodesAfterItsFuseAndItsSplashHurtsTheEnemiesInReachWithTheWeaponsDamage()
+	public void AThrownGrenadeExplodesAfterItsFuseAndItsSplashHurtsTheEnemiesInReachWithTheWeaponsDamage()
 	{
 		Level();
 		EnemyManager.Instance.LoadEnemyData(EnemyData);
@@ -230,7 +230,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	[Fact]
-	public void F19_ASplineCameraTriggerMovesTheCameraAlongItsPointsToTheEndCameraAndAShakeShakesItThenSettles()
+	public void ASplineCameraTriggerMovesTheCameraAlongItsPointsToTheEndCameraAndAShakeShakesItThenSettles()
 	{
 		GameObject main = new GameObject("Main Camera");
 		main.tag = "MainCamera";
@@ -265,7 +265,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	[Fact]
-	public void F23_ABossWithTheBossBarBrainShowsTheRaidBossBarThatFollowsItsHealthAndHidesAtItsDeath()
+	public void ABossWithTheBossBarBrainShowsTheRaidBossBarThatFollowsItsHealthAndHidesAtItsDeath()
 	{
 		Level();
 		GameObject hud = new GameObject("HUD", typeof(HUDManager));
@@ -299,7 +299,7 @@ public class CharacterGameplayTests : EngineReset
 	}
 
 	[Fact]
-	public void F24_AnEnemyTargetReticleStaysWhileItsEnemyLivesAndGoesBackToItsPoolAtItsDeath()
+	public void AnEnemyTargetReticleStaysWhileItsEnemyLivesAndGoesBackToItsPoolAtItsDeath()
 	{
 		Level();
 		EnemyManager.Instance.LoadEnemyData(EnemyData);

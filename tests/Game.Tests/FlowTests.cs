@@ -181,7 +181,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A3_SplashFadesInThenFillsItsProgressBarAsTheServerDataLoads()
+	public void SplashFadesInThenFillsItsProgressBarAsTheServerDataLoads()
 	{
 		StartServer();
 		MakeStartObject();
@@ -215,7 +215,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A7_ContentUpdateInstallsThePackageFilesOrQuitsWhenOneIsMissing()
+	public void ContentUpdateInstallsThePackageFilesOrQuitsWhenOneIsMissing()
 	{
 		string root = Path.Combine(Path.GetTempPath(), "FlowTests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Path.Combine(root, "Resources"));
@@ -263,7 +263,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A15_SuspendPausesAPlayingLevelAndResumeLeavesItToThePlayer()
+	public void SuspendPausesAPlayingLevelAndResumeLeavesItToThePlayer()
 	{
 		// A level as LevelFlowTests makes it, brought to playing.
 		MetaConstsManager.metaConsts = new MetaConsts();
@@ -296,7 +296,7 @@ public class FlowTests : EngineReset, IDisposable
 
 
 	[Fact]
-	public void A8_BootLogsInThenStartsUpAndLeavesTheSplash()
+	public void BootLogsInThenStartsUpAndLeavesTheSplash()
 	{
 		StartServer();
 		GameFlowController flow = MakeStartObject();
@@ -323,7 +323,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A6_BootWithTheServerDownRestartsFromTheErrorDialogUntilThePlayerLogsIn()
+	public void BootWithTheServerDownRestartsFromTheErrorDialogUntilThePlayerLogsIn()
 	{
 		StartServer();
 		int port = new Uri(server.Url).Port;
@@ -349,7 +349,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A11_LoadLevelShowsTheLoadingScreenUntilTheLevelScenesAreReady()
+	public void LoadLevelShowsTheLoadingScreenUntilTheLevelScenesAreReady()
 	{
 		GameFlowController flow = MakeStartObject();
 		new GameObject("LevelData").AddComponent<LevelData>();
@@ -379,7 +379,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A12_LevelStageWaitsWhileTheLevelRunsThenUnloadsIt()
+	public void LevelStageWaitsWhileTheLevelRunsThenUnloadsIt()
 	{
 		GameFlowController flow = MakeStartObject();
 		new GameObject("LevelData").AddComponent<LevelData>();
@@ -411,7 +411,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A14_ShellBootsAgainWhenARestartIsForcedDuringTheFrontend()
+	public void ShellBootsAgainWhenARestartIsForcedDuringTheFrontend()
 	{
 		StartServer();
 		GameFlowController flow = MakeStartObject();
@@ -459,7 +459,7 @@ public class FlowTests : EngineReset, IDisposable
 
 
 	[Fact]
-	public void A9_ANewPlayerPlaysTheFirstPlayMissionFirstThenComesToTheFrontend()
+	public void ANewPlayerPlaysTheFirstPlayMissionFirstThenComesToTheFrontend()
 	{
 		StartServer();
 		GameFlowController flow = MakeStartObject();
@@ -494,7 +494,7 @@ public class FlowTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A10_A13_FrontendLoadsRunsTheMenuAndIsUnloadedWhenTheMenuIsLeft()
+	public void FrontendLoadsRunsTheMenuAndIsUnloadedWhenTheMenuIsLeft()
 	{
 		GameFlowController flow = MakeStartObject();
 		new GameObject("LevelData").AddComponent<LevelData>();
@@ -530,7 +530,7 @@ public class FlowTests : EngineReset, IDisposable
 		}
 		Assert.False(ended());
 
-		// A13: the menu is left (as its exit mode does when a job starts): the frontend unloads.
+		// The menu is left (as its exit mode does when a job starts): the frontend unloads.
 		MenuController.Activate(false);
 		RunUntil(ended);
 		Assert.False(LevelData.Instance.GetSceneGroup("FrontEnd").Loaded);

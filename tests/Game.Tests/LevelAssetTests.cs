@@ -4,9 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A level's assets (F26): the mission's enemy profile (HeistMissions.JSON) decides which enemy skins the
-/// level's loading mode loads and its exit mode frees. A new player's own weapon (F1) and the in-level debug
-/// cheats (H7) in a played level.
+/// A level's assets: the mission's enemy profile (HeistMissions.JSON) decides which enemy skins the
+/// level's loading mode loads and its exit mode frees. A new player's own weapon and the in-level debug
+/// cheats in a played level.
 /// </summary>
 public class LevelAssetTests : EngineReset
 {
@@ -45,7 +45,7 @@ public class LevelAssetTests : EngineReset
 	}
 
 	[Fact]
-	public void F26_TheMissionsEnemySkinsLoadWithTheLevelAndAreFreedWhenItExits()
+	public void TheMissionsEnemySkinsLoadWithTheLevelAndAreFreedWhenItExits()
 	{
 		using (new MenuFixture.Server())
 		{
@@ -112,7 +112,7 @@ public class LevelAssetTests : EngineReset
 	// A new player, logged in as the game logs in, plays mission01 with the weapon that its new profile holds: a touch
 	// on the enemy fires it, each shot with the damage of its parts.
 	[Fact]
-	public void F1_ANewPlayersTouchOnAnEnemyFiresTheProfilesOwnWeaponWithTheDamageOfItsParts()
+	public void ANewPlayersTouchOnAnEnemyFiresTheProfilesOwnWeaponWithTheDamageOfItsParts()
 	{
 		using (new MenuFixture.Server())
 		{
@@ -135,7 +135,7 @@ public class LevelAssetTests : EngineReset
 	// The debug options object of the scene sets the forced aim: the point that the right button fixes is
 	// where the player's shots go while the touch aims elsewhere (without it, they go where the touch is).
 	[Fact]
-	public void H7_WithTheForcedAimCheatTheShotsStayOnThePointTheRightButtonFixedWhereverTheTouchMoves()
+	public void WithTheForcedAimCheatTheShotsStayOnThePointTheRightButtonFixedWhereverTheTouchMoves()
 	{
 		using (new MenuFixture.Server())
 		{

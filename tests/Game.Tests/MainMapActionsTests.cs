@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The main map's actions (C7-C12, D10): the map screen entered from the menu with the scene it binds
+/// The main map's actions: the map screen entered from the menu with the scene it binds
 /// made here, minimal, against the game server stand-in logged in in-process; the map's taps are run
 /// through the handlers its touch dispatch calls, the panels' buttons through their touches.
 /// </summary>
@@ -275,7 +275,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C7_TheArmouredCarStartsTheLeastPlayedOfItsMissionsAndAJobOpensItsOwn()
+	public void TheArmouredCarStartsTheLeastPlayedOfItsMissionsAndAJobOpensItsOwn()
 	{
 		Plot(0);
 		MenuMode_MainMenu mainMenu = MainMap();
@@ -295,7 +295,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C7_ACanadaBuildingStartsTheTweaksMissionOnceUnlocked_ThenWaitsADay()
+	public void ACanadaBuildingStartsTheTweaksMissionOnceUnlocked_ThenWaitsADay()
 	{
 		Plot(0);
 		Give("18002:1000");
@@ -315,7 +315,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C8_TheSafehouseOffersItsPVPActionsOnceUnlocked_CancelsABuild_AnAttackSinceLastViewedShowsTheBattleLog()
+	public void TheSafehouseOffersItsPVPActionsOnceUnlocked_CancelsABuild_AnAttackSinceLastViewedShowsTheBattleLog()
 	{
 		Plot(0);
 		// The safehouse being upgraded to its second level.
@@ -372,7 +372,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C8_APlayerWhoReachesThePVPLevelGetsTheSafehouse_ItsPanelShowsItsFirstLevel()
+	public void APlayerWhoReachesThePVPLevelGetsTheSafehouse_ItsPanelShowsItsFirstLevel()
 	{
 		Plot(0);
 		Give("18002:1000");
@@ -385,7 +385,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D10_ProtectBuysTheChosenShieldWithGold_NotWithoutEnoughGold()
+	public void ProtectBuysTheChosenShieldWithGold_NotWithoutEnoughGold()
 	{
 		Plot(0);
 		Plot(48);
@@ -414,7 +414,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C9_AnEnemyBaseShowsItsOwnerAndLoot_ViewProfile_NewEnemy_AttackOnlyWithTheCash()
+	public void AnEnemyBaseShowsItsOwnerAndLoot_ViewProfile_NewEnemy_AttackOnlyWithTheCash()
 	{
 		Plot(0);
 		Plot(48);
@@ -467,7 +467,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C10_TheConstantRewardIsClaimedWhenReadyWithItsCards_BeforeThatItCountsDown()
+	public void TheConstantRewardIsClaimedWhenReadyWithItsCards_BeforeThatItCountsDown()
 	{
 		Plot(0);
 		Give("18009:1");
@@ -499,7 +499,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C11_ATimedOfferShowsItsButtonWithTheTimeLeftAndTheButtonPresentsIt()
+	public void ATimedOfferShowsItsButtonWithTheTimeLeftAndTheButtonPresentsIt()
 	{
 		Plot(0);
 		new GameObject("SmartIAPAgent").AddComponent<SmartIAPAgent>().consumableProductSkus = new[] { "starterpack", "healthpack" };
@@ -530,7 +530,7 @@ public class MainMapActionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C12_TheCinemaIsClosedWithoutAnAd_ThePrintFactoryOpensTheDailyLoginOnlyOnceActive()
+	public void TheCinemaIsClosedWithoutAnAd_ThePrintFactoryOpensTheDailyLoginOnlyOnceActive()
 	{
 		Plot(0);
 		MenuMode_MainMenu mainMenu = MainMap();

@@ -5,7 +5,7 @@ using Xunit;
 using MenuModes = MenuController.MenuModes;
 
 /// <summary>
-/// C1-C6 the main map screen (MenuMode_MainMenu and its MapUI), entered from the menu with the
+/// The main map screen (MenuMode_MainMenu and its MapUI), entered from the menu with the
 /// player logged in to the game server stand-in; the map scene holds only what the screen binds.
 /// </summary>
 public class MainMapTests : EngineReset, IDisposable
@@ -210,7 +210,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C2_AfterTheNameTheFirstEntryPicksTheTappedHomeStateAndDoneMakesItTheHomeWithItsMansion()
+	public void AfterTheNameTheFirstEntryPicksTheTappedHomeStateAndDoneMakesItTheHomeWithItsMansion()
 	{
 		Menu();
 		// While the tutorial asks for the player's name the map shows no state picker.
@@ -271,7 +271,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C1_MapShowsTheHomeAndBuyableStatesRunsTheOfferPointPansZoomsAndATapOpensTheHomesPanel()
+	public void MapShowsTheHomeAndBuyableStatesRunsTheOfferPointPansZoomsAndATapOpensTheHomesPanel()
 	{
 		Menu();
 		Home();
@@ -330,7 +330,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C3_ATapOnABuyableStateBuysItWithCashAndWithoutTheCashBuysNothing()
+	public void ATapOnABuyableStateBuysItWithCashAndWithoutTheCashBuysNothing()
 	{
 		Menu();
 		Home();
@@ -386,7 +386,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C4_ThePanelOfABuildSkipsItWithCashFinishesItWithGoldNotWithoutCancelsItAndDemolishesABuilding()
+	public void ThePanelOfABuildSkipsItWithCashFinishesItWithGoldNotWithoutCancelsItAndDemolishesABuilding()
 	{
 		Menu();
 		Home();
@@ -452,7 +452,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C5_ATapOnAnEarningBuildingCollectsItsIncomeShowsItUpToTheCashCapAndStartsItAgain()
+	public void ATapOnAnEarningBuildingCollectsItsIncomeShowsItUpToTheCashCapAndStartsItAgain()
 	{
 		Menu();
 		Home();
@@ -488,7 +488,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C5_AMobBankPastItsThresholdIsExtortedAtTheSecondTapAndPaysItsShare()
+	public void AMobBankPastItsThresholdIsExtortedAtTheSecondTapAndPaysItsShare()
 	{
 		// A Mob Bank whose income time has run past the share from which it can be extorted.
 		float share = MetaConstsManager.metaConsts.canExtortThresHold + 0.1f;
@@ -507,7 +507,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C5_AFullMobBankIsExtortedForItsStore_SqueezedAgainItGoesBustAndReopensForGold()
+	public void AFullMobBankIsExtortedForItsStore_SqueezedAgainItGoesBustAndReopensForGold()
 	{
 		// A Mob Bank left past its whole income time.
 		MapPlotBuildings.Info bank = MobBank(2f);
@@ -535,7 +535,7 @@ public class MainMapTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C6_ATappedChestPaysItsGoldAndATappedTributeOpensItsRequestWhoseAcceptGivesTheCards()
+	public void ATappedChestPaysItsGoldAndATappedTributeOpensItsRequestWhoseAcceptGivesTheCards()
 	{
 		Menu();
 		Home();

@@ -45,7 +45,7 @@ public class MenuBootTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A14_AnIdleMenuPastTheInactivityTimeOutPromptsAndRestarts()
+	public void AnIdleMenuPastTheInactivityTimeOutPromptsAndRestarts()
 	{
 		// The start scene's DebugGlobal turns the time-out on at Core.Init, which the start object's Awake runs.
 		MenuFixture.FirstSceneDebugGlobal();

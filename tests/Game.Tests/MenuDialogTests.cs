@@ -20,7 +20,7 @@ public class MenuDialogTests : EngineReset
 	}
 
 	[Fact]
-	public void D1_MessageDialogCallsBackThroughItsButtonsAndTheBackKey()
+	public void MessageDialogCallsBackThroughItsButtonsAndTheBackKey()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
 		ModalDialog dialog = null;
@@ -50,7 +50,7 @@ public class MenuDialogTests : EngineReset
 	}
 
 	[Fact]
-	public void D9_QuitDialogLoadsWithTheDialogsGroupAndOnlyQuitQuits()
+	public void QuitDialogLoadsWithTheDialogsGroupAndOnlyQuitQuits()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays", "Dialogs:MenuScene_Dialogs");
 		MenuFixture.Overlays();
@@ -77,7 +77,7 @@ public class MenuDialogTests : EngineReset
 	}
 
 	[Fact]
-	public void D8_TooltipSitsBesideItsTargetAndTheBackKeyClosesIt()
+	public void TooltipSitsBesideItsTargetAndTheBackKeyClosesIt()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays");
 		ModalToolTipDialog tip = Dialog<ModalToolTipDialog>("UIRoot:ToolTip", "Grid: Root", "TextBlock: Message", "Button: Close");
@@ -112,7 +112,7 @@ public class MenuDialogTests : EngineReset
 	}
 
 	[Fact]
-	public void D12_PopupMenuShowsItsOptionsAndRunsTheChosenOne()
+	public void PopupMenuShowsItsOptionsAndRunsTheChosenOne()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
 		ModalPopupMenuDialog popup = Dialog<ModalPopupMenuDialog>("UIRoot:PopupMenu", "Grid: Root", "SystemText: Title", "TextBlock: Footer", "Button: Close",

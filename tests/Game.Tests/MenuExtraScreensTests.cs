@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using MenuModes = MenuController.MenuModes;
 
-/// <summary>C′10 cinema, C′12 tutorial page, C′13 the options sub-pages and H5 the debug menu, opened as the program reaches them.</summary>
+/// <summary>The cinema, the tutorial page, the options sub-pages and the debug menu, opened as the program reaches them.</summary>
 public class MenuExtraScreensTests : EngineReset, IDisposable
 {
 	readonly MenuFixture.Server server;
@@ -37,7 +37,7 @@ public class MenuExtraScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C13_OptionsSubPagesOpenTheirLinksAndHideTheOnesTheConstantsTurnOff()
+	public void OptionsSubPagesOpenTheirLinksAndHideTheOnesTheConstantsTurnOff()
 	{
 		MetaConsts consts = MetaConstsManager.metaConsts;
 		consts.faqPage_isVisible = true;
@@ -71,7 +71,7 @@ public class MenuExtraScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C10_CinemaPlaysNoAdAndGoesBackToTheScreenItCameFrom()
+	public void CinemaPlaysNoAdAndGoesBackToTheScreenItCameFrom()
 	{
 		Screens();
 		TransitionManager.Init();
@@ -89,7 +89,7 @@ public class MenuExtraScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C12_TheLoveItPromptOpensOnceAndGoesBackWithTheAnswer()
+	public void TheLoveItPromptOpensOnceAndGoesBackWithTheAnswer()
 	{
 		Screens();
 		MenuController.TransitionToMode(MenuModes.options);
@@ -104,7 +104,7 @@ public class MenuExtraScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void H5_DebugMenuSendsItsServerCheatsAndGoesBack()
+	public void DebugMenuSendsItsServerCheatsAndGoesBack()
 	{
 		Screens();
 		ProfileManager pm = ProfileManager.Instance;

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using MenuModes = MenuController.MenuModes;
 
-/// <summary>C22 options, C23 game settings, C24 language and B4 the ribbon tabs, with the game's data from the server stand-in.</summary>
+/// <summary>The options, game settings, language and the ribbon tabs, with the game's data from the server stand-in.</summary>
 public class MenuOptionsTests : EngineReset, IDisposable
 {
 	readonly MenuFixture.Server server;
@@ -42,7 +42,7 @@ public class MenuOptionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C22_OptionsOpenTheirScreensAndTheLinksAndBackReturns()
+	public void OptionsOpenTheirScreensAndTheLinksAndBackReturns()
 	{
 		GameObject options = Options();
 		Show(MenuModes.options);
@@ -59,7 +59,7 @@ public class MenuOptionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C23_GameSettingsToggleTheMusicAndTheLeftHandedLayout()
+	public void GameSettingsToggleTheMusicAndTheLeftHandedLayout()
 	{
 		GameObject settings = Options();
 		Show(MenuModes.optionsGameSettings);
@@ -79,7 +79,7 @@ public class MenuOptionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C24_AnotherLanguageIsAskedForThenStoredWithARestart()
+	public void AnotherLanguageIsAskedForThenStoredWithARestart()
 	{
 		GameObject options = Options("Common:MenuScene_Overlays");
 		ModalDialog dialog = null;
@@ -111,7 +111,7 @@ public class MenuOptionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C24_TheCurrentLanguageGoesBackWithoutAsking()
+	public void TheCurrentLanguageGoesBackWithoutAsking()
 	{
 		GameObject options = Options();
 		GameObject prefab = new GameObject("Button: Language", typeof(UIButton));
@@ -130,7 +130,7 @@ public class MenuOptionsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void B4_ARibbonTabClearsTheHistoryOpensItsScreenAndIsHighlighted()
+	public void ARibbonTabClearsTheHistoryOpensItsScreenAndIsHighlighted()
 	{
 		string[] tabs = { "Cartel", "Gacha", "Home", "Job List", "Options", "Profile", "Wardrobe", "Weapons", "Invite", "CardCollection", "VIP", "Leaderboards" };
 		GameObject ribbon = null;

@@ -18,7 +18,7 @@ public class MenuTests : EngineReset
 	}
 
 	[Fact]
-	public void B1_ModesSwitchAndTheHistoryLeadsBack()
+	public void ModesSwitchAndTheHistoryLeadsBack()
 	{
 		MenuController menu = MenuFixture.Start("Options:MenuScene_Legal");
 		Assert.Equal(MenuModes.boot, MenuController.GetMode());
@@ -45,7 +45,7 @@ public class MenuTests : EngineReset
 	}
 
 	[Fact]
-	public void B1_AScreenWithTransitionsLeavesThroughThemAndTheNextGroupLoadsFirst()
+	public void AScreenWithTransitionsLeavesThroughThemAndTheNextGroupLoadsFirst()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays", "Options:MenuScene_Legal", "Misc:MenuScene_Options_HelpAndSupport");
 		MenuFixture.Overlays();
@@ -76,7 +76,7 @@ public class MenuTests : EngineReset
 	}
 
 	[Fact]
-	public void B2_BackKeyRunsTheNewestDelegateOnly()
+	public void BackKeyRunsTheNewestDelegateOnly()
 	{
 		MenuController menu = MenuFixture.Start();
 		List<string> calls = new List<string>();
@@ -98,7 +98,7 @@ public class MenuTests : EngineReset
 	}
 
 	[Fact]
-	public void B5_SpinnerShowsTheWaitDialogOnlyAfterItsDelayAndTheFaderTakesItsZIndex()
+	public void SpinnerShowsTheWaitDialogOnlyAfterItsDelayAndTheFaderTakesItsZIndex()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
 		MenuFixture.Overlays();
@@ -128,7 +128,7 @@ public class MenuTests : EngineReset
 	}
 
 	[Fact]
-	public void B6_MenuMusicStartsOnceWithTheFrontendAmbience()
+	public void MenuMusicStartsOnceWithTheFrontendAmbience()
 	{
 		MenuFixture.Start();
 		Fabric.EventManager.Instance.postedEvents.Clear();
@@ -139,7 +139,7 @@ public class MenuTests : EngineReset
 	}
 
 	[Fact]
-	public void B7_AdMovieWithNoAdHidesAndRestoresTheRootsAndAnswersNotShown()
+	public void AdMovieWithNoAdHidesAndRestoresTheRootsAndAnswersNotShown()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
 		MenuFixture.Overlays();

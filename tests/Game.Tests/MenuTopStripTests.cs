@@ -5,7 +5,7 @@ using Xunit;
 using MenuModes = MenuController.MenuModes;
 
 /// <summary>
-/// B2/B3 the top strip over a screen, G17 its chat badge, D6/D7 its health and rank dialogs, C25 no mode: the player
+/// The top strip over a screen, its chat badge, its health and rank dialogs, and no mode: the player
 /// logged in to the game server stand-in.
 /// </summary>
 public class MenuTopStripTests : EngineReset, IDisposable
@@ -60,7 +60,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void B3_TopStripShowsTheCurrenciesRankAndHealthAndCountsUpToNewGold()
+	public void TopStripShowsTheCurrenciesRankAndHealthAndCountsUpToNewGold()
 	{
 		ProfileManager pm = ProfileManager.Instance;
 		ModalTopStripDialog strip = Strip();
@@ -82,7 +82,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G17_TheChatBadgeShowsWhenTheCartelChatHasChangedSinceTheLastPoll()
+	public void TheChatBadgeShowsWhenTheCartelChatHasChangedSinceTheLastPoll()
 	{
 		ModalTopStripDialog strip = Strip();
 		GameObject badge = MenuFixture.Find<UIGrid>(strip.gameObject, "Grid: Chat NIcon").gameObject;
@@ -109,7 +109,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void B2_WithNoDelegateTheBackKeyPressesTheTopStripsBack()
+	public void WithNoDelegateTheBackKeyPressesTheTopStripsBack()
 	{
 		Strip();
 		MenuController.TransitionToMode(MenuModes.legal);
@@ -122,7 +122,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C25_NoModeHidesTheStripAndItsBackDoesNothing()
+	public void NoModeHidesTheStripAndItsBackDoesNothing()
 	{
 		ModalTopStripDialog strip = Strip();
 		MenuController.TransitionToMode(MenuModes.legal);
@@ -135,7 +135,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D7_RankButtonOpensTheRankDialogAndTheStripsBackClosesIt()
+	public void RankButtonOpensTheRankDialogAndTheStripsBackClosesIt()
 	{
 		ModalLevelDialog level = null;
 		ModalTopStripDialog strip = Strip(overlays =>
@@ -161,7 +161,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D6_HealthDialogPricesTheRecoveryBuysNothingWithoutTheGoldAndWithItFillsTheHealthForThatPrice()
+	public void HealthDialogPricesTheRecoveryBuysNothingWithoutTheGoldAndWithItFillsTheHealthForThatPrice()
 	{
 		ProfileManager pm = ProfileManager.Instance;
 		// Back from a death with no health: the longest recovery a new player prices.
@@ -205,7 +205,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D3_VIPDialogTicksTheLevelsWithCartelAccessAndOpensOnce()
+	public void VIPDialogTicksTheLevelsWithCartelAccessAndOpensOnce()
 	{
 		ModalVIPDialog vip = null;
 		Strip(overlays =>
@@ -244,7 +244,7 @@ public class MenuTopStripTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D2_GoldShopShowsItsTiersAndABoughtTierEndsUnpaid()
+	public void GoldShopShowsItsTiersAndABoughtTierEndsUnpaid()
 	{
 		// The store agent that the first scene holds, with two gold tiers; the purchase manager reads it at its start.
 		UnityEngine.Object.DestroyImmediate(MonoSingletonAuto<PurchaseManager>.Instance.gameObject);

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using MenuModes = MenuController.MenuModes;
 
-/// <summary>G31 tutorial dialogs and G32 tutorial arrows and gating, for a new player on the server stand-in.</summary>
+/// <summary>The tutorial dialogs and the tutorial arrows and gating, for a new player on the server stand-in.</summary>
 public class MenuTutorialTests : EngineReset, IDisposable
 {
 	readonly MenuFixture.Server server;
@@ -29,7 +29,7 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G31_TutorialStepsOpenTheDialogAndTheTapLeadsToTheNextStep()
+	public void TutorialStepsOpenTheDialogAndTheTapLeadsToTheNextStep()
 	{
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
 		TutorialDialog dialog = Dialog();
@@ -54,7 +54,7 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G31_ASelectionDialogAnswersOnceYesOrNo()
+	public void ASelectionDialogAnswersOnceYesOrNo()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays");
 		TutorialDialog dialog = Dialog();
@@ -69,7 +69,7 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G31_TheNameStepSendsTheTypedName_ABlankOneIsRefused()
+	public void TheNameStepSendsTheTypedName_ABlankOneIsRefused()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays");
 		TutorialDialog dialog = Dialog();
@@ -93,7 +93,7 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G31_TheWardrobeTutorialTakesItsTurnAfterTheWeaponTutorialsJob_ItsDialogOpensInTheStartingClothes()
+	public void TheWardrobeTutorialTakesItsTurnAfterTheWeaponTutorialsJob_ItsDialogOpensInTheStartingClothes()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays");
 		Dialog();
@@ -118,7 +118,7 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G32_ArrowGoesWithTheScreenAndTheTutorialPointsAtTheJobs()
+	public void ArrowGoesWithTheScreenAndTheTutorialPointsAtTheJobs()
 	{
 		MenuController menu = MenuFixture.Start();
 		UIButton jobs = new GameObject("Button: Job List").AddComponent<UIButton>();
@@ -144,7 +144,7 @@ public class MenuTutorialTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G32_WhileTheTutorialLeadsIntoACartelTheCartelViewPointsTheArrowAtJoin()
+	public void WhileTheTutorialLeadsIntoACartelTheCartelViewPointsTheArrowAtJoin()
 	{
 		MenuFixture.Start("Common:MenuScene_Overlays", "Cartel:" + MenuMode_CartelView.modeScene);
 		MenuFixture.Overlays();

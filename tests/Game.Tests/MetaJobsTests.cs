@@ -75,7 +75,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G2_GoogleSignInNeverSucceedsSoTheProfileStaysUnlinked()
+	public void GoogleSignInNeverSucceedsSoTheProfileStaysUnlinked()
 	{
 		LogIn();
 		MetaID first = pm.GetUID();
@@ -94,7 +94,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G4_CardArtTakesASlotPerImageAndFreesItWhenTheLastCardLetsGo()
+	public void CardArtTakesASlotPerImageAndFreesItWhenTheLastCardLetsGo()
 	{
 		CardMaterialManager materials = MonoSingletonAuto<CardMaterialManager>.Instance;
 		List<string> loaded = new List<string>();
@@ -148,7 +148,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G6_ACraftPartIsFittedOnlyToAWeaponOfItsOwnType()
+	public void ACraftPartIsFittedOnlyToAWeaponOfItsOwnType()
 	{
 		LogIn();
 		Give("PistolBase");
@@ -178,7 +178,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G7_WardrobePartsStepRoundTheirSlotAndRefreshFromTheProfile()
+	public void WardrobePartsStepRoundTheirSlotAndRefreshFromTheProfile()
 	{
 		// the part prefabs ship beside the game's resources, blank; the second torso's art is missing
 		string data = Server.FindDataFolder();
@@ -224,7 +224,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G8_AbilityCardsAreEquippedOnceEachAndDeEquipped()
+	public void AbilityCardsAreEquippedOnceEachAndDeEquipped()
 	{
 		LogIn();
 		Give("abilityArmour_1");
@@ -255,7 +255,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G9_XPRaisesTheLevelAndTheRewardCheckCatchesTheTopStripUp()
+	public void XPRaisesTheLevelAndTheRewardCheckCatchesTheTopStripUp()
 	{
 		LogIn();
 		Assert.Equal(1, PlayerPromotionData.GetLevel());
@@ -285,7 +285,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G10_DailyLoginOpensAfterItsHoursShowsTheComingDaysAndPaysTheRain()
+	public void DailyLoginOpensAfterItsHoursShowsTheComingDaysAndPaysTheRain()
 	{
 		LogIn();
 		DailyLoginManager daily = MonoSingletonAuto<DailyLoginManager>.Instance;
@@ -317,7 +317,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G11_ConstantRewardIsClaimedOnceThenCountsDownToTheNext()
+	public void ConstantRewardIsClaimedOnceThenCountsDownToTheNext()
 	{
 		LogIn();
 		ConstantRewardManager rewards = MonoSingletonAuto<ConstantRewardManager>.Instance;
@@ -358,7 +358,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G12_AnOfferIsPickedAtItsTriggerPointWhenItsEventCameAndItsExpressionHolds()
+	public void AnOfferIsPickedAtItsTriggerPointWhenItsEventCameAndItsExpressionHolds()
 	{
 		LogIn();
 		StartStore("starterpack", "healthpack");
@@ -391,7 +391,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G13_StorePurchaseIsPreValidatedThenEndsUnpaid()
+	public void StorePurchaseIsPreValidatedThenEndsUnpaid()
 	{
 		LogIn();
 		// the menu, whose wait spinner shows while the server pre-validates
@@ -421,7 +421,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G14_SoftCurrencyPurchasesPayInCashGoldOrTokensAndRefuseWhatIsShort()
+	public void SoftCurrencyPurchasesPayInCashGoldOrTokensAndRefuseWhatIsShort()
 	{
 		LogIn();
 		MetaPurchaseManager shop = MonoSingletonAuto<MetaPurchaseManager>.Instance;
@@ -460,7 +460,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G16_TheMembersCartelIsFetchedAndItsEntryFollowsLevelOrTrophies()
+	public void TheMembersCartelIsFetchedAndItsEntryFollowsLevelOrTrophies()
 	{
 		LogIn();
 		// in no cartel: nothing is asked
@@ -494,7 +494,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G19_LiveEventPeriodsFollowTheServerClock()
+	public void LiveEventPeriodsFollowTheServerClock()
 	{
 		LogIn();
 		// the event's times are milliseconds of the server's clock
@@ -517,7 +517,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G20_TheServersExperimentAtLogInSetsTheStoreQuantitiesItNames()
+	public void TheServersExperimentAtLogInSetsTheStoreQuantitiesItNames()
 	{
 		LogIn();
 		Assert.Equal("7", MetaExperimentManager.GetExperimentValue("goldPurchase").Id);
@@ -534,7 +534,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G22_LocalNotificationsAreScheduledOnSuspendAndCancelledOnResume()
+	public void LocalNotificationsAreScheduledOnSuspendAndCancelledOnResume()
 	{
 		EtceteraAndroid.scheduledNotifications.Clear();
 		GameObject host = new GameObject("Notifications");
@@ -561,7 +561,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G25_AnalyticsCountsSessionsOnTheProfileAndWritesThemToTheServer()
+	public void AnalyticsCountsSessionsOnTheProfileAndWritesThemToTheServer()
 	{
 		LogIn();
 		AnalyticsDataManager analytics = MonoSingletonAuto<AnalyticsDataManager>.Instance;
@@ -585,7 +585,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G29_SaveYourProfileIsAskedInTheMainMenuAfterAChosenLevelUpOrAPurchase()
+	public void SaveYourProfileIsAskedInTheMainMenuAfterAChosenLevelUpOrAPurchase()
 	{
 		LogIn();
 		MenuController menu = MenuFixture.Start("Common:MenuScene_Overlays");
@@ -617,7 +617,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G30_TutorialStatusIsReadFromAndWrittenToTheServer()
+	public void TutorialStatusIsReadFromAndWrittenToTheServer()
 	{
 		LogIn();
 		TutorialEventManager tutorials = MonoSingletonAuto<TutorialEventManager>.Instance;

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Player control jobs (F2 aim and shoot, F3 frenzy and autoplay, F4 cover) and the enemy's fire and cover
-/// actions (F15), with the player rig loaded as PlayerTests loads it, in a level the test makes.</summary>
+/// <summary>Player control jobs (aim and shoot, frenzy and autoplay, cover) and the enemy's fire and cover
+/// actions, with the player rig loaded as PlayerTests loads it, in a level the test makes.</summary>
 public class PlayerControlTests : EngineReset, IDisposable
 {
 	MenuFixture.Server server;
@@ -155,7 +155,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F2_ATouchOnTheEnemyAimsAndFiresAtItAndTheEnemyOutOfLineIsMissed()
+	public void ATouchOnTheEnemyAimsAndFiresAtItAndTheEnemyOutOfLineIsMissed()
 	{
 		Player player = Level(1);
 		EnemyBaseController inLine = Enemy("Grunt", new Vector3(0f, 0f, 10f));
@@ -178,7 +178,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F3_ATouchOnTheFrenzyButtonLetsThePlayerFireOnItsOwnAtTheEnemyAndATouchElsewhereTakesControlBack()
+	public void ATouchOnTheFrenzyButtonLetsThePlayerFireOnItsOwnAtTheEnemyAndATouchElsewhereTakesControlBack()
 	{
 		Player player = Level(1);
 		EnemyBaseController enemy = Enemy("Grunt", new Vector3(3f, 0f, 10f));
@@ -214,7 +214,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F4_ThePlayerStandsOutOfCoverOnATouchDucksBackOnReleaseAndMovesToTheNextCoverWhenTheSceneCompletes()
+	public void ThePlayerStandsOutOfCoverOnATouchDucksBackOnReleaseAndMovesToTheNextCoverWhenTheSceneCompletes()
 	{
 		Player player = Level(2);
 		StartInCover(player);
@@ -248,7 +248,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F15_AnEnemyAlertedByThePlayersShotsFiresAtThePlayerStandingOutOfCover()
+	public void AnEnemyAlertedByThePlayersShotsFiresAtThePlayerStandingOutOfCover()
 	{
 		Player player = Level(1);
 		StartInCover(player);
@@ -266,7 +266,7 @@ public class PlayerControlTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F15_AnEnemyHoldsItsFireUntilItReachesItsCoverPointThenFiresCrouchedFromIt()
+	public void AnEnemyHoldsItsFireUntilItReachesItsCoverPointThenFiresCrouchedFromIt()
 	{
 		Player player = Level(1);
 		StartInCover(player);

@@ -4,8 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Player jobs F5, F6, F8, F9 through the player of a mission entered on the in-process server and
-/// played in a level the test makes, and F27 the profile screen's 3D character.
+/// Player jobs (health and death, reload, the sniper scope, ability card weapons) through the player of a
+/// mission entered on the in-process server and played in a level the test makes, and the profile screen's
+/// 3D character.
 /// </summary>
 public class PlayerStateTests : EngineReset, IDisposable
 {
@@ -175,7 +176,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F9_ShotsOutOfCoverBringTheHealthDownAndAtZeroThePlayerDiesAndTheLevelIsLost()
+	public void ShotsOutOfCoverBringTheHealthDownAndAtZeroThePlayerDiesAndTheLevelIsLost()
 	{
 		ProfileManager pm = LogIn();
 		Player player = Play();
@@ -200,7 +201,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F5_HeldFireEmptiesThePlayersClipAndTheReloadRefillsItOverTheWeaponsReloadTime()
+	public void HeldFireEmptiesThePlayersClipAndTheReloadRefillsItOverTheWeaponsReloadTime()
 	{
 		LogIn();
 		Player player = Play();
@@ -223,7 +224,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F6_ASniperZoomsItsScopeFiresFromItAndLeavesItByItselfOnceUntouchedForItsAutoExitTime()
+	public void ASniperZoomsItsScopeFiresFromItAndLeavesItByItselfOnceUntouchedForItsAutoExitTime()
 	{
 		LogIn();
 		Player player = Play(true);
@@ -251,7 +252,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F8_AnAbilityCardsWeaponIsTakenByATapOnItsSkillCardFiresWithItsOwnDamageUntilUsedUpAndTheProfilesWeaponComesBack()
+	public void AnAbilityCardsWeaponIsTakenByATapOnItsSkillCardFiresWithItsOwnDamageUntilUsedUpAndTheProfilesWeaponComesBack()
 	{
 		ProfileManager pm = LogIn();
 		Send(d => pm.DebugRequestAddReward("abilityShotgun_1", d));
@@ -316,7 +317,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F27_TheProfileScreenShowsTheProfilesBodyOnItsRigWearingItsWardrobeParts()
+	public void TheProfileScreenShowsTheProfilesBodyOnItsRigWearingItsWardrobeParts()
 	{
 		server = new MenuFixture.Server();
 		Assets();

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using ZALVATIA;
 
-/// <summary>Player jobs (F1, F9 in part) in a level the test makes, for a profile logged in to the in-process server.</summary>
+/// <summary>Player jobs in a level the test makes, for a profile logged in to the in-process server.</summary>
 public class PlayerTests : EngineReset, IDisposable
 {
 	Server server;
@@ -113,7 +113,7 @@ public class PlayerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F1_ThePlayerSpawnsWithItsBodyAndWeaponWaitsInTheIntroAndStartsWithTheProfilesHealthAndAFullClip()
+	public void ThePlayerSpawnsWithItsBodyAndWeaponWaitsInTheIntroAndStartsWithTheProfilesHealthAndAFullClip()
 	{
 		LogIn();
 		Player player = MakePlayer();
@@ -146,7 +146,7 @@ public class PlayerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void F9_InCoverAShotMissesAndAMeleeBlowHurtsThroughTheArmour()
+	public void InCoverAShotMissesAndAMeleeBlowHurtsThroughTheArmour()
 	{
 		LogIn();
 		Player player = MakePlayer();

@@ -5,8 +5,8 @@ using Xunit;
 using MenuModes = MenuController.MenuModes;
 
 /// <summary>
-/// C16/C17 attributes, C19/C20 own and another player's profile, C21 leaderboards, D4 beat the bank
-/// and D5 the offer dialog: each reached from the menu as the program reaches it, the player logged
+/// The attributes, the player's own and another player's profile, the leaderboards, beat the bank
+/// and the offer dialog: each reached from the menu as the program reaches it, the player logged
 /// in to the game server stand-in.
 /// </summary>
 public class ProfileScreensTests : EngineReset, IDisposable
@@ -143,7 +143,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C16_AttributesTakeNoMorePointsThanAreFreeAndTheBackSendsEachDelta()
+	public void AttributesTakeNoMorePointsThanAreFreeAndTheBackSendsEachDelta()
 	{
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward(GameServer.Server.AttributeAny + ":2", d)));
 		GameObject scene = AttributesScene();
@@ -171,7 +171,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C19_ProfileTabShowsThePlayerAndCartelAndItsLinksOpenAttributesOrSayTheSocialServiceIsOut()
+	public void ProfileTabShowsThePlayerAndCartelAndItsLinksOpenAttributesOrSayTheSocialServiceIsOut()
 	{
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward(GameServer.Server.AttributeAny + ":1", d)));
 		Assets();
@@ -252,7 +252,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C20_AnotherPlayersProfileIsPeekedAndInvitedToTheCartel_WithoutOneTheInviteIsNotSent()
+	public void AnotherPlayersProfileIsPeekedAndInvitedToTheCartel_WithoutOneTheInviteIsNotSent()
 	{
 		GameObject scene, attributes;
 		GameServer.Player other = Rival(out scene, out attributes);
@@ -281,7 +281,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C17_AnotherPlayersAttributesShowTheBaseValuesRaisedByTheirPoints()
+	public void AnotherPlayersAttributesShowTheBaseValuesRaisedByTheirPoints()
 	{
 		GameObject scene, attributes;
 		GameServer.Player other = Rival(out scene, out attributes);
@@ -336,7 +336,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C21_LeaderboardTabsRequestTheirListsAndARowOpensThePlayersProfile()
+	public void LeaderboardTabsRequestTheirListsAndARowOpensThePlayersProfile()
 	{
 		GameObject profile, attributes;
 		GameObject scene = LeaderboardsScene();
@@ -400,7 +400,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D5_OfferAtItsTriggerPointShowsItsCardsItsPurchaseEndsUnpaidAndTheConfirmationOnlyCloses()
+	public void OfferAtItsTriggerPointShowsItsCardsItsPurchaseEndsUnpaidAndTheConfirmationOnlyCloses()
 	{
 		Store("starterpack");
 		Assets();
@@ -449,7 +449,7 @@ public class ProfileScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void D4_ShopOpensBeatTheBankFirstAndShowMeOpensTheShopWithTheOfferedGold()
+	public void ShopOpensBeatTheBankFirstAndShowMeOpensTheShopWithTheOfferedGold()
 	{
 		Store("gold_small");
 		ModalShopDialog shop = null;

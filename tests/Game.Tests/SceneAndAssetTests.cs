@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>I8 scene utilities, I12 asset lists with AssetManager, object pools, camera shake.</summary>
+/// <summary>Scene utilities, asset lists with AssetManager, object pools, camera shake.</summary>
 public class SceneAndAssetTests : EngineReset
 {
 	const float Frame = 1.0f / 30.0f;

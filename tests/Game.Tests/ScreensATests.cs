@@ -8,7 +8,7 @@ using Xunit;
 using Account = GameServer.Player;
 
 /// <summary>
-/// C′1, C′2, C′5, C′9, C′11, C′14: the screens opened where the menu reaches them, against the game
+/// The jobs, wardrobe, gacha, rewards, daily login and weapon screens opened where the menu reaches them, against the game
 /// server stand-in (in-process, the repository's data/). The scene roots hold only the elements that
 /// each screen binds.
 /// </summary>
@@ -219,7 +219,7 @@ public class ScreensATests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C1_JobsTab_ListsTheRunningMissionsCollectsResultsAndPlayStartsTheChosenStage()
+	public void JobsTab_ListsTheRunningMissionsCollectsResultsAndPlayStartsTheChosenStage()
 	{
 		// The shipped missions table and one that starts tomorrow.
 		string data = Copy(Server.FindDataFolder());
@@ -265,7 +265,7 @@ public class ScreensATests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C2_WardrobeTab_StepsThroughTheSlotsPartsAndPutsOnlyOwnedOnesOn_AndSelectsACharacter()
+	public void WardrobeTab_StepsThroughTheSlotsPartsAndPutsOnlyOwnedOnesOn_AndSelectsACharacter()
 	{
 		// The character part prefabs ship beside the game's resources.
 		copies.Add(MenuFixture.ResourcesWithPrefabs("CharacterPartCards.JSON"));
@@ -322,7 +322,7 @@ public class ScreensATests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C5_GachaTab_OffersTheGachasThatAShopItemGivesAndAPaidPullShowsItsCards()
+	public void GachaTab_OffersTheGachasThatAShopItemGivesAndAPaidPullShowsItsCards()
 	{
 		LogIn();
 		GameObject gacha = Scene(MenuMode_Gacha.modeScene, "Button: gachaBronze/TextBlock", "Button: gachaGold/TextBlock", "Button: gachaMystery");
@@ -346,7 +346,7 @@ public class ScreensATests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C9_RewardsShowTheMissionsCardsPlayTheWeaponUpAndTheLevelUpShowsItsOwn()
+	public void RewardsShowTheMissionsCardsPlayTheWeaponUpAndTheLevelUpShowsItsOwn()
 	{
 		LogIn();
 		GameObject rewards = Scene(MenuMode_Rewards.modeScene, "StackPanel: Cards", "Button: Continue");
@@ -382,7 +382,7 @@ public class ScreensATests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C11_DailyLogin_OpensOnlyOnTheNextDayThenTheSwipesPayAndTheDaysMoveOn()
+	public void DailyLogin_OpensOnlyOnTheNextDayThenTheSwipesPayAndTheDaysMoveOn()
 	{
 		LogIn();
 		List<string> elements = new List<string> { "TextBlock: Last", "TextBlock: Time", "TextBlock: RainCash", "Button: Start" };
@@ -437,7 +437,7 @@ public class ScreensATests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C14_AnotherPlayersWeaponShowsItsNameAndRarity()
+	public void AnotherPlayersWeaponShowsItsNameAndRarity()
 	{
 		LogIn();
 		GameObject weapon = Scene(MenuMode_WeaponExternal.modeScene, "TextBlock: Title", "TextBlock: Description", "Image: Rarity");

@@ -58,7 +58,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C3_CartelList_ViewRefusesAJoinBelowTheEntryLevel_JoinShowsTheCartelWithItsMembers()
+	public void CartelList_ViewRefusesAJoinBelowTheEntryLevel_JoinShowsTheCartelWithItsMembers()
 	{
 		Account other = new Account();
 		other.ID = "P-other";
@@ -105,7 +105,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C4_Chat_SendsTypedMessagesToTheGlobalRoomAndListsThem_ABlankOneIsNotSent()
+	public void Chat_SendsTypedMessagesToTheGlobalRoomAndListsThem_ABlankOneIsNotSent()
 	{
 		UIPrefabContainer prefabs = new UIPrefabContainer();
 		prefabs.prefabChatMessageItem = Prefab("SystemText: Name", "SystemText: Text");
@@ -130,7 +130,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C6_Invite_ShowsTheOwnCode_RedeemsAFriendsCodeOnce()
+	public void Invite_ShowsTheOwnCode_RedeemsAFriendsCodeOnce()
 	{
 		Account friend = new Account();
 		friend.ID = "P-friend";
@@ -153,7 +153,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G28_Invite_SendsTheCodeByEmail_AndBySMSOnlyWhereTheComposerIsAvailable()
+	public void Invite_SendsTheCodeByEmail_AndBySMSOnlyWhereTheComposerIsAvailable()
 	{
 		Menu(new UIPrefabContainer(), new[] { MenuController.MenuModes.invite }, Scene(MenuMode_Invite.modeScene, "TextBlock: Code", "Button: Twitter", "Button: Email", "Button: SMS", "Button: RedeemCode", "Button: Redeem"));
 		GameObject sms = GameObject.Find("Button: SMS");
@@ -183,7 +183,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C7_PropertyList_ListsTheHeldBlueprintsBuildings_RefusesOneAboveTheMansionLevel_BuildsAnother_DetailsUpgradeTheMansion()
+	public void PropertyList_ListsTheHeldBlueprintsBuildings_RefusesOneAboveTheMansionLevel_BuildsAnother_DetailsUpgradeTheMansion()
 	{
 		ServerTime past = new ServerTime(DateTime.UtcNow.AddHours(-1));
 		Me().Plots.Add(new MetaPlot { ID = 1, ExternalID = 30001, TimeStartedUpgrade = past, TimeTillUpgrade = past, RewardTaken = true });
@@ -223,7 +223,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C8_AssignDefenders_RefusesNone_PlacesTheChosenOnTheStage_AFreeSlotWhileOneIsLeft_BattleLogShowsTheAttacksSinceViewed()
+	public void AssignDefenders_RefusesNone_PlacesTheChosenOnTheStage_AFreeSlotWhileOneIsLeft_BattleLogShowsTheAttacksSinceViewed()
 	{
 		DateTime viewed = DateTime.UtcNow.AddHours(-1);
 		foreach (int hoursAgo in new[] { 3, 0, 0 })
@@ -270,7 +270,7 @@ public class ScreensBTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C8_UpgradeDefences_ListsTheStages_UpgradesOneToItsNextLevel_NoneBeyondTheLast()
+	public void UpgradeDefences_ListsTheStages_UpgradesOneToItsNextLevel_NoneBeyondTheLast()
 	{
 		Assert.False(Send(pm.RequestPvPHeartBeat));
 		UIPrefabContainer prefabs = new UIPrefabContainer();

@@ -36,7 +36,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A5_LogIn_CreatesAProfileThenLogsTheStoredOneIn()
+	public void LogIn_CreatesAProfileThenLogsTheStoredOneIn()
 	{
 		LogIn();
 		MetaID first = pm.GetUID();
@@ -51,7 +51,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A6_ServerDown_EndsInNetworkErrorThatTheErrorDialogAnswers()
+	public void ServerDown_EndsInNetworkErrorThatTheErrorDialogAnswers()
 	{
 		server.Stop();
 		pm = ProfileManager.Instance;
@@ -72,7 +72,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A6_ForgottenSession_AnswersProfileError4ThatTheErrorDialogAnswers()
+	public void ForgottenSession_AnswersProfileError4ThatTheErrorDialogAnswers()
 	{
 		LogIn();
 		server.Players.Clear();
@@ -83,7 +83,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A6_Maintenance_ConnectReportsTheWindowAndARequestInsideItGetsTheMaintenanceError()
+	public void Maintenance_ConnectReportsTheWindowAndARequestInsideItGetsTheMaintenanceError()
 	{
 		server.MaintenanceDown = DateTime.UtcNow.AddMinutes(10);
 		server.MaintenanceUp = DateTime.UtcNow.AddMinutes(70.5);
@@ -101,7 +101,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void A14_E4_LostConnection_PausesTheLevelAndRetriesUntilTheServerIsBack()
+	public void LostConnection_PausesTheLevelAndRetriesUntilTheServerIsBack()
 	{
 		LogIn();
 		// A level as LevelFlowTests makes it, brought to playing.
@@ -124,7 +124,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_Plots_UnlockFirstFreeThenNextForItsCash()
+	public void Plots_UnlockFirstFreeThenNextForItsCash()
 	{
 		LogIn();
 		Assert.False(MenuFixture.Server.Send(d => pm.RequestPlotUnlockFirst(1, d)));
@@ -142,7 +142,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_CardsAndAbilities_SpendAttributePointsAndUseAWeapon()
+	public void CardsAndAbilities_SpendAttributePointsAndUseAWeapon()
 	{
 		LogIn();
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18003:3", d)));
@@ -157,7 +157,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_ChestsAndPost_CollectAChestAndReadThenDismissAPost()
+	public void ChestsAndPost_CollectAChestAndReadThenDismissAPost()
 	{
 		LogIn();
 		MetaChest chest = new MetaChest();
@@ -183,7 +183,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_StagePlayAndResults_EndStagePaysAndLeavesResultsToClose()
+	public void StagePlayAndResults_EndStagePaysAndLeavesResultsToClose()
 	{
 		LogIn();
 		Assert.True(MenuFixture.Server.Send(d => pm.RequestEndStage(true, 10, 30, 0, 0, new string[0], d)));
@@ -201,7 +201,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_Purchases_CashForGoldByTheTableAndNoStoreReceiptIsValid()
+	public void Purchases_CashForGoldByTheTableAndNoStoreReceiptIsValid()
 	{
 		LogIn();
 		Assert.True(MenuFixture.Server.Send(d => pm.RequestPurchaseValidateGoogle("sig", "msg", "offer", d)));
@@ -216,7 +216,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_Cartel_CreateAsLeaderThenLeave()
+	public void Cartel_CreateAsLeaderThenLeave()
 	{
 		LogIn();
 		Assert.False(MenuFixture.Server.Send(d => pm.DebugRequestAddReward("18001:" + MetaConstsManager.metaConsts.cartelCostToCreate, d)));
@@ -234,7 +234,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_Chat_PutInTheGlobalRoomAndGetItBack()
+	public void Chat_PutInTheGlobalRoomAndGetItBack()
 	{
 		LogIn();
 		Assert.False(MenuFixture.Server.Send(pm.RequestFindChatRoom));
@@ -250,7 +250,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_PvP_AttackAnotherPlayersBaseAndBuyAShield()
+	public void PvP_AttackAnotherPlayersBaseAndBuyAShield()
 	{
 		LogIn();
 		Account other = new Account();
@@ -282,7 +282,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_LeaderboardsAndLeagues_RankThePlayersByXP()
+	public void LeaderboardsAndLeagues_RankThePlayersByXP()
 	{
 		LogIn();
 		Account other = new Account();
@@ -300,7 +300,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G1_Profile_RenameAndPeekAnother()
+	public void Profile_RenameAndPeekAnother()
 	{
 		LogIn();
 		Assert.False(MenuFixture.Server.Send(d => pm.RequestProfileRename("Big Boss", d)));
@@ -316,7 +316,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C4_AProfileReplyLeavesTheServerClockThatConnectSet()
+	public void AProfileReplyLeavesTheServerClockThatConnectSet()
 	{
 		LogIn();
 		System.Threading.Thread.Sleep(2000);
@@ -325,7 +325,7 @@ public class ServerTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void G10_EachRainSpecialIsACardOfTheRainDaysSpecialGacha()
+	public void EachRainSpecialIsACardOfTheRainDaysSpecialGacha()
 	{
 		LogIn();
 		Me().Profile.RainDay = 1;

@@ -5,7 +5,7 @@ using Xunit;
 using MenuModes = MenuController.MenuModes;
 
 /// <summary>
-/// C′3 a cartel created and its details edited, and C′6 a friend's code refused: the screens
+/// A cartel created and its details edited, and a friend's code refused: the screens
 /// reached as the player reaches them, their fields typed on the device's keyboard, the player
 /// logged in to the game server stand-in.
 /// </summary>
@@ -45,7 +45,7 @@ public class SocialScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C3_ACartelIsCreatedUnderTheTypedNameAndMottoForItsCash_WithoutTheCashNothingIsSent()
+	public void ACartelIsCreatedUnderTheTypedNameAndMottoForItsCash_WithoutTheCashNothingIsSent()
 	{
 		Assert.False(MenuFixture.Server.Send(pm.RequestLeaveCartel));
 		GameObject config = MenuFixture.Root(MenuMode_CartelConfig.modeScene);
@@ -80,7 +80,7 @@ public class SocialScreensTests : EngineReset, IDisposable
 	}
 
 	[Fact]
-	public void C6_AnUnknownCodeShowsTheScreensInvalidDialog()
+	public void AnUnknownCodeShowsTheScreensInvalidDialog()
 	{
 		GameObject invite = MenuFixture.Root(MenuMode_Invite.modeScene);
 		MenuFixture.Build(invite, "TextBlock: Code", "Button: Twitter", "Button: Email", "Button: SMS", "Button: RedeemCode/SystemText", "Button: Redeem");

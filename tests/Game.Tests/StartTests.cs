@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A1/A2 the start object, the inactivity time-out of A14, A4 the global scenes.</summary>
+/// <summary>The start object, the inactivity time-out, the global scenes.</summary>
 public class StartTests : EngineReset
 {
 	const float Frame = 1.0f / 30.0f;

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>H4 debug flags, H8 dumps, and the utilities whose code is all in the first commit: I5, I9, I13, I14, I16, I17.</summary>
+/// <summary>Debug flags, dumps, and the utilities whose code is all in the first commit.</summary>
 public class StartUtilityTests : EngineReset
 {
 	const float Frame = 1.0f / 30.0f;
@@ -182,7 +182,7 @@ public class StartUtilityTests : EngineReset
 	}
 
 	[Fact]
-	public void I14_CompositerBlendsEachLayerAtItsOffsetWithItsHueShift()
+	public void CompositerBlendsEachLayerAtItsOffsetWithItsHueShift()
 	{
 		Texture2D grey = new Texture2D(2, 1);
 		grey.SetPixels(new[] { new Color(0.5f, 0.5f, 0.5f, 1f), new Color(0.5f, 0.5f, 0.5f, 1f) });
