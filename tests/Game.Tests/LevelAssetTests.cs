@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class LevelAssetTests : EngineReset
 {
-	// LevelFlowTests2.EnterAndPlay, minimal: the mission entered and proceeded through the server, what the
+	// MissionLevelFlowTests.EnterAndPlay, minimal: the mission entered and proceeded through the server, what the
 	// game's scenes hold around a level, GameFlow.RunLevel run until the level plays; fill adds what the level
 	// scene's root holds besides its controllers.
 	static void EnterAndPlay(string missionUID, Action levelDone, Action<GameObject> fill = null)

@@ -72,7 +72,7 @@ public class NewPlayerTests : EngineReset, IDisposable
 		}
 		if (Application.loadedLevelName == "Level_Bank" && GameObject.Find("Level_Bank") == null)
 		{
-			cover = LevelFlowTests2.MakeLevelScene("Level_Bank");
+			cover = MissionLevelFlowTests.MakeLevelScene("Level_Bank");
 		}
 		if (!levelReady && MonoSingleton<LevelData>.ValidInstance(true) && LevelData.Instance.GetSceneGroup("BankJob").Loaded)
 		{
@@ -168,7 +168,7 @@ public class NewPlayerTests : EngineReset, IDisposable
 		new GameObject("SocialHelper").AddComponent<ZALVATIAUnitySocialHelper>();
 		new GameObject("Global Scenes", typeof(SceneGroup)).GetComponent<SceneGroup>().CreateSceneList(new[] { "GlobalUI" });
 		new GameObject("LevelData").AddComponent<LevelData>();
-		LevelFlowTests2.MakeHUD();
+		MissionLevelFlowTests.MakeHUD();
 		flow.StartCoroutine(GameFlow.GameShell());
 
 		// The firstPlay level, won; the frontend's start shows its reward cards.

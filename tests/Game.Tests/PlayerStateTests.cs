@@ -93,7 +93,7 @@ public class PlayerStateTests : EngineReset, IDisposable
 		RunUntil(() => error.HasValue);
 		Assert.False(error.Value);
 
-		LevelFlowTests2.MakeGameScenes();
+		MissionLevelFlowTests.MakeGameScenes();
 		new GameObject("HUD_DebugOptions").AddComponent<HUD_DebugOptions>();
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";

@@ -7,12 +7,12 @@ using Xunit;
 using ZALVATIA;
 
 /// <summary>
-/// Level flow, second part: a mission chosen from MissionManager's list, entered through the game
+/// Level flow of a mission: a mission chosen from MissionManager's list, entered through the game
 /// server stand-in (started in-process with the data/ folder), loaded by GameFlow.RunLevel and
 /// played to its results; lost and quit; the first-play tutorial; the level timer; the gun-free
 /// cheat; HUD timeline ranges.
 /// </summary>
-public class LevelFlowTests2 : EngineReset, IDisposable
+public class MissionLevelFlowTests : EngineReset, IDisposable
 {
 	Server server;
 	MissionData mission;
