@@ -5,7 +5,7 @@ public class AIAction_WeaponSwitchOnReload : AIAction
     int[] weaponAmmo = new int[2];
     int activeWeaponIndex = 0;
     bool bHideSecondaryWeapon = false;
-    int hdeSecondaryCounter = 5;
+    int hideSecondaryCounter = 5;
 
     public override void InitialiseAction()
     {
@@ -14,11 +14,11 @@ public class AIAction_WeaponSwitchOnReload : AIAction
 
     protected override int EvaluateWeight()
     {
-        if (hdeSecondaryCounter == 0)
+        if (hideSecondaryCounter == 0)
         {
             HideSecondaryWeapon();
         }
-        hdeSecondaryCounter--;
+        hideSecondaryCounter--;
         return 999;
     }
 

@@ -426,8 +426,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
     /// </summary>
     public void SetTimedOfferKeyID(int id)
     {
-        string edi = timedOfferKeyId;
-        SetDicVal(edi, id);
+        SetDicVal(timedOfferKeyId, id);
     }
 
     public void ClearTimedOfferKeyID()
@@ -1592,7 +1591,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
                 bool firstSessionInd = ((sessionSequenceLifetime==1) ? true : false);
 
                 int tributesOutstanding = 0;
-                bool tvipEnabled = false;
+                bool pvpEnabled = false;
                 bool cartelEnabled = false;
 
                 // Percentage of this session's attempts that were played in frenzy mode, or 0 when
@@ -1622,7 +1621,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
                         }
                     }
 
-                    tvipEnabled = MonoSingletonAuto<PVPManager>.Instance.PVPIsPlayable();
+                    pvpEnabled = MonoSingletonAuto<PVPManager>.Instance.PVPIsPlayable();
                     // Cartel counts as enabled once the player owns at least one
                     // "blueprintCartelMansion".
                     cartelEnabled = (PlayerMapManager.GetNumberOwned("blueprintCartelMansion") != 0);
@@ -1714,7 +1713,7 @@ public sealed class AnalyticsDataManager : MonoSingletonAuto<AnalyticsDataManage
                         { "cartel_missions_completed",         cartelMissionsCompleted },
                         { "inbox_messages_read",               sessionInboxMsgsRead },
                         { "inbox_messages_left_unread",        ChatInboxManager.UnreadMessageCount },
-                        { "pvp_enabled",                       tvipEnabled },
+                        { "pvp_enabled",                       pvpEnabled },
                         { "cartel_enabled",                    cartelEnabled },
 					};
 

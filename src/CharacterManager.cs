@@ -342,11 +342,11 @@ public sealed class CharacterManager : MonoSingletonAuto<CharacterManager>
 					// Nothing is requested when the player owns none of the defaults. The loop
 					// ends on any callback, whatever status it reports.
 					if (characterDataEquip.Count > 0) {
-						bool error = false;
+						bool finished = false;
 						ProfileManager.Instance.RequestUseBodyPart(card.internalID, characterDataEquip.ToArray(), delegate(bool status) {
-							error = true;
+							finished = true;
 						});
-						while (error == false) {
+						while (finished == false) {
 							yield return null;
 						}
 					}
@@ -379,10 +379,10 @@ public sealed class CharacterManager : MonoSingletonAuto<CharacterManager>
 				Debug.Break ();
 			} else {
 				bool finished = false;
-				bool errROr = false;
+				bool error = false;
 				ProfileManager.Instance.RequestUseBody (card.internalID, delegate(bool status) {
 					finished = true;
-					errROr = status;
+					error = status;
 				});
 				// Waits for the callback whatever status it reports.
 				while (!finished) {

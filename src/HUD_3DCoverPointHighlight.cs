@@ -44,12 +44,12 @@ public sealed class HUD_3DCoverPointHighlight : HUD_3DTextBase, IPauseable
 		{
 			if (uprightList.Count > 0)
 			{
-				Quaternion invWorldRot = uprightList[0].transform.parent.rotation;
+				Quaternion parentWorldRot = uprightList[0].transform.parent.rotation;
 	
 				foreach( Transform up in uprightList )
 				{
-					Quaternion aixedRotation = Quaternion.Inverse( invWorldRot );
-					up.transform.localRotation = aixedRotation;
+					Quaternion uprightRotation = Quaternion.Inverse( parentWorldRot );
+					up.transform.localRotation = uprightRotation;
 				}
 			}
 		}

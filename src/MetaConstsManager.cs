@@ -117,9 +117,9 @@ public static class MetaConstsManager
 
 	public static int BusinessRemap(int bus)
 		{
-			float busb = PieceWiseLinear(bus, metaConsts.playerBusinessRemap);
-			int resultb = Mathf.CeilToInt(busb);
-			return resultb;
+			float remap = PieceWiseLinear(bus, metaConsts.playerBusinessRemap);
+			int result = Mathf.CeilToInt(remap);
+			return result;
 		}
 
 	public static int RecoveryRemap(int rec)

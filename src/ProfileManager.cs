@@ -1885,13 +1885,13 @@ public partial class ProfileManager : MonoSingletonAuto<ProfileManager>
 	}
 	public float Health()
 	{
-		float tempvar = AttributeHealthRemapValue();
+		float maxHealth = AttributeHealthRemapValue();
 		
 		TimeSpan disTime = profile.LastHealthUpdate.SpanFromServer();
 		float recovery = (float)disTime.TotalHours * HealthPerHour();
 		float healthCount = (profile.Health + recovery);
 		
-		return Math.Min(healthCount, tempvar);
+		return Math.Min(healthCount, maxHealth);
 	}
 
 	

@@ -58,8 +58,8 @@ public sealed class TextureCompositer : MonoBehaviour
 
 	public void CombineTextureLayers(TextureLayer textureLayer, Texture2D sourceTexture, Texture2D targetTexture)
 	{
-		int destinationOffsetX = 0;
-		int destinationOffsetY = 0;
+		int layerOffsetX = 0;
+		int layerOffsetY = 0;
 
 		int virtualWidth = textureLayer.texture.width;
 		int virtualHeight = textureLayer.texture.height;
@@ -67,7 +67,7 @@ public sealed class TextureCompositer : MonoBehaviour
 		// Crop X to visible area before copying pixels
 		if((int)textureLayer.offset.x < 0)
 		{
-			destinationOffsetX = -(int)textureLayer.offset.x;
+			layerOffsetX = -(int)textureLayer.offset.x;
 			virtualWidth += (int)textureLayer.offset.x;
 		}
 		else if((int)textureLayer.offset.x + virtualWidth > sourceTexture.width)
@@ -78,7 +78,7 @@ public sealed class TextureCompositer : MonoBehaviour
 		// Crop Y to visible area before copying pixels
 		if((int)textureLayer.offset.y < 0)
 		{
-			destinationOffsetY = -(int)textureLayer.offset.y;
+			layerOffsetY = -(int)textureLayer.offset.y;
 			virtualHeight += (int)textureLayer.offset.y;
 		}
 		else if((int)textureLayer.offset.y + virtualHeight > sourceTexture.height)
@@ -108,7 +108,7 @@ public sealed class TextureCompositer : MonoBehaviour
 
 				try
 				{
-					Color[] srcColours = textureLayer.texture.GetPixels(destinationOffsetX, destinationOffsetY + y, virtualWidth, 1);
+					Color[] srcColours = textureLayer.texture.GetPixels(layerOffsetX, layerOffsetY + y, virtualWidth, 1);
 
 					for(int x = 0; x < virtualWidth; x++)
 					{

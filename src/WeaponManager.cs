@@ -1362,11 +1362,11 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
     #region Static API
     public static bool GetAffordablePart()
     {
-        string dummy;
-        WeaponManager.Instance.bestPartExternalID = WeaponManager.GetCraftingEditor().FindAffordablePart(out dummy);
+        string weaponType;
+        WeaponManager.Instance.bestPartExternalID = WeaponManager.GetCraftingEditor().FindAffordablePart(out weaponType);
         if (WeaponManager.Instance.bestPartExternalID >= 0)
         {
-            WeaponManager.Instance.bestPartWeaponType = dummy;
+            WeaponManager.Instance.bestPartWeaponType = weaponType;
             return true;
         }
         return false;

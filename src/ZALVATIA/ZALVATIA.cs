@@ -171,7 +171,7 @@ namespace ZALVATIA
 		}
 		
 		/// <summary>
-		/// Returns a value in [Min, Max), adding Wrapee when Mod gives a negative remainder:
+		/// Returns a value in [Min, Max), adding the range when Mod gives a negative remainder:
 		/// Wrap(-1, 0, 4) turns -1 into 3.
 		/// </summary>
 		public static int Wrap(int x, int Min, int Max)
@@ -181,10 +181,10 @@ namespace ZALVATIA
 				return (Min);
 			}
 
-			int Wrapee = Max - Min;
-			int Remnant = Mod(x - Min, Wrapee);
+			int range = Max - Min;
+			int Remnant = Mod(x - Min, range);
 			if (Remnant < 0)
-				Remnant = Remnant + Wrapee;
+				Remnant = Remnant + range;
 			return (Remnant + Min);
 		}
 		
