@@ -29,7 +29,7 @@ public class AIAction_BossHealthBar : AIAction {
 			hasSetupHealthBar = true;
 			
 			// move the enemy health bar far off screen
-			HUD_3DHUDWorldPositioner[] positioners = (HUD_3DHUDWorldPositioner[])ownerBrain.ownerChar.healthComponent.EnemyHealthBar.GetComponentsInChildren< HUD_3DHUDWorldPositioner>( true );
+			HUD_3DHUDWorldPositioner[] positioners = ownerBrain.ownerChar.healthComponent.EnemyHealthBar.GetComponentsInChildren< HUD_3DHUDWorldPositioner>( true );
 			if( positioners != null && positioners.Length > 0 && positioners[0] != null )
 			{
 				positioners[0].screenPosAdjust = new Vector3( 0.0f, -10000.0f, 0.0f );

@@ -80,7 +80,7 @@ public class AIAction_HeliAssaultAttack : AIAction
                 ownerBrain.ownerEnemyController.weapon[i].transform.localPosition = Vector3.zero;
                 ownerBrain.ownerEnemyController.weapon[i].transform.localRotation = Quaternion.identity;
 
-                weaponProjectile[i] = ownerBrain.ownerEnemyController.weaponProjectile[i] as WeaponProjectile;
+                weaponProjectile[i] = ownerBrain.ownerEnemyController.weaponProjectile[i];
 
             }
 

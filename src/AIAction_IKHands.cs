@@ -51,7 +51,7 @@ public class AIAction_IKHands : AIAction
     public override void PostWeaponAdd()
     {
         if (ownerBrain.ownerEnemyController.weaponProjectile[0] != null)
-            ikLeftHandTarget = ((WeaponProjectile)ownerBrain.ownerEnemyController.weaponProjectile[0]).leftHandLocator;
+            ikLeftHandTarget = ownerBrain.ownerEnemyController.weaponProjectile[0].leftHandLocator;
 
         // hook into the animator IK event
         IKProxy proxy = ownerBrain.GetComponentInChildren< IKProxy >();

@@ -24,11 +24,11 @@ public class AIAction_Shield : AIAction
 	{
 		if (ownerBrain.enemyType == AIBrain.EnemyType.Crew || ownerBrain.enemyType == AIBrain.EnemyType.TankCrew)
 		{
-			shieldNode = Object.Instantiate(MonoSingletonAuto<EnemyManager>.Instance.shieldPrefabCrew) as Transform;
+			shieldNode = Object.Instantiate(MonoSingletonAuto<EnemyManager>.Instance.shieldPrefabCrew);
 		}
 		else
 		{
-			shieldNode = Object.Instantiate(MonoSingletonAuto<EnemyManager>.Instance.shieldPrefab) as Transform;
+			shieldNode = Object.Instantiate(MonoSingletonAuto<EnemyManager>.Instance.shieldPrefab);
 		}
 		if ((bool)shieldNode)
 		{

@@ -419,7 +419,7 @@ public abstract class CharController : MonoBehaviour
 				{
 					return;
 				}
-				crown = Instantiate(crownPrefab) as Transform;
+				crown = Instantiate(crownPrefab);
 				Transform head = GetHead();
 				crown.parent = head != null ? head : transform;
 				crown.localPosition = Vector3.zero;

@@ -163,7 +163,7 @@ public class CoroutineManager : MonoBehaviour
     {
         Type eType = e.GetType();
         int instanceID = CreateInstanceID(eType);
-        CoroutineWrapper managedCoroutine = new CoroutineWrapper(e, instanceID, this as MonoBehaviour);
+        CoroutineWrapper managedCoroutine = new CoroutineWrapper(e, instanceID, this);
            
         managedRunning.Add(managedCoroutine);
         managedCoroutine.IncrementCount(runningInstanceCounts);

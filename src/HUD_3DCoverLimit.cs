@@ -18,7 +18,7 @@ public sealed class HUD_3DCoverLimit : HUD_3DProgressBarBase
 			{
 				// by default we just search in the current active scene, and 
 				// set the singleton object to the first one we find.
-				HUD_3DCoverLimit[] objs = Resources.FindObjectsOfTypeAll( typeof( HUD_3DCoverLimit ) as System.Type ) as HUD_3DCoverLimit[];
+				HUD_3DCoverLimit[] objs = Resources.FindObjectsOfTypeAll( typeof( HUD_3DCoverLimit ) ) as HUD_3DCoverLimit[];
 				foreach( HUD_3DCoverLimit obj in objs )
 				{
 					if ( obj.transform.parent != null )

@@ -15,7 +15,7 @@ public sealed class HUD_3DCoverPointRating : HUD_3DTextBase
 			{
 				// by default we just search in the current active scene, and 
 				// set the singleton object to the first one we find.
-				HUD_3DCoverPointRating[] objs = Resources.FindObjectsOfTypeAll( typeof( HUD_3DCoverPointRating ) as System.Type ) as HUD_3DCoverPointRating[];
+				HUD_3DCoverPointRating[] objs = Resources.FindObjectsOfTypeAll( typeof( HUD_3DCoverPointRating ) ) as HUD_3DCoverPointRating[];
 				foreach( HUD_3DCoverPointRating obj in objs )
 				{
 					if ( obj.transform.parent != null )

@@ -116,7 +116,7 @@ public sealed class HUD_3DPressHandling : MonoBehaviour , IPauseable
         //Setup the press reaction.
         if (pressReactPrefab != null && pressReactObj == null)
         {
-            pressReactObj = (GameObject)GameObject.Instantiate(pressReactPrefab);
+            pressReactObj = GameObject.Instantiate(pressReactPrefab);
             if (pressReactObj)
             {
                 pressReactObj.transform.parent = transform;

@@ -82,27 +82,27 @@ public sealed class MenuMode_Attributes : MenuMode
         case ProfileManager.Attribute.Armour:
           currentLevel = ProfileManager.Instance.AttributeArmour();
           currentValue = ProfileManager.Instance.AttributeArmourValue();
-          increment = (int)MetaConstsManager.metaConsts.playerArmourIncrement;
+          increment = MetaConstsManager.metaConsts.playerArmourIncrement;
           break;
         case ProfileManager.Attribute.Attack:
           currentLevel = ProfileManager.Instance.AttributeAttack();
           currentValue = ProfileManager.Instance.AttributeAttackValue();
-          increment = (int)MetaConstsManager.metaConsts.playerAttackIncrement;
+          increment = MetaConstsManager.metaConsts.playerAttackIncrement;
           break;
         case ProfileManager.Attribute.Health:
           currentLevel = ProfileManager.Instance.AttributeHealth();
           currentValue = ProfileManager.Instance.AttributeHealthValue();
-          increment = (int)MetaConstsManager.metaConsts.playerHealthIncrement;
+          increment = MetaConstsManager.metaConsts.playerHealthIncrement;
           break;
         case ProfileManager.Attribute.Business:
           currentLevel = ProfileManager.Instance.AttributeBusiness();
           currentValue = ProfileManager.Instance.AttributeBusinessValue();
-          increment = (int)MetaConstsManager.metaConsts.playerBusinessIncrement;
+          increment = MetaConstsManager.metaConsts.playerBusinessIncrement;
           break;
         case ProfileManager.Attribute.Recovery:
           currentLevel = ProfileManager.Instance.AttributeRecovery();
           currentValue = ProfileManager.Instance.AttributeRecoveryValue();
-          increment = (int)MetaConstsManager.metaConsts.playerRecoveryIncrement;
+          increment = MetaConstsManager.metaConsts.playerRecoveryIncrement;
           break;
       }
 

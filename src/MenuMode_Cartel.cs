@@ -126,7 +126,7 @@ public sealed class MenuMode_Cartel : MenuMode
 		uiStackPanelMembers.DestroyChildElements();
 		foreach (MetaCartelMember member in MonoSingletonAuto<ProfileManager>.Instance.CartelMembers)
 		{
-			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabCartelPlayerItem) as GameObject;
+			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabCartelPlayerItem);
 			uiStackPanelMembers.AddChild(goItem.GetComponent<UIElement>());
 			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Name").Text = (string)member.Name;
 			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Info").Text = TextManager.Msg("CARTEL_Rank_" + member.Rank);

@@ -118,7 +118,7 @@ public sealed class MenuMode_Chat : MenuMode
 		uiStackPanelMessages.DestroyChildElements();
 		foreach (MetaChatMessage message in MonoSingletonAuto<ProfileManager>.Instance.ChatMessages)
 		{
-			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabChatMessageItem) as GameObject;
+			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabChatMessageItem);
 			uiStackPanelMessages.AddChild(goItem.GetComponent<UIElement>());
 			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Name").Text = (string)message.Name;
 			Helper.FindInChildren<UISystemText>(goItem, "SystemText: Text").Text = (string)message.Text;

@@ -92,7 +92,7 @@ public sealed class MenuMode_JobList_v2 : MenuMode
 			{
 				continue;
 			}
-			GameObject goPanel = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabJobPanelLite) as GameObject;
+			GameObject goPanel = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabJobPanelLite);
 			uiStackPanelJobs.AddChild(goPanel.GetComponent<UIElement>());
 			Helper.FindInChildren<UITextBlock>(goPanel, "TextBlock: Name").Text = missionData.Name();
 

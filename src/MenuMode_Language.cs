@@ -131,7 +131,7 @@ public sealed class MenuMode_Language : MenuMode
 
 		private bool CreateAndBindI(UIElement uiParent, string language)
 		{
-			GameObject buttonPrefab = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabLanguageButton) as GameObject;
+			GameObject buttonPrefab = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabLanguageButton);
 			if (buttonPrefab == null)
 				return false;
 

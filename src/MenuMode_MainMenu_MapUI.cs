@@ -190,11 +190,11 @@ public sealed partial class MenuMode_MainMenu
             {
               Vector2 v = touchA.position - touchPanData.initialPosition;
               float singleMoveSquared = v.magnitude;
-              tapHasOccurred = (singleMoveSquared < (float)maxDeltaForClick * UIManager.DefinitionScalar);
+              tapHasOccurred = (singleMoveSquared < maxDeltaForClick * UIManager.DefinitionScalar);
 
               touchPanData.deltaPosition = touchA.position - touchPanData.lastGoodPosition;
 
-              if (singleMoveSquared >= (float)minDeltaForDrag * UIManager.DefinitionScalar)
+              if (singleMoveSquared >= minDeltaForDrag * UIManager.DefinitionScalar)
               {
                 panHasOccurred = true;
                 panDeltaX = 0.6f * panDeltaX + 0.4f * touchPanData.deltaPosition.x;

@@ -87,7 +87,7 @@ public sealed class MenuMode_PVPAssignDefenders : MenuMode
 		foreach (MetaCard defender in MonoSingletonAuto<ProfileManager>.Instance.PVPDefenderCards())
 		{
 			MetaID defenderID = defender.InternalID;
-			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabPVPAssignDefendersItem) as GameObject;
+			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabPVPAssignDefendersItem);
 			uiStackPanelDefenders.AddChild(goItem.GetComponent<UIElement>());
 			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Name").Text = cardDefinitionManager.CardTitleText(cardDefinitionManager.ExternalIDToFriendlyID(defender.ExternalID));
 			UIImage uiImageChosen = Helper.FindInChildren<UIImage>(goItem, "Image: Chosen");

@@ -38,7 +38,7 @@ public sealed class MenuMode_PVPBattleLog : MenuMode
 			{
 				continue;
 			}
-			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabBattleLogPanel) as GameObject;
+			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabBattleLogPanel);
 			uiStackPanelLog.AddChild(goItem.GetComponent<UIElement>());
 			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Time").Text = MenuMode_Helpers.FormatTime(attack.TimeStamp.SpanFromServer());
 			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Result").TextManagerMessage = attack.Defeated ? "PVP_BattleLog_Destroyed" : "PVP_BattleLog_Defended";

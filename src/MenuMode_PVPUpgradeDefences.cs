@@ -64,7 +64,7 @@ public sealed class MenuMode_PVPUpgradeDefences : MenuMode
 		foreach (MetaCard stage in MonoSingletonAuto<ProfileManager>.Instance.PVPStageCards())
 		{
 			MetaID stageID = stage.InternalID;
-			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabPVPUpgradeDefencesItem) as GameObject;
+			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabPVPUpgradeDefencesItem);
 			uiStackPanelDefences.AddChild(goItem.GetComponent<UIElement>());
 			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Name").Text = cardDefinitionManager.CardTitleText(cardDefinitionManager.ExternalIDToFriendlyID(stage.ExternalID));
 

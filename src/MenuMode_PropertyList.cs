@@ -55,7 +55,7 @@ public sealed class MenuMode_PropertyList : MenuMode
 				continue;
 			}
 			MapPlotBuildings.Info rowInfo = info;
-			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabMapResourcePropertyInfoItem) as GameObject;
+			GameObject goItem = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabMapResourcePropertyInfoItem);
 			uiStackPanelBuildings.AddChild(goItem.GetComponent<UIElement>());
 			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: Name").Text = MonoSingletonAuto<CardDefinitionManager>.Instance.CardTitleText(info.neededCard);
 			Helper.FindInChildren<UITextBlock>(goItem, "TextBlock: BuildTime").Text = MenuMode_Helpers.FormatTime(info.GetAdjustedBuildTime());

@@ -480,7 +480,7 @@ public class ModalOfferDialog : ModalDialogBase
         // Create panels
         foreach (string display in itemsDisplay)
         {
-            GameObject panel = GameObject.Instantiate(MenuController.Instance.uiPrefabs.prefabOfferItemPanel) as GameObject;
+            GameObject panel = GameObject.Instantiate(MenuController.Instance.uiPrefabs.prefabOfferItemPanel);
             OfferListPanel panelObj = new OfferListPanel(panel, display);
 
             string[] parse = display.Split(':'); // 0: Friendly Name, 1: Id, 2: Amt?

@@ -40,7 +40,7 @@ public abstract class MonoSingleton< T > : MonoSingletonBase where T : MonoSingl
 				{
 					// This fallback also sees inactive objects and assets, and keeps the first one
 					// that has a parent transform.
-					T[] allocatedLevels = (T[])Resources.FindObjectsOfTypeAll<T>();
+					T[] allocatedLevels = Resources.FindObjectsOfTypeAll<T>();
 
 					// find the "in-game (ie parented)" object
 					for (int i = 0; i < allocatedLevels.Length; ++i)

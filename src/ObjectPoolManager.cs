@@ -30,7 +30,7 @@ public class ObjectPoolManager
 		/// </summary>
 		public PoolObject AddInstance()
 		{
-			GameObject instance = UnityEngine.Object.Instantiate(prefab) as GameObject;
+			GameObject instance = UnityEngine.Object.Instantiate(prefab);
 			PoolObject poolObject = instance.GetComponent<PoolObject>();
 			instances.Add(poolObject);
 			PutAway(poolObject);
@@ -69,7 +69,7 @@ public class ObjectPoolManager
 		GameObject instance;
 		if (prefab.GetComponent<PoolObject>() == null)
 		{
-			instance = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
+			instance = UnityEngine.Object.Instantiate(prefab, position, rotation);
 		}
 		else
 		{

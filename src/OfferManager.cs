@@ -424,13 +424,13 @@ public sealed class OfferManager : MonoSingletonAuto<OfferManager>
         DateTime d = new DateTime(MonoSingletonAuto<AnalyticsDataManager>.Instance.CurrentSessionLoginTimeStamp);
         DateTime e = new DateTime(MonoSingletonAuto<AnalyticsDataManager>.Instance.PreviousSessionLoginTimeStamp);
         TimeSpan span = d - e;
-        int days = (int)span.Days;
+        int days = span.Days;
         offerParameterMap["daysSinceLastLogin"] = days;
         offerParameterMap["daysLoggedInLast32Days"] = ZALVATIA.Math.NumberOfBitsSet(MonoSingletonAuto<AnalyticsDataManager>.Instance.RollingDailyLoginBits);
 
         DateTime createTime = MonoSingletonAuto<ProfileManager>.Instance.GetProfile().FirstLogin.Time();
         DateTime endTime = MonoSingletonAuto<ProfileManager>.Instance.GetServerTime();
-        days = (int)(endTime - createTime).Days;
+        days = (endTime - createTime).Days;
         offerParameterMap["daysSinceFirstLogin"] = days;
 
         long timeStamp = MonoSingletonAuto<AnalyticsDataManager>.Instance.GetOfferTimeStamp(offerUID);

@@ -342,7 +342,7 @@ public class Player : CharController
 		statSwitchWeaponCount++;
 		weaponForcedID = (WeaponDatabase.WeaponID)WeaponID;
 		
-		if(WeaponID == (int)scriptWeapon[0].WeaponDBInstance.externalID)
+		if(WeaponID == scriptWeapon[0].WeaponDBInstance.externalID)
 		{
 			return;
 		}
@@ -1856,7 +1856,7 @@ public class Player : CharController
 					for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 					{
 						// Loop through the guns, assign to fire based on dual wield mode...
-						int checkIndex = ((int)dualWieldWeaponToFire + i) % NUMBER_OF_WEAPONS;
+						int checkIndex = (dualWieldWeaponToFire + i) % NUMBER_OF_WEAPONS;
 						
 						if ( scriptWeapon[ checkIndex ] )
 						{

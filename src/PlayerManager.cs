@@ -46,7 +46,7 @@ public class PlayerManager : MonoSingletonAuto<PlayerManager>
 
   public GameObject CreateCraftCharacterObject(CraftCharacterContext ctx, GameObject plyRoot, GameObject usePrefab, string typeKey, bool show)
   {
-    GameObject go = (GameObject)GameObject.Instantiate(usePrefab);
+    GameObject go = GameObject.Instantiate(usePrefab);
 
     if (plyRoot != null)
     {
@@ -86,7 +86,7 @@ public class PlayerManager : MonoSingletonAuto<PlayerManager>
 
   public GameObject CreateCraftCharacterObject(CraftCharacterContext ctx, GameObject usePrefab, string typeKey, bool show, bool showOutline)
   {
-    GameObject go = (GameObject)GameObject.Instantiate(usePrefab);
+    GameObject go = GameObject.Instantiate(usePrefab);
 
     go.AddComponent<IKProxy>();
 
@@ -416,7 +416,7 @@ public class PlayerManager : MonoSingletonAuto<PlayerManager>
 
   private GameObject CreateUIPlayer(CraftCharacterContext ctx, string bodyType, GameObject prefab, GameObject root)
   {
-    GameObject go = (GameObject)GameObject.Instantiate(prefab);
+    GameObject go = GameObject.Instantiate(prefab);
     go.SetActive(true);
 
 

@@ -1881,7 +1881,7 @@ public partial class ProfileManager : MonoSingletonAuto<ProfileManager>
 	{
 		float bias = AttributeRecoveryRemapValue() / 100f;
 		float scalingMod = MonoSingletonAuto<MetaVIPManager>.Instance.GetVIPLevel(VIPToken()).healthRestore / 100f;
-		return ((float)MetaConstsManager.metaConsts.playerHealthPerHour + PlotBuffHealthRestoreRate()) * bias * scalingMod;
+		return (MetaConstsManager.metaConsts.playerHealthPerHour + PlotBuffHealthRestoreRate()) * bias * scalingMod;
 	}
 	public float Health()
 	{

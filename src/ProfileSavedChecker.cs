@@ -74,7 +74,7 @@ public class ProfileSavedChecker : MonoBehaviour
 		itemPurchasedDel = (obj, args) => OnShopPurchase();
 		EventManager.AddListener("OnShopPurchase", itemPurchasedDel);
 		
-		levelUpDel = (obj,args) => OnLevelUp((object)args as LevelUpEventArgs);
+		levelUpDel = (obj,args) => OnLevelUp(args as LevelUpEventArgs);
 		EventManager.AddListener("OnLevelUp", levelUpDel);
 	}
 	

@@ -169,7 +169,7 @@ public class Projectile : MonoBehaviour, IPauseable, IPoolRecycleable
 	public void AssignWeaponDBStats(WeaponProjectile weapon)
 	{
 		life = weapon.GetBulletLifetime();
-		lifetime = (float)life;
+		lifetime = life;
 		speed = weapon.GetBulletSpeed();
 		projectileType = weapon.GetProjectileType();
 	}

@@ -65,7 +65,7 @@ public class SharedMaterialAnimator : MonoBehaviour
 		// object.
 		threadTime = timeMod.LocalTime;
 
-		Color tintColor = (Color)( initialTintColor );
+		Color tintColor = initialTintColor;
 
 		tintColor.r = red.Evaluate( threadTime );
 		tintColor.g = green.Evaluate( threadTime );

@@ -492,7 +492,7 @@ public sealed class WeaponProjectile : Weapon {
 		UnityEngine.GameObject prefab = projectileSet.GetMuzzleFlash(IsCraftWeapon());
 		
 		if(!muzzleFlashInstance && prefab != null) {
-			UnityEngine.GameObject instance = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(prefab);
+			UnityEngine.GameObject instance = UnityEngine.Object.Instantiate(prefab);
 			if(instance) {
 				muzzleFlashInstance = instance;
 				muzzleFlashController = instance.GetComponent<MuzzleFlashController>();
@@ -767,7 +767,7 @@ public sealed class WeaponProjectile : Weapon {
 					
 					// Ammo usage
 					if( isCraftWeapon && this.ownerType == OwnerType.PlayerHuman) {
-						float hasInfiniteAmmo = (float)MonoSingletonAuto<MetaAbilityManager>.Instance.ModifyStat ( 0.0f, "InfiniteAmmo", true, null);
+						float hasInfiniteAmmo = MonoSingletonAuto<MetaAbilityManager>.Instance.ModifyStat ( 0.0f, "InfiniteAmmo", true, null);
 						if( hasInfiniteAmmo > 0.0f ) {
 							currentClipAmmo.Set(GetClipCapacity(),0f);
 						} else {

@@ -51,7 +51,7 @@ public class XUICard
 
 	public GameObject CreateAndBind()
 	{
-		GameObject newCard = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabSmallRewardCard) as GameObject;
+		GameObject newCard = UnityEngine.Object.Instantiate(MonoSingleton<MenuController>.Instance.uiPrefabs.prefabSmallRewardCard);
 		Bind(newCard, true);
 		return newCard;
 	}
@@ -64,7 +64,7 @@ public class XUICard
 		{
 			prefab = prefabs.prefabRewardCardJigsaw;
 		}
-		GameObject newCard = UnityEngine.Object.Instantiate(prefab) as GameObject;
+		GameObject newCard = UnityEngine.Object.Instantiate(prefab);
 		newCard.transform.parent = parent;
 		UIElement parentElement = parent.GetComponent<UIElement>();
 		if (parentElement != null)
