@@ -402,8 +402,7 @@ public class AIAction_VehicleTurret : AIAction
 
     public override string ActionStatus()
     {
-        string Status = base.ActionStatus();
-        return Status;
+        return base.ActionStatus();
     }
 
     public override string ActionName()

@@ -24,7 +24,6 @@ public class AIAction_VehicleTurret2 : AIAction_VehicleTurret
 
     public override string ActionStatus()
     {
-        string Status = base.ActionStatus();
-        return Status;
+        return base.ActionStatus();
     }
 }

@@ -11,7 +11,7 @@ public static class AssetCompressor
 		byte[] source = File.ReadAllBytes( srcPath );
 		byte[] destination = null;
 
-		uint len = Pack( ref source, ref destination );
+		Pack( ref source, ref destination );
 		File.WriteAllBytes( dstPath, destination );
 	}
 
@@ -20,7 +20,7 @@ public static class AssetCompressor
 		byte[] source = File.ReadAllBytes( srcPath );
 		byte[] destination = null;
 
-		uint len = Unpack( ref source, ref destination );
+		Unpack( ref source, ref destination );
 		File.WriteAllBytes( dstPath, destination );
 	}
 
@@ -28,7 +28,7 @@ public static class AssetCompressor
 	{
 		byte[] destination = null;
 
-		uint len = Unpack( ref src, ref destination );
+		Unpack( ref src, ref destination );
 		File.WriteAllBytes( dstPath, destination );
 	}
 

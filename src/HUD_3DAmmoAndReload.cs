@@ -130,7 +130,6 @@ public sealed class HUD_3DAmmoAndReload : HUD_3DTextBase
 		
 		if (IsShowing)
 		{
-			bool oldLowValue = lowValue;
 			
 			// set colour and changes
 			if (magazineCount <= 1)

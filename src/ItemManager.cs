@@ -128,7 +128,6 @@ public class ItemManager : MonoSingletonAuto<ItemManager>
 
 	private MetaCard OnCommodityCardInstanced(CardDefinition d, MetaCard c, object initialiser)
 	{
-		CommodityCardDefinition cardDef = d as CommodityCardDefinition;
 		MetaCard metaCard = c;
 		string initString = (string)initialiser;
 		if (initString != null)

@@ -1117,7 +1117,6 @@ public sealed class MenuController : ResourceController<MenuController>
 
 	public static string LogicModePrimaryMenuScene(MenuModes logicMode)
 	{
-		string root = logicMode.ToString();
 
 		// Only the mode controller's answer is returned.
 		return (MonoSingleton<MenuController>.Instance.menuModeController.PrimarySceneFromMode(logicMode));
@@ -1237,7 +1236,6 @@ public sealed class MenuController : ResourceController<MenuController>
 		cameraShakeScales.Clear();
 
 		UIRoot root = GetSceneRootNode(scene).GetComponentInChildren<UIRoot>();
-		Transform nguiTF = root.transform;
 		// The UIRoot is added with scale (256, -256, 256) and the skybox camera, if found, with
 		// (-8, 8, 8). The current mode can then append its own pairs before CameraShake applies
 		// them for rangeName.

@@ -286,7 +286,6 @@ public sealed class MenuMode_WeaponNew : MenuMode
 				uiTextBlockReload.Text = DeltaString(resolvedDamage, resolvedDamage5, "s");
 				uiTextBlockClipSize.Text = DeltaString(resolvedDamage2, resolvedDamage6, string.Empty);
 				uiTextBlockRateOfFire.Text = DeltaString(resolvedDamage3, resolvedDamage7, string.Empty);
-				float num4 = resolvedDamage2 * resolvedDamage4 / (resolvedDamage2 / resolvedDamage3 + resolvedDamage);
 			}
 		}
 

@@ -81,7 +81,6 @@ public class MetaAbilityManager : MonoSingletonAuto<MetaAbilityManager>
 
 	private MetaCard OnAbilityCardInstanced(CardDefinition d, MetaCard c, object initialiser)
 	{
-		AbilityCardDefinition abilityCardDef = d as AbilityCardDefinition;
 		MetaCard card = c;
 
 		// now look at the initialiser for any additional info

@@ -132,8 +132,7 @@ public class MetaWeaponManager : MonoSingletonAuto<MetaWeaponManager>
 
     private MetaCard OnWeaponBasePartCardInstanced(CardDefinition d, MetaCard c, object initialiser)
     {
-		var weaponDef = d as WeaponBasePartCardDefinition;
-		var card = c as MetaCard;
+		var card = c;
 		
 		string jigsawData = (string)initialiser;
 		if(jigsawData != null)

@@ -88,7 +88,6 @@ public class ObjectPathFollower : MonoBehaviour
     {
         Vector3 vDirection = new Vector3(vDeltaToTarget.x, 0, vDeltaToTarget.z);
 
-        float targetJustDistance = vDirection.magnitude;
         float vDegsTargetY = Mathf.Atan2(vDirection.x, vDirection.z) * Mathf.Rad2Deg;
         float myYRot = transform.rotation.eulerAngles.y;
         float targetAngleDelta = vDegsTargetY - myYRot;

@@ -390,7 +390,6 @@ public class Player : CharController
 	protected virtual void CreateWeapon( int abilityCardID = 0 )
 	{
 		int weaponID = MonoSingletonAuto<ProfileManager>.Instance.PlayerWeaponID( );
-		int crewSlot = (int)profileCrewSlot;
 		
 		if( weaponForcedID > 0 )
 		{
@@ -3362,7 +3361,7 @@ public class Player : CharController
 			dualWieldWeaponToFire = (dualWieldWeaponToFire + 1) % 2;
 		}
 		
-		bool shotAnimPlayed = scriptWeapon[WeaponIndex].PlayShotAnim();
+		scriptWeapon[WeaponIndex].PlayShotAnim();
 		
 		// Shot Animations
 		if (playerSelectActivated && playerBrain_Active == playerBrain_User )

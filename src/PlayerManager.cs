@@ -272,7 +272,6 @@ public class PlayerManager : MonoSingletonAuto<PlayerManager>
 
   public CharacterManager.CraftCharacter CraftingCharacter(CraftCharacterContext ctx, string typeKey)
   {
-    int ctxi = (int)ctx;
     string contextName = EnumHelper.EnumName(typeof(CraftCharacterContext), (int)ctx);
 
     typeKey = ValidateBodyType(typeKey);

@@ -218,7 +218,6 @@ public class Player_User_Brain : Player_Brain_Base
           bestScore = (int)RayCastResult.HitEnemy;
         }
 
-        Ray targettingRay = new Ray( rayStartPos, timmyPos - rayStartPos );
 
         if ( isGrenade )
         {

@@ -17,8 +17,7 @@ public abstract class ResourceController<T> : MonoSingleton<T>, ICoroutineManage
 
     public int ResourceBusyCount()
     {
-        int res = RunningCoroutines();
-        return res ;
+        return RunningCoroutines();
     }
 
     public Coroutine StartCoroutine(IEnumerator e)
@@ -58,8 +57,7 @@ public abstract class ResourceControllerAuto<T> : MonoSingletonAuto<T>, ICorouti
 
     public int ResourceBusyCount()
     {
-        int res = RunningCoroutines();
-        return res;
+        return RunningCoroutines();
     }
 
     public Coroutine StartCoroutine(IEnumerator e)

@@ -285,7 +285,6 @@ public sealed class SplashScreen : MonoSingleton<SplashScreen>
 	{
 		
 		int w	= Screen.width;
-		int h	= Screen.height;
 		
 		float camX	= uiCamera.transform.position.x;
 		float camY	= uiCamera.transform.position.y;

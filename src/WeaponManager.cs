@@ -1237,8 +1237,7 @@ public sealed partial class WeaponManager : MonoSingletonAuto<WeaponManager>
     private string StripTypeAndRarity(string type, string strip)
     {
         string curr = strip.Replace(WeaponRarity.Common.ToString(), string.Empty);
-        string curr2 = curr.Replace(type, string.Empty);
-        return curr2;
+        return curr.Replace(type, string.Empty);
     }
 
     // the parts list for this weapon and part type
