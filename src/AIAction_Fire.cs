@@ -236,7 +236,7 @@ public class AIAction_Fire : AIAction
 	
 	protected virtual int GetFireWeight()
 	{
-		return 1075;
+		return (int)ActionWeights.FIRE;
 	}
 	
 	protected override int EvaluateWeight()

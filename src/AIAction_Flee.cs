@@ -59,7 +59,7 @@ public class AIAction_Flee : AIAction_MoveTo
 		if (fleeActivated)
 		{
 			if(fleeOnDeath)
-				return 2001;
+				return (int)ActionWeights.DEATH_FLEE;
 			
 			return base.EvaluateWeight();
 		}

@@ -146,7 +146,7 @@ public class AIAction_Grenade : AIAction_Fire
 
     protected override int GetFireWeight()
     {
-        return 1075;
+        return (int)ActionWeights.FIRE;
     }
 
 	public override void Message_LocationReached(bool lastNode)

@@ -144,7 +144,7 @@ public class AIAction_HeliAssaultMove : AIAction
                 ownerBrain.TrackMe( playerTrackWeight + (1f -playerTrackWeight)*blendinT, -Vector3.up * 2, 0.2f);
 
 
-            return 99999;
+            return (int)ActionWeights.FORCE_ACTIVE;
         }
 
         // track heli

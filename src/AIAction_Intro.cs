@@ -155,7 +155,7 @@ public class AIAction_Intro : AIAction {
 				return -1;
 			}
 			
-			return 1450;
+			return (int)ActionWeights.INTRO;
 		}
 		
 		if (animEnd || forcedEnd) {		// Removeme is forced if we have off screen spawning,rather than having lots of special cases.	
@@ -167,7 +167,7 @@ public class AIAction_Intro : AIAction {
 					ownerBrain.HandleRemoval(true);
 					return -1;
 				}
-				return 1450;
+				return (int)ActionWeights.INTRO;
 				
 			} else {
 			
@@ -177,7 +177,7 @@ public class AIAction_Intro : AIAction {
 			}
 		}
 		
-		return 1450;		// always on the bottom !!!!
+		return (int)ActionWeights.INTRO;		// always on the bottom !!!!
 	}
 	
 	public override void BrainActiveUpdate() {

@@ -35,7 +35,7 @@ public class AIAction_RunAndGun : AIAction
 	public override void InitialiseAction()
 	{
 		base.InitialiseAction();
-		logicController.RegisterLogicMode(6, new ALM_RunAndGun(this));
+		logicController.RegisterLogicMode((int)AIBrainManager.ActionModes.RunAndGun, new ALM_RunAndGun(this));
 		SetPrimaryLogicMode(AIBrainManager.ActionModes.RunAndGun);
 		enemyController = ownerBrain.GetComponent<EnemyBaseController>();
 	}

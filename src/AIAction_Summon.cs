@@ -59,7 +59,7 @@ public class AIAction_Summon : AIAction
         if (ownerBrain.ownerChar.currentBaseState.nameHash == SummonState)
         {
             enemyController.StopFireDeterminisitic();
-            return 1090;
+            return (int)ActionWeights.SUMMON;
         }
 
         return 999;

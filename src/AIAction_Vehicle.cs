@@ -39,11 +39,11 @@ public class AIAction_Vehicle : AIAction
         {
             if (item.name.Contains("Man"))
             {
-                item.gameObject.layer = 9;
+                item.gameObject.layer = (int)Layers.User_Enemy;
             }
             else
             {
-                item.gameObject.layer = 12;
+                item.gameObject.layer = (int)Layers.User_CarSurface;
             }
         }
 

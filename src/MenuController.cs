@@ -228,7 +228,7 @@ public sealed class MenuController : ResourceController<MenuController>
 		// Modes must be registered before SetLogicMode(0), which starts the controller in boot.
 		RegisterLogicModes();
 
-		menuModeController.SetLogicMode(0);
+		menuModeController.SetLogicMode((int)MenuModes.boot);
 	}
 	
 	/// <summary>

@@ -292,7 +292,7 @@ public class Player : CharController
 	{
 		if( scriptWeapon == null || scriptWeapon.Length < 2 )
 		{
-			scriptWeapon = new WeaponProjectile[2];
+			scriptWeapon = new WeaponProjectile[NUMBER_OF_WEAPONS];
 		}
 		blendFromCoverFirePoint = new GameObject();
 		blendFromCoverFirePoint.name = "BlendFromCoverFirePoint";
@@ -524,7 +524,7 @@ public class Player : CharController
 	
 	private void ShowWeapon(bool state)
 	{
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 		{
 			if (scriptWeapon[i])
 			{
@@ -540,7 +540,7 @@ public class Player : CharController
 	
 	private void StopWeaponsFiring()
 	{
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 		{
 			if (scriptWeapon[i])
 			{
@@ -656,8 +656,8 @@ public class Player : CharController
 				objCollider.radius = 0.25f;
 				objCollider.height = 1.5f;
 
-				objPart.layer = 8;
-				objCollider.gameObject.layer = 8;
+				objPart.layer = (int)Layers.User_Player;
+				objCollider.gameObject.layer = (int)Layers.User_Player;
 
 				DamageHandlerCarrier carrier = objPart.AddComponent<DamageHandlerCarrier>();
 				carrier.damageHandler = dh;
@@ -682,8 +682,8 @@ public class Player : CharController
 			{
 				objCollider.radius = 0.2f;
 			
-				objHead.layer = 8;
-				objCollider.gameObject.layer = 8;
+				objHead.layer = (int)Layers.User_Player;
+				objCollider.gameObject.layer = (int)Layers.User_Player;
 			
 				objHead.AddComponent<CharacterBoneCollider>();
 				
@@ -704,7 +704,7 @@ public class Player : CharController
 		{
 			main_sphere_collider.radius = 0.4f;
 			
-			main_sphere_collider.gameObject.layer = 8;
+			main_sphere_collider.gameObject.layer = (int)Layers.User_Player;
 			main_sphere_collider.gameObject.AddComponent<CharacterBoneCollider>();
 			
 			DamageHandlerCarrier carrier = main_sphere_collider.gameObject.AddComponent<DamageHandlerCarrier>();
@@ -1252,7 +1252,7 @@ public class Player : CharController
 		int maleFemaleMask = GetCharacterTypeMask();
 		if( IsFemale() )
 		{
-			for (int i = 0; i < 2; i++)
+			for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 			{
 				if (weapon.Length > i && weapon[i] != null && scriptWeapon[i] != null)
 				{
@@ -2066,7 +2066,7 @@ public class Player : CharController
 				playerBrain_Active = playerBrain_User;
 			}
 			
-			for (int i = 0; i < 2; i++)
+			for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 			{
 				if (scriptWeapon[i])
 				{
@@ -2093,7 +2093,7 @@ public class Player : CharController
 				playerBrain_Active = playerBrain_User;
 			}
 
-			for (int i = 0; i < 2; i++)
+			for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 			{
 				if (scriptWeapon[i])
 				{
@@ -2608,7 +2608,7 @@ public class Player : CharController
 			difference = clipSize;
 		}
 
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 		{
 			if (scriptWeapon[i])
 			{
@@ -2694,7 +2694,7 @@ public class Player : CharController
 		newReloadType = (WeaponDatabase.AmmoType)(int)MonoSingletonAuto<MetaAbilityManager>.Instance.ModifyStat( (int)newReloadType, "ReloadType", true, null, null );
 		
 		// set the new ammo type and reload the player with this...
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 		{
 			if (scriptWeapon[i])
 			{
@@ -2861,7 +2861,7 @@ public class Player : CharController
 	{
 		SetupPlayerHealth();
 
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < NUMBER_OF_WEAPONS; i++)
 		{
 			if (scriptWeapon[i])
 			{

@@ -141,7 +141,7 @@ public class Player_User_Brain : Player_Brain_Base
           player.aimPositionRaycastHit = hit.point;
         }
 
-        if ( hit.collider.gameObject.layer == 9 )
+        if ( hit.collider.gameObject.layer == (int)Layers.User_Enemy )
         {
           player.aimPositionRaycastHit = hit.point;
           bestScore = (int)RayCastResult.HitEnemy;
@@ -149,7 +149,7 @@ public class Player_User_Brain : Player_Brain_Base
         }
         else if ( bestScore == (int)RayCastResult.NoHit )
         {
-          if ( ( hit.collider.gameObject.layer == 12 ) || ( hit.collider.gameObject.layer == 17 ) )
+          if ( ( hit.collider.gameObject.layer == (int)Layers.User_CarSurface ) || ( hit.collider.gameObject.layer == (int)Layers.User_DestroySurface ) )
           {
             player.aimPositionRaycastHit = hit.point;
             bestScore = (int)RayCastResult.HitCar;

@@ -105,7 +105,7 @@ public sealed class WeaponProjectile : Weapon {
 	public WeaponDatabase.AmmoType prevProjectileType;
 
 	#region Runtime properties and weapon animator override methods
-	private int ammo = 9999999;
+	private int ammo = WeaponDatabase.INFINITE_AMMO_CLIP_SIZE;
 	private CA currentClipAmmo = new CA(0f,0f);
 	
 	// Normal
@@ -209,7 +209,7 @@ public sealed class WeaponProjectile : Weapon {
 				playerWeapon = true;
 			}else{
 				playerWeapon = false;
-				var newLayer = 9; //the vanilla "enemy" layer
+				var newLayer = (int)Layers.User_Enemy; //the vanilla "enemy" layer
 				
 				var childRenderers = transform.parent.GetComponentsInChildren<Renderer>(true);
 				foreach(var cr in childRenderers) {
@@ -219,10 +219,10 @@ public sealed class WeaponProjectile : Weapon {
 		}else{
 			playerWeapon = false;
 		}
-		RegisterLogicMode(0, new LogicModeBase.BeginDelegate(Idle_Start), new LogicModeBase.UpdateDelegate(Idle_Update), new LogicModeBase.EndDelegate(Idle_End), null);
-		RegisterLogicMode(1, new LogicModeBase.BeginDelegate(Fire_Start), new LogicModeBase.UpdateDelegate(Fire_Update), new LogicModeBase.EndDelegate(Fire_End), new LogicModeBase.ChangeDelegate(Fire_CanChange));
-		RegisterLogicMode(2, new LogicModeBase.BeginDelegate(Reload_Start), new LogicModeBase.UpdateDelegate(Reload_Update), new LogicModeBase.EndDelegate(Reload_End), new LogicModeBase.ChangeDelegate(Reload_CanChange));
-		SetLogicMode(0);
+		RegisterLogicMode((int)WeaponMode.Idle, new LogicModeBase.BeginDelegate(Idle_Start), new LogicModeBase.UpdateDelegate(Idle_Update), new LogicModeBase.EndDelegate(Idle_End), null);
+		RegisterLogicMode((int)WeaponMode.Fire, new LogicModeBase.BeginDelegate(Fire_Start), new LogicModeBase.UpdateDelegate(Fire_Update), new LogicModeBase.EndDelegate(Fire_End), new LogicModeBase.ChangeDelegate(Fire_CanChange));
+		RegisterLogicMode((int)WeaponMode.Reload, new LogicModeBase.BeginDelegate(Reload_Start), new LogicModeBase.UpdateDelegate(Reload_Update), new LogicModeBase.EndDelegate(Reload_End), new LogicModeBase.ChangeDelegate(Reload_CanChange));
+		SetLogicMode((int)WeaponMode.Idle);
 		
 		if(ProjectileSetPrefab != null) 
 			projectileSet = ProjectileSetPrefab.GetComponent<ProjectileSet>();
