@@ -130,7 +130,6 @@ public sealed class HUD_3DAmmoAndReload : HUD_3DTextBase
 		
 		if (IsShowing)
 		{
-			
 			// set colour and changes
 			if (magazineCount <= 1)
 			{

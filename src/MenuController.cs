@@ -1117,7 +1117,6 @@ public sealed class MenuController : ResourceController<MenuController>
 
 	public static string LogicModePrimaryMenuScene(MenuModes logicMode)
 	{
-
 		// Only the mode controller's answer is returned.
 		return (MonoSingleton<MenuController>.Instance.menuModeController.PrimarySceneFromMode(logicMode));
 	}
