@@ -24,11 +24,7 @@ public class CardScreensTests : EngineReset, IDisposable
 	public void Dispose()
 	{
 		Social.Active = social;
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
-		if (resources != null)
-		{
-			System.IO.Directory.Delete(resources, true);
-		}
+		MenuFixture.DropResources(resources);
 		server.Dispose();
 	}
 

@@ -28,11 +28,7 @@ public class MainMapTests : EngineReset, IDisposable
 		UITutorialArrow.Remove();
 		UITutorialArrow.visibility = UIElement.VisibilityType.Visible;
 		UITutorialArrow.color = Color.white;
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
-		if (resources != null)
-		{
-			System.IO.Directory.Delete(resources, true);
-		}
+		MenuFixture.DropResources(resources);
 		server.Dispose();
 	}
 
@@ -284,9 +280,7 @@ public class MainMapTests : EngineReset, IDisposable
 		offers.OnTriggerPointEvent(OfferManager.triggerPointEventID_LevelUpPlayer);
 		// The home's building model: a blank prefab where the game's art would be.
 		resources = MenuFixture.ResourcesWithPrefabs();
-		string model = System.IO.Path.Combine(resources, "Assets/Interface/MetaGame_Heist/MapBuildingModels/1/Prefab/PF_MET_SafeHouse_L1.prefab");
-		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(model));
-		System.IO.File.WriteAllText(model, string.Empty);
+		MenuFixture.AddBlankPrefab(resources, "Assets/Interface/MetaGame_Heist/MapBuildingModels/1/Prefab/PF_MET_SafeHouse_L1");
 		Enter();
 
 		// The offer waiting for the main menu was taken by its Begin.

@@ -159,7 +159,7 @@ public static class MenuFixture
 
 	/// <summary>
 	/// A copy of the game's resources with a blank prefab at each prefabPath that the given data files name, made the
-	/// engine's resources folder (UNITY_RESOURCES_PATH); the caller deletes it and clears the setting.
+	/// engine's resources folder (UNITY_RESOURCES_PATH); the caller lets it go with DropResources.
 	/// </summary>
 	public static string ResourcesWithPrefabs(params string[] dataFiles)
 	{
@@ -174,13 +174,29 @@ public static class MenuFixture
 		{
 			foreach (System.Text.RegularExpressions.Match prefab in System.Text.RegularExpressions.Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(data, dataFile)), "\"prefabPath\": \"([^\"]+)\""))
 			{
-				string path = System.IO.Path.Combine(resources, prefab.Groups[1].Value + ".prefab");
-				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
-				System.IO.File.WriteAllText(path, string.Empty);
+				AddBlankPrefab(resources, prefab.Groups[1].Value);
 			}
 		}
 		System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", resources);
 		return resources;
+	}
+
+	/// <summary>A blank prefab at the resource path, where the game's art would be.</summary>
+	public static void AddBlankPrefab(string resources, string prefabPath)
+	{
+		string path = System.IO.Path.Combine(resources, prefabPath + ".prefab");
+		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+		System.IO.File.WriteAllText(path, string.Empty);
+	}
+
+	/// <summary>Clears the engine's resources setting and deletes the copy that ResourcesWithPrefabs made, if any.</summary>
+	public static void DropResources(string resources)
+	{
+		System.Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
+		if (resources != null)
+		{
+			System.IO.Directory.Delete(resources, true);
+		}
 	}
 
 	/// <summary>A scene's root object, named as the scene, as loading it would make.</summary>

@@ -28,11 +28,7 @@ public class MetaJobsTests : EngineReset, IDisposable
 	{
 		server.Stop();
 		ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
-		if (resources != null)
-		{
-			Directory.Delete(resources, true);
-		}
+		MenuFixture.DropResources(resources);
 	}
 
 	void LogIn()

@@ -32,8 +32,7 @@ public class NewPlayerTests : EngineReset, IDisposable
 		FlowTests.ResetBoot();
 		MenuMode_MainMenu.MapUI.selectedPickHomeStateIndex = 16;
 		UITutorialArrow.Remove();
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES_PATH", null);
-		System.IO.Directory.Delete(resources, true);
+		MenuFixture.DropResources(resources);
 		server.Stop();
 		ServerDataManager.ServerURL = ServerDataManager.DefaultServerURL;
 	}
