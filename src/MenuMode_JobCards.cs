@@ -580,8 +580,6 @@ public sealed class MenuMode_JobCards : MenuMode
 
 		Fabric.EventManager.Instance.PostEvent("Hud/MissionLetsGo");
 
-		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
-
 		// Consume these tutorials if they were active.
 		if (MonoSingletonAuto<TutorialEventManager>.Instance.IsActive("upgradeWeapon"))
 		{
@@ -598,6 +596,8 @@ public sealed class MenuMode_JobCards : MenuMode
 		{
 			MonoSingletonAuto<TutorialEventManager>.Instance.Consume("dailyLogin");
 		}
+
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.None;
 
 		ServerDataManager.ServerResponseDel responseDelegate = delegate(bool error)
 		{

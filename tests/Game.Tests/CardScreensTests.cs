@@ -400,6 +400,8 @@ public class CardScreensTests : EngineReset, IDisposable
 		Assert.Equal(1, server.Me.Shuffles);
 		Assert.Equal(hand, pm.RandomAbilities);
 
+		// The daily login's tutorial, active since the won job, with the arrow type that its dialog set.
+		UITutorialArrowHelpers.tutorialType = UITutorialArrowHelpers.TutorialType.DailyLogin_Intro;
 		// Play: the hand is registered with the locked card, the mission started and the menu exits to the level.
 		MenuFixture.Click(MenuFixture.Find<UIButton>(scene, "Button: Play"));
 		MenuFixture.RunUntil(() => MenuController.GetMode() == MenuModes.exit);
@@ -413,6 +415,8 @@ public class CardScreensTests : EngineReset, IDisposable
 		TutorialEventManager tutorials = TutorialEventManager.Instance;
 		Assert.True(tutorials.IsComplete("selectHomeState") && tutorials.IsComplete(TutorialEventManager.FirstCardShuffle()));
 		Assert.False(tutorials.IsComplete("upgradeWeapon") || tutorials.IsComplete("customizeCharacter"));
+		// The daily login's tutorial, left for this job, is done.
+		Assert.True(tutorials.IsComplete("dailyLogin"));
 		UITutorialArrowHelpers.LaunchTutorialInsteadOfMenuMode(MenuModes.mainMenu);
 		Assert.NotEqual(UITutorialArrowHelpers.TutorialType.SelectHomeState_EnterName, UITutorialArrowHelpers.tutorialType);
 	}
