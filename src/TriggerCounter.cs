@@ -38,6 +38,9 @@ public sealed class TriggerCounter : Trigger
         newValue = Mathf.Clamp(newValue, minimum, maximum);
         if(newValue != value)
         {
+            // Update the data member
+            value = newValue;
+
             // Scan for events we should trigger
             if(newValue == maximum)
             {
@@ -50,9 +53,6 @@ public sealed class TriggerCounter : Trigger
 
             // Trigger the value changed event, always
             triggerLinksComponent.TriggerEvent("OnValueChanged(int)", newValue);
-
-            // Update the data member
-            value = newValue;
         }
     }
 

@@ -175,6 +175,20 @@ public class LevelFlowTests : EngineReset
 	}
 
 	[Fact]
+	public void ACounterAtItsMaximumHasTheNewValueForTheLinksThatItFires()
+	{
+		// A counter whose maximum steps it back down.
+		GameObject go = new GameObject("Counter");
+		TriggerLinks links = go.AddComponent<TriggerLinks>();
+		TriggerCounter counter = go.AddComponent<TriggerCounter>();
+		counter.value = counter.maximum - 1;
+		links.links.Add(new TriggerLink { triggerEvent = "OnMaximum", targetComponent = go.transform, targetFunction = "Decrement" });
+
+		counter.Increment();
+		Assert.Equal(counter.maximum - 1, counter.GetValue());
+	}
+
+	[Fact]
 	public void APathFollowerFliesFromNodeToNodeAndLoops()
 	{
 		GameObject[] nodes = new GameObject[3];
