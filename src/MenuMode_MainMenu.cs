@@ -211,8 +211,8 @@ public sealed partial class MenuMode_MainMenu : MenuMode
 		UIDataHolder uIDataHolder = Helper.FindInChildren<UIDataHolder>(sceneRootNode, "Map3D");
 		GameObject prefab = uIDataHolder.prefabs[0];
 		GameObject gameObject = UnityEngine.Object.Instantiate(prefab) as GameObject;
-		gameObject.transform.localPosition = Vector3.zero;
 		gameObject.transform.parent = uIDataHolder.transform;
+		gameObject.transform.localPosition = Vector3.zero;
 		mapUIGo = gameObject;
 	}
 

@@ -78,6 +78,7 @@ public class MainMapTests : EngineReset, IDisposable
 	{
 		GameObject root = MenuFixture.Root(MenuMode_MainMenu.modeScene);
 		UIDataHolder holder = MenuFixture.Add<UIDataHolder>(root, "Map3D");
+		holder.transform.position = new Vector3(0f, 0f, 5f);
 		holder.prefabs = new List<GameObject> { new GameObject("Map Prefab") };
 		GameObject mainland = MenuFixture.Add(root, "MAP_Mainland");
 		for (int i = 0; i < 49; i++)
@@ -286,6 +287,8 @@ public class MainMapTests : EngineReset, IDisposable
 		// The offer waiting for the main menu was taken by its Begin.
 		Assert.Equal(string.Empty, offers.ProcessTriggerPoint(OfferManager.triggerPointID_OnMainMenu_Begin));
 		Assert.False(MenuFixture.Find<UIGrid>(scene, "Grid: Pick Home State").gameObject.activeSelf);
+		// The map's UI sits on its holder.
+		Assert.Equal(Vector3.zero, Helper.FindInChildren(scene, "Map Prefab(Clone)").transform.localPosition);
 		// The home's neighbours show their price, a far state shows nothing.
 		Assert.True(Button(2, "ValueButton").activeInHierarchy);
 		Assert.Equal(MetaConstsManager.metaConsts.nextPlotUnlockCost.ToString(), Helper.FindInChildren<UITextBlock>(State(2), "TextBlock:Value").Text);
