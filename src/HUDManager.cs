@@ -329,8 +329,8 @@ public class HUDManager : MonoBehaviour
 			}
 		}
 		
-		// Second pass: every object under the HUD partition except the partition root is marked
-		// not showing and deactivated, and this pass sets false whatever enable is.
+		// Second pass: every object under the HUD partition except the partition root is shown or
+		// hidden as enable says.
 		ZALVATIA.Hierarchy.HierarchyDelegate functor = delegate(GameObject obj) 
 		{
 			if(!ReferenceEquals(SceneManager.GetPartition(PartitionID.HUD), obj))
@@ -338,9 +338,9 @@ public class HUDManager : MonoBehaviour
 				HUD_ElementBase baseComponent = obj.GetComponent<HUD_ElementBase>();
 				if(baseComponent)
 				{
-					baseComponent.IsShowing = false;
+					baseComponent.IsShowing = enable;
 				}
-				obj.SetActive(false);
+				obj.SetActive(enable);
 			}
 			return true;
 		};
