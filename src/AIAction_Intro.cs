@@ -20,7 +20,7 @@ public class AIAction_Intro : AIAction {
 	private Transform leftFootBone;
 	private Transform rightFootBone;
 	
-	private bool introFirstFrame = true;
+	protected bool introFirstFrame = true;
 	private bool faceToTarget = false;
 
 	private bool matchTargetActive = false;

@@ -16,7 +16,9 @@ public class AIAction_IntroNew : AIAction_Intro {
 	Vector3 vTargetPosition;
 
 	protected override void SetInitialPosition() {
-		setInitialPosition = 0;
+		if (introFirstFrame) {
+			setInitialPosition = 0;
+		}
 		vTargetPosition = ownerBrain.ownerChar.spawnNode.transform.position;
 		base.SetInitialPosition();
 	}
